@@ -1,0 +1,25 @@
+#!/usr/bin/env bash
+# Installs what is missing, builds the program, its stand-ins and the tests, and runs all tests.
+set -euo pipefail
+cd "$(dirname "$0")"
+
+need=()
+for cmd in mono:mono-complete xvfb-run:xvfb xauth:xauth socat:socat gcc:gcc; do
+  command -v "${cmd%%:*}" >/dev/null || need+=("${cmd##*:}")
+done
+if [ ${#need[@]} -gt 0 ]; then
+  apt-get update
+  DEBIAN_FRONTEND=noninteractive apt-get install -y "${need[@]}"
+fi
+
+dotnet build MixConfigurator.slnx -c Debug
+
+runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
+export MONO_IOMAP=all
+out=$(mktemp)
+status=0
+xvfb-run -a mono "$runner" tests/MixConfigurator.Tests/bin/Debug/net48/MixConfigurator.Tests.dll -parallel none | tee "$out" || status=$?
+total=$(sed -n 's/.*Total: \([0-9]*\), Errors: \([0-9]*\), Failed: \([0-9]*\), Skipped: \([0-9]*\).*/\1 \2 \3 \4/p' "$out" | tail -1)
+read -r t e f sk <<<"${total:-0 0 0 0}"
+echo "$((t - f - sk)) passed, $((f + e)) failed, $sk skipped"
+[ "$status" -eq 0 ] && [ "$t" -gt 0 ] && [ "$f" -eq 0 ] && [ "$e" -eq 0 ]
