@@ -1,0 +1,41 @@
+// Stand-in for the I/O modules: a console program that serves the modules named on its command
+// line ("ADDR:TYPE", e.g. "1:8U 2:2D") on the links selected by its options, until Enter or kill.
+using System;
+using System.Collections.Generic;
+using System.Threading;
+
+namespace DeviceStandIn
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            var specs = new List<string>();
+            var sides = new List<IDisposable>();
+            var options = new List<KeyValuePair<string, string>>();
+            for (int i = 0; i < args.Length; i++)
+            {
+                if (args[i].StartsWith("--"))
+                    options.Add(new KeyValuePair<string, string>(args[i], args[++i]));
+                else
+                    specs.Add(args[i]);
+            }
+            var devices = DeviceSet.Parse(specs);
+            foreach (var option in options)
+            {
+                switch (option.Key)
+                {
+                    default:
+                        Console.Error.WriteLine("unknown option " + option.Key);
+                        return 2;
+                }
+            }
+            Console.WriteLine("serving " + string.Join(" ", specs));
+            if (Console.In.Read() < 0)
+                Thread.Sleep(Timeout.Infinite);
+            foreach (var side in sides)
+                side.Dispose();
+            return 0;
+        }
+    }
+}

@@ -1,0 +1,64 @@
+// Stand-in for one I/O module: the register store and the other state its links read and write.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+
+namespace DeviceStandIn
+{
+    public class Unit
+    {
+        public readonly object Sync = new object();
+        public byte Address;
+        public string TypeName;
+        public byte TypeId;
+        /// <summary>Holding registers; register 0 = type id (low byte), firmware version x10 (high byte).</summary>
+        public readonly ushort[] Registers = new ushort[65536];
+        /// <summary>Extended (32-bit addressed) registers written with function 104.</summary>
+        public readonly Dictionary<uint, ushort> Extended = new Dictionary<uint, ushort>();
+        /// <summary>Keys read and written with the text console (function 0x73).</summary>
+        public readonly Dictionary<string, string> Console = new Dictionary<string, string>();
+        public readonly Dictionary<byte, uint> RegisterFiles = new Dictionary<byte, uint>();
+        public readonly Dictionary<string, List<byte>> Files = new Dictionary<string, List<byte>>();
+        public string OpenFile;
+        public int Resets, DefaultsRestored, Formats;
+
+        public Unit(byte address, string typeName, byte firmwareVersionTimesTen = 10)
+        {
+            Address = address;
+            TypeName = typeName;
+            TypeId = ModuleTypes.IdOf(typeName);
+            Registers[0] = (ushort)(TypeId | firmwareVersionTimesTen << 8);
+            foreach (var key in new[] { "IP", "SN", "GW", "MAC", "MP", "HP", "CT", "RT", "BP", "CF" })
+                Console[key] = "";
+        }
+    }
+
+    /// <summary>
+    /// The modules one stand-in serves, from command-line specs "ADDR:TYPE" (e.g. "1:8U").
+    /// </summary>
+    public class DeviceSet
+    {
+        public readonly SortedDictionary<byte, Unit> Units = new SortedDictionary<byte, Unit>();
+
+        public static DeviceSet Parse(IEnumerable<string> specs)
+        {
+            var set = new DeviceSet();
+            foreach (var spec in specs)
+            {
+                int colon = spec.IndexOf(':');
+                byte address = byte.Parse(spec.Substring(0, colon), CultureInfo.InvariantCulture);
+                set.Units[address] = new Unit(address, spec.Substring(colon + 1));
+            }
+            return set;
+        }
+
+        public Unit Find(byte address)
+        {
+            Unit unit;
+            return Units.TryGetValue(address, out unit) ? unit : null;
+        }
+
+        public Unit First => Units.Values.First();
+    }
+}
