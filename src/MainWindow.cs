@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using MixConfigurator.Communication;
 using MixConfigurator.Widgets;
 using System.IO;
-using EVMEMEX.ModulyModbus.Konfigurator;
 using MixConfigurator.Modules;
 using System.IO.BACnet;
 using System.Diagnostics;
@@ -17,7 +16,6 @@ using System.Linq;
 using System.Drawing;
 using System.Threading;
 using System.Xml;
-using MixConfigurator.Classes;
 using System.IO.Ports;
 
 namespace MixConfigurator
@@ -1383,6 +1381,7 @@ namespace MixConfigurator
                 if (deviceId == 0)
                 {
                     MessageBox.Show("Unable to add unspecified device.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    waitForm.Dispose();
                     return;
                 }
 
@@ -2105,6 +2104,7 @@ namespace MixConfigurator
             if (!IPAddress.TryParse(abm.DeviceIP, out bacDevIP))
             {
                 MessageBox.Show("Please choose proper IP Address.", "IP Address", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                waitForm.Dispose();
                 return;
             }
             string[] arrayOfBytes = abm.DeviceIP.Split('.');
@@ -2117,6 +2117,7 @@ namespace MixConfigurator
             if (!UInt16.TryParse(bacDevPortNumHex.ToString(), out bacDevPortNum))
             {
                 MessageBox.Show("Please choose proper BACnet Port.", "BACnet Port", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                waitForm.Dispose();
                 return;
             }
 
@@ -2136,6 +2137,7 @@ namespace MixConfigurator
             if (bacDevType == 0)
             {
                 MessageBox.Show("Unable to add unspecified device.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                waitForm.Dispose();
                 return;
             }
 
@@ -2205,7 +2207,7 @@ namespace MixConfigurator
                 return;
 
             // Check if there is a device with such BACnet ID
-            bool isMSTP = (module.devInterface == DeviceInterface.BACnetMSTP) ? true : false;
+            bool isMSTP = (module.bacnetClient.Transport.Type == BacnetAddressTypes.MSTP) ? true : false;
             bool change = false;
             uint deviceFound = 0;
             Int32 deviceMacAddress = 0;
@@ -2469,7 +2471,7 @@ namespace MixConfigurator
             // name keeps its first 7. A name shorter than five characters makes Remove throw.
             string deviceNameTrimmed = deviceFullName.Remove(deviceFullName.Length - 5);
 
-            bool isMSTP = (module.devInterface == DeviceInterface.BACnetMSTP);
+            bool isMSTP = (module.bacnetClient.Transport.Type == BacnetAddressTypes.MSTP);
             BacnetClient bc = isMSTP ? MSTPBacnetClient : IPBacnetClient;
 
             // Device nedds to init

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using MixConfigurator.Communication;
 using windows = Microsoft.Win32;
 using System.IO;
-using EVMEMEX.ModulyModbus.Konfigurator;
 
 namespace MixConfigurator
 {

@@ -7,7 +7,6 @@ using System.Net;
 using System.IO.BACnet;
 using System.Windows.Forms;
 using System.Diagnostics;
-using MixConfigurator.Classes;
 using MixConfigurator;
 using MixConfigurator.Communication;
 using MixConfigurator.Properties;

@@ -1,0 +1,10 @@
+namespace MixConfigurator
+{
+    /// <summary>
+    /// Key of the firmware lists: the module name, compared by value.
+    /// </summary>
+    public struct DictKey
+    {
+        public string name;
+    }
+}
