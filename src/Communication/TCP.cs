@@ -107,6 +107,7 @@ namespace MixConfigurator.Communication
                     // timeouts taken from settings.
                     if (!result.AsyncWaitHandle.WaitOne(1000, true))
                         throw new Exception("Timeout");
+                    socket.EndConnect(result);
 
                     if (performHandshake)
                     {
@@ -260,7 +261,7 @@ namespace MixConfigurator.Communication
                 return false;
 
             //the function code must be less than 0x80, if it is greater then probably an exception has occurred, and that wont be properly handled
-            if (FC > 0x80)
+            if (FC >= 0x80)
                 return false;
             return true;
         }
@@ -390,6 +391,7 @@ namespace MixConfigurator.Communication
                 {
                     //Send modbus message to socket
                     socket.Client.Send(message, 0, message.Length, SocketFlags.None);
+                    GetResponse(ref response);
                 }
                 catch (Exception ex)
                 {
@@ -484,6 +486,7 @@ namespace MixConfigurator.Communication
                 {
                     //Send modbus message to socket
                     socket.Client.Send(message, 0, message.Length, SocketFlags.None);
+                    GetResponse(ref response);
                 }
                 catch (Exception ex)
                 {
@@ -612,7 +615,7 @@ namespace MixConfigurator.Communication
                 // 1 : file mode (aka: r, w, rw, etc)
                 // +1 to include termination character
                 byte[] message = new byte[7 + 1 + 2 + fileName.Length + 1];
-                byte[] response = new byte[1];
+                byte[] response = new byte[9];
 
                 /*
                  * reason = 2 for opening a file
@@ -638,7 +641,7 @@ namespace MixConfigurator.Communication
                     tcpStatus = "Error in write event: " + ex.Message;
                     return (false);
                 }
-                //Do not check the response. The length of it is 1 byte
+                //Do not check the response status byte
                 tcpStatus = "File open successful";
                 return (true);
 
@@ -655,7 +658,7 @@ namespace MixConfigurator.Communication
             if (socket.Connected)
             {
                 byte[] message = new byte[8 + 1];
-                byte[] response = new byte[1];
+                byte[] response = new byte[9];
 
                 /*
                  * reason = 5 for closing a file
@@ -677,7 +680,7 @@ namespace MixConfigurator.Communication
                     tcpStatus = "Error in write event: " + ex.Message;
                     return (false);
                 }
-                //Do not check the response. The length of it is 1 byte
+                //Do not check the response status byte
                 tcpStatus = "File Close successful";
                 return (true);
             }
@@ -799,7 +802,7 @@ namespace MixConfigurator.Communication
             {
                 // This request has a 12-byte header with a 32-bit start address, and the byte
                 // count sits at index 12.
-                byte[] message = new byte[14 + 2 * registers];
+                byte[] message = new byte[13 + 2 * registers];
                 byte[] response = new byte[9];
 
                 //Add bytecount to message
@@ -915,7 +918,7 @@ namespace MixConfigurator.Communication
         /// </summary>
         public bool FC_SFAR_CMD_WriteFileGateway(ushort id, byte unit, uint offset, ushort registers, Int16[] dataToWrite)
         {
-            byte[] message = new byte[16 + 2 * registers];
+            byte[] message = new byte[15 + 2 * registers];
             byte[] bytes = BitConverter.GetBytes(id);
 
             message[0] = bytes[1];
@@ -923,7 +926,7 @@ namespace MixConfigurator.Communication
             message[2] = 0;
             message[3] = 0;
             // HostToNetworkOrder makes the length field big-endian. For example, 4 registers give
-            // a 24-byte frame and length field 00 12.
+            // a 23-byte frame and length field 00 11.
             byte[] tmp = BitConverter.GetBytes(IPAddress.HostToNetworkOrder((short)(message.Length - 6)));
             message[4] = tmp[0];
             message[5] = tmp[1];
