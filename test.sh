@@ -13,9 +13,11 @@ if [ ${#need[@]} -gt 0 ]; then
 fi
 
 dotnet build MixConfigurator.slnx -c Debug
+gcc -shared -fPIC -O2 -o stubs/serial/ptyioctl.so stubs/serial/ptyioctl.c -ldl
 
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 export MONO_IOMAP=all
+export LD_PRELOAD=$PWD/stubs/serial/ptyioctl.so
 out=$(mktemp)
 status=0
 xvfb-run -a mono "$runner" tests/MixConfigurator.Tests/bin/Debug/net48/MixConfigurator.Tests.dll -parallel none | tee "$out" || status=$?

@@ -25,6 +25,11 @@ namespace DeviceStandIn
             {
                 switch (option.Key)
                 {
+                    case "--rtu":
+                        var rtu = new ModbusRtuServer(devices, option.Value);
+                        rtu.Start();
+                        sides.Add(rtu);
+                        break;
                     default:
                         Console.Error.WriteLine("unknown option " + option.Key);
                         return 2;
