@@ -2,6 +2,7 @@
 // line ("ADDR:TYPE", e.g. "1:8U 2:2D") on the links selected by its options, until Enter or kill.
 using System;
 using System.Collections.Generic;
+using System.Net;
 using System.Threading;
 
 namespace DeviceStandIn
@@ -25,6 +26,17 @@ namespace DeviceStandIn
             {
                 switch (option.Key)
                 {
+                    case "--bacnet-ip":
+                        string[] parts = option.Value.Split(':');
+                        var bacnetIp = new BacnetIpServer(devices, new IPEndPoint(IPAddress.Parse(parts[0]), int.Parse(parts[1])));
+                        bacnetIp.Start();
+                        sides.Add(bacnetIp);
+                        break;
+                    case "--mstp":
+                        var mstp = new BacnetMstpServer(devices, option.Value);
+                        mstp.Start();
+                        sides.Add(mstp);
+                        break;
                     default:
                         Console.Error.WriteLine("unknown option " + option.Key);
                         return 2;
