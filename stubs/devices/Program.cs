@@ -26,6 +26,10 @@ namespace DeviceStandIn
             {
                 switch (option.Key)
                 {
+                    case "--rtu":
+                        var rtu = new ModbusRtuServer(devices, option.Value);
+                        rtu.Start();
+                        sides.Add(rtu);
                     case "--bacnet-ip":
                         string[] parts = option.Value.Split(':');
                         var bacnetIp = new BacnetIpServer(devices, new IPEndPoint(IPAddress.Parse(parts[0]), int.Parse(parts[1])));
