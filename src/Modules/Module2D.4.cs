@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using MixConfigurator.Classes;
 
 namespace MixConfigurator.Modules
 {
@@ -184,7 +183,7 @@ namespace MixConfigurator.Modules
             {
                 // The register holds a raw code, so its position in PIR_TYPE_REGISTER_VALUES gives
                 // the combo box index.
-                SetComboBoxIndex(comboBoxName, ArrayUtils.IndexOf(PIR_TYPE_REGISTER_VALUES, Convert.ToByte(rb.value)));
+                SetComboBoxIndex(comboBoxName, Array.IndexOf(PIR_TYPE_REGISTER_VALUES, Convert.ToByte(rb.value)));
             }
         }
         

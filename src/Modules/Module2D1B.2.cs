@@ -389,7 +389,7 @@ namespace MixConfigurator.Modules {
 				if (silentUpdate) return;
 				Control.ControlCollection cc = getControls().Controls;
 
-				Reg tempReg = Module.registers["DALI_COIL_REG_2_LIGHTING_1"];
+				Reg tempReg = registers["DALI_COIL_REG_2_LIGHTING_1"];
 				// The register value is converted through ToString, so it may be stored as a
 				// number or as text.
 				int outByte = Convert.ToInt32(tempReg.value.ToString());
@@ -405,7 +405,7 @@ namespace MixConfigurator.Modules {
 				tempReg.status = RegisterStatus.Changed;
 				// The modified register entry is stored back under the same key. Without that, the
 				// status and value change would not be seen by the dictionary.
-				Module.registers["DALI_COIL_REG_2_LIGHTING_1"] = tempReg;
+				registers["DALI_COIL_REG_2_LIGHTING_1"] = tempReg;
 			});
 			tlp131.Controls.Add(c135, 2, layoutOffset++);
 
@@ -542,9 +542,9 @@ namespace MixConfigurator.Modules {
 				// While a blink combo box has focus, the whole shared blink register is marked
 				// Blocked, not just one bit.
 				cb1.Enter += new System.EventHandler((s, e) => {
-					Reg blkReg = Module.registers["DALI_1_BALLAST_BLINK"];
+					Reg blkReg = registers["DALI_1_BALLAST_BLINK"];
 					blkReg.status = Module.RegisterStatus.Blocked;
-					Module.registers["DALI_1_BALLAST_BLINK"] = blkReg;
+					registers["DALI_1_BALLAST_BLINK"] = blkReg;
 				});
 				cb1.SelectedIndexChanged += new System.EventHandler((s, e) => {
 					if (silentUpdate) return;
@@ -553,7 +553,7 @@ namespace MixConfigurator.Modules {
 					// the loop ends. For example, "DALI_1_BALLAST_3_BLINK".Split('_')[3] is "3",
 					// giving mask 1 << 3 = 8.
 					i = Convert.ToInt32((s as ComboBox).Name.Split('_')[3]);
-					Reg tempReg = Module.registers["DALI_1_BALLAST_BLINK"];
+					Reg tempReg = registers["DALI_1_BALLAST_BLINK"];
 					int outValue = Convert.ToInt32(tempReg.value.ToString());
 
 					// Selecting ON sets the ballast's bit and OFF clears it; the other 15 bits are
@@ -566,7 +566,7 @@ namespace MixConfigurator.Modules {
 
 					tempReg.status = Module.RegisterStatus.Changed;
 					tempReg.value = outValue;
-					Module.registers["DALI_1_BALLAST_BLINK"] = tempReg;
+					registers["DALI_1_BALLAST_BLINK"] = tempReg;
 				});
 				// Marking the wheel event handled stops scrolling the page from changing a blink
 				// selection under the mouse.
@@ -1118,7 +1118,7 @@ namespace MixConfigurator.Modules {
 				Control.ControlCollection cc = getControls().Controls;
 
 				// on / off state
-				Reg tempReg = Module.registers["DALI_COIL_REG_3"];
+				Reg tempReg = registers["DALI_COIL_REG_3"];
 				int outByte = Convert.ToInt32(tempReg.value.ToString());
 				// Same bit rule as DALI 1: an unchecked box sets 0x01 and a checked box clears it.
 				if (!(a as CheckBox).Checked)
@@ -1128,7 +1128,7 @@ namespace MixConfigurator.Modules {
 
 				tempReg.value = outByte;
 				tempReg.status = RegisterStatus.Changed;
-				Module.registers["DALI_COIL_REG_3"] = tempReg;
+				registers["DALI_COIL_REG_3"] = tempReg;
 			});
 			tlp21.Controls.Add(c235, 2, layoutOffset++);
 
@@ -1256,9 +1256,9 @@ namespace MixConfigurator.Modules {
 				cb1.Items.AddRange(new object[] { "OFF", "ON" });
 				cb1.SelectedIndex = 0;
 				cb1.Enter += new System.EventHandler((s, e) => {
-					Reg blkReg = Module.registers["DALI_2_BALLAST_BLINK"];
+					Reg blkReg = registers["DALI_2_BALLAST_BLINK"];
 					blkReg.status = Module.RegisterStatus.Blocked;
-					Module.registers["DALI_2_BALLAST_BLINK"] = blkReg;
+					registers["DALI_2_BALLAST_BLINK"] = blkReg;
 				});
 				cb1.SelectedIndexChanged += new System.EventHandler((s, e) => {
 					if (silentUpdate) return;
@@ -1266,7 +1266,7 @@ namespace MixConfigurator.Modules {
 					// the register value is converted without ToString, so it must already be
 					// convertible to Int32.
 					i = Convert.ToInt32((s as ComboBox).Name.Split('_')[3]);
-					Reg tempReg = Module.registers["DALI_2_BALLAST_BLINK"];
+					Reg tempReg = registers["DALI_2_BALLAST_BLINK"];
 					int outValue = Convert.ToInt32(tempReg.value);
 
 					if ((s as ComboBox).SelectedIndex != 0)
@@ -1276,7 +1276,7 @@ namespace MixConfigurator.Modules {
 
 					tempReg.status = Module.RegisterStatus.Changed;
 					tempReg.value = outValue;
-					Module.registers["DALI_2_BALLAST_BLINK"] = tempReg;
+					registers["DALI_2_BALLAST_BLINK"] = tempReg;
 				});
 				cb1.MouseWheel += new MouseEventHandler((s, e) => ((HandledMouseEventArgs)e).Handled = true);
 				tlp21.Controls.Add(cb1, 5, layoutOffset + (1 + i));
@@ -1660,11 +1660,11 @@ namespace MixConfigurator.Modules {
 					if (silentUpdate) return;
 					Control.ControlCollection cc = getControls().Controls;
 
-					Reg tempReg = Module.registers["SLATS_BLOCKING_LOCAL"];
+					Reg tempReg = registers["SLATS_BLOCKING_LOCAL"];
 					// This register holds a plain 0 or 1, not a bit mask.
 					tempReg.value = (a as CheckBox).Checked ? 1 : 0;
 					tempReg.status = RegisterStatus.Changed;
-					Module.registers["SLATS_BLOCKING_LOCAL"] = tempReg;
+					registers["SLATS_BLOCKING_LOCAL"] = tempReg;
 				});
 				tlp31.Controls.Add(c3a, 1, baseOffset++);
 
@@ -1795,7 +1795,7 @@ namespace MixConfigurator.Modules {
 					// then subtracting 1 brings it back to the same register name.
 					int no = Convert.ToInt32((a as CheckBox).Name.Substring(2, 1)) + 1;
 
-					Module.Reg tempReg = Module.registers[string.Format("SI{0}_INPUT_BLOCKING", no - 1)];
+					Module.Reg tempReg = registers[string.Format("SI{0}_INPUT_BLOCKING", no - 1)];
 					int outByte = Convert.ToInt32(tempReg.value);
 
 					// Blocking uses bit 0x08 of each sensor's own register; the other bits are
@@ -1807,7 +1807,7 @@ namespace MixConfigurator.Modules {
 
 					tempReg.value = outByte;
 					tempReg.status = RegisterStatus.Changed;
-					Module.registers[string.Format("SI{0}_INPUT_BLOCKING", no - 1)] = tempReg;
+					registers[string.Format("SI{0}_INPUT_BLOCKING", no - 1)] = tempReg;
 				});
 				tlp33.Controls.Add(c33, 2, baseOffset + i + 1);
 
@@ -1819,21 +1819,21 @@ namespace MixConfigurator.Modules {
 				cb1.Width = SystemInformation.VerticalScrollBarWidth + DropDownWidth(cb1);
 				cb1.Enter += new System.EventHandler((s, e) => {
 					// The register key is the combo box name itself, so each SIn_PIR_TYPE entry
-					// must exist in Module.registers.
-					Reg blkReg = Module.registers[(s as ComboBox).Name];
+					// must exist in registers.
+					Reg blkReg = registers[(s as ComboBox).Name];
 					blkReg.status = Module.RegisterStatus.Blocked;
-					Module.registers[(s as ComboBox).Name] = blkReg;
+					registers[(s as ComboBox).Name] = blkReg;
 				});
 				cb1.SelectedIndexChanged += new System.EventHandler((s, e) => {
 					if (silentUpdate) return;
-					Reg tempReg = Module.registers[(s as ComboBox).Name];
+					Reg tempReg = registers[(s as ComboBox).Name];
 
 					tempReg.status = Module.RegisterStatus.Changed;
 					// The index is offset by 5 before it is written: NO stores 5 and NC stores 6.
 					ushort value = (ushort)((s as ComboBox).SelectedIndex + 5);
 
 					tempReg.value = value;
-					Module.registers[(s as ComboBox).Name] = tempReg;
+					registers[(s as ComboBox).Name] = tempReg;
 				});
 				tlp33.Controls.Add(cb1, 3, baseOffset + i + 1);
 
@@ -1975,7 +1975,7 @@ namespace MixConfigurator.Modules {
 
 					byte cycleRange1;
 					if (is2D1B) {
-						cycleRange1 = noOfDI;
+						cycleRange1 = (byte)noOfDI;
 					} else {
 						// Units other than 2D1B only count the first two inputs in the mask.
 						cycleRange1 = 2;
@@ -1987,10 +1987,10 @@ namespace MixConfigurator.Modules {
 							outByte = (ushort)(outByte | (1 << (i - 1))); // ON
 					}
 
-					Module.Reg tempReg = Module.registers["DIGITAL_INPUT_BLOCKING"];
+					Module.Reg tempReg = registers["DIGITAL_INPUT_BLOCKING"];
 					tempReg.value = outByte;
 					tempReg.status = RegisterStatus.Changed;
-					Module.registers["DIGITAL_INPUT_BLOCKING"] = tempReg;
+					registers["DIGITAL_INPUT_BLOCKING"] = tempReg;
 				});
 				tlp421.Controls.Add(c42, 2, di401Number + 1);
 
@@ -2006,7 +2006,7 @@ namespace MixConfigurator.Modules {
 					if (silentUpdate) return;
 					Control.ControlCollection cc = getControls().Controls;
 
-					Reg tempReg = Module.registers["DIGITAL_INPUT_COMMAND"];
+					Reg tempReg = registers["DIGITAL_INPUT_COMMAND"];
 					ushort outByte = Convert.ToUInt16(tempReg.value);
 
 					// The input number is the single character after "DI", so only inputs 1 to 9
@@ -2018,13 +2018,13 @@ namespace MixConfigurator.Modules {
 
 					tempReg.value = outByte;
 					tempReg.status = RegisterStatus.Changed;
-					Module.registers["DIGITAL_INPUT_COMMAND"] = tempReg;
+					registers["DIGITAL_INPUT_COMMAND"] = tempReg;
 				});
 				b43.MouseUp += new System.Windows.Forms.MouseEventHandler((a, b) => {
 					if (silentUpdate) return;
 					Control.ControlCollection cc = getControls().Controls;
 
-					Reg tempReg = Module.registers["DIGITAL_INPUT_COMMAND"];
+					Reg tempReg = registers["DIGITAL_INPUT_COMMAND"];
 					ushort outByte = Convert.ToUInt16(tempReg.value);
 
 					string no = (b43.Name).Substring(2, 1);
@@ -2035,7 +2035,7 @@ namespace MixConfigurator.Modules {
 
 					tempReg.value = outByte;
 					tempReg.status = RegisterStatus.Changed;
-					Module.registers["DIGITAL_INPUT_COMMAND"] = tempReg;
+					registers["DIGITAL_INPUT_COMMAND"] = tempReg;
 				});
 				tlp421.Controls.Add(b43, 3, di401Number + 1);
 
@@ -2065,7 +2065,7 @@ namespace MixConfigurator.Modules {
 						Control.ControlCollection cc = getControls().Controls;
 						int no = Convert.ToInt32((a as CheckBox).Name.Substring(2, 1));
 
-						Module.Reg tempReg = Module.registers[string.Format("DI{0}_DIMMING", no)];
+						Module.Reg tempReg = registers[string.Format("DI{0}_DIMMING", no)];
 						int outByte = Convert.ToInt32(tempReg.value);
 
 						// The dimming bit 0x10 is cleared when the box is checked and set when it
@@ -2077,7 +2077,7 @@ namespace MixConfigurator.Modules {
 
 						tempReg.value = outByte;
 						tempReg.status = RegisterStatus.Changed;
-						Module.registers[string.Format("DI{0}_DIMMING", no)] = tempReg;
+						registers[string.Format("DI{0}_DIMMING", no)] = tempReg;
 					});
 					tlp421.Controls.Add(c45, 5, di401Number + 1);
 				}
@@ -2253,9 +2253,9 @@ namespace MixConfigurator.Modules {
 				} catch { }
 			});
 			td12.Enter += new System.EventHandler((s, e) => {
-				Reg tempReg = Module.registers["BOUD_RATE"];
+				Reg tempReg = registers["BOUD_RATE"];
 				tempReg.status = Module.RegisterStatus.Blocked;
-				Module.registers["BOUD_RATE"] = tempReg;
+				registers["BOUD_RATE"] = tempReg;
 
 				// oldValue holds the text on entry so that Leave can tell whether it was edited.
 				oldValue = (s as TextBox).Text;
@@ -2263,7 +2263,7 @@ namespace MixConfigurator.Modules {
 			td12.Leave += new System.EventHandler((s, e) => {
 				if (silentUpdate) return;
 				TextBox tx = s as TextBox;
-				Reg tempReg = Module.registers["BOUD_RATE"];
+				Reg tempReg = registers["BOUD_RATE"];
 				if (!tx.Text.Equals(oldValue)) {
 					tempReg.status = Module.RegisterStatus.Changed;
 					long temp = 0;
@@ -2273,7 +2273,7 @@ namespace MixConfigurator.Modules {
 						tx.Text = "0";
 					}
 					tempReg.value = tx.Text;
-					Module.registers["BOUD_RATE"] = tempReg;
+					registers["BOUD_RATE"] = tempReg;
 					// A changed baud rate only takes effect after a reload. The red text and the
 					// reload warning show that a reload is still pending.
 					tx.ForeColor = Color.Red;
@@ -2285,7 +2285,7 @@ namespace MixConfigurator.Modules {
 					// Leaving without an edit releases the Blocked state without marking the
 					// register Changed.
 					tempReg.status = Module.RegisterStatus.Unblocked;
-					Module.registers["BOUD_RATE"] = tempReg;
+					registers["BOUD_RATE"] = tempReg;
 				}
 			});
 			tlpd1.Controls.Add(td12, 1, baseOffset);
@@ -2356,19 +2356,19 @@ namespace MixConfigurator.Modules {
 			td16.Name = "response";
 			td16.Text = "0";
 			td16.Enter += new System.EventHandler((s, e) => {
-				Reg tempReg = Module.registers["REPLY_DELAY"];
+				Reg tempReg = registers["REPLY_DELAY"];
 				tempReg.status = Module.RegisterStatus.Blocked;
-				Module.registers["REPLY_DELAY"] = tempReg;
+				registers["REPLY_DELAY"] = tempReg;
 			});
 			// Leaving always marks the register Changed, even if nothing was edited. Text that
 			// does not parse, or that is above 65535, is stored as 0.
 			td16.Leave += new System.EventHandler((s, e) => {
-				Reg tempReg = Module.registers["REPLY_DELAY"];
+				Reg tempReg = registers["REPLY_DELAY"];
 				tempReg.status = Module.RegisterStatus.Changed;
 				ushort time = 0;
 				ushort.TryParse((s as TextBox).Text, out time);
 				tempReg.value = time;
-				Module.registers["REPLY_DELAY"] = tempReg;
+				registers["REPLY_DELAY"] = tempReg;
 			});
 			tlpd1.Controls.Add(td16, 1, baseOffset++);
 

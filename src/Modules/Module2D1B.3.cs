@@ -4,13 +4,10 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 
-using EasyModbus;
 using Microsoft.Win32;
 
 using MixConfigurator;
 using MixConfigurator.Properties;
-using MixConfigurator.Embeded;
-using MixConfigurator.Common;
 
 namespace MixConfigurator.Modules
 {
@@ -55,7 +52,7 @@ namespace MixConfigurator.Modules
             {
                 // Pause between the low and high writes: 750 ms over TCP, 250 ms on other
                 // interfaces.
-                Thread.Sleep(((IOInterfaces)devInterface) == IOInterfaces.TCP ? 750 : 250);
+                Thread.Sleep(devInterface == DeviceInterface.TCP ? 750 : 250);
 
                 newValue |= 1 << SHL;
                 bitCommandReg.value = newValue;

@@ -1,5 +1,3 @@
-using MixConfigurator.Dialogs;
-using MixConfigurator.Modules.Components;
 using System;
 using System.Windows.Forms;
 

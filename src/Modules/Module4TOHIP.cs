@@ -6,8 +6,6 @@ using System.Windows.Forms;
 using System.Collections.Generic;
 using MixConfigurator.Widgets.Components;
 using System.Drawing;
-using MixConfigurator.Modules.Dialogs;
-using MixConfigurator.Ports.Drivers;
 using System.Net.NetworkInformation;
 using System.IO.BACnet;
 
@@ -772,10 +770,10 @@ namespace MixConfigurator.Modules
                                 (ctrls.Find(String.Format("ProtocolType"), true)[0] as TextBox).Text = valueS;
                             }
 
-                            // The id is refreshed only when LO reads OK and HI is Unblocked. While
+                            // The id is refreshed only when LO and HI are both Unblocked. While
                             // the box has focus both are Blocked, so typed text is not overwritten
                             // during editing.
-                            if(registers[String.Format("BACNET_DEVICE_ID_LO")].status == Module.RegisterStatus.OK && 
+                            if(registers[String.Format("BACNET_DEVICE_ID_LO")].status == Module.RegisterStatus.Unblocked && 
                                 registers[String.Format("BACNET_DEVICE_ID_HI")].status == Module.RegisterStatus.Unblocked)
                             {
                                 // The cast to UInt32 must come before the shift so that HI is not

@@ -5,7 +5,6 @@ using SFAR.LED;
 using BACnet;
 using MixConfigurator.Modules;
 using System.Windows.Forms;
-using MixConfigurator.Forms;
 using System.Runtime.InteropServices.ComTypes;
 
 namespace MixConfigurator.Modules

@@ -2,7 +2,6 @@ using System;
 using SFAR.LED;
 using System.Windows.Forms;
 using MixConfigurator.Widgets.Components;
-using MixConfigurator.Widgets.Connections;
 using System.Collections.Generic;
 
 namespace MixConfigurator.Modules

@@ -1,7 +1,7 @@
 using System;
 using System.Windows.Forms;
 using System.Linq;
-using EVMEMEX.LED;
+using SFAR.LED;
 
 namespace MixConfigurator.Modules
 {

@@ -8,14 +8,8 @@ namespace MixConfigurator.Modules
     /// values between the register map and form controls found by name, so control names must
     /// follow the "UI{n}..." and "AO{n}..." patterns with a zero-based n.
     /// </summary>
-    public class Module4U4A : Module
+    public partial class Module4U4A : Module
     {
-        protected int noOfUI;
-        protected int noOfAO;
-        protected bool isBacNetSlave;
-        protected bool isIpModule;
-        protected bool isBacnetModule;
-
         /// <summary>
         /// Writes the form back into the register map. Only the Modbus layout is handled, so a
         /// BACnet module leaves its registers as they are here.

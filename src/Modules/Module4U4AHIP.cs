@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Threading;
 using System.Drawing;
-using MixConfigurator.Other;
 using System.Xml.XPath;
 
 namespace MixConfigurator.Modules
@@ -68,7 +67,7 @@ namespace MixConfigurator.Modules
         {
             // Each key here must match the Name of a control on the network tab. The update and
             // read loops look controls up by key and take element [0] of the result.
-            if(devInterface != DeviceInterface.JELLO)
+            if(devInterface != DeviceInterface.BACNET)
             {
                 // 4u4a-ip add modbus address register
                 registers.Add("MODBUS_DEVICE_ADDRESS", new Reg(3, (ushort)1, RegisterSize.u16, RegisterType.RO, null, false));
@@ -587,7 +586,7 @@ namespace MixConfigurator.Modules
                     (controls.Find(String.Format("ACI{0}", i), true)[0] as TextBox).ReadOnly = !(version >= new Version("4.0"));
                 }
                 // This check always passes inside the TCP/USB branch.
-                if (devInterface != DeviceInterface.JELLO)
+                if (devInterface != DeviceInterface.BACNET)
                 {
                     // Looping over a copy of the keys keeps the loop independent of writes to
                     // specialRegisters made while it runs, for example by the CF handler.
@@ -757,7 +756,7 @@ namespace MixConfigurator.Modules
             {
                 var controls = getControls().Controls;
 
-                if (devInterface != DeviceInterface.JELLO)
+                if (devInterface != DeviceInterface.BACNET)
                 {
                     // update spreg-s
                     foreach (string regName in new System.Collections.Generic.List<string>(specialRegisters.Keys))

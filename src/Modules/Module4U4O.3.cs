@@ -1,6 +1,5 @@
 namespace MixConfigurator.Modules
 {
-    using MixConfigurator.Settings;
     using MixConfigurator.Widgets.Components;
     using System;
     using System.Reflection;

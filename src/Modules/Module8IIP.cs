@@ -81,7 +81,7 @@ namespace MixConfigurator.Modules
         {
             // Special registers exist only for USB and TCP connections; the BACnet constructor
             // never calls this method. The value 2 passed to each SpecialReg is taken as given.
-            if (devInterface != 0)
+            if (devInterface != DeviceInterface.BACNET)
             {
                 registers.Add("MODBUS_DEVICE_ADDRESS", new Reg(2, 1, RegisterSize.u16, RegisterType.RO));
                 specialRegisters.Add("IP", new SpecialReg(2));
@@ -108,7 +108,7 @@ namespace MixConfigurator.Modules
             // The IP tab and its controls exist only for TCP and USB connections. Code that calls
             // Find(...)[0] on these names is guarded by the same check, because Find would return
             // no match otherwise.
-            if (devInterface == Module.DeviceInterface.TCP || devInterface == Module.DeviceInterface.USB)
+            if (devInterface == DeviceInterface.TCP || devInterface == DeviceInterface.USB)
             {
                 int rowCounter = 0;
                 TabPage networkConfiguration = new Widgets.Components.FocusableTabPage();
@@ -612,7 +612,7 @@ namespace MixConfigurator.Modules
             // user edits would stop being recorded.
             silentUpdate = true;
 
-            if (devInterface == Module.DeviceInterface.TCP || devInterface == Module.DeviceInterface.USB)
+            if (devInterface == DeviceInterface.TCP || devInterface == DeviceInterface.USB)
             {
                 // Controls
                 Control.ControlCollection controls = getControls().Controls;
@@ -668,7 +668,7 @@ namespace MixConfigurator.Modules
             // be taken as user edits.
             silentUpdate = true;
 
-            if (pageId == 2 && (devInterface == Module.DeviceInterface.TCP || devInterface == Module.DeviceInterface.USB))
+            if (pageId == 2 && (devInterface == DeviceInterface.TCP || devInterface == DeviceInterface.USB))
             {
                 // Controls
                 Control.ControlCollection controls = getControls().Controls;
@@ -775,7 +775,7 @@ namespace MixConfigurator.Modules
         {
             base.readControls();
 
-            if (devInterface == Module.DeviceInterface.TCP || devInterface == Module.DeviceInterface.USB)
+            if (devInterface == DeviceInterface.TCP || devInterface == DeviceInterface.USB)
             {
                 // Controls
                 Control.ControlCollection controls = getControls().Controls;

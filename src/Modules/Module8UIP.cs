@@ -49,7 +49,7 @@ namespace MixConfigurator.Modules {
             // COM devices get none of the network registers. Every name added here must match a
             // control Name on the IP tab, because the update and read methods look controls up by
             // these keys.
-            if (this.devInterface != DeviceInterface.COM) {
+            if (this.devInterface != DeviceInterface.RTU) {
                 this.registers.Add("MODBUS_DEVICE_ADDRESS", new Reg(2, 1, RegisterSize.u16, RegisterType.RO, null, false));
                 this.specialRegisters.Add("IP", new SpecialReg(2, null));
                 this.specialRegisters.Add("SN", new SpecialReg(2, null));
@@ -530,7 +530,7 @@ namespace MixConfigurator.Modules {
                     (controls.Find(String.Format("UCI{0}", i), true)[0] as TextBox).ReadOnly = (this.version >= new Version("4.0")) ? false : true;
                 }
 
-                if (this.devInterface != DeviceInterface.COM) {
+                if (this.devInterface != DeviceInterface.RTU) {
                     foreach (string specialRegisterName in new List<string>(specialRegisters.Keys)) {
                         // Registers not yet read from the device are skipped, so the fields keep
                         // their defaults.
@@ -662,7 +662,7 @@ namespace MixConfigurator.Modules {
             base.readControls();
             if (this.devInterface == DeviceInterface.TCP || this.devInterface == DeviceInterface.USB) {
                 Control.ControlCollection controls = this.getControls().Controls;
-                if (this.devInterface != DeviceInterface.COM) {
+                if (this.devInterface != DeviceInterface.RTU) {
                     foreach (string specialRegisterName in new List<string>(specialRegisters.Keys)) {
                         SpecialReg specialRegister = this.specialRegisters[specialRegisterName];
                         // Copies each field back into its register. Checkboxes become "1" or "0".

@@ -1,4 +1,3 @@
-using MixConfigurator.Utility;
 using System;
 using System.Windows.Forms;
 using System.IO.BACnet;

@@ -1,4 +1,3 @@
-using MixConfigurator.Frame;
 using System;
 using System.Windows.Forms;
 

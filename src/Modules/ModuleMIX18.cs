@@ -10,7 +10,7 @@ namespace MixConfigurator.Modules
     /// This is the form for one module type. It builds five tabs of controls bound by name to the
     /// register tables. Modbus and BACnet differ in how values are packed.
     /// </summary>
-    public class ModuleMIX18 : Module
+    public partial class ModuleMIX18 : Module
     {
         // builds control
         protected void CreateControls()
