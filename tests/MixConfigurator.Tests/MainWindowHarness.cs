@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+namespace MixConfigurator.Tests
+{
+    /// <summary>
+    /// A MainWindow running its own message loop on an STA thread, driven as a user would: its
+    /// buttons and menu items are clicked on the window's thread, and the modal dialogs they open
+    /// are found among the open forms, filled in and confirmed.
+    /// </summary>
+    public sealed class WindowUnderTest : IDisposable
+    {
+        public MainWindow Window;
+        readonly Thread thread;
+        readonly List<string> messages = new List<string>();
+
+        public WindowUnderTest()
+        {
+            var ready = new ManualResetEvent(false);
+            thread = new Thread(() =>
+            {
+                Window = new MainWindow();
+                Window.Shown += (s, e) => ready.Set();
+                Application.Run(Window);
+            });
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.IsBackground = true;
+            thread.Start();
+            Assert.True(ready.WaitOne(20000), "window did not show");
+        }
+
+        public TreeView Tree => Get<TreeView>("deviceTreeView");
+        public TreeNodeCollection Root(int index) => Tree.Nodes[index].Nodes;
+
+        /// <summary>Runs on the window's thread and waits for it.</summary>
+        public void Do(Action action) => Window.Invoke(action);
+        public T Do<T>(Func<T> func) => (T)Window.Invoke(func);
+
+        /// <summary>Starts an action that opens a modal dialog, without waiting for it.</summary>
+        public void Start(Action action) => Window.BeginInvoke(action);
+
+        public T Get<T>(string field) => (T)typeof(MainWindow).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public).GetValue(Window);
+        public void Set(string field, object value) => typeof(MainWindow).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Window, value);
+
+        /// <summary>Clicks a toolbar button of the window (field name).</summary>
+        public void Click(string button) => Start(() => Get<ToolStripButton>(button).PerformClick());
+
+        /// <summary>
+        /// Right-clicks the node as the user would and clicks the context-menu item with this text.
+        /// </summary>
+        public void Menu(TreeNode node, string item)
+        {
+            Set("moduleMenu", null);
+            Start(() =>
+            {
+                Tree.SelectedNode = node;
+                node.EnsureVisible();
+                var bounds = node.Bounds;
+                typeof(MainWindow).GetMethod("treeView1_MouseUp", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(Window, new object[] { Tree, new MouseEventArgs(MouseButtons.Right, 1, bounds.X + 2, bounds.Y + bounds.Height / 2, 0) });
+            });
+            WaitUntil(() => Get<ContextMenu>("moduleMenu") != null);
+            if (item != null)
+                Start(() => Get<ContextMenu>("moduleMenu").MenuItems.Cast<MenuItem>().Single(m => m.Text == item).PerformClick());
+        }
+
+        /// <summary>Texts of the items of the context menu of the node.</summary>
+        public string[] MenuItems(TreeNode node)
+        {
+            Menu(node, null);
+            return Do(() => Get<ContextMenu>("moduleMenu").MenuItems.Cast<MenuItem>().Select(m => m.Text).ToArray());
+        }
+
+        /// <summary>Waits for an open dialog of the type.</summary>
+        public T Dialog<T>(Func<T, bool> match = null) where T : Form
+        {
+            for (int i = 0; i < 400; i++)
+            {
+                T form = Do(() => Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && (match == null || match(f))));
+                if (form != null)
+                    return form;
+                Thread.Sleep(25);
+            }
+            throw new TimeoutException("no " + typeof(T).Name + "; messages: " + string.Join(" | ", messages));
+        }
+
+        /// <summary>Sets the named text or combo field of the dialog.</summary>
+        public void Fill(Form dialog, string control, string text) => Do(() => dialog.Controls.Find(control, true).Single().Text = text);
+
+        /// <summary>Presses the dialog's OK button.</summary>
+        public void Ok(Form dialog) => Start(() => ((Button)dialog.Controls.Find("okButton", true).Single()).PerformClick());
+
+        /// <summary>
+        /// Waits for a message box, answers it and returns its text.
+        /// </summary>
+        public string Message(DialogResult answer = DialogResult.OK)
+        {
+            Form box = Dialog<Form>(f => f.GetType().Name == "MessageBoxForm");
+            string text = Do(() => (string)box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box));
+            messages.Add(text);
+            Start(() => box.DialogResult = answer);
+            WaitUntil(() => !box.Visible);
+            return text;
+        }
+
+        /// <summary>Answers the open file dialog with the path.</summary>
+        public void FileDialog(string path)
+        {
+            Form form = Dialog<Form>(f => f.GetType().FullName.Contains("FileDialog"));
+            Do(() =>
+            {
+                var all = new List<Control>();
+                Action<Control> walk = null;
+                walk = c => { all.Add(c); foreach (Control child in c.Controls) walk(child); };
+                walk(form);
+                all.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+                Start(() => all.OfType<Button>().First(b => b.Text == "Save" || b.Text == "Open").PerformClick());
+            });
+        }
+
+        public void WaitUntil(Func<bool> condition, int ms = 10000)
+        {
+            for (int i = 0; i < ms / 25 && !Do(condition); i++)
+                Thread.Sleep(25);
+            Assert.True(Do(condition), "condition not reached; messages: " + string.Join(" | ", messages));
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                Do(() => Window.Close());
+            }
+            catch (Exception)
+            {
+            }
+            thread.Join(5000);
+        }
+    }
+}
