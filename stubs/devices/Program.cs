@@ -2,6 +2,7 @@
 // line ("ADDR:TYPE", e.g. "1:8U 2:2D") on the links selected by its options, until Enter or kill.
 using System;
 using System.Collections.Generic;
+using System.Net;
 using System.Threading;
 
 namespace DeviceStandIn
@@ -25,6 +26,13 @@ namespace DeviceStandIn
             {
                 switch (option.Key)
                 {
+                    case "--tcp":
+                        int colon = option.Value.LastIndexOf(':');
+                        var tcp = new ModbusTcpServer(devices, new IPEndPoint(IPAddress.Parse(option.Value.Substring(0, colon)), int.Parse(option.Value.Substring(colon + 1))));
+                        tcp.Start();
+                        sides.Add(tcp);
+                        Console.WriteLine("Modbus TCP on " + option.Value.Substring(0, colon) + ":" + tcp.Port);
+                        break;
                     default:
                         Console.Error.WriteLine("unknown option " + option.Key);
                         return 2;
