@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 
-using EasyModbus;
 using Microsoft.Win32;
 
 using MixConfigurator;
