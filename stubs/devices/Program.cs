@@ -33,6 +33,11 @@ namespace DeviceStandIn
                         sides.Add(tcp);
                         Console.WriteLine("Modbus TCP on " + option.Value.Substring(0, colon) + ":" + tcp.Port);
                         break;
+                    case "--rtu":
+                        var rtu = new ModbusRtuServer(devices, option.Value);
+                        rtu.Start();
+                        sides.Add(rtu);
+                        break;
                     default:
                         Console.Error.WriteLine("unknown option " + option.Key);
                         return 2;
