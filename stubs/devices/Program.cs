@@ -30,6 +30,7 @@ namespace DeviceStandIn
                         var rtu = new ModbusRtuServer(devices, option.Value);
                         rtu.Start();
                         sides.Add(rtu);
+                        break;
                     case "--bacnet-ip":
                         string[] parts = option.Value.Split(':');
                         var bacnetIp = new BacnetIpServer(devices, new IPEndPoint(IPAddress.Parse(parts[0]), int.Parse(parts[1])));
