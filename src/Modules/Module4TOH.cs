@@ -7,7 +7,6 @@ using System.ComponentModel;
 using MixConfigurator.Communication;
 using MixConfigurator.Widgets;
 using MixConfigurator.Widgets.Components;
-using System.IO.BACnet.Serialize;
 using System.Collections.Generic;
 using System.Linq;
 

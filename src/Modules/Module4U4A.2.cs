@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Threading;
 using SFAR.LED;
-using BACnet;
 using MixConfigurator.Modules;
 using System.Windows.Forms;
 using MixConfigurator.Forms;

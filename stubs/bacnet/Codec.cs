@@ -265,15 +265,15 @@ namespace System.IO.BACnet
                 throw new InvalidDataException("BACnet NPDU version");
             byte control = d.Byte();
             expectingReply = (control & 0x04) != 0;
-            if ((control & 0x20) != 0)
+            // DNET, DLEN, DADR and SNET, SLEN, SADR are skipped
+            for (int flag = 0x20; flag >= 0x08; flag >>= 2)
             {
-                d.Byte(); d.Byte();
-                d.Position += d.Byte();
-            }
-            if ((control & 0x08) != 0)
-            {
-                d.Byte(); d.Byte();
-                d.Position += d.Byte();
+                if ((control & flag) == 0)
+                    continue;
+                d.Byte();
+                d.Byte();
+                int length = d.Byte();
+                d.Position += length;
             }
             if ((control & 0x20) != 0)
                 d.Byte();
