@@ -25,6 +25,12 @@ namespace DeviceStandIn
             {
                 switch (option.Key)
                 {
+                    case "--usb":
+                        int colon = option.Value.LastIndexOf(':');
+                        var usb = new UsbDevice(devices.Find(byte.Parse(option.Value.Substring(colon + 1))), option.Value.Substring(0, colon));
+                        usb.Start();
+                        sides.Add(usb);
+                        break;
                     default:
                         Console.Error.WriteLine("unknown option " + option.Key);
                         return 2;
