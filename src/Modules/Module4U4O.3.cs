@@ -16,7 +16,7 @@ namespace MixConfigurator.Modules
             // Every lookup below takes element [0] of a recursive Find, so each control name used
             // must exist on the page. A missing name throws rather than being skipped.
             Control.ControlCollection controls = this.getControls().Controls;
-            if (!base.isBacnetModule)
+            if (!this.isBacnetModule)
             {
                 // The firmware version sits in the high byte of MODULE_TYPE_VERSION as a two-digit
                 // decimal code. Tens are the major part and units the minor part, so a high byte
@@ -27,14 +27,14 @@ namespace MixConfigurator.Modules
                 // The counter boxes are named UCI1..UCIn, one-based, while most other input
                 // controls are zero-based, such as UI0State. The Modbus register names add one to
                 // the loop index for the same reason.
-                for (byte i = 1; i <= base.noOfUI; i = (byte) (i + 1))
+                for (byte i = 1; i <= this.noOfUI; i = (byte) (i + 1))
                 {
                     ((TextBox) ((TextBox) controls.Find(string.Format("UCI{0}", i), true)[0])).ReadOnly = version < new Version("5.0");
                 }
                 switch (page)
                 {
                     case 0:
-                        for (byte j = 0; j < base.noOfUI; j = (byte) (j + 1))
+                        for (byte j = 0; j < this.noOfUI; j = (byte) (j + 1))
                         {
                             ((SFAR.LED.LED) ((SFAR.LED.LED) controls.Find(string.Format("UI{0}State", j), true)[0])).Active = Convert.ToBoolean((ushort) (((ushort) (base.registers["UNIVERSAL_INPUT_FLAG"].value ?? (ushort) 0)) & (((int) 1) << j)));
                             ((Label) ((Label) controls.Find(string.Format("UI{0}Voltage", j), true)[0])).Text = string.Format("{0} mV", ((ushort) (base.registers[string.Format("UI{0}_VOLTAGE", j)].value ?? (ushort) 0)).ToString());
@@ -111,7 +111,7 @@ namespace MixConfigurator.Modules
                         break;
 
                     case 1:
-                        for (byte k = 0; k < base.noOfDO; k = (byte) (k + 1))
+                        for (byte k = 0; k < this.noOfDO; k = (byte) (k + 1))
                         {
                             ((CheckBox) ((CheckBox) controls.Find(string.Format("DO{0}State", k), true)[0])).Checked = Convert.ToBoolean((ushort) (((ushort) base.registers["DIGITAL_OUTPUT"].value) & (((int) 1) << k)));
                             ((CheckBox) ((CheckBox) controls.Find(string.Format("DO{0}DefState", k), true)[0])).Checked = Convert.ToBoolean((ushort) (((ushort) base.registers["DIGITAL_OUTPUT_STATEONPOWERUP"].value) & (((int) 1) << k)));
@@ -164,7 +164,7 @@ namespace MixConfigurator.Modules
                             // This is cleared before the protocol switch so that only case 3 sets
                             // it. The BACnet ID fallback further down reads it, so this step must
                             // stay ahead of that code.
-                            base.isBacNetSlave = false;
+                            this.isBacNetSlave = false;
                             string protocol = "";
                             // Bits 3 and 4 of CFG_DIP_SWITCH select the protocol. For example,
                             // 0x18 gives 3, which is BACnet on IP modules and "BACnet SLAVE" on
@@ -184,8 +184,8 @@ namespace MixConfigurator.Modules
                                     break;
 
                                 case 3:
-                                    protocol = base.isIpModule ? "BACnet" : "BACnet SLAVE";
-                                    base.isBacNetSlave = true;
+                                    protocol = this.isIpModule ? "BACnet" : "BACnet SLAVE";
+                                    this.isBacNetSlave = true;
                                     break;
 
                                 default:
@@ -193,7 +193,7 @@ namespace MixConfigurator.Modules
                                     break;
                             }
                             ((TextBox) ((TextBox) controls.Find(string.Format("ProtocolType", new object[0]), true)[0])).Text = protocol;
-                            if (base.isIpModule)
+                            if (this.isIpModule)
                             {
                                 // RS485 biasing is read from bit 8 of STOP_BITS only from firmware
                                 // 6.0 on. On older firmware the box is unchecked before it is
@@ -270,7 +270,7 @@ namespace MixConfigurator.Modules
                         // Address 5 gives 826005, or 826133 for a serial BACnet slave.
                         if (bacnetId == uint.MaxValue)
                         {
-                            if (base.isBacNetSlave && !base.isIpModule)
+                            if (this.isBacNetSlave && !this.isIpModule)
                             {
                                 ((TextBox) ((TextBox) controls.Find(string.Format("BacnetId", new object[0]), true)[0])).Text = (826128 + ((ushort) base.registers[string.Format("ADDR_DIP_SWITCH", new object[0])].value)).ToString();
                             }
@@ -285,7 +285,7 @@ namespace MixConfigurator.Modules
                         }
                         // The address DIP switch is shown as the Modbus address only on serial
                         // modules.
-                        if (!base.isIpModule)
+                        if (!this.isIpModule)
                         {
                             ((TextBox) ((TextBox) controls.Find(string.Format("ModbusAddress", new object[0]), true)[0])).Text = ((ushort) base.registers[string.Format("ADDR_DIP_SWITCH", new object[0])].value).ToString();
                         }
@@ -330,7 +330,7 @@ namespace MixConfigurator.Modules
                         // On BACnet the counter boxes are editable only from firmware 5.0, and
                         // their values are loaded only then. The values are read as floats and
                         // shown with one decimal place.
-                        for (byte m = 0; m < base.noOfUI; m = (byte) (m + 1))
+                        for (byte m = 0; m < this.noOfUI; m = (byte) (m + 1))
                         {
                             ((TextBox) ((TextBox) controls.Find(string.Format("UCI{0}", m + 1), true)[0])).ReadOnly = bacnetVersion < new Version("5.0");
                             if (bacnetVersion >= new Version("5.0"))
@@ -410,7 +410,7 @@ namespace MixConfigurator.Modules
 
                     case 1:
                     {
-                        for (byte output = 0; output < base.noOfDO; output = (byte) (output + 1))
+                        for (byte output = 0; output < this.noOfDO; output = (byte) (output + 1))
                         {
                             ((CheckBox) ((CheckBox) controls.Find(string.Format("DO{0}State", output), true)[0])).Checked = !(base.registers[string.Format("DO{0}", output + 1)].value.ToString() == "0");
                             ((CheckBox) ((CheckBox) controls.Find(string.Format("DO{0}DefState", output), true)[0])).Checked = !(base.registers[string.Format("DO{0}_DEFAULT", output + 1)].value.ToString() == "0");
@@ -438,7 +438,7 @@ namespace MixConfigurator.Modules
                             ((Label) ((Label) controls.Find("HARDWARE_VERSION", true)[0])).Text = Convert.ToDouble(base.registers["HARDWARE_VERSION"].value).ToString("0.0").Replace(',', '.');
                             // Serial modules show frame counters here, while IP modules show the
                             // network settings instead.
-                            if (!base.isIpModule)
+                            if (!this.isIpModule)
                             {
                                 ((TextBox) ((TextBox) controls.Find("RECEIVED_FRAMES_COUNTER", true)[0])).Text = base.registers["VALID_FRAMES"].value.ToString();
                                 ((TextBox) ((TextBox) controls.Find("VALID_FRAMES_NOT_FOR_US", true)[0])).Text = base.registers["VALID_FRAMES_NOT_FOR_US"].value.ToString();
@@ -489,7 +489,7 @@ namespace MixConfigurator.Modules
                             ((Label) ((Label) controls.Find("HARDWARE_VERSION", true)[0])).Text = "Not supported by this firmware";
                             ((TextBox) ((TextBox) controls.Find("baudrateBacnet", true)[0])).Text = "Not supported by this firmware";
                             ((TextBox) ((TextBox) controls.Find("USER_BAUDRATE", true)[0])).Text = "Not supported by this firmware";
-                            if (!base.isIpModule)
+                            if (!this.isIpModule)
                             {
                                 ((TextBox) ((TextBox) controls.Find("RECEIVED_FRAMES_COUNTER", true)[0])).Text = "Not supported by this firmware";
                                 ((TextBox) ((TextBox) controls.Find("VALID_FRAMES_NOT_FOR_US", true)[0])).Text = "Not supported by this firmware";
