@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Threading;
 using System.Windows.Forms;
 
-using BACnet.Basic;
 using MixConfigurator.Widgets.Components;
 using MixConfigurator.Modules;
 

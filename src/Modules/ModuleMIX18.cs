@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using SFAR.LED;
 using MixConfigurator.Widgets.Components;
-using BACnet;
 
 namespace MixConfigurator.Modules
 {
