@@ -10,7 +10,7 @@ namespace DeviceStandIn
         public static readonly Dictionary<string, byte> Ids = new Dictionary<string, byte>(StringComparer.OrdinalIgnoreCase)
         {
             { "MIX18-IP", 52 }, { "MIX38-IP", 53 },
-            { "8I", 81 }, { "8U", 84 }, { "4U4A-H", 86 }, { "4TO-H", 87 },
+            { "8I", 81 }, { "4I4O-H", 83 }, { "8U", 84 }, { "4U4O-H", 85 }, { "4U4A-H", 86 }, { "4TO-H", 87 },
             { "8I-IP", 91 }, { "8U-IP", 94 }, { "4U4O-H-IP", 95 }, { "4U4A-H-IP", 96 }, { "4TO-H-IP", 97 },
             { "4I4O-H-IP", 93 },
             { "AAC20", 100 }, { "FCU", 110 }, { "LP", 111 }, { "2D1B", 114 }, { "2D", 115 },
