@@ -2,10 +2,8 @@ using System;
 using System.Drawing;
 using System.Threading;
 using SFAR.LED;
-using BACnet;
 using MixConfigurator.Modules;
 using System.Windows.Forms;
-using MixConfigurator.Forms;
 using System.Runtime.InteropServices.ComTypes;
 
 namespace MixConfigurator.Modules
