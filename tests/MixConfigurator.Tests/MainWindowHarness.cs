@@ -35,7 +35,9 @@ namespace MixConfigurator.Tests
         }
 
         public TreeView Tree => Get<TreeView>("deviceTreeView");
-        public TreeNodeCollection Root(int index) => Tree.Nodes[index].Nodes;
+        /// <summary>Texts of the devices under a root, in tree order.</summary>
+        public string[] Devices(int root) => Do(() => Tree.Nodes[root].Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray());
+        public TreeNode Node(int root, int index = -1) => Do(() => index < 0 ? Tree.Nodes[root] : Tree.Nodes[root].Nodes[index]);
 
         /// <summary>Runs on the window's thread and waits for it.</summary>
         public void Do(Action action) => Window.Invoke(action);
@@ -65,6 +67,8 @@ namespace MixConfigurator.Tests
                     .Invoke(Window, new object[] { Tree, new MouseEventArgs(MouseButtons.Right, 1, bounds.X + 2, bounds.Y + bounds.Height / 2, 0) });
             });
             WaitUntil(() => Get<ContextMenu>("moduleMenu") != null);
+            // The menu closes before the clicked item's handler runs, as when a user clicks it.
+            Do(() => typeof(ContextMenu).GetMethod("Hide", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Get<ContextMenu>("moduleMenu"), null));
             if (item != null)
                 Start(() => Get<ContextMenu>("moduleMenu").MenuItems.Cast<MenuItem>().Single(m => m.Text == item).PerformClick());
         }
@@ -86,11 +90,14 @@ namespace MixConfigurator.Tests
                     return form;
                 Thread.Sleep(25);
             }
-            throw new TimeoutException("no " + typeof(T).Name + "; messages: " + string.Join(" | ", messages));
+            throw new TimeoutException("no " + typeof(T).Name + "; open: " + Do(() => string.Join(", ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().FullName + (f.Visible ? "" : "(hidden)")))) + "; messages: " + string.Join(" | ", messages));
         }
 
         /// <summary>Sets the named text or combo field of the dialog.</summary>
         public void Fill(Form dialog, string control, string text) => Do(() => dialog.Controls.Find(control, true).Single().Text = text);
+
+        /// <summary>Chooses the item of the named drop-down list of the dialog.</summary>
+        public void Choose(Form dialog, string control, string item) => Do(() => ((ComboBox)dialog.Controls.Find(control, true).Single()).SelectedItem = item);
 
         /// <summary>Presses the dialog's OK button.</summary>
         public void Ok(Form dialog) => Start(() => ((Button)dialog.Controls.Find("okButton", true).Single()).PerformClick());
@@ -111,7 +118,7 @@ namespace MixConfigurator.Tests
         /// <summary>Answers the open file dialog with the path.</summary>
         public void FileDialog(string path)
         {
-            Form form = Dialog<Form>(f => f.GetType().FullName.Contains("FileDialog"));
+            Form form = Dialog<Form>(f => f.GetType().FullName.Contains("CommonDialog+DialogForm"));
             Do(() =>
             {
                 var all = new List<Control>();
