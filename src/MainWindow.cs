@@ -206,7 +206,7 @@ namespace MixConfigurator
             {
                 // Unidentified nodes have no tag, so they are removed by their text before any tag
                 // cast.
-                deviceTreeView.Nodes.Remove(clickedNode);
+                clickedNode.Remove();
                 return;
             }
 
@@ -216,7 +216,7 @@ namespace MixConfigurator
             if (module != null && module.getInterface() == DeviceInterface.USB)
                 return;
 
-            deviceTreeView.Nodes.Remove(clickedNode);
+            clickedNode.Remove();
 
             if (module != null)
             {
@@ -2238,9 +2238,7 @@ namespace MixConfigurator
                 // Remove old module so that new with proper BACnet ID can be added
                 if (fromMainMenu)
                 {
-                    // TreeNodeCollection.Remove detaches the node from its actual parent, so
-                    // calling it on the root collection also removes child nodes.
-                    deviceTreeView.Nodes.Remove(clickedNode);
+                    clickedNode.Remove();
                 }
                 else
                 {
@@ -2269,7 +2267,7 @@ namespace MixConfigurator
                         }
                     }
                     if (node2Remove != null)
-                        deviceTreeView.Nodes.Remove(node2Remove);
+                        node2Remove.Remove();
                 }
 
                 if (splitContainer1.Panel2.Controls.Contains(module.getControls()))
@@ -2527,7 +2525,7 @@ namespace MixConfigurator
             }
             if (node2Remove != null)
             {
-                deviceTreeView.Nodes.Remove(node2Remove);
+                node2Remove.Remove();
                 if (splitContainer1.Panel2.Controls.Contains(module.getControls()))
                 {
                     splitContainer1.Panel2.Controls.Clear();

@@ -59,6 +59,9 @@ namespace MixConfigurator.Widgets
 		private DiscoverForm()
 		{
 			this.InitializeComponent();
+			// The worker starts in the constructor and reports through Invoke, which needs the
+			// handle before ShowDialog would make it.
+			this.CreateHandle();
 			this.StartPosition = FormStartPosition.CenterParent;
 			// Read once here, and every branch below uses it, so the constructor used must match
 			// the chosen search option.

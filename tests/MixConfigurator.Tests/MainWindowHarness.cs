@@ -16,22 +16,41 @@ namespace MixConfigurator.Tests
     public sealed class WindowUnderTest : IDisposable
     {
         public MainWindow Window;
-        readonly Thread thread;
         readonly List<string> messages = new List<string>();
+
+        /// <summary>
+        /// One UI thread for all windows of the run: Mono's WinForms posts worker completions to
+        /// the first thread that ran a message loop.
+        /// </summary>
+        static Control ui;
+
+        static Control UiThread()
+        {
+            if (ui == null)
+            {
+                var ready = new ManualResetEvent(false);
+                var thread = new Thread(() =>
+                {
+                    ui = new Control();
+                    ui.CreateControl();
+                    ready.Set();
+                    Application.Run(new ApplicationContext());
+                });
+                thread.SetApartmentState(ApartmentState.STA);
+                thread.IsBackground = true;
+                thread.Start();
+                ready.WaitOne();
+            }
+            return ui;
+        }
 
         public WindowUnderTest()
         {
-            var ready = new ManualResetEvent(false);
-            thread = new Thread(() =>
+            UiThread().Invoke(new Action(() =>
             {
                 Window = new MainWindow();
-                Window.Shown += (s, e) => ready.Set();
-                Application.Run(Window);
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.IsBackground = true;
-            thread.Start();
-            Assert.True(ready.WaitOne(20000), "window did not show");
+                Window.Show();
+            }));
         }
 
         public TreeView Tree => Get<TreeView>("deviceTreeView");
@@ -90,7 +109,7 @@ namespace MixConfigurator.Tests
                     return form;
                 Thread.Sleep(25);
             }
-            throw new TimeoutException("no " + typeof(T).Name + "; open: " + Do(() => string.Join(", ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().FullName + (f.Visible ? "" : "(hidden)")))) + "; messages: " + string.Join(" | ", messages));
+            throw new TimeoutException("no " + typeof(T).Name + "; " + State());
         }
 
         /// <summary>Sets the named text or combo field of the dialog.</summary>
@@ -130,23 +149,19 @@ namespace MixConfigurator.Tests
             });
         }
 
+        string State() => "open: " + Do(() => string.Join(", ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + ":" + f.Text + (f.Visible ? "" : "(hidden)"))))
+            + "; messages: " + string.Join(" | ", messages);
+
         public void WaitUntil(Func<bool> condition, int ms = 10000)
         {
             for (int i = 0; i < ms / 25 && !Do(condition); i++)
                 Thread.Sleep(25);
-            Assert.True(Do(condition), "condition not reached; messages: " + string.Join(" | ", messages));
+            Assert.True(Do(condition), "condition not reached; " + State());
         }
 
         public void Dispose()
         {
-            try
-            {
-                Do(() => Window.Close());
-            }
-            catch (Exception)
-            {
-            }
-            thread.Join(5000);
+            Do(() => Window.Close());
         }
     }
 }

@@ -99,5 +99,127 @@ namespace MixConfigurator.Tests
             }
             File.Delete(file);
         }
-    }
+    
+        static void DoubleClick(WindowUnderTest ui, TreeNode node)
+        {
+            ui.Do(() => typeof(MainWindow).GetMethod("treeView1_NodeMouseDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(ui.Window, new object[] { ui.Tree, new TreeNodeMouseClickEventArgs(node, MouseButtons.Left, 2, 0, 0) }));
+        }
+
+        /// <summary>Answers InputBox's dialog with the text.</summary>
+        static void Input(WindowUnderTest ui, string text)
+        {
+            var dialog = ui.Dialog<MixConfigurator.Widgets.Components.InputForm>();
+            ui.Fill(dialog, "valueTextBox", text);
+            ui.Ok(dialog);
+        }
+
+        static void DiscoverAddresses(WindowUnderTest ui, string start, string stop)
+        {
+            var range = ui.Dialog<DiscoverModbusDevices>();
+            ui.Fill(range, "startTextBox", start);
+            ui.Fill(range, "stopTextBox", stop);
+            ui.Ok(range);
+        }
+
+        [Fact]
+        public void Rs485ConfiguredDiscoveredAndWorkedOn()
+        {
+            var settings = MixConfigurator.Properties.Settings.Default;
+            string port = settings.ModbusRsComPort, baud = settings.ModbusRsBaudrate;
+            var devices = DeviceSet.Parse(new[] { "1:8U", "2:2D" });
+            using (var pty = new PtyPair())
+            using (var server = new ModbusRtuServer(devices, pty.B))
+            using (var ui = new WindowUnderTest())
+            {
+                server.Start();
+                try
+                {
+                    ui.Click("configurePortButton");
+                    var cc = ui.Dialog<ConfigureConnection>();
+                    ui.Fill(cc, "ModbusRsComPort", pty.A);
+                    ui.Fill(cc, "ModbusRsBaudrate", "9600");
+                    ui.Ok(cc);
+                    ui.WaitUntil(() => !cc.Visible);
+                    Assert.Equal(pty.A, settings.ModbusRsComPort);
+
+                    ui.Menu(ui.Node(RS485), "Discover Modbus RS485 Modules");
+                    ui.Message();
+                    DiscoverAddresses(ui, "1", "3");
+                    Assert.Equal("Discover action finished. Found 2 devices.", ui.Message());
+                    ui.WaitUntil(() => ui.Tree.Nodes[RS485].Nodes.Count == 2);
+                    Assert.Equal(new[] { "8U (1)", "2D (2)" }, ui.Devices(RS485));
+
+                    var node = ui.Node(RS485, 0);
+                    DoubleClick(ui, node);
+                    var module = ((ModuleTag)node.Tag).getModule();
+                    Assert.True(ui.Do(() => ui.Get<SplitContainer>("splitContainer1").Panel2.Controls.Contains(module.getControls())));
+                    Assert.StartsWith(module.GetDeviceNameWithInterfaceAndAddress(), ui.Do(() => ui.Window.Text));
+
+                    ui.Menu(node, "Reload Settings");
+                    ui.WaitUntil(() => devices.Find(1).Registers[0] == (ushort)MainWindow.SpecialCommands.RELOAD_SETTINGS);
+
+                    ui.Menu(ui.Node(RS485, 1), "Change Address");
+                    Input(ui, "7");
+                    ui.WaitUntil(() => ui.Devices(RS485).Contains("2D (7)"));
+                    Assert.Equal(7, ((ModuleTag)ui.Node(RS485, 1).Tag).getModule().Address);
+
+                    ui.Menu(node, "Delete");
+                    ui.WaitUntil(() => ui.Tree.Nodes[RS485].Nodes.Count == 1);
+                    Assert.False(ui.Do(() => ui.Get<SplitContainer>("splitContainer1").Panel2.Controls.Contains(module.getControls())));
+                }
+                finally
+                {
+                    settings.ModbusRsComPort = port;
+                    settings.ModbusRsBaudrate = baud;
+                    settings.Save();
+                }
+            }
+        }
+
+        [Fact]
+        public void TcpScanGatewayDiscoveryAndEndpointEdits()
+        {
+            var devices = DeviceSet.Parse(new[] { "1:8U-IP", "2:8U", "3:4TO-H" });
+            using (var server = new ModbusTcpServer(devices, new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                server.Start();
+                // An endpoint that accepts connections but never answers is listed unidentified.
+                var silent = new TcpListener(IPAddress.Loopback, server.Port + 1);
+                silent.Start();
+                using (var ui = new WindowUnderTest())
+                {
+                    ui.Menu(ui.Node(TCP), "Discover Modbus TCP Modules");
+                    var range = ui.Dialog<ModbusIPAddressRange>();
+                    ui.Fill(range, "startPortTextBox", server.Port.ToString());
+                    ui.Fill(range, "stopPortTextBox", (server.Port + 1).ToString());
+                    ui.Ok(range);
+                    Assert.StartsWith("Operation completed. Found 2 devices", ui.Message());
+                    ui.WaitUntil(() => ui.Tree.Nodes[TCP].Nodes.Count == 2);
+                    Assert.Equal(new[] { $"8U-IP (127.0.0.1:{server.Port}, 255)", $"127.0.0.1:{server.Port + 1} (Unidentified)" }, ui.Devices(TCP));
+
+                    ui.Menu(ui.Node(TCP, 0), "Discover Gateway Devices");
+                    ui.Message();
+                    DiscoverAddresses(ui, "1", "3");
+                    Assert.Equal("Discover action finished. Found 3 devices.", ui.Message());
+                    ui.WaitUntil(() => ui.Tree.Nodes[TCP].Nodes[0].Nodes.Count == 2);
+                    Assert.Equal($"8U-IP (127.0.0.1:{server.Port}, 1)", ui.Devices(TCP)[0]);
+                    Assert.Equal(new[] { $"8U (127.0.0.1:{server.Port}, 2)", $"4TO-H (127.0.0.1:{server.Port}, 3)" },
+                        ui.Do(() => ui.Tree.Nodes[TCP].Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray()));
+
+                    var gateway = ui.Node(TCP, 0);
+                    ui.Menu(gateway, "Default Settings");
+                    ui.WaitUntil(() => devices.Find(1).Registers[0] == (ushort)MainWindow.SpecialCommands.DEFAULT_SETTINGS);
+
+                    ui.Menu(gateway, "Change Port");
+                    Input(ui, "1502");
+                    ui.Menu(gateway, "Change IP");
+                    Input(ui, "127.0.0.9");
+                    ui.WaitUntil(() => ui.Do(() => gateway.Text) == "8U-IP (127.0.0.9:1502, 1)");
+                    Assert.Contains(MainWindow.listOfTcpModules, t => t.IpAddress == "127.0.0.9" && t.Port == 1502 && t.getModule() == ((ModuleTag)gateway.Tag).getModule());
+                }
+                silent.Stop();
+            }
+        }
+}
 }
