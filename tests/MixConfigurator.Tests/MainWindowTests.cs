@@ -221,5 +221,190 @@ namespace MixConfigurator.Tests
                 silent.Stop();
             }
         }
+
+        /// <summary>Starts the transmission, discovers with a one-second timeout, returns the node texts.</summary>
+        static string[] StartAndDiscoverBacnet(WindowUnderTest ui, int root, string name)
+        {
+            ui.Menu(ui.Node(root), $"Start BACnet {name} Transmission");
+            Assert.StartsWith($"BACnet {name} transmission successfuly started", ui.Message());
+            ui.Menu(ui.Node(root), $"Discover BACnet {name} Devices");
+            ui.Message();
+            var timeout = ui.Dialog<DiscoverBacnetDevicesTimeout>();
+            ui.Fill(timeout, "timeoutTextBox", "1");
+            ui.Ok(timeout);
+            Assert.Equal("Discover action finished. Found 2 devices.", ui.Message());
+            ui.WaitUntil(() => ui.Tree.Nodes[root].Nodes.Count == 2);
+            return ui.Devices(root);
+        }
+
+        static void StopBacnet(WindowUnderTest ui, int root, string name)
+        {
+            ui.Menu(ui.Node(root), $"Stop BACnet {name} Transmission");
+            Assert.Equal($"BACnet {name} transmission stopped successfully.", ui.Message());
+        }
+
+        [Fact]
+        public void BacnetIpStartDiscoverChangeIdStop()
+        {
+            var settings = MixConfigurator.Properties.Settings.Default;
+            int port;
+            using (var probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+                port = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
+            string oldPort = settings.BacnetIpPort;
+            settings.BacnetIpPort = port.ToString();
+            var devices = DeviceSet.Parse(new[] { "1:8U-IP", "2:4TO-H-IP" });
+            using (var server = new BacnetIpServer(devices, new IPEndPoint(IPAddress.Parse("127.0.0.2"), port)))
+            using (var ui = new WindowUnderTest())
+            {
+                server.Start();
+                try
+                {
+                    Assert.Equal(new[] { "8U-IP (1:127.0.0.2)", "4TO-H-IP (2:127.0.0.3)" }, StartAndDiscoverBacnet(ui, IP, "IP"));
+
+                    ui.Menu(ui.Node(IP, 0), "Change BACnet ID");
+                    var change = ui.Dialog<ChangeBacnetId>();
+                    ui.Fill(change, "idTextBox", "826001");
+                    ui.Ok(change);
+                    Assert.Equal($"BACnet ID of the device with MAC Address 127.0.0.2:{port} successfully changed to 826001.", ui.Message());
+                    Assert.Contains("8U-IP (826001:127.0.0.2)", ui.Devices(IP));
+
+                    StopBacnet(ui, IP, "IP");
+                }
+                finally
+                {
+                    settings.BacnetIpPort = oldPort;
+                }
+            }
+        }
+
+        [Fact]
+        public void BacnetMstpStartDiscoverStop()
+        {
+            var settings = MixConfigurator.Properties.Settings.Default;
+            string oldPort = settings.BacnetMstpComPort;
+            var devices = DeviceSet.Parse(new[] { "1:8U", "2:4TO-H" });
+            using (var pty = new PtyPair())
+            using (var server = new BacnetMstpServer(devices, pty.B))
+            using (var ui = new WindowUnderTest())
+            {
+                server.Start();
+                settings.BacnetMstpComPort = pty.A;
+                try
+                {
+                    Assert.Equal(new[] { "8U (1:1)", "4TO-H (2:2)" }, StartAndDiscoverBacnet(ui, MSTP, "MSTP"));
+                    StopBacnet(ui, MSTP, "MSTP");
+                }
+                finally
+                {
+                    settings.BacnetMstpComPort = oldPort;
+                }
+            }
+        }
+
+        [Fact]
+        public void UsbModulePluggedInAndOut()
+        {
+            string path = TempFile(".usb");
+            Environment.SetEnvironmentVariable("USBHID_DEVICE", path);
+            try
+            {
+                using (var ui = new WindowUnderTest())
+                {
+                    var device = new UsbDevice(DeviceSet.Parse(new[] { "1:8U" }).First, path);
+                    device.Start();
+                    ui.WaitUntil(() => ui.Tree.Nodes[USB].Nodes.Count == 1);
+                    Assert.Equal(new[] { "8U" }, ui.Devices(USB));
+                    device.Dispose();
+                    ui.WaitUntil(() => ui.Tree.Nodes[USB].Nodes.Count == 0);
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("USBHID_DEVICE", null);
+            }
+        }
+
+        [Fact]
+        public void UnidentifiedEndpointFromAFileIsIdentified()
+        {
+            var devices = DeviceSet.Parse(new[] { "1:8U-IP", "2:8U" });
+            string file = TempFile(".cfg");
+            using (var server = new ModbusTcpServer(devices, new IPEndPoint(IPAddress.Loopback, 0)))
+            using (var ui = new WindowUnderTest())
+            {
+                server.Start();
+                File.WriteAllText(file, $"<Configuration><ModbusTCP Type=\"Unidentified\" IP=\"127.0.0.1\" Port=\"{server.Port}\" /></Configuration>");
+                ui.Click("loadConfigurationButton");
+                ui.FileDialog(file);
+                ui.WaitUntil(() => ui.Tree.Nodes[TCP].Nodes.Count == 1);
+                Assert.Equal(new[] { "Identify Device And Discover Gateway Devices", "Delete", "Configure Connection" }, ui.MenuItems(ui.Node(TCP, 0)));
+
+                ui.Menu(ui.Node(TCP, 0), "Identify Device And Discover Gateway Devices");
+                ui.Message();
+                DiscoverAddresses(ui, "1", "2");
+                Assert.Equal("Discover action finished. Found 2 devices.", ui.Message());
+                ui.WaitUntil(() => ui.Tree.Nodes[TCP].Nodes[0].Tag != null && ui.Tree.Nodes[TCP].Nodes[0].Nodes.Count == 1);
+                Assert.Equal($"8U-IP (127.0.0.1:{server.Port}, 1)", ui.Devices(TCP).Single());
+            }
+            File.Delete(file);
+        }
+
+        [Fact]
+        public void HarmlessMistakesGiveTheCodesMessages()
+        {
+            var settings = MixConfigurator.Properties.Settings.Default;
+            using (var ui = new WindowUnderTest())
+            {
+                ui.Menu(ui.Node(RS485), "Add Modbus RS485 Module");
+                ui.Ok(ui.Dialog<AddModule>());
+                Assert.Equal("Unable to add unspecified device.", ui.Message());
+
+                ui.Menu(ui.Node(IP), "Add BACnet IP Module");
+                var bacnet = ui.Dialog<AddBacnetModule>();
+                ui.Choose(bacnet, "deviceTypeCombo", "8U-IP");
+                ui.Fill(bacnet, "idTextBox", "5");
+                ui.Fill(bacnet, "ipTextBox", "300.1.1.1");
+                ui.Ok(bacnet);
+                Assert.Equal("Please choose proper IP Address.", ui.Message());
+
+                string oldIp = settings.BacnetIpAddress;
+                settings.BacnetIpAddress = "";
+                try
+                {
+                    ui.Menu(ui.Node(IP), "Start BACnet IP Transmission");
+                    Assert.Equal("Local IP address \"\" is not valid.\nDo you want to open Configure Connection window?", ui.Message(DialogResult.No));
+                }
+                finally
+                {
+                    settings.BacnetIpAddress = oldIp;
+                }
+
+                // The window is still usable, and no wait form is left open.
+                AddModbus(ui, RS485, "2D", "3");
+                ui.WaitUntil(() => !Application.OpenForms.OfType<WaitForm>().Any());
+            }
+        }
+
+        [Fact]
+        public void ContactShowsAndClosingTheWindowStopsWorkers()
+        {
+            var worker = new MixConfigurator.Communication.CollectibleBackgroundWorker() { WorkerSupportsCancellation = true };
+            var stopped = new System.Threading.ManualResetEvent(false);
+            worker.DoWork += (s, e) =>
+            {
+                while (!worker.CancellationPending)
+                    System.Threading.Thread.Sleep(10);
+                stopped.Set();
+            };
+            worker.RunWorkerAsync();
+            using (var ui = new WindowUnderTest())
+            {
+                ui.Click("toolStripButton1");
+                var contact = ui.Dialog<Contact>();
+                ui.Ok(contact);
+                ui.WaitUntil(() => !contact.Visible);
+            }
+            Assert.True(stopped.WaitOne(5000));
+        }
 }
 }
