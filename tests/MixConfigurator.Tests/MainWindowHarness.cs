@@ -33,6 +33,9 @@ namespace MixConfigurator.Tests
                 {
                     ui = new Control();
                     ui.CreateControl();
+                    // Mono posts every worker completion through one static control, made on the
+                    // first thread that needed it; here it becomes this thread's.
+                    typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.NonPublic | BindingFlags.Static)?.SetValue(null, ui);
                     ready.Set();
                     Application.Run(new ApplicationContext());
                 });
@@ -159,9 +162,14 @@ namespace MixConfigurator.Tests
             Assert.True(Do(condition), "condition not reached; " + State());
         }
 
+        /// <summary>Closes the window and any dialog a failed test left open.</summary>
         public void Dispose()
         {
-            Do(() => Window.Close());
+            Do(() =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().Reverse().ToList())
+                    form.Close();
+            });
         }
     }
 }
