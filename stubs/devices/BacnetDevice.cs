@@ -132,7 +132,7 @@ namespace DeviceStandIn
                     foreach (var device in devices.Where(x => x.Instance >= low && x.Instance <= high))
                         reply(device, Pdu.IAm(device.Instance, maxApdu, BacnetSegmentations.SEGMENTATION_NONE, 0), true);
                 }
-                else if ((PduType)first == PduType.ConfirmedRequest && devices.Count == 1)
+                else if ((PduType)(first & 0xF8) == PduType.ConfirmedRequest && devices.Count == 1)
                 {
                     d.Byte();
                     byte invokeId = d.Byte(), service = d.Byte();
