@@ -26,6 +26,13 @@ namespace DeviceStandIn
             {
                 switch (option.Key)
                 {
+                    case "--tcp":
+                        int colon = option.Value.LastIndexOf(':');
+                        var tcp = new ModbusTcpServer(devices, new IPEndPoint(IPAddress.Parse(option.Value.Substring(0, colon)), int.Parse(option.Value.Substring(colon + 1))));
+                        tcp.Start();
+                        sides.Add(tcp);
+                        Console.WriteLine("Modbus TCP on " + option.Value.Substring(0, colon) + ":" + tcp.Port);
+                        break;
                     case "--rtu":
                         var rtu = new ModbusRtuServer(devices, option.Value);
                         rtu.Start();
