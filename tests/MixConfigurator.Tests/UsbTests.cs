@@ -66,7 +66,7 @@ namespace MixConfigurator.Tests
                 Pump(100);
                 Assert.Equal(0, recognized);
                 usb.RegisterHandle(window.Handle);
-                Pump(300);
+                Pump(2000, () => recognized == 1);
                 usb.RegisterHandle(window.Handle); // as on a re-created handle
                 Pump(100);
                 Assert.Equal(1, recognized);
