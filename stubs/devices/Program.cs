@@ -2,6 +2,7 @@
 // line ("ADDR:TYPE", e.g. "1:8U 2:2D") on the links selected by its options, until Enter or kill.
 using System;
 using System.Collections.Generic;
+using System.Net;
 using System.Threading;
 
 namespace DeviceStandIn
@@ -25,9 +26,21 @@ namespace DeviceStandIn
             {
                 switch (option.Key)
                 {
-                    case "--usb":
+                    case "--tcp":
                         int colon = option.Value.LastIndexOf(':');
-                        var usb = new UsbDevice(devices.Find(byte.Parse(option.Value.Substring(colon + 1))), option.Value.Substring(0, colon));
+                        var tcp = new ModbusTcpServer(devices, new IPEndPoint(IPAddress.Parse(option.Value.Substring(0, colon)), int.Parse(option.Value.Substring(colon + 1))));
+                        tcp.Start();
+                        sides.Add(tcp);
+                        Console.WriteLine("Modbus TCP on " + option.Value.Substring(0, colon) + ":" + tcp.Port);
+                        break;
+                    case "--rtu":
+                        var rtu = new ModbusRtuServer(devices, option.Value);
+                        rtu.Start();
+                        sides.Add(rtu);
+                        break;
+                    case "--usb":
+                        int at = option.Value.LastIndexOf(':');
+                        var usb = new UsbDevice(devices.Find(byte.Parse(option.Value.Substring(at + 1))), option.Value.Substring(0, at));
                         usb.Start();
                         sides.Add(usb);
                         break;
