@@ -49,6 +49,12 @@ namespace DeviceStandIn
                         mstp.Start();
                         sides.Add(mstp);
                         break;
+                    case "--usb":
+                        int at = option.Value.LastIndexOf(':');
+                        var usb = new UsbDevice(devices.Find(byte.Parse(option.Value.Substring(at + 1))), option.Value.Substring(0, at));
+                        usb.Start();
+                        sides.Add(usb);
+                        break;
                     default:
                         Console.Error.WriteLine("unknown option " + option.Key);
                         return 2;
