@@ -26,6 +26,13 @@ namespace DeviceStandIn
             {
                 switch (option.Key)
                 {
+                    case "--tcp":
+                        int colon = option.Value.LastIndexOf(':');
+                        var tcp = new ModbusTcpServer(devices, new IPEndPoint(IPAddress.Parse(option.Value.Substring(0, colon)), int.Parse(option.Value.Substring(colon + 1))));
+                        tcp.Start();
+                        sides.Add(tcp);
+                        Console.WriteLine("Modbus TCP on " + option.Value.Substring(0, colon) + ":" + tcp.Port);
+                        break;
                     case "--rtu":
                         var rtu = new ModbusRtuServer(devices, option.Value);
                         rtu.Start();
@@ -41,6 +48,12 @@ namespace DeviceStandIn
                         var mstp = new BacnetMstpServer(devices, option.Value);
                         mstp.Start();
                         sides.Add(mstp);
+                        break;
+                    case "--usb":
+                        int at = option.Value.LastIndexOf(':');
+                        var usb = new UsbDevice(devices.Find(byte.Parse(option.Value.Substring(at + 1))), option.Value.Substring(0, at));
+                        usb.Start();
+                        sides.Add(usb);
                         break;
                     default:
                         Console.Error.WriteLine("unknown option " + option.Key);
