@@ -1,0 +1,169 @@
+using System;
+using System.IO;
+using System.IO.Ports;
+using System.Linq;
+using System.Reflection;
+using Module = MixConfigurator.Modules.Module;
+using System.Threading;
+using System.Windows.Forms;
+using DeviceStandIn;
+using MixConfigurator.Communication;
+using MixConfigurator.Modules;
+using Xunit;
+
+namespace MixConfigurator.Tests
+{
+    /// <summary>
+    /// Drives a module's panel as the user does: shown in a form, buttons clicked, fields entered
+    /// and left; waits for the worker by the panel's status text.
+    /// </summary>
+    static class ModulePanel
+    {
+        public static Form Show(Module module)
+        {
+            var form = new Form();
+            form.Controls.Add(module.getControls());
+            form.Show();
+            return form;
+        }
+
+        public static T Find<T>(Module module, string name) where T : Control
+        {
+            return (T)module.getControls().Controls.Find(name, true)[0];
+        }
+
+        /// <summary>Clicks a toolbar button and waits until the status reads <paramref name="expected"/>.</summary>
+        public static void Click(Module module, string button, string expected)
+        {
+            var status = Find<Label>(module, "moduleStatus");
+            status.Text = "";
+            Find<Button>(module, button).PerformClick();
+            Wait(() => status.Text != "");
+            Assert.Equal(expected, status.Text);
+        }
+
+        public static void Wait(Func<bool> done, int ms = 10000)
+        {
+            for (int t = 0; t < ms && !done(); t += 20)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+        }
+
+        /// <summary>Raises Enter or Leave on a control, as focus moving in and out does.</summary>
+        public static void Focus(Control control, bool enter)
+        {
+            typeof(Control).GetMethod(enter ? "OnEnter" : "OnLeave", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(control, new object[] { EventArgs.Empty });
+        }
+
+        /// <summary>Types a value into a field: Enter, new text, Leave.</summary>
+        public static void Edit(Module module, string name, string text)
+        {
+            var box = Find<TextBox>(module, name);
+            Focus(box, true);
+            box.Text = text;
+            Focus(box, false);
+        }
+
+        /// <summary>Selects the tab holding the named control, so online polling reads that page.</summary>
+        public static void ShowPageOf(Module module, string name)
+        {
+            Control c = Find<Control>(module, name);
+            while (!(c is TabPage)) c = c.Parent;
+            var tabs = (TabControl)c.Parent;
+            tabs.SelectedTab = (TabPage)c;
+        }
+    }
+
+    public sealed class RtuModules : IDisposable
+    {
+        public readonly PtyPair Pty = new PtyPair();
+        public readonly DeviceSet Devices = DeviceSet.Parse(new[] { "1:2D", "2:2D", "3:2D" });
+        public readonly ModbusRtuServer Server;
+        public readonly Modbus Mb = new Modbus();
+
+        public RtuModules()
+        {
+            Server = new ModbusRtuServer(Devices, Pty.B);
+            Server.Start();
+            Mb.SetPortParams(Pty.A, 115200, 8, Parity.Even, StopBits.One);
+        }
+
+        public void Dispose()
+        {
+            Mb.Close();
+            Server.Dispose();
+            Pty.Dispose();
+        }
+    }
+
+    public class ModuleRtuTests : IClassFixture<RtuModules>
+    {
+        readonly RtuModules link;
+
+        public ModuleRtuTests(RtuModules link)
+        {
+            this.link = link;
+        }
+
+        static void Set32(Unit unit, int address, uint value)
+        {
+            unit.Registers[address] = (ushort)value;
+            unit.Registers[address + 1] = (ushort)(value >> 16);
+        }
+
+        [Fact]
+        public void FullReadFillsThePanelAndAnEditIsWritten()
+        {
+            Unit unit = link.Devices.Find(1);
+            Set32(unit, 11, 90061);                      // LIVE_TIME, u32, seconds
+            unit.Registers[477] = unchecked((ushort)-5); // LLC_OFFSET_ZONE_2, s16
+            var module = new Module2D(1, link.Mb);
+            using (ModulePanel.Show(module))
+            {
+                ModulePanel.Click(module, "readFromDevice", "Read from device");
+                Assert.Equal("1.01:01:01", ModulePanel.Find<TextBox>(module, "LIVE_TIME").Text);
+                Assert.Equal("-5", ModulePanel.Find<TextBox>(module, "LLC_OFFSET_ZONE_2").Text);
+
+                ModulePanel.Edit(module, "LLC_OFFSET_ZONE_2", "-12");
+                ModulePanel.Click(module, "writeToDevice", "Written to device");
+                Assert.Equal(-12, (short)unit.Registers[477]);
+            }
+        }
+
+        [Fact]
+        public void PollingLeavesAFieldBeingEditedAlone()
+        {
+            Unit unit = link.Devices.Find(2);
+            unit.Registers[477] = 3;
+            var module = new Module2D(2, link.Mb);
+            using (ModulePanel.Show(module))
+            {
+                ModulePanel.Click(module, "readFromDevice", "Read from device");
+                var offset = ModulePanel.Find<TextBox>(module, "LLC_OFFSET_ZONE_2");
+                ModulePanel.ShowPageOf(module, "LLC_OFFSET_ZONE_2");
+                ModulePanel.Focus(offset, true);
+                offset.Text = "4";
+                unit.Registers[477] = 9;
+                unit.Registers[488] = 21;                // LLC_SETPOINT_ZONE_1, same page, not edited
+                var setpoint = ModulePanel.Find<TextBox>(module, "LLC_SETPOINT_ZONE_1");
+                ModulePanel.Find<CheckBox>(module, "onlineSwitch").Checked = true;
+                ModulePanel.Wait(() => setpoint.Text == "21");
+                module.forceStopWorker();
+                Assert.Equal("21", setpoint.Text);
+                Assert.Equal("4", offset.Text);
+            }
+        }
+
+        [Fact]
+        public void ReloadSettingsSendsTheCommandWord()
+        {
+            Unit unit = link.Devices.Find(3);
+            var module = new Module2D(3, link.Mb);
+            module.reloadModule();
+            Assert.Equal(767, unit.Registers[0]);
+        }
+    }
+}
