@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.IO.BACnet;
 using System.IO.Ports;
+using System.Net;
 using System.Linq;
 using System.Reflection;
 using Module = MixConfigurator.Modules.Module;
@@ -164,6 +166,166 @@ namespace MixConfigurator.Tests
             var module = new Module2D(3, link.Mb);
             module.reloadModule();
             Assert.Equal(767, unit.Registers[0]);
+        }
+    }
+
+    public sealed class TcpModules : IDisposable
+    {
+        public readonly DeviceSet Devices = DeviceSet.Parse(new[] { "1:8U", "2:8U", "3:8U" });
+        public readonly ModbusTcpServer Server;
+        public readonly TCP Tcp = new TCP();
+
+        public TcpModules()
+        {
+            Server = new ModbusTcpServer(Devices, new IPEndPoint(IPAddress.Loopback, 0));
+            Server.Start();
+            Tcp.IpAddress = "127.0.0.1";
+            Tcp.Port = Server.Port;
+            foreach (Unit unit in Devices.Units.Values)
+            {
+                unit.Registers[0x88] = 1;   // STOP_BITS
+                unit.Registers[0x89] = 8;   // DATA_BITS
+            }
+        }
+
+        public void Dispose() => Server.Dispose();
+    }
+
+    public class ModuleTcpTests : IClassFixture<TcpModules>
+    {
+        readonly TcpModules link;
+
+        public ModuleTcpTests(TcpModules link)
+        {
+            this.link = link;
+        }
+
+        [Fact]
+        public void FullReadFillsThePanelAndAnEditIsWritten()
+        {
+            Unit unit = link.Devices.Find(1);
+            unit.Registers[0x5E] = unchecked((ushort)-55);  // UI0_TEMP, s16, tenths
+            unit.Registers[3] = 70000 & 0xFFFF;             // RECEIVED_FRAMES_COUNTER, u32, low word first
+            unit.Registers[4] = 70000 >> 16;
+            var module = new Module8U(1, link.Tcp);
+            using (ModulePanel.Show(module))
+            {
+                ModulePanel.Click(module, "readFromDevice", "Read from device");
+                Assert.Equal("-5.5 °C", ModulePanel.Find<Label>(module, "UI0Temperature").Text);
+                Assert.Equal("70000", ModulePanel.Find<TextBox>(module, "RECEIVED_FRAMES_COUNTER").Text);
+
+                ModulePanel.Edit(module, "response", "25");
+                ModulePanel.Click(module, "writeToDevice", "Written to device");
+                Assert.Equal(25, unit.Registers[0x8B]);
+            }
+        }
+
+        [Fact]
+        public void SettingsSavedFromOneModuleLoadIntoAFreshOne()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "i6a-" + Guid.NewGuid().ToString("N") + ".xml");
+            link.Devices.Find(2).Registers[0x8B] = 40;      // RESPONSE_DELAY
+            link.Devices.Find(2).Registers[0x9E] = 7;       // UI1_FILTER_CFG
+            var source = new Module8U(2, link.Tcp);
+            var target = new Module8U(3, link.Tcp);
+            using (ModulePanel.Show(source))
+            using (ModulePanel.Show(target))
+            {
+                ModulePanel.Click(source, "readFromDevice", "Read from device");
+                source.saveSettingsToFile(file);
+                target.loadSettingsFromFile(file);
+                File.Delete(file);
+                Assert.Equal("40", ModulePanel.Find<TextBox>(target, "response").Text);
+                ModulePanel.Click(target, "writeToDevice", "Written to device");
+                Assert.Equal(40, link.Devices.Find(3).Registers[0x8B]);
+                Assert.Equal(7, link.Devices.Find(3).Registers[0x9E]);
+            }
+        }
+    }
+
+    public class ModuleBacnetTests : IDisposable
+    {
+        readonly BacnetIpServer server;
+        readonly BacnetClient client;
+        readonly BacnetAddress address;
+
+        /// <summary>An 8U-IP with firmware 5.6 (the network properties' version) at 127.0.0.2.</summary>
+        public ModuleBacnetTests()
+        {
+            int port;
+            using (var probe = new System.Net.Sockets.UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+                port = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
+            DeviceSet devices = DeviceSet.Parse(new[] { "1:8U-IP" });
+            devices.First.Registers[0] = (ushort)(devices.First.TypeId | 56 << 8);
+            server = new BacnetIpServer(devices, new IPEndPoint(IPAddress.Parse("127.0.0.2"), port));
+            server.Start();
+            client = new BacnetClient(new BacnetIpUdpProtocolTransport(port, false, false, 1472, "127.0.0.1"), 1000, 3);
+            client.Start();
+            address = new BacnetAddress(BacnetAddressTypes.IP, 0, new byte[] { 127, 0, 0, 2, (byte)(port >> 8), (byte)port });
+        }
+
+        public void Dispose()
+        {
+            client.Dispose();
+            server.Dispose();
+        }
+
+        [Fact]
+        public void FullReadFillsThePanelAndAnEditIsWritten()
+        {
+            var module = new Module8UIP(new BacNode(address, 1), client);
+            using (ModulePanel.Show(module))
+            {
+                ModulePanel.Click(module, "readFromDevice", "Read from device");
+                Assert.Equal("80", ModulePanel.Find<TextBox>(module, "HTTP_PORT").Text);
+                ModulePanel.Edit(module, "HTTP_PORT", "8080");
+                ModulePanel.Click(module, "writeToDevice", "Written to device");
+            }
+            var fresh = new Module8UIP(new BacNode(address, 1), client);
+            using (ModulePanel.Show(fresh))
+            {
+                ModulePanel.Click(fresh, "readFromDevice", "Read from device");
+                Assert.Equal("8080", ModulePanel.Find<TextBox>(fresh, "HTTP_PORT").Text);
+            }
+        }
+    }
+
+    public class ModuleUsbTests : IDisposable
+    {
+        readonly string dir = Path.Combine(Path.GetTempPath(), "i6a-usb-" + Guid.NewGuid().ToString("N"));
+        readonly USB usb = new USB();
+        readonly UsbDevice device;
+
+        public ModuleUsbTests()
+        {
+            Directory.CreateDirectory(dir);
+            usb.usbHidPort.DevicePath = Path.Combine(dir, "device");
+            device = new UsbDevice(new Unit(1, "2D"), usb.usbHidPort.DevicePath);
+            device.Start();
+            usb.CheckDevicePresent();
+        }
+
+        public void Dispose()
+        {
+            device.Dispose();
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void FullReadFillsThePanelAndAnEditIsWritten()
+        {
+            device.Unit.Registers[11] = 61;                          // LIVE_TIME, u32
+            device.Unit.Registers[477] = unchecked((ushort)-1);      // LLC_OFFSET_ZONE_2, s16
+            var module = new Module2D(usb);
+            using (ModulePanel.Show(module))
+            {
+                ModulePanel.Click(module, "readFromDevice", "Read from device");
+                Assert.Equal("00:01:01", ModulePanel.Find<TextBox>(module, "LIVE_TIME").Text);
+                Assert.Equal("-1", ModulePanel.Find<TextBox>(module, "LLC_OFFSET_ZONE_2").Text);
+                ModulePanel.Edit(module, "LLC_OFFSET_ZONE_2", "6");
+                ModulePanel.Click(module, "writeToDevice", "Written to device");
+                Assert.Equal(6, device.Unit.Registers[477]);
+            }
         }
     }
 }
