@@ -44,7 +44,6 @@ namespace MixConfigurator.Modules
             public int block;
             public int registerNumber;
             public RegisterType type;
-            public object defaultValue;
             public BacnetObjectId bacnetAddr;
             public BacnetPropertyIds propertyId;
             public bool isDummy;
@@ -57,7 +56,6 @@ namespace MixConfigurator.Modules
                 this.registerNumber = registerNumber;
                 this.size = registerSize;
                 this.type = registerType;
-                this.defaultValue = defaultValue;
                 this.value = defaultValue;
             }
 
