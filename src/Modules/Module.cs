@@ -788,16 +788,12 @@ namespace MixConfigurator.Modules
                 comboBox.SelectedIndex = value;
         }
 
-        /// <summary>Maps a BACnet sensor number to the Modbus code of the same sensor name.</summary>
+        /// <summary>Maps a BACnet sensor number (1-based list position) to the Modbus code of that sensor.</summary>
         protected ushort ConvertBacnetUICfgToModbus(ushort cfg)
         {
             if (!UIConfig.SensorTypes.BacnetSensorsRegisterValuesAndNames.ContainsKey(cfg))
                 return cfg;
-            string name = UIConfig.SensorTypes.BacnetSensorsRegisterValuesAndNames[cfg];
-            foreach (var sensor in UIConfig.SensorTypes.ModbusSensorsRegisterValuesAndNames)
-                if (sensor.Value == name)
-                    return (ushort)sensor.Key;
-            return cfg;
+            return UIConfig.SensorTypes.GetModbusRegisterValueFromComboBoxSelectedIndex(cfg - 1);
         }
 
         /// <summary>Maps a Modbus sensor code (low 7 bits) to the BACnet number of the same sensor name.</summary>

@@ -68,7 +68,7 @@ namespace DeviceStandIn
             if (count < 1 || pdu[5] != 2 * count || pdu.Length < 6 + 2 * count || start + count > 65536)
                 return Exception(pdu[0], 3);
             for (int i = 0; i < count; i++)
-                unit.Registers[start + i] = (ushort)U16(pdu, 6 + 2 * i);
+                unit.Write(start + i, (ushort)U16(pdu, 6 + 2 * i));
             return new[] { pdu[0], pdu[1], pdu[2], pdu[3], pdu[4] };
         }
 

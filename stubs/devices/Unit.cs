@@ -22,6 +22,8 @@ namespace DeviceStandIn
         public readonly Dictionary<string, List<byte>> Files = new Dictionary<string, List<byte>>();
         public string OpenFile;
         public int Resets, DefaultsRestored, Formats;
+        /// <summary>Command words (0x01FF reset, 0x02FF reload, 0x03FF defaults, 0x04FF bootloader) written to register 0.</summary>
+        public readonly List<ushort> Commands = new List<ushort>();
 
         public Unit(byte address, string typeName, byte firmwareVersionTimesTen = 10)
         {
@@ -31,6 +33,18 @@ namespace DeviceStandIn
             Registers[0] = (ushort)(TypeId | firmwareVersionTimesTen << 8);
             foreach (var key in new[] { "IP", "SN", "GW", "MAC", "MP", "HP", "CT", "RT", "BP", "CF" })
                 Console[key] = "";
+        }
+
+        /// <summary>
+        /// Stores a register; a command word written to register 0 is taken as a command and
+        /// register 0 keeps the type and version.
+        /// </summary>
+        public void Write(int register, ushort value)
+        {
+            if (register == 0 && (value & 0xFF) == 0xFF)
+                Commands.Add(value);
+            else
+                Registers[register] = value;
         }
     }
 

@@ -109,7 +109,7 @@ namespace DeviceStandIn
                         return reply;
                     case 0x02 when fits:
                         for (int i = 0; i < count; i++)
-                            Unit.Registers[start + i] = (ushort)(report[5 + 2 * i] << 8 | report[6 + 2 * i]);
+                            Unit.Write(start + i, (ushort)(report[5 + 2 * i] << 8 | report[6 + 2 * i]));
                         return reply;
                     case 0x03:
                         Erases++;

@@ -165,7 +165,8 @@ namespace MixConfigurator.Tests
             Unit unit = link.Devices.Find(3);
             var module = new Module2D(3, link.Mb);
             module.reloadModule();
-            Assert.Equal(767, unit.Registers[0]);
+            Assert.Equal(new ushort[] { 767 }, unit.Commands);
+            Assert.Equal(115, unit.Registers[0] & 0xFF);
         }
     }
 
