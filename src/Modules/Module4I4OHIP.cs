@@ -75,9 +75,8 @@ namespace MixConfigurator.Modules
         /// </summary>
         protected void createSpecialRegisters()
         {
-            // Over USB none of these entries are added, so specialRegisters holds only what the
-            // base class put there.
-            if (devInterface != DeviceInterface.USB)
+            // Over TCP and USB, whose IP tab binds to these entries.
+            if (devInterface != DeviceInterface.BACNET)
             {
                 registers.Add("MODBUS_DEVICE_ADDRESS", new Reg(3, 1, RegisterSize.u16, RegisterType.RO));
                 // Every special register starts with a null value. The update loops skip null
