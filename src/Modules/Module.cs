@@ -44,7 +44,6 @@ namespace MixConfigurator.Modules
             public int block;
             public int registerNumber;
             public RegisterType type;
-            public object defaultValue;
             public BacnetObjectId bacnetAddr;
             public BacnetPropertyIds propertyId;
             public bool isDummy;
@@ -57,7 +56,6 @@ namespace MixConfigurator.Modules
                 this.registerNumber = registerNumber;
                 this.size = registerSize;
                 this.type = registerType;
-                this.defaultValue = defaultValue;
                 this.value = defaultValue;
             }
 
@@ -790,16 +788,12 @@ namespace MixConfigurator.Modules
                 comboBox.SelectedIndex = value;
         }
 
-        /// <summary>Maps a BACnet sensor number to the Modbus code of the same sensor name.</summary>
+        /// <summary>Maps a BACnet sensor number (1-based list position) to the Modbus code of that sensor.</summary>
         protected ushort ConvertBacnetUICfgToModbus(ushort cfg)
         {
             if (!UIConfig.SensorTypes.BacnetSensorsRegisterValuesAndNames.ContainsKey(cfg))
                 return cfg;
-            string name = UIConfig.SensorTypes.BacnetSensorsRegisterValuesAndNames[cfg];
-            foreach (var sensor in UIConfig.SensorTypes.ModbusSensorsRegisterValuesAndNames)
-                if (sensor.Value == name)
-                    return (ushort)sensor.Key;
-            return cfg;
+            return UIConfig.SensorTypes.GetModbusRegisterValueFromComboBoxSelectedIndex(cfg - 1);
         }
 
         /// <summary>Maps a Modbus sensor code (low 7 bits) to the BACnet number of the same sensor name.</summary>
