@@ -157,7 +157,7 @@ namespace MixConfigurator.Tests
                     Assert.StartsWith(module.GetDeviceNameWithInterfaceAndAddress(), ui.Do(() => ui.Window.Text));
 
                     ui.Menu(node, "Reload Settings");
-                    ui.WaitUntil(() => devices.Find(1).Registers[0] == (ushort)MainWindow.SpecialCommands.RELOAD_SETTINGS);
+                    ui.WaitUntil(() => devices.Find(1).Commands.Contains((ushort)MainWindow.SpecialCommands.RELOAD_SETTINGS));
 
                     ui.Menu(ui.Node(RS485, 1), "Change Address");
                     Input(ui, "7");
@@ -209,7 +209,7 @@ namespace MixConfigurator.Tests
 
                     var gateway = ui.Node(TCP, 0);
                     ui.Menu(gateway, "Default Settings");
-                    ui.WaitUntil(() => devices.Find(1).Registers[0] == (ushort)MainWindow.SpecialCommands.DEFAULT_SETTINGS);
+                    ui.WaitUntil(() => devices.Find(1).Commands.Contains((ushort)MainWindow.SpecialCommands.DEFAULT_SETTINGS));
 
                     ui.Menu(gateway, "Change Port");
                     Input(ui, "1502");
