@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace MixConfigurator
@@ -7,11 +9,13 @@ namespace MixConfigurator
     /// <summary>
     /// A small "please wait" window. The window shows it modally on a thread of its own and ends it
     /// with Dispose from the UI thread, so Dispose closes it on its own thread, or, when it is not
-    /// shown yet, makes it close as soon as it is.
+    /// shown yet, makes it close as soon as it is. The window aborts that thread right after
+    /// Dispose, so Dispose also enables again the forms the modal loop disabled.
     /// </summary>
     public class WaitForm : Form
     {
         bool closeRequested;
+        List<Form> enabledForms = Application.OpenForms.Cast<Form>().Where(f => f.Enabled).ToList();
 
         public WaitForm(string message)
         {
@@ -53,6 +57,8 @@ namespace MixConfigurator
                 catch (Exception)
                 {
                 }
+                foreach (Form form in enabledForms.Where(f => !f.IsDisposed))
+                    form.Enabled = true;
                 return;
             }
             base.Dispose(disposing);

@@ -512,7 +512,7 @@ namespace MixConfigurator.Widgets
 			}
 
 			// Closes the dialog; results stay readable in the properties.
-			this.Dispose ();
+			this.Close ();
 		}
 
 		private void DiscoverForm_FormClosing (object sender, FormClosingEventArgs e)

@@ -72,13 +72,18 @@ namespace MixConfigurator.Tests
         public void Set(string field, object value) => typeof(MainWindow).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Window, value);
 
         /// <summary>Clicks a toolbar button of the window (field name).</summary>
-        public void Click(string button) => Start(() => Get<ToolStripButton>(button).PerformClick());
+        public void Click(string button)
+        {
+            Assert.True(Do(() => Window.Enabled), "window disabled; " + State());
+            Start(() => Get<ToolStripButton>(button).PerformClick());
+        }
 
         /// <summary>
         /// Right-clicks the node as the user would and clicks the context-menu item with this text.
         /// </summary>
         public void Menu(TreeNode node, string item)
         {
+            Assert.True(Do(() => Window.Enabled), "window disabled; " + State());
             Set("moduleMenu", null);
             Start(() =>
             {

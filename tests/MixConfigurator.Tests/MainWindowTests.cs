@@ -150,19 +150,25 @@ namespace MixConfigurator.Tests
                     ui.WaitUntil(() => ui.Tree.Nodes[RS485].Nodes.Count == 2);
                     Assert.Equal(new[] { "8U (1)", "2D (2)" }, ui.Devices(RS485));
 
-                    var node = ui.Node(RS485, 0);
+                    // The 2D's panel: shown by a double-click, then read from the device.
+                    var node = ui.Node(RS485, 1);
                     DoubleClick(ui, node);
                     var module = ((ModuleTag)node.Tag).getModule();
-                    Assert.True(ui.Do(() => ui.Get<SplitContainer>("splitContainer1").Panel2.Controls.Contains(module.getControls())));
+                    var panel = module.getControls();
+                    Assert.True(ui.Do(() => ui.Get<SplitContainer>("splitContainer1").Panel2.Controls.Contains(panel)));
                     Assert.StartsWith(module.GetDeviceNameWithInterfaceAndAddress(), ui.Do(() => ui.Window.Text));
+                    ui.Do(() => ((Button)panel.Controls.Find("readFromDevice", true).Single()).PerformClick());
+                    var status = panel.Controls.Find("moduleStatus", true).Single();
+                    ui.WaitUntil(() => status.Text != "");
+                    Assert.Equal("Read from device", ui.Do(() => status.Text));
 
                     ui.Menu(node, "Reload Settings");
-                    ui.WaitUntil(() => devices.Find(1).Commands.Contains((ushort)MainWindow.SpecialCommands.RELOAD_SETTINGS));
+                    ui.WaitUntil(() => devices.Find(2).Commands.Contains((ushort)MainWindow.SpecialCommands.RELOAD_SETTINGS));
 
-                    ui.Menu(ui.Node(RS485, 1), "Change Address");
+                    ui.Menu(ui.Node(RS485, 0), "Change Address");
                     Input(ui, "7");
-                    ui.WaitUntil(() => ui.Devices(RS485).Contains("2D (7)"));
-                    Assert.Equal(7, ((ModuleTag)ui.Node(RS485, 1).Tag).getModule().Address);
+                    ui.WaitUntil(() => ui.Devices(RS485).Contains("8U (7)"));
+                    Assert.Equal(7, ui.Do(() => ((ModuleTag)ui.Tree.Nodes[RS485].Nodes.Cast<TreeNode>().Single(n => n.Text == "8U (7)").Tag).getModule().Address));
 
                     ui.Menu(node, "Delete");
                     ui.WaitUntil(() => ui.Tree.Nodes[RS485].Nodes.Count == 1);
@@ -386,7 +392,7 @@ namespace MixConfigurator.Tests
         }
 
         [Fact]
-        public void ContactShowsAndClosingTheWindowStopsWorkers()
+        public void NotifierContactAndClosingTheWindowStopsWorkers()
         {
             var worker = new MixConfigurator.Communication.CollectibleBackgroundWorker() { WorkerSupportsCancellation = true };
             var stopped = new System.Threading.ManualResetEvent(false);
@@ -399,6 +405,10 @@ namespace MixConfigurator.Tests
             worker.RunWorkerAsync();
             using (var ui = new WindowUnderTest())
             {
+                // The pop-up notifier takes calls from workers before it was ever shown.
+                System.Threading.Tasks.Task.Run(() => ui.Window.taskbarNotifier1.Invoke(new Action(() => ui.Window.taskbarNotifier1.Show("title", "content", 10, 10, 10)))).Wait();
+                ui.WaitUntil(() => !ui.Window.taskbarNotifier1.Visible);
+
                 ui.Click("toolStripButton1");
                 var contact = ui.Dialog<Contact>();
                 ui.Ok(contact);
