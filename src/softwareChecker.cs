@@ -23,7 +23,7 @@ namespace MixConfigurator
 
         TaskbarNotifier taskbarNotifier1 = new TaskbarNotifier();
 
-        static string firmwarePath = Application.UserAppDataPath + "\\Firmware\\";
+        internal static string firmwarePath = Application.UserAppDataPath + "\\Firmware\\";
 
         Dictionary<DictKey, Firmware> remoteFirmwares = new Dictionary<DictKey, Firmware>();
         static Dictionary<DictKey, Firmware> localFirmwares = new Dictionary<DictKey, Firmware>();
@@ -151,7 +151,7 @@ namespace MixConfigurator
             }
         }
 
-        private static void parseFirmwares(XmlTextReader reader, Dictionary<DictKey, Firmware> firmwares)
+        internal static void parseFirmwares(XmlTextReader reader, Dictionary<DictKey, Firmware> firmwares)
         {
             reader.XmlResolver = null;
 

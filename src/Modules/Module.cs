@@ -104,7 +104,7 @@ namespace MixConfigurator.Modules
         public DeviceInterface devInterface;
         public TCP tcp;
         protected Modbus mb;
-        protected USB usb;
+        protected internal USB usb;
         public BacNode bacDevice;
         protected internal BacnetClient bacnetClient;
 
