@@ -1,0 +1,147 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using DeviceStandIn;
+using MixConfigurator.Communication;
+using Xunit;
+
+namespace MixConfigurator.Tests
+{
+    /// <summary>
+    /// Firmware download and upgrades. The update-server stand-in (stubs/updates/serve.py) runs on a
+    /// free 127.0.0.1 port and is this process's web proxy, so the code's own addresses
+    /// (updates.example) reach it with no hosts entry; the firmware folder is a fresh temp folder.
+    /// </summary>
+    public class UpdateTests : IDisposable
+    {
+        readonly string dir = Path.Combine(Path.GetTempPath(), "updatetest-" + Guid.NewGuid().ToString("N"));
+        readonly string served;
+        readonly Process server;
+        readonly IWebProxy proxy = WebRequest.DefaultWebProxy;
+        readonly string firmwarePath = softwareChecker.firmwarePath;
+
+        public UpdateTests()
+        {
+            string root = new Uri(typeof(UpdateTests).Assembly.CodeBase).LocalPath;
+            while (!File.Exists(Path.Combine(root, "stubs", "updates", "serve.py")))
+                root = Path.GetDirectoryName(root);
+            served = Path.Combine(root, "stubs", "updates", "app", "firmware");
+            server = Process.Start(new ProcessStartInfo("python3", "\"" + Path.Combine(root, "stubs", "updates", "serve.py") + "\" --port 0")
+            { UseShellExecute = false, RedirectStandardOutput = true });
+            WebRequest.DefaultWebProxy = new WebProxy("127.0.0.1", int.Parse(server.StandardOutput.ReadLine()));
+            softwareChecker.firmwarePath = Path.Combine(dir, "Firmware") + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(softwareChecker.firmwarePath);
+        }
+
+        public void Dispose()
+        {
+            server.Kill();
+            server.WaitForExit();
+            WebRequest.DefaultWebProxy = proxy;
+            softwareChecker.firmwarePath = firmwarePath;
+            Directory.Delete(dir, true);
+        }
+
+        /// <summary>A local firmwares.xml with these (name, version) entries.</summary>
+        void Local(params string[] entries)
+        {
+            File.WriteAllText(softwareChecker.firmwarePath + "firmwares.xml", "<firmwares>" + string.Concat(entries.Select(e =>
+                string.Format("<module><name>{0}</name><version>{1}</version><url>http://updates.example/app/firmware/{0}_{1}.bin</url></module>", e.Split(' ')[0], e.Split(' ')[1]))) + "</firmwares>");
+        }
+
+        [Fact]
+        public void DownloadFetchesOnlyNewerFirmwareAndRecordsIt()
+        {
+            Local("8U-IP 2.0", "2D1B 1.4");
+            var done = new ManualResetEvent(false);
+            new firmwareUpdater((s, e) => done.Set()).check();
+            Assert.True(done.WaitOne(10000));
+
+            string file = firmwareUpdater.newestFirmwareFileFor("8U-IP", new Version(2, 2), false);
+            Assert.Equal(softwareChecker.firmwarePath + "8U-IP_2.3.bin", file);
+            Assert.Equal(File.ReadAllBytes(Path.Combine(served, "8U-IP_2.3.bin")), File.ReadAllBytes(file));
+            Assert.False(File.Exists(softwareChecker.firmwarePath + "2D1B_1.4.bin"));
+            Assert.Null(firmwareUpdater.newestFirmwareFileFor("8U-IP", new Version(2, 3), false));
+        }
+
+        [Fact]
+        public void UsbModuleInBootloaderGetsTheNewestImage()
+        {
+            Local("2D1B 1.4");
+            File.Copy(Path.Combine(served, "2D1B_1.4.bin"), softwareChecker.firmwarePath + "2D1B_1.4.bin");
+            string device = Path.Combine(dir, "usb");
+            Environment.SetEnvironmentVariable("USBHID_DEVICE", device);
+            try
+            {
+                using (var ui = new WindowUnderTest())
+                using (var usb = new UsbDevice(new Unit(1, "2D1B Bootloader"), device))
+                {
+                    usb.Start();
+                    ui.WaitUntil(() => usb.Runs == 1);
+                    byte[] image = File.ReadAllBytes(softwareChecker.firmwarePath + "2D1B_1.4.bin");
+                    Assert.Equal(1, usb.Erases);
+                    Assert.Equal(image.Concat(new byte[768 - image.Length]), usb.Image);
+                    TaskbarNotifier notifier = ui.Get<TaskbarNotifier>("taskbarNotifier1");
+                    ui.WaitUntil(() => notifier.Visible);
+                    Assert.Equal("Upgrade successfull", typeof(TaskbarNotifier).GetField("title", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(notifier));
+                    Assert.Equal("2D1B Bootloader", ui.Do(() => ui.Root(4)[0].Text));
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("USBHID_DEVICE", null);
+            }
+        }
+
+        /// <summary>Adds a Modbus TCP node for unit 1 of the stand-in and clicks its Upgrade.</summary>
+        static void Upgrade(WindowUnderTest ui, TcpStandIn standIn)
+        {
+            var tcp = new TCP() { IpAddress = "127.0.0.1", Port = standIn.Server.Port };
+            TreeNode node = ui.Do(() =>
+            {
+                var n = new TreeNode("8U-IP") { Tag = new TcpModuleTag(1, standIn.Devices.Find(1).TypeId, tcp) };
+                ui.Root(1).Add(n);
+                return n;
+            });
+            ui.Menu(node, "Upgrade");
+        }
+
+        [Fact]
+        public void UpgradeOverModbusTcpWritesTheImageTheModuleHolds()
+        {
+            Local("8U-IP 2.3");
+            File.Copy(Path.Combine(served, "8U-IP_2.3.bin"), softwareChecker.firmwarePath + "8U-IP_2.3.bin");
+            using (var standIn = new TcpStandIn())
+            using (var ui = new WindowUnderTest())
+            {
+                Upgrade(ui, standIn);
+                UpgradeForm form = ui.Dialog<UpgradeForm>();
+                ui.Start(() => ((Button)form.Controls.Find("startButton", true).Single()).PerformClick());
+                Assert.Equal("Upgrade successful", ui.Message());
+                Unit unit = standIn.Devices.Find(1);
+                lock (unit.Sync)
+                {
+                    Assert.Equal((ushort)MainWindow.SpecialCommands.BOOTLOADER, unit.Registers[0]);
+                    Assert.Equal(File.ReadAllBytes(softwareChecker.firmwarePath + "8U-IP_2.3.bin"), unit.Files["8U-IP_2.3.bin"]);
+                }
+            }
+        }
+
+        [Fact]
+        public void NoFirmwareGivesNoUpgradeDialog()
+        {
+            using (var standIn = new TcpStandIn())
+            using (var ui = new WindowUnderTest())
+            {
+                Upgrade(ui, standIn);
+                Assert.StartsWith("There is no firmware for 8U-IP", ui.Message());
+                Assert.False(ui.Do(() => Application.OpenForms.OfType<UpgradeForm>().Any()));
+            }
+        }
+    }
+}
