@@ -70,6 +70,17 @@ namespace MixConfigurator.Tests
         }
 
         [Fact]
+        public void NewFirmwareIsAnnouncedAtStart()
+        {
+            Local("8U-IP 2.3");
+            using (var ui = new WindowUnderTest())
+            {
+                FieldInfo content = typeof(TaskbarNotifier).GetField("content", BindingFlags.NonPublic | BindingFlags.Instance);
+                ui.WaitUntil(() => Application.OpenForms.OfType<TaskbarNotifier>().Any(n => n.Visible && ((string)content.GetValue(n)).StartsWith("There are 1 new firmwares")));
+            }
+        }
+
+        [Fact]
         public void UsbModuleInBootloaderGetsTheNewestImage()
         {
             Local("2D1B 1.4");
