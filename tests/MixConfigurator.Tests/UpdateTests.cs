@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using DeviceStandIn;
 using MixConfigurator.Communication;
 using Xunit;
+using Module = MixConfigurator.Modules.Module;
 
 namespace MixConfigurator.Tests
 {
@@ -47,6 +48,17 @@ namespace MixConfigurator.Tests
             Directory.Delete(dir, true);
         }
 
+        /// <summary>
+        /// A window whose thread gets the worker completions: Mono posts them through one static
+        /// control made on the first UI thread, which an earlier test window's thread may have been.
+        /// </summary>
+        static WindowUnderTest Window()
+        {
+            var ui = new WindowUnderTest();
+            ui.Do(() => typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, ui.Window));
+            return ui;
+        }
+
         /// <summary>A local firmwares.xml with these (name, version) entries.</summary>
         void Local(params string[] entries)
         {
@@ -73,7 +85,7 @@ namespace MixConfigurator.Tests
         public void NewFirmwareIsAnnouncedAtStart()
         {
             Local("8U-IP 2.3");
-            using (var ui = new WindowUnderTest())
+            using (var ui = Window())
             {
                 FieldInfo content = typeof(TaskbarNotifier).GetField("content", BindingFlags.NonPublic | BindingFlags.Instance);
                 ui.WaitUntil(() => Application.OpenForms.OfType<TaskbarNotifier>().Any(n => n.Visible && ((string)content.GetValue(n)).StartsWith("There are 1 new firmwares")));
@@ -89,7 +101,7 @@ namespace MixConfigurator.Tests
             Environment.SetEnvironmentVariable("USBHID_DEVICE", device);
             try
             {
-                using (var ui = new WindowUnderTest())
+                using (var ui = Window())
                 using (var usb = new UsbDevice(new Unit(1, "2D1B Bootloader"), device))
                 {
                     usb.Start();
@@ -109,17 +121,23 @@ namespace MixConfigurator.Tests
             }
         }
 
-        /// <summary>Adds a Modbus TCP node for unit 1 of the stand-in and clicks its Upgrade.</summary>
-        static void Upgrade(WindowUnderTest ui, TcpStandIn standIn)
+        /// <summary>
+        /// Opens the upgrade of unit 1 of the stand-in over Modbus TCP on the window's thread as its
+        /// Upgrade menu does; the result is the form's canStart.
+        /// </summary>
+        static Func<bool> Upgrade(WindowUnderTest ui, TcpStandIn standIn)
         {
             var tcp = new TCP() { IpAddress = "127.0.0.1", Port = standIn.Server.Port };
-            TreeNode node = ui.Do(() =>
+            Module module = new TcpModuleTag(1, standIn.Devices.Find(1).TypeId, tcp).getModule();
+            bool? canStart = null;
+            ui.Start(() =>
             {
-                var n = new TreeNode("8U-IP") { Tag = new TcpModuleTag(1, standIn.Devices.Find(1).TypeId, tcp) };
-                ui.Root(1).Add(n);
-                return n;
+                var form = new UpgradeForm(module);
+                canStart = form.canStart;
+                if (form.canStart)
+                    form.ShowDialog();
             });
-            ui.Menu(node, "Upgrade");
+            return () => canStart.Value;
         }
 
         [Fact]
@@ -128,7 +146,7 @@ namespace MixConfigurator.Tests
             Local("8U-IP 2.3");
             File.Copy(Path.Combine(served, "8U-IP_2.3.bin"), softwareChecker.firmwarePath + "8U-IP_2.3.bin");
             using (var standIn = new TcpStandIn())
-            using (var ui = new WindowUnderTest())
+            using (var ui = Window())
             {
                 Upgrade(ui, standIn);
                 UpgradeForm form = ui.Dialog<UpgradeForm>();
@@ -147,11 +165,11 @@ namespace MixConfigurator.Tests
         public void NoFirmwareGivesNoUpgradeDialog()
         {
             using (var standIn = new TcpStandIn())
-            using (var ui = new WindowUnderTest())
+            using (var ui = Window())
             {
-                Upgrade(ui, standIn);
+                Func<bool> canStart = Upgrade(ui, standIn);
                 Assert.StartsWith("There is no firmware for 8U-IP", ui.Message());
-                Assert.False(ui.Do(() => Application.OpenForms.OfType<UpgradeForm>().Any()));
+                Assert.False(canStart());
             }
         }
     }
