@@ -112,7 +112,7 @@ namespace MixConfigurator.Tests
                     TaskbarNotifier notifier = ui.Get<TaskbarNotifier>("taskbarNotifier1");
                     ui.WaitUntil(() => notifier.Visible);
                     Assert.Equal("Upgrade successfull", typeof(TaskbarNotifier).GetField("title", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(notifier));
-                    Assert.Equal("2D1B Bootloader", ui.Do(() => ui.Root(4)[0].Text));
+                    Assert.Equal(new[] { "2D1B Bootloader" }, ui.Devices(4));
                 }
             }
             finally
