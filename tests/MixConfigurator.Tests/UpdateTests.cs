@@ -25,6 +25,8 @@ namespace MixConfigurator.Tests
         readonly Process server;
         readonly IWebProxy proxy = WebRequest.DefaultWebProxy;
         readonly string firmwarePath = softwareChecker.firmwarePath;
+        readonly FieldInfo invokeControl = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.NonPublic | BindingFlags.Static);
+        object poster;
 
         public UpdateTests()
         {
@@ -45,17 +47,21 @@ namespace MixConfigurator.Tests
             server.WaitForExit();
             WebRequest.DefaultWebProxy = proxy;
             softwareChecker.firmwarePath = firmwarePath;
+            if (poster != null)
+                invokeControl.SetValue(null, poster);
             Directory.Delete(dir, true);
         }
 
         /// <summary>
         /// A window whose thread gets the worker completions: Mono posts them through one static
-        /// control made on the first UI thread, which an earlier test window's thread may have been.
+        /// control made on the first UI thread, which an earlier test window's thread may have been;
+        /// it is given back when the test ends.
         /// </summary>
-        static WindowUnderTest Window()
+        WindowUnderTest Window()
         {
             var ui = new WindowUnderTest();
-            ui.Do(() => typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, ui.Window));
+            poster = invokeControl.GetValue(null);
+            invokeControl.SetValue(null, ui.Window);
             return ui;
         }
 
