@@ -1,21 +1,21 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
-using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 
 namespace MixConfigurator
 {
     /// <summary>
-    /// A small "please wait" window. The window shows it modally on a thread of its own and ends it
-    /// with Dispose from the UI thread, so Dispose closes it on its own thread, or, when it is not
-    /// shown yet, makes it close as soon as it is. The window aborts that thread right after
-    /// Dispose, so Dispose also enables again the forms the modal loop disabled.
+    /// A small "please wait" window. The window shows it modally on a thread of its own, ends it
+    /// with Dispose from the UI thread and then aborts that thread. So Dispose closes it on its own
+    /// thread, or, when it is not shown yet, makes it close as soon as it is, and waits until its
+    /// modal loop has ended: the loop has then enabled again the forms it disabled, and the abort
+    /// breaks into no loop.
     /// </summary>
     public class WaitForm : Form
     {
-        bool closeRequested;
-        List<Form> enabledForms = Application.OpenForms.Cast<Form>().Where(f => f.Enabled).ToList();
+        volatile bool closeRequested;
+        readonly ManualResetEvent closed = new ManualResetEvent(false);
 
         public WaitForm(string message)
         {
@@ -41,24 +41,28 @@ namespace MixConfigurator
                 Close();
         }
 
+        /// <summary>ShowDialog destroys the handle last, when the modal loop is over.</summary>
+        protected override void OnHandleDestroyed(EventArgs e)
+        {
+            base.OnHandleDestroyed(e);
+            if (!RecreatingHandle)
+                closed.Set();
+        }
+
         protected override void Dispose(bool disposing)
         {
-            if (disposing && !IsHandleCreated)
+            if (disposing && !closed.WaitOne(0) && (!IsHandleCreated || InvokeRequired))
             {
                 closeRequested = true;
-                return;
-            }
-            if (disposing && InvokeRequired)
-            {
                 try
                 {
-                    Invoke(new Action(Close));
+                    if (IsHandleCreated)
+                        BeginInvoke(new Action(Close));
                 }
                 catch (Exception)
                 {
                 }
-                foreach (Form form in enabledForms.Where(f => !f.IsDisposed))
-                    form.Enabled = true;
+                closed.WaitOne(10000);
                 return;
             }
             base.Dispose(disposing);

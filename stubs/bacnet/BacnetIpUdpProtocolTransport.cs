@@ -90,7 +90,8 @@ namespace System.IO.BACnet
                 {
                     datagram = udp.Receive(ref from);
                 }
-                catch (ObjectDisposedException)
+                // A Close while Receive starts leaves Mono's UdpClient without its socket: NRE.
+                catch (Exception e) when (e is ObjectDisposedException || e is NullReferenceException)
                 {
                     return;
                 }

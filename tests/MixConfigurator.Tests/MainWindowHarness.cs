@@ -9,32 +9,23 @@ using Xunit;
 namespace MixConfigurator.Tests
 {
     /// <summary>
-    /// A MainWindow running its own message loop on an STA thread, driven as a user would: its
-    /// buttons and menu items are clicked on the window's thread, and the modal dialogs they open
-    /// are found among the open forms, filled in and confirmed.
+    /// The one UI thread of the test run: every form and panel the tests show is made and driven
+    /// on it. Mono's WinForms posts every worker completion through one static control, made on
+    /// the first thread that needed it; here it is this thread's.
     /// </summary>
-    public sealed class WindowUnderTest : IDisposable
+    public static class Ui
     {
-        public MainWindow Window;
-        readonly List<string> messages = new List<string>();
-
-        /// <summary>
-        /// One UI thread for all windows of the run: Mono's WinForms posts worker completions to
-        /// the first thread that ran a message loop.
-        /// </summary>
         static Control ui;
 
-        static Control UiThread()
+        static Control Thread()
         {
             if (ui == null)
             {
                 var ready = new ManualResetEvent(false);
-                var thread = new Thread(() =>
+                var thread = new System.Threading.Thread(() =>
                 {
                     ui = new Control();
                     ui.CreateControl();
-                    // Mono posts every worker completion through one static control, made on the
-                    // first thread that needed it; here it becomes this thread's.
                     typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.NonPublic | BindingFlags.Static)?.SetValue(null, ui);
                     ready.Set();
                     Application.Run(new ApplicationContext());
@@ -47,13 +38,53 @@ namespace MixConfigurator.Tests
             return ui;
         }
 
+        /// <summary>Runs on the UI thread and waits for it.</summary>
+        public static void Do(Action action) => Thread().Invoke(action);
+        public static T Do<T>(Func<T> func) => (T)Thread().Invoke(func);
+
+        /// <summary>Starts an action that may open a modal dialog, without waiting for it.</summary>
+        public static void Start(Action action) => Thread().BeginInvoke(action);
+
+        /// <summary>Waits until the condition, read on the UI thread, holds; false if it never does.</summary>
+        public static bool Wait(Func<bool> condition, int ms = 10000)
+        {
+            for (int i = 0; i < ms / 25 && !Do(condition); i++)
+                System.Threading.Thread.Sleep(25);
+            return Do(condition);
+        }
+
+        /// <summary>
+        /// Closes every open form, dialogs first, until none is left (a dialog closed by force may
+        /// make the code behind it open another).
+        /// </summary>
+        public static void CloseAll()
+        {
+            Wait(() =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().Reverse().ToList())
+                    form.Close();
+                return Application.OpenForms.Count == 0;
+            });
+        }
+    }
+
+    /// <summary>
+    /// A MainWindow running its own message loop on an STA thread, driven as a user would: its
+    /// buttons and menu items are clicked on the window's thread, and the modal dialogs they open
+    /// are found among the open forms, filled in and confirmed.
+    /// </summary>
+    public sealed class WindowUnderTest : IDisposable
+    {
+        public MainWindow Window;
+        readonly List<string> messages = new List<string>();
+
         public WindowUnderTest()
         {
-            UiThread().Invoke(new Action(() =>
+            Ui.Do(() =>
             {
                 Window = new MainWindow();
                 Window.Show();
-            }));
+            });
         }
 
         public TreeView Tree => Get<TreeView>("deviceTreeView");
@@ -62,11 +93,11 @@ namespace MixConfigurator.Tests
         public TreeNode Node(int root, int index = -1) => Do(() => index < 0 ? Tree.Nodes[root] : Tree.Nodes[root].Nodes[index]);
 
         /// <summary>Runs on the window's thread and waits for it.</summary>
-        public void Do(Action action) => Window.Invoke(action);
-        public T Do<T>(Func<T> func) => (T)Window.Invoke(func);
+        public void Do(Action action) => Ui.Do(action);
+        public T Do<T>(Func<T> func) => Ui.Do(func);
 
         /// <summary>Starts an action that opens a modal dialog, without waiting for it.</summary>
-        public void Start(Action action) => Window.BeginInvoke(action);
+        public void Start(Action action) => Ui.Start(action);
 
         public T Get<T>(string field) => (T)typeof(MainWindow).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Public).GetValue(Window);
         public void Set(string field, object value) => typeof(MainWindow).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Window, value);
@@ -162,19 +193,10 @@ namespace MixConfigurator.Tests
 
         public void WaitUntil(Func<bool> condition, int ms = 10000)
         {
-            for (int i = 0; i < ms / 25 && !Do(condition); i++)
-                Thread.Sleep(25);
-            Assert.True(Do(condition), "condition not reached; " + State());
+            Assert.True(Ui.Wait(condition, ms), "condition not reached; " + State());
         }
 
         /// <summary>Closes the window and any dialog a failed test left open.</summary>
-        public void Dispose()
-        {
-            Do(() =>
-            {
-                foreach (Form form in Application.OpenForms.Cast<Form>().Reverse().ToList())
-                    form.Close();
-            });
-        }
+        public void Dispose() => Ui.CloseAll();
     }
 }

@@ -85,12 +85,12 @@ namespace MixConfigurator.Tests
             using (ModulePanel.Show(module))
             {
                 ModulePanel.Click(module, "readFromDevice", "Read from device");
-                Assert.Equal("1234 mV", ModulePanel.Find<Label>(module, "UI0Voltage").Text);
-                Assert.StartsWith("21.5 ", ModulePanel.Find<Label>(module, "UI0Temperature").Text);
-                Assert.True(ModulePanel.Find<CheckBox>(module, "DO2State").Checked);
-                Assert.False(ModulePanel.Find<CheckBox>(module, "DO1State").Checked);
-                Assert.Equal("1.01:01:01", ModulePanel.Find<TextBox>(module, "LIVE_TIME").Text);
-                Assert.Equal("5.6", ModulePanel.Find<Label>(module, "FirmwareVersion").Text);
+                Assert.Equal("1234 mV", ModulePanel.Text(module, "UI0Voltage"));
+                Assert.StartsWith("21.5 ", ModulePanel.Text(module, "UI0Temperature"));
+                Assert.True(Ui.Do(() => ModulePanel.Find<CheckBox>(module, "DO2State").Checked));
+                Assert.False(Ui.Do(() => ModulePanel.Find<CheckBox>(module, "DO1State").Checked));
+                Assert.Equal("1.01:01:01", ModulePanel.Text(module, "LIVE_TIME"));
+                Assert.Equal("5.6", ModulePanel.Text(module, "FirmwareVersion"));
 
                 ModulePanel.Edit(module, "watchdog", "300");
                 ModulePanel.Click(module, "writeToDevice", "Written to device");
@@ -115,13 +115,13 @@ namespace MixConfigurator.Tests
                 Assert.Equal("tpNETCONFIG", tabs.TabPages[3].Name);
 
                 ModulePanel.Click(module, "readFromDevice", "Read from device");
-                Assert.True(ModulePanel.Find<SFAR.LED.LED>(module, "DI1State").Active);
-                Assert.False(ModulePanel.Find<SFAR.LED.LED>(module, "DI0State").Active);
-                Assert.Equal("70000", ModulePanel.Find<TextBox>(module, "DI1_COUNTER").Text);
-                Assert.Equal("127.0.0.9", ModulePanel.Find<TextBox>(module, "IP").Text);
-                Assert.Equal("2", ModulePanel.Find<TextBox>(module, "deviceModbusAddress").Text);
+                Assert.True(Ui.Do(() => ModulePanel.Find<SFAR.LED.LED>(module, "DI1State").Active));
+                Assert.False(Ui.Do(() => ModulePanel.Find<SFAR.LED.LED>(module, "DI0State").Active));
+                Assert.Equal("70000", ModulePanel.Text(module, "DI1_COUNTER"));
+                Assert.Equal("127.0.0.9", ModulePanel.Text(module, "IP"));
+                Assert.Equal("2", ModulePanel.Text(module, "deviceModbusAddress"));
 
-                ModulePanel.Find<CheckBox>(module, "DO3State").Checked = true;
+                Ui.Do(() => ModulePanel.Find<CheckBox>(module, "DO3State").Checked = true);
                 ModulePanel.Click(module, "writeToDevice", "Written to device");
                 Assert.Equal(0b1000, unit.Registers[17]);
             }
@@ -137,17 +137,17 @@ namespace MixConfigurator.Tests
             using (ModulePanel.Show(module))
             {
                 ModulePanel.Click(module, "readFromDevice", "Read from device");
-                Assert.Equal("7.5", ModulePanel.Find<TextBox>(module, "AO1Value").Text);
-                Assert.False(ModulePanel.Find<CheckBox>(module, "DO0State").Checked);
+                Assert.Equal("7.5", ModulePanel.Text(module, "AO1Value"));
+                Assert.False(Ui.Do(() => ModulePanel.Find<CheckBox>(module, "DO0State").Checked));
 
-                ModulePanel.Find<CheckBox>(module, "DO0State").Checked = true;
+                Ui.Do(() => ModulePanel.Find<CheckBox>(module, "DO0State").Checked = true);
                 ModulePanel.Click(module, "writeToDevice", "Written to device");
             }
             var fresh = new ModuleMIX18IP(new BacNode(link.Mix18Address, 5), link.Client);
             using (ModulePanel.Show(fresh))
             {
                 ModulePanel.Click(fresh, "readFromDevice", "Read from device");
-                Assert.True(ModulePanel.Find<CheckBox>(fresh, "DO0State").Checked);
+                Assert.True(Ui.Do(() => ModulePanel.Find<CheckBox>(fresh, "DO0State").Checked));
             }
         }
     }

@@ -16,48 +16,57 @@ using Xunit;
 namespace MixConfigurator.Tests
 {
     /// <summary>
-    /// Drives a module's panel as the user does: shown in a form, buttons clicked, fields entered
-    /// and left; waits for the worker by the panel's status text.
+    /// Drives a module's panel as the user does, on the test run's UI thread: shown in a form,
+    /// buttons clicked, fields entered and left; waits for the worker by the panel's status text.
     /// </summary>
     static class ModulePanel
     {
-        public static Form Show(Module module)
+        /// <summary>Shows the panel in a form; disposing the result closes the form.</summary>
+        public static IDisposable Show(Module module)
         {
-            var form = new Form();
-            form.Controls.Add(module.getControls());
-            form.Show();
-            return form;
+            Form form = Ui.Do(() =>
+            {
+                var f = new Form();
+                f.Controls.Add(module.getControls());
+                f.Show();
+                return f;
+            });
+            return new Closer(form);
+        }
+
+        sealed class Closer : IDisposable
+        {
+            readonly Form form;
+            public Closer(Form form) => this.form = form;
+            public void Dispose() => Ui.Do(form.Dispose);
         }
 
         public static T Find<T>(Module module, string name) where T : Control
         {
-            return (T)module.getControls().Controls.Find(name, true)[0];
+            return Ui.Do(() => (T)module.getControls().Controls.Find(name, true)[0]);
         }
+
+        /// <summary>Text of the named control, read on the UI thread.</summary>
+        public static string Text(Module module, string name) => Ui.Do(() => Find<Control>(module, name).Text);
 
         /// <summary>Clicks a toolbar button and waits until the status reads <paramref name="expected"/>.</summary>
         public static void Click(Module module, string button, string expected)
         {
             var status = Find<Label>(module, "moduleStatus");
-            status.Text = "";
-            Find<Button>(module, button).PerformClick();
-            Wait(() => status.Text != "");
-            Assert.Equal(expected, status.Text);
-        }
-
-        public static void Wait(Func<bool> done, int ms = 10000)
-        {
-            for (int t = 0; t < ms && !done(); t += 20)
+            Ui.Do(() =>
             {
-                Application.DoEvents();
-                Thread.Sleep(20);
-            }
+                status.Text = "";
+                Find<Button>(module, button).PerformClick();
+            });
+            Ui.Wait(() => status.Text != "");
+            Assert.Equal(expected, Ui.Do(() => status.Text));
         }
 
         /// <summary>Raises Enter or Leave on a control, as focus moving in and out does.</summary>
         public static void Focus(Control control, bool enter)
         {
-            typeof(Control).GetMethod(enter ? "OnEnter" : "OnLeave", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(control, new object[] { EventArgs.Empty });
+            Ui.Do(() => typeof(Control).GetMethod(enter ? "OnEnter" : "OnLeave", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(control, new object[] { EventArgs.Empty }));
         }
 
         /// <summary>Types a value into a field: Enter, new text, Leave.</summary>
@@ -65,17 +74,20 @@ namespace MixConfigurator.Tests
         {
             var box = Find<TextBox>(module, name);
             Focus(box, true);
-            box.Text = text;
+            Ui.Do(() => box.Text = text);
             Focus(box, false);
         }
 
         /// <summary>Selects the tab holding the named control, so online polling reads that page.</summary>
         public static void ShowPageOf(Module module, string name)
         {
-            Control c = Find<Control>(module, name);
-            while (!(c is TabPage)) c = c.Parent;
-            var tabs = (TabControl)c.Parent;
-            tabs.SelectedTab = (TabPage)c;
+            Ui.Do(() =>
+            {
+                Control c = Find<Control>(module, name);
+                while (!(c is TabPage)) c = c.Parent;
+                var tabs = (TabControl)c.Parent;
+                tabs.SelectedTab = (TabPage)c;
+            });
         }
     }
 
@@ -126,8 +138,8 @@ namespace MixConfigurator.Tests
             using (ModulePanel.Show(module))
             {
                 ModulePanel.Click(module, "readFromDevice", "Read from device");
-                Assert.Equal("1.01:01:01", ModulePanel.Find<TextBox>(module, "LIVE_TIME").Text);
-                Assert.Equal("-5", ModulePanel.Find<TextBox>(module, "LLC_OFFSET_ZONE_2").Text);
+                Assert.Equal("1.01:01:01", ModulePanel.Text(module, "LIVE_TIME"));
+                Assert.Equal("-5", ModulePanel.Text(module, "LLC_OFFSET_ZONE_2"));
 
                 ModulePanel.Edit(module, "LLC_OFFSET_ZONE_2", "-12");
                 ModulePanel.Click(module, "writeToDevice", "Written to device");
@@ -147,15 +159,15 @@ namespace MixConfigurator.Tests
                 var offset = ModulePanel.Find<TextBox>(module, "LLC_OFFSET_ZONE_2");
                 ModulePanel.ShowPageOf(module, "LLC_OFFSET_ZONE_2");
                 ModulePanel.Focus(offset, true);
-                offset.Text = "4";
+                Ui.Do(() => offset.Text = "4");
                 unit.Registers[477] = 9;
                 unit.Registers[488] = 21;                // LLC_SETPOINT_ZONE_1, same page, not edited
                 var setpoint = ModulePanel.Find<TextBox>(module, "LLC_SETPOINT_ZONE_1");
-                ModulePanel.Find<CheckBox>(module, "onlineSwitch").Checked = true;
-                ModulePanel.Wait(() => setpoint.Text == "21");
-                module.forceStopWorker();
-                Assert.Equal("21", setpoint.Text);
-                Assert.Equal("4", offset.Text);
+                Ui.Do(() => ModulePanel.Find<CheckBox>(module, "onlineSwitch").Checked = true);
+                Ui.Wait(() => setpoint.Text == "21");
+                Ui.Do(module.forceStopWorker);
+                Assert.Equal("21", Ui.Do(() => setpoint.Text));
+                Assert.Equal("4", Ui.Do(() => offset.Text));
             }
         }
 
@@ -164,7 +176,7 @@ namespace MixConfigurator.Tests
         {
             Unit unit = link.Devices.Find(3);
             var module = new Module2D(3, link.Mb);
-            module.reloadModule();
+            Ui.Do(module.reloadModule);
             Assert.Equal(new ushort[] { 767 }, unit.Commands);
             Assert.Equal(115, unit.Registers[0] & 0xFF);
         }
@@ -212,8 +224,8 @@ namespace MixConfigurator.Tests
             using (ModulePanel.Show(module))
             {
                 ModulePanel.Click(module, "readFromDevice", "Read from device");
-                Assert.Equal("-5.5 °C", ModulePanel.Find<Label>(module, "UI0Temperature").Text);
-                Assert.Equal("70000", ModulePanel.Find<TextBox>(module, "RECEIVED_FRAMES_COUNTER").Text);
+                Assert.Equal("-5.5 °C", ModulePanel.Text(module, "UI0Temperature"));
+                Assert.Equal("70000", ModulePanel.Text(module, "RECEIVED_FRAMES_COUNTER"));
 
                 ModulePanel.Edit(module, "response", "25");
                 ModulePanel.Click(module, "writeToDevice", "Written to device");
@@ -233,10 +245,13 @@ namespace MixConfigurator.Tests
             using (ModulePanel.Show(target))
             {
                 ModulePanel.Click(source, "readFromDevice", "Read from device");
-                source.saveSettingsToFile(file);
-                target.loadSettingsFromFile(file);
+                Ui.Do(() =>
+                {
+                    source.saveSettingsToFile(file);
+                    target.loadSettingsFromFile(file);
+                });
                 File.Delete(file);
-                Assert.Equal("40", ModulePanel.Find<TextBox>(target, "response").Text);
+                Assert.Equal("40", ModulePanel.Text(target, "response"));
                 ModulePanel.Click(target, "writeToDevice", "Written to device");
                 Assert.Equal(40, link.Devices.Find(3).Registers[0x8B]);
                 Assert.Equal(7, link.Devices.Find(3).Registers[0x9E]);
@@ -278,7 +293,7 @@ namespace MixConfigurator.Tests
             using (ModulePanel.Show(module))
             {
                 ModulePanel.Click(module, "readFromDevice", "Read from device");
-                Assert.Equal("80", ModulePanel.Find<TextBox>(module, "HTTP_PORT").Text);
+                Assert.Equal("80", ModulePanel.Text(module, "HTTP_PORT"));
                 ModulePanel.Edit(module, "HTTP_PORT", "8080");
                 ModulePanel.Click(module, "writeToDevice", "Written to device");
             }
@@ -286,7 +301,7 @@ namespace MixConfigurator.Tests
             using (ModulePanel.Show(fresh))
             {
                 ModulePanel.Click(fresh, "readFromDevice", "Read from device");
-                Assert.Equal("8080", ModulePanel.Find<TextBox>(fresh, "HTTP_PORT").Text);
+                Assert.Equal("8080", ModulePanel.Text(fresh, "HTTP_PORT"));
             }
         }
     }
@@ -321,8 +336,8 @@ namespace MixConfigurator.Tests
             using (ModulePanel.Show(module))
             {
                 ModulePanel.Click(module, "readFromDevice", "Read from device");
-                Assert.Equal("00:01:01", ModulePanel.Find<TextBox>(module, "LIVE_TIME").Text);
-                Assert.Equal("-1", ModulePanel.Find<TextBox>(module, "LLC_OFFSET_ZONE_2").Text);
+                Assert.Equal("00:01:01", ModulePanel.Text(module, "LIVE_TIME"));
+                Assert.Equal("-1", ModulePanel.Text(module, "LLC_OFFSET_ZONE_2"));
                 ModulePanel.Edit(module, "LLC_OFFSET_ZONE_2", "6");
                 ModulePanel.Click(module, "writeToDevice", "Written to device");
                 Assert.Equal(6, device.Unit.Registers[477]);

@@ -25,8 +25,6 @@ namespace MixConfigurator.Tests
         readonly Process server;
         readonly IWebProxy proxy = WebRequest.DefaultWebProxy;
         readonly string firmwarePath = softwareChecker.firmwarePath;
-        readonly FieldInfo invokeControl = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.NonPublic | BindingFlags.Static);
-        object poster;
 
         public UpdateTests()
         {
@@ -47,22 +45,7 @@ namespace MixConfigurator.Tests
             server.WaitForExit();
             WebRequest.DefaultWebProxy = proxy;
             softwareChecker.firmwarePath = firmwarePath;
-            if (poster != null)
-                invokeControl.SetValue(null, poster);
             Directory.Delete(dir, true);
-        }
-
-        /// <summary>
-        /// A window whose thread gets the worker completions: Mono posts them through one static
-        /// control made on the first UI thread, which an earlier test window's thread may have been;
-        /// it is given back when the test ends.
-        /// </summary>
-        WindowUnderTest Window()
-        {
-            var ui = new WindowUnderTest();
-            poster = invokeControl.GetValue(null);
-            invokeControl.SetValue(null, ui.Window);
-            return ui;
         }
 
         /// <summary>A local firmwares.xml with these (name, version) entries.</summary>
@@ -91,7 +74,7 @@ namespace MixConfigurator.Tests
         public void NewFirmwareIsAnnouncedAtStart()
         {
             Local("8U-IP 2.3");
-            using (var ui = Window())
+            using (var ui = new WindowUnderTest())
             {
                 FieldInfo content = typeof(TaskbarNotifier).GetField("content", BindingFlags.NonPublic | BindingFlags.Instance);
                 ui.WaitUntil(() => Application.OpenForms.OfType<TaskbarNotifier>().Any(n => n.Visible && ((string)content.GetValue(n)).StartsWith("There are 1 new firmwares")));
@@ -107,7 +90,7 @@ namespace MixConfigurator.Tests
             Environment.SetEnvironmentVariable("USBHID_DEVICE", device);
             try
             {
-                using (var ui = Window())
+                using (var ui = new WindowUnderTest())
                 using (var usb = new UsbDevice(new Unit(1, "2D1B Bootloader"), device))
                 {
                     usb.Start();
@@ -152,7 +135,7 @@ namespace MixConfigurator.Tests
             Local("8U-IP 2.3");
             File.Copy(Path.Combine(served, "8U-IP_2.3.bin"), softwareChecker.firmwarePath + "8U-IP_2.3.bin");
             using (var standIn = new TcpStandIn())
-            using (var ui = Window())
+            using (var ui = new WindowUnderTest())
             {
                 Upgrade(ui, standIn);
                 UpgradeForm form = ui.Dialog<UpgradeForm>();
@@ -161,7 +144,7 @@ namespace MixConfigurator.Tests
                 Unit unit = standIn.Devices.Find(1);
                 lock (unit.Sync)
                 {
-                    Assert.Equal((ushort)MainWindow.SpecialCommands.BOOTLOADER, unit.Registers[0]);
+                    Assert.Equal(new[] { (ushort)MainWindow.SpecialCommands.BOOTLOADER }, unit.Commands);
                     Assert.Equal(File.ReadAllBytes(softwareChecker.firmwarePath + "8U-IP_2.3.bin"), unit.Files["8U-IP_2.3.bin"]);
                 }
             }
@@ -171,7 +154,7 @@ namespace MixConfigurator.Tests
         public void NoFirmwareGivesNoUpgradeDialog()
         {
             using (var standIn = new TcpStandIn())
-            using (var ui = Window())
+            using (var ui = new WindowUnderTest())
             {
                 Func<bool> canStart = Upgrade(ui, standIn);
                 Assert.StartsWith("There is no firmware for 8U-IP", ui.Message());

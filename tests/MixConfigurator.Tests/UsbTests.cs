@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
 using DeviceStandIn;
@@ -10,12 +9,12 @@ namespace MixConfigurator.Tests
 {
     /// <summary>
     /// USB as MainWindow drives it (events attached, CheckDevicePresent, RegisterHandle with a real
-    /// window handle) against the device stand-in's USB side.
+    /// window handle on the UI thread) against the device stand-in's USB side.
     /// </summary>
     public class UsbTests : IDisposable
     {
         readonly string dir = Path.Combine(Path.GetTempPath(), "usbtest-" + Guid.NewGuid().ToString("N"));
-        readonly Form window = new Form();
+        readonly Form window = Ui.Do(() => new Form());
         readonly USB usb = new USB();
         int arrived, recognized, removed;
         bool offUiThread;
@@ -32,7 +31,7 @@ namespace MixConfigurator.Tests
 
         public void Dispose()
         {
-            window.Dispose();
+            Ui.Do(window.Dispose);
             Directory.Delete(dir, true);
         }
 
@@ -45,29 +44,27 @@ namespace MixConfigurator.Tests
 
         void Start()
         {
-            usb.CheckDevicePresent();
-            usb.RegisterHandle(window.Handle);
+            Ui.Do(() =>
+            {
+                usb.CheckDevicePresent();
+                usb.RegisterHandle(window.Handle);
+            });
         }
 
-        /// <summary>Pumps the window's messages for the given time, or until the condition holds.</summary>
-        static void Pump(int ms, Func<bool> until = null)
-        {
-            var clock = Stopwatch.StartNew();
-            while (clock.ElapsedMilliseconds < ms && (until == null || !until()))
-                Application.DoEvents();
-        }
+        /// <summary>Lets the UI thread work for the given time, or until the condition holds.</summary>
+        static void Pump(int ms, Func<bool> until = null) => Ui.Wait(until ?? (() => false), ms);
 
         [Fact]
         public void DevicePluggedInBeforeHandleIsRecognizedOnceOnUiThread()
         {
             using (PlugIn("2D Bootloader"))
             {
-                usb.CheckDevicePresent();
+                Ui.Do(usb.CheckDevicePresent);
                 Pump(100);
                 Assert.Equal(0, recognized);
-                usb.RegisterHandle(window.Handle);
+                Ui.Do(() => usb.RegisterHandle(window.Handle));
                 Pump(2000, () => recognized == 1);
-                usb.RegisterHandle(window.Handle); // as on a re-created handle
+                Ui.Do(() => usb.RegisterHandle(window.Handle)); // as on a re-created handle
                 Pump(100);
                 Assert.Equal(1, recognized);
                 Assert.False(offUiThread);
