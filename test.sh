@@ -20,7 +20,7 @@ export MONO_IOMAP=all
 export LD_PRELOAD=$PWD/stubs/serial/ptyioctl.so
 out=$(mktemp)
 status=0
-xvfb-run -a mono "$runner" tests/MixConfigurator.Tests/bin/Debug/net48/MixConfigurator.Tests.dll -parallel none | tee "$out" || status=$?
+xvfb-run -a -n $((100 + RANDOM % 800)) mono "$runner" tests/MixConfigurator.Tests/bin/Debug/net48/MixConfigurator.Tests.dll -parallel none | tee "$out" || status=$?
 total=$(sed -n 's/.*Total: \([0-9]*\), Errors: \([0-9]*\), Failed: \([0-9]*\), Skipped: \([0-9]*\).*/\1 \2 \3 \4/p' "$out" | tail -1)
 read -r t e f sk <<<"${total:-0 0 0 0}"
 echo "$((t - f - sk)) passed, $((f + e)) failed, $sk skipped"

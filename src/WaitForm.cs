@@ -8,14 +8,16 @@ namespace MixConfigurator
     /// <summary>
     /// A small "please wait" window. The window shows it modally on a thread of its own, ends it
     /// with Dispose from the UI thread and then aborts that thread. So Dispose closes it on its own
-    /// thread, or, when it is not shown yet, makes it close as soon as it is, and waits until its
-    /// modal loop has ended: the loop has then enabled again the forms it disabled, and the abort
-    /// breaks into no loop.
+    /// thread, or, when it is not shown yet, makes it close as soon as it is, and waits until that
+    /// thread has ended: its modal loop has then enabled again the forms it disabled, and the abort
+    /// breaks into no window code (an abort inside an X call crashes Mono).
     /// </summary>
     public class WaitForm : Form
     {
         volatile bool closeRequested;
         readonly ManualResetEvent closed = new ManualResetEvent(false);
+        readonly Thread uiThread = Thread.CurrentThread;
+        Thread showingThread;
 
         public WaitForm(string message)
         {
@@ -41,6 +43,12 @@ namespace MixConfigurator
                 Close();
         }
 
+        protected override void OnHandleCreated(EventArgs e)
+        {
+            showingThread = Thread.CurrentThread;
+            base.OnHandleCreated(e);
+        }
+
         /// <summary>ShowDialog destroys the handle last, when the modal loop is over.</summary>
         protected override void OnHandleDestroyed(EventArgs e)
         {
@@ -51,7 +59,7 @@ namespace MixConfigurator
 
         protected override void Dispose(bool disposing)
         {
-            if (disposing && !closed.WaitOne(0) && (!IsHandleCreated || InvokeRequired))
+            if (disposing && Thread.CurrentThread == uiThread && !closed.WaitOne(0))
             {
                 closeRequested = true;
                 try
@@ -62,7 +70,8 @@ namespace MixConfigurator
                 catch (Exception)
                 {
                 }
-                closed.WaitOne(10000);
+                if (closed.WaitOne(10000))
+                    showingThread.Join(10000);
                 return;
             }
             base.Dispose(disposing);

@@ -197,6 +197,10 @@ namespace MixConfigurator.Tests
         }
 
         /// <summary>Closes the window and any dialog a failed test left open.</summary>
-        public void Dispose() => Ui.CloseAll();
+        public void Dispose()
+        {
+            Ui.CloseAll();
+            Ui.Do(Window.Dispose);
+        }
     }
 }

@@ -81,7 +81,7 @@ namespace MixConfigurator.Tests
             unit.Registers[17] = 0b0101;       // DIGITAL_OUTPUT
             unit.Registers[11] = 24525;        // LIVE_TIME = 90061 s
             unit.Registers[12] = 1;
-            var module = new Module4U4O(1, link.Tcp());
+            var module = Ui.Do(() => new Module4U4O(1, link.Tcp()));
             using (ModulePanel.Show(module))
             {
                 ModulePanel.Click(module, "readFromDevice", "Read from device");
@@ -108,7 +108,7 @@ namespace MixConfigurator.Tests
             unit.Registers[23] = 1;
             unit.Registers[1] = 2;             // MODBUS_DEVICE_ADDRESS
             unit.Console["IP"] = "127.0.0.9";
-            var module = new Module4I4OHIP(2, link.Tcp());
+            var module = Ui.Do(() => new Module4I4OHIP(2, link.Tcp()));
             using (ModulePanel.Show(module))
             {
                 var tabs = ModulePanel.Find<TabControl>(module, "TabControl");
@@ -133,7 +133,7 @@ namespace MixConfigurator.Tests
             link.BacnetDevices.Find(5).Registers[0] = 52 | 56 << 8;   // firmware revision "5.6"
             Assert.True(link.Client.WritePropertyRequest(link.Mix18Address, new BacnetObjectId(BacnetObjectTypes.OBJECT_ANALOG_OUTPUT, 1),
                 BacnetPropertyIds.PROP_PRESENT_VALUE, new[] { new BacnetValue(BacnetApplicationTags.BACNET_APPLICATION_TAG_REAL, 7.5f) }));
-            var module = new ModuleMIX18IP(new BacNode(link.Mix18Address, 5), link.Client);
+            var module = Ui.Do(() => new ModuleMIX18IP(new BacNode(link.Mix18Address, 5), link.Client));
             using (ModulePanel.Show(module))
             {
                 ModulePanel.Click(module, "readFromDevice", "Read from device");
@@ -143,7 +143,7 @@ namespace MixConfigurator.Tests
                 Ui.Do(() => ModulePanel.Find<CheckBox>(module, "DO0State").Checked = true);
                 ModulePanel.Click(module, "writeToDevice", "Written to device");
             }
-            var fresh = new ModuleMIX18IP(new BacNode(link.Mix18Address, 5), link.Client);
+            var fresh = Ui.Do(() => new ModuleMIX18IP(new BacNode(link.Mix18Address, 5), link.Client));
             using (ModulePanel.Show(fresh))
             {
                 ModulePanel.Click(fresh, "readFromDevice", "Read from device");

@@ -134,7 +134,7 @@ namespace MixConfigurator.Tests
             Unit unit = link.Devices.Find(1);
             Set32(unit, 11, 90061);                      // LIVE_TIME, u32, seconds
             unit.Registers[477] = unchecked((ushort)-5); // LLC_OFFSET_ZONE_2, s16
-            var module = new Module2D(1, link.Mb);
+            var module = Ui.Do(() => new Module2D(1, link.Mb));
             using (ModulePanel.Show(module))
             {
                 ModulePanel.Click(module, "readFromDevice", "Read from device");
@@ -152,7 +152,7 @@ namespace MixConfigurator.Tests
         {
             Unit unit = link.Devices.Find(2);
             unit.Registers[477] = 3;
-            var module = new Module2D(2, link.Mb);
+            var module = Ui.Do(() => new Module2D(2, link.Mb));
             using (ModulePanel.Show(module))
             {
                 ModulePanel.Click(module, "readFromDevice", "Read from device");
@@ -175,7 +175,7 @@ namespace MixConfigurator.Tests
         public void ReloadSettingsSendsTheCommandWord()
         {
             Unit unit = link.Devices.Find(3);
-            var module = new Module2D(3, link.Mb);
+            var module = Ui.Do(() => new Module2D(3, link.Mb));
             Ui.Do(module.reloadModule);
             Assert.Equal(new ushort[] { 767 }, unit.Commands);
             Assert.Equal(115, unit.Registers[0] & 0xFF);
@@ -220,7 +220,7 @@ namespace MixConfigurator.Tests
             unit.Registers[0x5E] = unchecked((ushort)-55);  // UI0_TEMP, s16, tenths
             unit.Registers[3] = 70000 & 0xFFFF;             // RECEIVED_FRAMES_COUNTER, u32, low word first
             unit.Registers[4] = 70000 >> 16;
-            var module = new Module8U(1, link.Tcp);
+            var module = Ui.Do(() => new Module8U(1, link.Tcp));
             using (ModulePanel.Show(module))
             {
                 ModulePanel.Click(module, "readFromDevice", "Read from device");
@@ -239,8 +239,8 @@ namespace MixConfigurator.Tests
             string file = Path.Combine(Path.GetTempPath(), "i6a-" + Guid.NewGuid().ToString("N") + ".xml");
             link.Devices.Find(2).Registers[0x8B] = 40;      // RESPONSE_DELAY
             link.Devices.Find(2).Registers[0x9E] = 7;       // UI1_FILTER_CFG
-            var source = new Module8U(2, link.Tcp);
-            var target = new Module8U(3, link.Tcp);
+            var source = Ui.Do(() => new Module8U(2, link.Tcp));
+            var target = Ui.Do(() => new Module8U(3, link.Tcp));
             using (ModulePanel.Show(source))
             using (ModulePanel.Show(target))
             {
@@ -289,7 +289,7 @@ namespace MixConfigurator.Tests
         [Fact]
         public void FullReadFillsThePanelAndAnEditIsWritten()
         {
-            var module = new Module8UIP(new BacNode(address, 1), client);
+            var module = Ui.Do(() => new Module8UIP(new BacNode(address, 1), client));
             using (ModulePanel.Show(module))
             {
                 ModulePanel.Click(module, "readFromDevice", "Read from device");
@@ -297,7 +297,7 @@ namespace MixConfigurator.Tests
                 ModulePanel.Edit(module, "HTTP_PORT", "8080");
                 ModulePanel.Click(module, "writeToDevice", "Written to device");
             }
-            var fresh = new Module8UIP(new BacNode(address, 1), client);
+            var fresh = Ui.Do(() => new Module8UIP(new BacNode(address, 1), client));
             using (ModulePanel.Show(fresh))
             {
                 ModulePanel.Click(fresh, "readFromDevice", "Read from device");
@@ -332,7 +332,7 @@ namespace MixConfigurator.Tests
         {
             device.Unit.Registers[11] = 61;                          // LIVE_TIME, u32
             device.Unit.Registers[477] = unchecked((ushort)-1);      // LLC_OFFSET_ZONE_2, s16
-            var module = new Module2D(usb);
+            var module = Ui.Do(() => new Module2D(usb));
             using (ModulePanel.Show(module))
             {
                 ModulePanel.Click(module, "readFromDevice", "Read from device");
