@@ -69,9 +69,9 @@ namespace MixConfigurator.Tests
     }
 
     /// <summary>
-    /// A MainWindow running its own message loop on an STA thread, driven as a user would: its
-    /// buttons and menu items are clicked on the window's thread, and the modal dialogs they open
-    /// are found among the open forms, filled in and confirmed.
+    /// A MainWindow on the run's UI thread (<see cref="Ui"/>), driven as a user would: its buttons
+    /// and menu items are clicked on that thread, and the modal dialogs they open are found among
+    /// the open forms, filled in and confirmed.
     /// </summary>
     public sealed class WindowUnderTest : IDisposable
     {
@@ -92,7 +92,7 @@ namespace MixConfigurator.Tests
         public string[] Devices(int root) => Do(() => Tree.Nodes[root].Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray());
         public TreeNode Node(int root, int index = -1) => Do(() => index < 0 ? Tree.Nodes[root] : Tree.Nodes[root].Nodes[index]);
 
-        /// <summary>Runs on the window's thread and waits for it.</summary>
+        /// <summary>Runs on the UI thread and waits for it.</summary>
         public void Do(Action action) => Ui.Do(action);
         public T Do<T>(Func<T> func) => Ui.Do(func);
 
