@@ -2,8 +2,9 @@
 # Starts the configurator with its stand-ins: the device stand-in serves modules 1:8U-IP, 2:8U and
 # 3:4TO-H on Modbus TCP (127.0.0.1:1502), Modbus RTU and BACnet MS/TP (each over its own socat pty
 # pair, with the pty shim preloaded), BACnet/IP (devices at 127.0.0.2.., port 47808) and USB
-# (module 2). The link settings of this run are pre-set in a user.config under a temporary HOME;
-# the program's own defaults are untouched. Under Xvfb when there is no display.
+# (module 2); the update-server stand-in answers for updates.example through a hosts line kept for
+# the run. The link settings of this run are pre-set in a user.config under a temporary HOME; the
+# program's own defaults are untouched. Under Xvfb when there is no display.
 set -euo pipefail
 cd "$(dirname "$0")"
 
@@ -13,8 +14,17 @@ export LD_PRELOAD=$PWD/stubs/serial/ptyioctl.so MONO_IOMAP=all
 
 run=$(mktemp -d)
 pids=()
-cleanup() { for pid in "${pids[@]}"; do kill "$pid" 2>/dev/null || true; done; rm -rf "$run"; }
+cleanup() {
+  for pid in "${pids[@]}"; do kill "$pid" 2>/dev/null || true; done
+  sed -i "/# mixconfigurator-run $$\$/d" /etc/hosts 2>/dev/null || true
+  rm -rf "$run"
+}
 trap cleanup EXIT
+
+# The update server's host names point at the update-server stand-in for this run (needs root).
+if echo "127.0.0.1 updates.example test.updates.example # mixconfigurator-run $$" >> /etc/hosts 2>/dev/null; then
+  python3 stubs/updates/serve.py --port 80 >/dev/null & pids+=($!)
+fi
 
 socat pty,raw,echo=0,link="$run/rtu-A" pty,raw,echo=0,link="$run/rtu-B" & pids+=($!)
 socat pty,raw,echo=0,link="$run/mstp-A" pty,raw,echo=0,link="$run/mstp-B" & pids+=($!)

@@ -120,10 +120,9 @@ namespace MixConfigurator.Modules
         private Label statusLabel;
         private const int pollPeriod = 500;
 
-        // MainWindow.SpecialCommands' values (MainWindow joins the build in issue 8). The command
-        // word is written to holding register 0, the type/version register every module has and
-        // none writes: 0xFF in the low byte is no module type, the high byte is the command.
-        private const ushort RESET_DEVICE = 511, RELOAD_SETTINGS = 767, DEFAULT_SETTINGS = 1023;
+        // The SpecialCommands word is written to holding register 0, the type/version register
+        // every module has and none writes: 0xFF in the low byte is no module type, the high byte
+        // is the command.
         private const ushort commandRegister = 0;
 
         protected Module(byte addr, Modbus mb) : this(DeviceInterface.RTU)
@@ -683,7 +682,7 @@ namespace MixConfigurator.Modules
         }
 
         /// <summary>Sends a SpecialCommands word to the command register; BACnet modules have none.</summary>
-        private void sendCommand(ushort command, string done)
+        private void sendCommand(MainWindow.SpecialCommands command, string done)
         {
             if (devInterface == DeviceInterface.BACNET)
                 return;
@@ -698,17 +697,17 @@ namespace MixConfigurator.Modules
 
         public void reloadModule()
         {
-            sendCommand(RELOAD_SETTINGS, "Settings reloaded");
+            sendCommand(MainWindow.SpecialCommands.RELOAD_SETTINGS, "Settings reloaded");
         }
 
         public void resetModule()
         {
-            sendCommand(RESET_DEVICE, "Module reset");
+            sendCommand(MainWindow.SpecialCommands.RESET_DEVICE, "Module reset");
         }
 
         public void resetToDefaultModule()
         {
-            sendCommand(DEFAULT_SETTINGS, "Default settings restored");
+            sendCommand(MainWindow.SpecialCommands.DEFAULT_SETTINGS, "Default settings restored");
         }
 
         #endregion

@@ -49,6 +49,7 @@ namespace DeviceStandIn
             }
             catch (SocketException) { }
             catch (ObjectDisposedException) { }
+            catch (InvalidOperationException) { }   // stopped before the loop reached Accept
         }
 
         /// <summary>

@@ -31,6 +31,10 @@ namespace DeviceStandIn
             TypeName = typeName;
             TypeId = ModuleTypes.IdOf(typeName);
             Registers[0] = (ushort)(TypeId | firmwareVersionTimesTen << 8);
+            // Serial settings as a device holds them (1 stop bit, 8 data bits); no BACnet id set.
+            Registers[133] = Registers[134] = 0xFFFF;
+            Registers[136] = 1;
+            Registers[137] = 8;
             foreach (var key in new[] { "IP", "SN", "GW", "MAC", "MP", "HP", "CT", "RT", "BP", "CF" })
                 Console[key] = "";
         }

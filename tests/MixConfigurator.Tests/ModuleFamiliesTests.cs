@@ -62,19 +62,10 @@ namespace MixConfigurator.Tests
             this.link = link;
         }
 
-        /// <summary>Serial settings as a device holds them: 1 stop bit, 8 data bits, no parity, no BACnet id.</summary>
-        static void SerialDefaults(Unit unit)
-        {
-            unit.Registers[136] = 1;
-            unit.Registers[137] = 8;
-            unit.Registers[133] = unit.Registers[134] = 0xFFFF;
-        }
-
         [Fact]
         public void Module4U4OOverTcpShowsInputsAndWritesTheWatchdog()
         {
             Unit unit = link.TcpDevices.Find(1);
-            SerialDefaults(unit);
             unit.Registers[0] = 85 | 56 << 8;  // 4U4O-H, firmware 5.6
             unit.Registers[86] = 1234;         // UI0_VOLTAGE
             unit.Registers[94] = 215;          // UI0_TEMP, tenths
@@ -102,7 +93,6 @@ namespace MixConfigurator.Tests
         public void Module4I4OHIPOverTcpShowsItsThreePagesAndIpPageAndWritesAnOutput()
         {
             Unit unit = link.TcpDevices.Find(2);
-            SerialDefaults(unit);
             unit.Registers[15] = 0b0010;       // DIGITAL_INPUT
             unit.Registers[22] = 4464;         // DI1_COUNTER = 70000 (u32)
             unit.Registers[23] = 1;

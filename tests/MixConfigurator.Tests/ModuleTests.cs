@@ -194,11 +194,6 @@ namespace MixConfigurator.Tests
             Server.Start();
             Tcp.IpAddress = "127.0.0.1";
             Tcp.Port = Server.Port;
-            foreach (Unit unit in Devices.Units.Values)
-            {
-                unit.Registers[0x88] = 1;   // STOP_BITS
-                unit.Registers[0x89] = 8;   // DATA_BITS
-            }
         }
 
         public void Dispose() => Server.Dispose();
