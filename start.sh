@@ -1,10 +1,11 @@
 #!/usr/bin/env bash
-# Starts the configurator with its stand-ins: the device stand-in serves modules 1:8U-IP, 2:8U and
-# 3:4TO-H on Modbus TCP (127.0.0.1:1502), Modbus RTU and BACnet MS/TP (each over its own socat pty
-# pair, with the pty shim preloaded), BACnet/IP (devices at 127.0.0.2.., port 47808) and USB
-# (module 2); the update-server stand-in answers for updates.example through a hosts line kept for
-# the run. The link settings of this run are pre-set in a user.config under a temporary HOME; the
-# program's own defaults are untouched. Under Xvfb when there is no display.
+# Starts the configurator with its stand-ins: the device stand-in serves modules 1:8U-IP, 2:8U,
+# 3:4TO-H and 4:2D1B on Modbus TCP (127.0.0.1:1502), Modbus RTU and BACnet MS/TP (each over its own
+# socat pty pair, with the pty shim preloaded), BACnet/IP (devices at 127.0.0.2.., port 47808, each
+# also on Modbus TCP at its own address, port 1502) and USB (module 4); the update-server stand-in
+# answers for updates.example through a hosts line kept for the run. The link settings of this run
+# are pre-set in a user.config under a temporary HOME; the program's own defaults are untouched.
+# Under Xvfb when there is no display.
 set -euo pipefail
 cd "$(dirname "$0")"
 
@@ -30,9 +31,9 @@ socat pty,raw,echo=0,link="$run/rtu-A" pty,raw,echo=0,link="$run/rtu-B" & pids+=
 socat pty,raw,echo=0,link="$run/mstp-A" pty,raw,echo=0,link="$run/mstp-B" & pids+=($!)
 for _ in $(seq 50); do [ -e "$run/rtu-B" ] && [ -e "$run/mstp-B" ] && break; sleep 0.1; done
 
-mono stubs/devices/bin/Debug/net48/DeviceStandIn.exe 1:8U-IP 2:8U 3:4TO-H \
-  --tcp 127.0.0.1:1502 --rtu "$run/rtu-B" --mstp "$run/mstp-B" --bacnet-ip 127.0.0.2:47808 \
-  --usb "$run/usb:2" </dev/null & pids+=($!)
+mono stubs/devices/bin/Debug/net48/DeviceStandIn.exe 1:8U-IP 2:8U 3:4TO-H 4:2D1B \
+  --tcp 127.0.0.1:1502 --rtu "$run/rtu-B" --mstp "$run/mstp-B" --bacnet-ip 127.0.0.2:47808:1502 \
+  --usb "$run/usb:4" </dev/null & pids+=($!)
 
 # Mono keeps user settings in ~/.local/share/<Company>/<exe>_Url_<sha1 of the exe's file URL>/.
 exe=$PWD/src/bin/Debug/net48/MixConfigurator.exe

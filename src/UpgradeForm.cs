@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.IO;
@@ -90,6 +91,8 @@ namespace MixConfigurator
             switch (module.devInterface)
             {
                 case DeviceInterface.USB:
+                    // The bootloader module that connects next uploads only when no upgrade is in progress.
+                    MainWindow.upgradeInProgress = false;
                     e.Result = module.usb.writeRegisters(0, 1, bootloader) ? null : "The module did not answer.";
                     return;
                 case DeviceInterface.TCP:
@@ -104,10 +107,17 @@ namespace MixConfigurator
                     return;
                 default:
                     TCP tcp = new TCP();
+                    IList<BacnetValue> name;
                     if (!tcp.Open(module.bacDevice.adr.ToString().Split(':')[0], int.Parse(Settings.Default.ModbusIpPort)) || !tcp.SendFc16(1, 0, 1, bootloader))
                         e.Result = tcp.tcpStatus;
+                    // The name in the bootloader, which UpdateDevicesListAfterUpgrade compares with the name after the upload.
+                    else if (!module.bacnetClient.ReadPropertyRequest(module.bacDevice.adr, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, module.bacDevice.device_id), BacnetPropertyIds.PROP_MODEL_NAME, out name))
+                        e.Result = "The module did not answer.";
                     else
+                    {
+                        module.bacDevice.deviceName = name[0].ToString();
                         e.Result = uploadFile(tcp, 1, image);
+                    }
                     tcp.Close();
                     return;
             }

@@ -13,6 +13,8 @@ namespace DeviceStandIn
     {
         /// <summary>Model name = this prefix + the module's name, as the configurator spells it.</summary>
         public const string ModelPrefix = "eldaLio-B-";
+        /// <summary>Added to the model name in the bootloader form (five characters).</summary>
+        public const string BootloaderSuffix = "-BOOT";
         private const uint ClassObject = 1, ClassProperty = 2, UnknownObject = 31, UnknownProperty = 32,
             InvalidDataType = 9, WriteAccessDenied = 40, NotAnArray = 50;
         private const byte RejectUnrecognizedService = 9;
@@ -41,7 +43,7 @@ namespace DeviceStandIn
             {
                 switch (property)
                 {
-                    case BacnetPropertyIds.PROP_MODEL_NAME: return Text(ModelPrefix + Unit.TypeName);
+                    case BacnetPropertyIds.PROP_MODEL_NAME: return Text(ModelPrefix + Unit.TypeName + (Unit.InBootloader ? BootloaderSuffix : ""));
                     case BacnetPropertyIds.PROP_FIRMWARE_REVISION: return Text(((Unit.Registers[0] >> 8) / 10.0).ToString("0.0", CultureInfo.InvariantCulture));
                     case BacnetPropertyIds.MYPROP_HARDWARE_VERSION: return Real(1.0f);
                     case BacnetPropertyIds.MYPROP_BAUDRATE:

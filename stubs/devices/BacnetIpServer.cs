@@ -1,6 +1,7 @@
 // Stand-in for BACnet/IP I/O modules: each unit is a device on its own address (the first
 // address, then the next ones, all on one UDP port); Who-Is is heard on the directed broadcast
-// address and answered with a unicast I-Am from each device.
+// address and answered with a unicast I-Am from each device. Given a Modbus TCP port, each device
+// also answers Modbus TCP on its own address, as an IP module does.
 using System;
 using System.Collections.Generic;
 using System.IO.BACnet;
@@ -16,13 +17,17 @@ namespace DeviceStandIn
         private const uint MaxApdu = 1476;
         private readonly DeviceSet set;
         private readonly IPEndPoint first;
+        private readonly int modbusPort;
+        private readonly List<ModbusTcpServer> modbus = new List<ModbusTcpServer>();
         private readonly List<UdpClient> sockets = new List<UdpClient>();
         private readonly Dictionary<BacnetDevice, UdpClient> deviceSockets = new Dictionary<BacnetDevice, UdpClient>();
 
-        public BacnetIpServer(DeviceSet set, IPEndPoint first)
+        /// <param name="modbusPort">0: no Modbus TCP.</param>
+        public BacnetIpServer(DeviceSet set, IPEndPoint first, int modbusPort = 0)
         {
             this.set = set;
             this.first = first;
+            this.modbusPort = modbusPort;
         }
 
         public void Start()
@@ -32,6 +37,11 @@ namespace DeviceStandIn
             {
                 var device = new BacnetDevice(unit);
                 UdpClient udp = BacnetIpUdpProtocolTransport.Bind(new IPEndPoint(new IPAddress(address), first.Port), true);
+                if (modbusPort != 0)
+                {
+                    modbus.Add(new ModbusTcpServer(unit, new IPEndPoint(new IPAddress(address), modbusPort)));
+                    modbus[modbus.Count - 1].Start();
+                }
                 address[3]++;
                 deviceSockets[device] = udp;
                 Listen(udp, new[] { device });
@@ -55,6 +65,8 @@ namespace DeviceStandIn
         {
             foreach (UdpClient udp in sockets)
                 udp.Close();
+            foreach (ModbusTcpServer server in modbus)
+                server.Dispose();
         }
     }
 }

@@ -24,7 +24,7 @@ namespace DeviceStandIn
                         case 0x03: return ReadHolding(unit, pdu);
                         case 0x10:
                         case 0x5B: return WriteMultiple(unit, pdu);
-                        case 0x5A: unit.Resets++; return new byte[] { 0x5A, 0x00 };
+                        case 0x5A: unit.Reset(); return new byte[] { 0x5A, 0x00 };
                         case 0x64: return Command(unit, pdu);
                         case 0x68: return WriteExtended(unit, pdu);
                         case 0x73: return ConsoleCommand(unit, pdu);
@@ -82,7 +82,7 @@ namespace DeviceStandIn
             switch (pdu[1])
             {
                 case 0x00:
-                    unit.Resets++;
+                    unit.Reset();
                     break;
                 case 0x01:
                     unit.RegisterFiles[pdu[2]] = BitConverter.ToUInt32(pdu, 3);
@@ -116,7 +116,7 @@ namespace DeviceStandIn
                     return new byte[] { 0x64, 0x0C, 0x00 };
                 case 0x20:
                     unit.DefaultsRestored++;
-                    unit.Resets++;
+                    unit.Reset();
                     break;
                 default:
                     return Exception(pdu[0], 1);

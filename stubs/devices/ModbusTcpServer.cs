@@ -16,6 +16,8 @@ namespace DeviceStandIn
         const byte BridgeUnitId = 0xFF;
 
         readonly DeviceSet devices;
+        /// <summary>An IP module's own link: this unit answers whatever unit id is asked.</summary>
+        readonly Unit only;
         readonly TcpListener listener;
         readonly List<TcpClient> clients = new List<TcpClient>();
 
@@ -23,6 +25,11 @@ namespace DeviceStandIn
         {
             this.devices = devices;
             listener = new TcpListener(endPoint);
+        }
+
+        public ModbusTcpServer(Unit only, IPEndPoint endPoint) : this((DeviceSet)null, endPoint)
+        {
+            this.only = only;
         }
 
         /// <summary>The bound port (the one chosen by the system when 0 was asked for).</summary>
@@ -98,7 +105,7 @@ namespace DeviceStandIn
         /// </summary>
         byte[] Answer(byte unitId, byte[] pdu)
         {
-            Unit unit = devices.Find(unitId) ?? (unitId == BridgeUnitId ? devices.Units.Values.FirstOrDefault() : null);
+            Unit unit = only ?? devices.Find(unitId) ?? (unitId == BridgeUnitId ? devices.Units.Values.FirstOrDefault() : null);
             if (unit == null)
                 return pdu.Length == 0 ? null : new byte[] { (byte)(pdu[0] | 0x80), 0x0B };
             return ModbusPdu.Handle(unit, pdu);

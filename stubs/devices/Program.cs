@@ -40,7 +40,7 @@ namespace DeviceStandIn
                         break;
                     case "--bacnet-ip":
                         string[] parts = option.Value.Split(':');
-                        var bacnetIp = new BacnetIpServer(devices, new IPEndPoint(IPAddress.Parse(parts[0]), int.Parse(parts[1])));
+                        var bacnetIp = new BacnetIpServer(devices, new IPEndPoint(IPAddress.Parse(parts[0]), int.Parse(parts[1])), parts.Length > 2 ? int.Parse(parts[2]) : 0);
                         bacnetIp.Start();
                         sides.Add(bacnetIp);
                         break;

@@ -39,14 +39,29 @@ namespace DeviceStandIn
                 Console[key] = "";
         }
 
+        /// <summary>In its bootloader form: type id + 0x80.</summary>
+        public bool InBootloader => (Registers[0] & 0x80) != 0;
+
+        /// <summary>A reset starts the application again.</summary>
+        public void Reset()
+        {
+            Resets++;
+            Registers[0] &= 0xFF7F;
+        }
+
         /// <summary>
         /// Stores a register; a command word written to register 0 is taken as a command and
-        /// register 0 keeps the type and version.
+        /// register 0 keeps the type and version, but the bootloader command restarts the unit in
+        /// its bootloader form.
         /// </summary>
         public void Write(int register, ushort value)
         {
             if (register == 0 && (value & 0xFF) == 0xFF)
+            {
                 Commands.Add(value);
+                if (value == 0x04FF)
+                    Registers[0] |= 0x80;
+            }
             else
                 Registers[register] = value;
         }

@@ -1,6 +1,8 @@
 // Stand-in for one I/O module on USB HID: serves the register protocol of the configurator's USB
 // class (see src/Communication/USB.cs) from a unit's store, and takes the bootloader's reports.
 // Plugged in = a file at Path naming the 127.0.0.1 TCP port it listens on; Dispose unplugs it.
+// The bootloader command word restarts it in its bootloader form, the run report in its
+// application form: unplugged for a second, then plugged in again.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,6 +25,7 @@ namespace DeviceStandIn
 
         readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
         readonly List<TcpClient> clients = new List<TcpClient>();
+        bool restart, disposed;
 
         public UsbDevice(Unit unit, string path)
         {
@@ -33,18 +36,38 @@ namespace DeviceStandIn
         public void Start()
         {
             listener.Start();
+            Plug();
+            new Thread(Accept) { IsBackground = true }.Start();
+        }
+
+        void Plug()
+        {
             File.WriteAllText(Path + ".tmp", ((IPEndPoint)listener.LocalEndpoint).Port.ToString());
             File.Move(Path + ".tmp", Path);
-            new Thread(Accept) { IsBackground = true }.Start();
+        }
+
+        void Unplug()
+        {
+            File.Delete(Path);
+            lock (clients)
+                foreach (var client in clients)
+                    client.Close();
         }
 
         public void Dispose()
         {
-            File.Delete(Path);
+            disposed = true;
+            Unplug();
             listener.Stop();
-            lock (clients)
-                foreach (var client in clients)
-                    client.Close();
+        }
+
+        /// <summary>Longer than the host's presence poll (0.5 s), so that it sees the removal.</summary>
+        void Restart()
+        {
+            Unplug();
+            Thread.Sleep(1000);
+            if (!disposed)
+                Plug();
         }
 
         void Accept()
@@ -77,6 +100,11 @@ namespace DeviceStandIn
                     var reply = Handle(report);
                     if (reply != null)
                         stream.Write(reply, 0, reply.Length);
+                    if (restart)
+                    {
+                        restart = false;
+                        new Thread(Restart) { IsBackground = true }.Start();
+                    }
                 }
             }
             catch (Exception)
@@ -108,8 +136,10 @@ namespace DeviceStandIn
                         }
                         return reply;
                     case 0x02 when fits:
+                        bool inBootloader = Unit.InBootloader;
                         for (int i = 0; i < count; i++)
                             Unit.Write(start + i, (ushort)(report[5 + 2 * i] << 8 | report[6 + 2 * i]));
+                        restart = Unit.InBootloader != inBootloader;
                         return reply;
                     case 0x03:
                         Erases++;
@@ -124,6 +154,8 @@ namespace DeviceStandIn
                         return null;
                     case 0x11:
                         Runs++;
+                        Unit.Reset();
+                        restart = true;
                         return null;
                     default:
                         reply[1] |= 0x80;

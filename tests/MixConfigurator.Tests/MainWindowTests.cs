@@ -19,7 +19,7 @@ namespace MixConfigurator.Tests
 
         static string TempFile(string extension) => Path.Combine(Path.GetTempPath(), "i8-" + Guid.NewGuid().ToString("N") + extension);
 
-        static int FreePort()
+        internal static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -229,7 +229,7 @@ namespace MixConfigurator.Tests
         }
 
         /// <summary>Starts the transmission, discovers with a one-second timeout, returns the node texts.</summary>
-        static string[] StartAndDiscoverBacnet(WindowUnderTest ui, int root, string name)
+        internal static string[] StartAndDiscoverBacnet(WindowUnderTest ui, int root, string name)
         {
             ui.Menu(ui.Node(root), $"Start BACnet {name} Transmission");
             Assert.StartsWith($"BACnet {name} transmission successfuly started", ui.Message());

@@ -81,8 +81,15 @@ namespace MixConfigurator.Tests
             }
         }
 
+        static void StartUpgrade(WindowUnderTest ui, TreeNode node)
+        {
+            ui.Menu(node, "Upgrade");
+            UpgradeForm form = ui.Dialog<UpgradeForm>();
+            ui.Start(() => ((Button)form.Controls.Find("startButton", true).Single()).PerformClick());
+        }
+
         [Fact]
-        public void UsbModuleInBootloaderGetsTheNewestImage()
+        public void UsbUpgradeFromTheMenuEndsWithTheNewestImageAndTheApplicationBack()
         {
             Local("2D1B 1.4");
             File.Copy(Path.Combine(served, "2D1B_1.4.bin"), softwareChecker.firmwarePath + "2D1B_1.4.bin");
@@ -91,22 +98,62 @@ namespace MixConfigurator.Tests
             try
             {
                 using (var ui = new WindowUnderTest())
-                using (var usb = new UsbDevice(new Unit(1, "2D1B Bootloader"), device))
+                using (var usb = new UsbDevice(new Unit(1, "2D1B"), device))
                 {
                     usb.Start();
+                    ui.WaitUntil(() => ui.Tree.Nodes[4].Nodes.Count == 1);
+                    StartUpgrade(ui, ui.Node(4, 0));
+                    // The module comes back in bootloader mode while the user reads the box.
                     ui.WaitUntil(() => usb.Runs == 1);
+                    Assert.StartsWith("The module restarts in its bootloader", ui.Message());
                     byte[] image = File.ReadAllBytes(softwareChecker.firmwarePath + "2D1B_1.4.bin");
-                    Assert.Equal(1, usb.Erases);
                     Assert.Equal(image.Concat(new byte[768 - image.Length]), usb.Image);
                     TaskbarNotifier notifier = ui.Get<TaskbarNotifier>("taskbarNotifier1");
                     ui.WaitUntil(() => notifier.Visible);
                     Assert.Equal("Upgrade successfull", typeof(TaskbarNotifier).GetField("title", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(notifier));
-                    Assert.Equal(new[] { "2D1B Bootloader" }, ui.Devices(4));
+                    ui.WaitUntil(() => ui.Devices(4).SequenceEqual(new[] { "2D1B" }));
                 }
             }
             finally
             {
                 Environment.SetEnvironmentVariable("USBHID_DEVICE", null);
+            }
+        }
+
+        [Fact]
+        public void BacnetIpUpgradeFromTheMenuRebuildsTheNode()
+        {
+            Local("8U-IP 2.3");
+            File.Copy(Path.Combine(served, "8U-IP_2.3.bin"), softwareChecker.firmwarePath + "8U-IP_2.3.bin");
+            var settings = Properties.Settings.Default;
+            string bacnetPort = settings.BacnetIpPort, modbusPort = settings.ModbusIpPort;
+            int port;
+            using (var probe = new System.Net.Sockets.UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+                port = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
+            settings.BacnetIpPort = port.ToString();
+            settings.ModbusIpPort = MainWindowTests.FreePort().ToString();
+            var devices = DeviceSet.Parse(new[] { "1:8U-IP", "2:4TO-H-IP" });
+            using (var server = new BacnetIpServer(devices, new IPEndPoint(IPAddress.Parse("127.0.0.2"), port), int.Parse(settings.ModbusIpPort)))
+            using (var ui = new WindowUnderTest())
+            {
+                server.Start();
+                try
+                {
+                    MainWindowTests.StartAndDiscoverBacnet(ui, 3, "IP");
+                    TreeNode node = ui.Node(3, 0);
+                    StartUpgrade(ui, node);
+                    Assert.Equal("Upgrade successful", ui.Message());
+                    // Rebuilt, with no warning box before it.
+                    ui.WaitUntil(() => node.TreeView == null && ui.Devices(3).Contains("8U-IP (1:127.0.0.2)"));
+                    Unit unit = devices.Find(1);
+                    lock (unit.Sync)
+                        Assert.Equal(File.ReadAllBytes(softwareChecker.firmwarePath + "8U-IP_2.3.bin"), unit.Files["8U-IP_2.3.bin"]);
+                }
+                finally
+                {
+                    settings.BacnetIpPort = bacnetPort;
+                    settings.ModbusIpPort = modbusPort;
+                }
             }
         }
 
