@@ -6,7 +6,7 @@ namespace MixConfigurator
 {
     /// <summary>
     /// Adds a Modbus module by hand: link (index 0 = RS485, 1 = TCP), device type, address, and
-    /// the endpoint for TCP. The window parses and checks the fields.
+    /// the endpoint for TCP. The window parses and checks the fields; the TCP port must be a number.
     /// </summary>
     public class AddModule : Form
     {
@@ -21,6 +21,13 @@ namespace MixConfigurator
         {
             InitializeComponent();
             moduleProtocolCombo.SelectedIndex = protocolIndex;
+        }
+
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            FormLayout.KeepOpenUnless(this, e, moduleProtocolCombo.SelectedIndex != 1 || int.TryParse(PortTextBox.Text, out _),
+                "The port must be a number.");
+            base.OnFormClosing(e);
         }
 
         /// <summary>

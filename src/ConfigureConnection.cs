@@ -10,7 +10,7 @@ namespace MixConfigurator
 {
     /// <summary>
     /// Edits the link settings (Modbus RS485 and TCP, BACnet MS/TP and IP) and saves them for the
-    /// user on OK.
+    /// user on OK; a field that the code parses as a number keeps the dialog open until it is one.
     /// </summary>
     public class ConfigureConnection : Form
     {
@@ -18,6 +18,12 @@ namespace MixConfigurator
         /// Setting name and the field that edits it.
         /// </summary>
         List<KeyValuePair<string, ComboBox>> fields = new List<KeyValuePair<string, ComboBox>>();
+
+        /// <summary>
+        /// The settings that the code parses as numbers.
+        /// </summary>
+        static readonly string[] numbers = { "ModbusRsBaudrate", "ModbusRsDataBits", "ModbusRsStopBits", "ModbusIpPort", "ModbusTCPTimeout",
+            "BacnetMstpSoftwareId", "BacnetMstpBaudrate", "BacnetMstpDiscoverTimeout", "BacnetIpPort", "BacnetIpDiscoverTimeout" };
 
         public ConfigureConnection()
         {
@@ -38,7 +44,9 @@ namespace MixConfigurator
 
         protected override void OnFormClosing(FormClosingEventArgs e)
         {
-            if (DialogResult == DialogResult.OK)
+            ComboBox notNumber = fields.FirstOrDefault(f => numbers.Contains(f.Key) && !uint.TryParse(f.Value.Text, out _)).Value;
+            FormLayout.KeepOpenUnless(this, e, notNumber == null, notNumber == null ? null : "\"" + notNumber.Tag + "\" must be a number.");
+            if (DialogResult == DialogResult.OK && !e.Cancel)
             {
                 foreach (KeyValuePair<string, ComboBox> field in fields)
                 {
@@ -54,7 +62,7 @@ namespace MixConfigurator
         /// </summary>
         (string, Control) Field(string label, string setting, params string[] choices)
         {
-            ComboBox combo = new ComboBox() { Name = setting };
+            ComboBox combo = new ComboBox() { Name = setting, Tag = label };
             combo.Items.AddRange(choices);
             combo.Text = (string)Settings.Default[setting];
             fields.Add(new KeyValuePair<string, ComboBox>(setting, combo));

@@ -1380,8 +1380,8 @@ namespace MixConfigurator
                 // Device ID 0 means no device type was chosen, so nothing is added.
                 if (deviceId == 0)
                 {
-                    MessageBox.Show("Unable to add unspecified device.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     waitForm.Dispose();
+                    MessageBox.Show("Unable to add unspecified device.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
                 }
 
@@ -1394,7 +1394,6 @@ namespace MixConfigurator
                 else
                 {
                     string ip = am.IPAddressTextBox.Text;
-                    // Convert.ToInt32 throws FormatException for non-numeric port text.
                     int port =  Convert.ToInt32(am.PortTextBox.Text);
                     tcp.IpAddress = ip;
                     tcp.Port = port;
@@ -2103,21 +2102,21 @@ namespace MixConfigurator
             // supply a parseable address in both cases.
             if (!IPAddress.TryParse(abm.DeviceIP, out bacDevIP))
             {
-                MessageBox.Show("Please choose proper IP Address.", "IP Address", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 waitForm.Dispose();
+                MessageBox.Show("Please choose proper IP Address.", "IP Address", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
             string[] arrayOfBytes = abm.DeviceIP.Split('.');
             String bacDevPort = abm.DevicePort;
-            // DevicePort is read as hexadecimal text, so "BAC0" yields 47808. Text that is not
-            // hex, or is above FFFF, makes Parse throw here.
+            // DevicePort is read as hexadecimal text, so "BAC0" yields 47808; the dialog lets only
+            // hex up to FFFF through.
             ushort bacDevPortNumHex = UInt16.Parse(bacDevPort, System.Globalization.NumberStyles.HexNumber);
 
             ushort bacDevPortNum;
             if (!UInt16.TryParse(bacDevPortNumHex.ToString(), out bacDevPortNum))
             {
-                MessageBox.Show("Please choose proper BACnet Port.", "BACnet Port", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 waitForm.Dispose();
+                MessageBox.Show("Please choose proper BACnet Port.", "BACnet Port", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
 
@@ -2136,8 +2135,8 @@ namespace MixConfigurator
 
             if (bacDevType == 0)
             {
-                MessageBox.Show("Unable to add unspecified device.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 waitForm.Dispose();
+                MessageBox.Show("Unable to add unspecified device.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return;
             }
 

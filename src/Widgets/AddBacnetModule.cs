@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows.Forms;
 
@@ -7,7 +8,7 @@ namespace MixConfigurator.Widgets
     /// <summary>
     /// Adds a BACnet device by hand (mode 0 = MS/TP, 1 = IP): device type, BACnet ID, and the MAC
     /// address (MS/TP) or IP address and hexadecimal port (IP). The window parses and checks the
-    /// IP and port fields.
+    /// IP field.
     /// </summary>
     public class AddBacnetModule : Form
     {
@@ -33,8 +34,9 @@ namespace MixConfigurator.Widgets
 
         protected override void OnFormClosing(FormClosingEventArgs e)
         {
-            FormLayout.KeepOpenUnless(this, e, byte.TryParse(macTextBox.Text, out _) && uint.TryParse(idTextBox.Text, out _),
-                "The MAC address must be a number from 0 to 255 and the BACnet ID a whole number.");
+            FormLayout.KeepOpenUnless(this, e, byte.TryParse(macTextBox.Text, out _) && uint.TryParse(idTextBox.Text, out _)
+                && ushort.TryParse(portTextBox.Text, NumberStyles.HexNumber, null, out _),
+                "The MAC address must be a number from 0 to 255, the BACnet ID a whole number and the port a hexadecimal number up to FFFF.");
             base.OnFormClosing(e);
         }
 

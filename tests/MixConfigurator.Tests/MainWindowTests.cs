@@ -267,6 +267,11 @@ namespace MixConfigurator.Tests
                 {
                     Assert.Equal(new[] { "8U-IP (1:127.0.0.2)", "4TO-H-IP (2:127.0.0.3)" }, StartAndDiscoverBacnet(ui, IP, "IP"));
 
+                    // A BACnet module gets no command; its status says so.
+                    ui.Menu(ui.Node(IP, 0), "Reset Module");
+                    var status = ((ModuleTag)ui.Node(IP, 0).Tag).getModule().getControls().Controls.Find("moduleStatus", true)[0];
+                    ui.WaitUntil(() => status.Text == "Not sent: BACnet modules take no module commands");
+
                     ui.Menu(ui.Node(IP, 0), "Change BACnet ID");
                     var change = ui.Dialog<ChangeBacnetId>();
                     ui.Fill(change, "idTextBox", "826001");
@@ -361,9 +366,33 @@ namespace MixConfigurator.Tests
             var settings = MixConfigurator.Properties.Settings.Default;
             using (var ui = new WindowUnderTest())
             {
+                Action<Form> cancel = dialog => ui.Start(() => ((Button)dialog.Controls.Find("cancelButton", true).Single()).PerformClick());
                 ui.Menu(ui.Node(RS485), "Add Modbus RS485 Module");
                 ui.Ok(ui.Dialog<AddModule>());
+                // The box is shown once the wait form is gone.
+                ui.Dialog<Form>(f => f.GetType().Name == "MessageBoxForm");
+                Assert.Empty(ui.Do(() => Application.OpenForms.OfType<WaitForm>().ToList()));
                 Assert.Equal("Unable to add unspecified device.", ui.Message());
+
+                ui.Menu(ui.Node(TCP), "Add Modbus TCP Module");
+                var modbus = ui.Dialog<AddModule>();
+                ui.Choose(modbus, "deviceTypeCombo", "8U-IP");
+                ui.Fill(modbus, "PortTextBox", "abc");
+                ui.Ok(modbus);
+                Assert.Equal("The port must be a number.", ui.Message());
+                Assert.True(ui.Do(() => modbus.Visible));
+                cancel(modbus);
+
+                string timeout = settings.ModbusTCPTimeout;
+                ui.Click("configurePortButton");
+                var connection = ui.Dialog<ConfigureConnection>();
+                ui.Fill(connection, "ModbusTCPTimeout", "abc");
+                ui.Ok(connection);
+                Assert.Equal("\"Modbus TCP timeout [ms]\" must be a number.", ui.Message());
+                Assert.True(ui.Do(() => connection.Visible));
+                cancel(connection);
+                ui.WaitUntil(() => !connection.Visible);
+                Assert.Equal(timeout, settings.ModbusTCPTimeout);
 
                 ui.Menu(ui.Node(IP), "Add BACnet IP Module");
                 var bacnet = ui.Dialog<AddBacnetModule>();
@@ -389,6 +418,8 @@ namespace MixConfigurator.Tests
                 AddModbus(ui, RS485, "2D", "3");
                 ui.WaitUntil(() => !Application.OpenForms.OfType<WaitForm>().Any());
             }
+            // The program still starts.
+            new WindowUnderTest().Dispose();
         }
 
         [Fact]
