@@ -204,7 +204,11 @@ namespace MixConfigurator.Modules
         protected abstract void readControls();
         protected abstract void updateControls(int pageId);
         protected abstract void updateControlsPageByPage(int page);
-        protected virtual void updateControlsWithDataFromFile(bool fileLoadedFromModbusDevice, int page) { }
+        /// <summary>Shows the loaded values; by default the page is repainted as after a read.</summary>
+        protected virtual void updateControlsWithDataFromFile(bool fileLoadedFromModbusDevice, int page)
+        {
+            updateControlsPageByPage(page);
+        }
 
         #region Panel
 
@@ -389,6 +393,7 @@ namespace MixConfigurator.Modules
                 for (int i = 0; i < pollPeriod / 50 && !onlineWorker.CancellationPending; i++)
                     System.Threading.Thread.Sleep(50);
             }
+            showStatus("Offline: polling stopped");
             e.Cancel = true;
         }
 
@@ -481,20 +486,19 @@ namespace MixConfigurator.Modules
             return size == RegisterSize.u16 || size == RegisterSize.s16 ? 1 : 2;
         }
 
-        /// <summary>Boxes a register's words as the modules unbox them; str keeps each word's bytes low first.</summary>
+        /// <summary>Boxes a register's words as the modules unbox them; str holds its four characters packed as u32.</summary>
         private static object fromWords(RegisterSize size, ushort w0, ushort w1)
         {
             switch (size)
             {
                 case RegisterSize.u16: return w0;
                 case RegisterSize.s16: return (short)w0;
-                case RegisterSize.u32: return (uint)(w0 | w1 << 16);
                 case RegisterSize.s32: return w0 | w1 << 16;
-                default: return Encoding.ASCII.GetString(BitConverter.GetBytes(w0).Concat(BitConverter.GetBytes(w1)).ToArray());
+                default: return (uint)(w0 | w1 << 16);
             }
         }
 
-        /// <summary>The inverse of fromWords; a value may also be a number or the text of a UI edit.</summary>
+        /// <summary>The inverse of fromWords; a value may also be a number or the text of a UI edit (str: its characters, each word's bytes low first).</summary>
         private static short[] toWords(RegisterSize size, object value)
         {
             string text = value as string;
@@ -685,7 +689,10 @@ namespace MixConfigurator.Modules
         private void sendCommand(MainWindow.SpecialCommands command, string done)
         {
             if (devInterface == DeviceInterface.BACNET)
+            {
+                showStatus("Not sent: BACnet modules take no module commands");
                 return;
+            }
             bool ok;
             lock (link())
             {
@@ -721,13 +728,16 @@ namespace MixConfigurator.Modules
         internal void saveSettingsToFile(string fileName)
         {
             readControls();
+            // A Modbus name (str) edited or loaded as text is saved as the number the device holds.
+            Func<Reg, object> saved = r => r.size != RegisterSize.str || devInterface == DeviceInterface.BACNET || !(r.value is string) ? r.value
+                : fromWords(r.size, (ushort)toWords(r.size, r.value)[0], (ushort)toWords(r.size, r.value)[1]);
             Func<string, IEnumerable<KeyValuePair<string, object>>, XElement> table = (name, entries) =>
                 new XElement(name, entries.Where(v => v.Value != null).Select(v =>
                     new XElement("Value", new XAttribute("Key", v.Key), Convert.ToString(v.Value, CultureInfo.InvariantCulture))));
             new XDocument(new XElement("ModuleSettings",
                 new XAttribute("Module", getName()),
                 new XAttribute("Interface", devInterface),
-                table("Registers", registers.Select(r => new KeyValuePair<string, object>(r.Key, r.Value.value))),
+                table("Registers", registers.Select(r => new KeyValuePair<string, object>(r.Key, saved(r.Value)))),
                 table("SpecialRegisters", specialRegisters.Select(r => new KeyValuePair<string, object>(r.Key, r.Value.value))),
                 table("BacnetSpecialRegisters", bacnetSpecialRegisters.Select(r => new KeyValuePair<string, object>(r.Key, r.Value.value))))).Save(fileName);
         }
@@ -769,6 +779,9 @@ namespace MixConfigurator.Modules
             {
                 short[] w = toWords(r.size, isNumber ? (object)(long)number : text);
                 r.value = fromWords(r.size, (ushort)w[0], w.Length > 1 ? (ushort)w[1] : (ushort)0);
+                // A name (str) is loaded as the text a name edit stores: the characters in register order.
+                if (r.size == RegisterSize.str)
+                    r.value = Encoding.ASCII.GetString(BitConverter.GetBytes((uint)r.value));
             }
             else
                 r.value = isNumber && r.size != RegisterSize.str ? (object)(float)number : text;

@@ -31,12 +31,28 @@ namespace DeviceStandIn
             TypeName = typeName;
             TypeId = ModuleTypes.IdOf(typeName);
             Registers[0] = (ushort)(TypeId | firmwareVersionTimesTen << 8);
-            // Serial settings as a device holds them (1 stop bit, 8 data bits); no BACnet id set.
+            // No BACnet id set; serial settings as a device holds them (115200 baud / 10, 1 stop bit,
+            // 8 data bits, no parity) where the module class of its type keeps them.
             Registers[133] = Registers[134] = 0xFFFF;
-            Registers[136] = 1;
-            Registers[137] = 8;
+            foreach (int at in SerialSettingsAt(typeName.Replace(" Bootloader", "")))
+            {
+                Registers[at] = 11520;
+                Registers[at + 1] = 1;
+                Registers[at + 2] = 8;
+            }
             foreach (var key in new[] { "IP", "SN", "GW", "MAC", "MP", "HP", "CT", "RT", "BP", "CF" })
                 Console[key] = "";
+        }
+
+        /// <summary>First register of each serial port's baud rate, stop bits, data bits and parity.</summary>
+        static int[] SerialSettingsAt(string type)
+        {
+            switch (type)
+            {
+                case "2D": case "2D1B": case "FCU": case "LP": return new[] { 16 };
+                case "AAC20": return new[] { 135, 8 };
+                default: return new[] { 135 };
+            }
         }
 
         /// <summary>In its bootloader form: type id + 0x80.</summary>

@@ -166,6 +166,7 @@ namespace MixConfigurator.Tests
                 Ui.Do(() => ModulePanel.Find<CheckBox>(module, "onlineSwitch").Checked = true);
                 Ui.Wait(() => setpoint.Text == "21");
                 Ui.Do(module.forceStopWorker);
+                Assert.True(Ui.Wait(() => ModulePanel.Text(module, "moduleStatus") == "Offline: polling stopped"));
                 Assert.Equal("21", Ui.Do(() => setpoint.Text));
                 Assert.Equal("4", Ui.Do(() => offset.Text));
             }
@@ -184,7 +185,7 @@ namespace MixConfigurator.Tests
 
     public sealed class TcpModules : IDisposable
     {
-        public readonly DeviceSet Devices = DeviceSet.Parse(new[] { "1:8U", "2:8U", "3:8U" });
+        public readonly DeviceSet Devices = DeviceSet.Parse(new[] { "1:8U", "2:8U", "3:8U", "4:LP", "5:FCU" });
         public readonly ModbusTcpServer Server;
         public readonly TCP Tcp = new TCP();
 
@@ -250,6 +251,55 @@ namespace MixConfigurator.Tests
                 ModulePanel.Click(target, "writeToDevice", "Written to device");
                 Assert.Equal(40, link.Devices.Find(3).Registers[0x8B]);
                 Assert.Equal(7, link.Devices.Find(3).Registers[0x9E]);
+            }
+        }
+
+        [Fact]
+        public void LpReadsItsNamesWritesAnEditAndSavesIt()
+        {
+            Unit unit = link.Devices.Find(4);
+            unit.Registers[0x135] = 'H' << 8 | 'A';        // TEMPERATURE_NAME "HALL", each register high byte first
+            unit.Registers[0x136] = 'L' << 8 | 'L';
+            var module = Ui.Do(() => new ModuleLP(4, link.Tcp));
+            using (ModulePanel.Show(module))
+            {
+                ModulePanel.Click(module, "readFromDevice", "Read from device");
+                Assert.Equal("HALL", ModulePanel.Text(module, "TEMPERATURE_NAME"));
+
+                ModulePanel.Edit(module, "TEMPERATURE_NAME", "hal");
+                ModulePanel.Click(module, "writeToDevice", "Written to device");
+                Assert.Equal('H' << 8 | 'A', unit.Registers[0x135]);
+                Assert.Equal('L' << 8, unit.Registers[0x136]);
+
+                // Saved and loaded again, the edited name is the same.
+                string file = Path.Combine(Path.GetTempPath(), "lp-" + Guid.NewGuid().ToString("N") + ".xml");
+                Ui.Do(() =>
+                {
+                    module.saveSettingsToFile(file);
+                    module.loadSettingsFromFile(file);
+                });
+                File.Delete(file);
+                Assert.Equal("HAL", ModulePanel.Text(module, "TEMPERATURE_NAME"));
+            }
+        }
+
+        [Fact]
+        public void FcuReadsAndWritesTheValueLoadedFromAFile()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "fcu-" + Guid.NewGuid().ToString("N") + ".xml");
+            Unit unit = link.Devices.Find(5);
+            unit.Registers[20] = 55;                        // REPLY_DELAY
+            var module = Ui.Do(() => new ModuleFCU(5, link.Tcp));
+            using (ModulePanel.Show(module))
+            {
+                ModulePanel.Click(module, "readFromDevice", "Read from device");
+                Ui.Do(() => module.saveSettingsToFile(file));
+                File.WriteAllText(file, File.ReadAllText(file).Replace("<Value Key=\"REPLY_DELAY\">55<", "<Value Key=\"REPLY_DELAY\">77<"));
+                Ui.Do(() => module.loadSettingsFromFile(file));
+                File.Delete(file);
+                Assert.Equal("77", ModulePanel.Text(module, "response"));
+                ModulePanel.Click(module, "writeToDevice", "Written to device");
+                Assert.Equal(77, unit.Registers[20]);
             }
         }
     }
