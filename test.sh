@@ -4,7 +4,7 @@ set -euo pipefail
 cd "$(dirname "$0")"
 
 need=()
-for cmd in mono:mono-complete xvfb-run:xvfb xauth:xauth socat:socat gcc:gcc; do
+for cmd in mono:mono-complete xvfb-run:xvfb xauth:xauth socat:socat gcc:gcc python3:python3; do
   command -v "${cmd%%:*}" >/dev/null || need+=("${cmd##*:}")
 done
 if [ ${#need[@]} -gt 0 ]; then

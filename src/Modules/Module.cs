@@ -823,11 +823,12 @@ namespace MixConfigurator.Modules
         /// <summary>The "Change BACnet ID" buttons: the open window changes the shown module's id.</summary>
         protected void changeBacnetID(object sender, EventArgs e)
         {
-            changeBacnetIdInMainWindow();
+            foreach (Form form in Application.OpenForms)
+            {
+                if (form.Name == "MainWindow")
+                    ((MainWindow)form).ChangeDeviceBacnetId(false);
+            }
         }
-
-        /// <summary>In Module.MainWindow.cs, which joins the build with MainWindow (issue 8).</summary>
-        partial void changeBacnetIdInMainWindow();
 
         #endregion
     }

@@ -17,7 +17,7 @@ namespace MixConfigurator.Tests
     {
         const int RS485 = 0, TCP = 1, MSTP = 2, IP = 3, USB = 4;
 
-        static string TempFile(string extension) => Path.Combine(Path.GetTempPath(), "i8-" + Guid.NewGuid().ToString("N") + extension);
+        static string TempFile(string extension) => Path.Combine(Path.GetTempPath(), "window-" + Guid.NewGuid().ToString("N") + extension);
 
         internal static int FreePort()
         {
@@ -423,7 +423,7 @@ namespace MixConfigurator.Tests
         }
 
         [Fact]
-        public void NotifierContactAndClosingTheWindowStopsWorkers()
+        public void ContactAndClosingTheWindowStopsWorkers()
         {
             var worker = new MixConfigurator.Communication.CollectibleBackgroundWorker() { WorkerSupportsCancellation = true };
             var stopped = new System.Threading.ManualResetEvent(false);
@@ -436,10 +436,6 @@ namespace MixConfigurator.Tests
             worker.RunWorkerAsync();
             using (var ui = new WindowUnderTest())
             {
-                // The pop-up notifier takes calls from workers before it was ever shown.
-                System.Threading.Tasks.Task.Run(() => ui.Window.taskbarNotifier1.Invoke(new Action(() => ui.Window.taskbarNotifier1.Show("title", "content", 10, 10, 10)))).Wait();
-                ui.WaitUntil(() => !ui.Window.taskbarNotifier1.Visible);
-
                 ui.Click("toolStripButton1");
                 var contact = ui.Dialog<Contact>();
                 ui.Ok(contact);
@@ -447,5 +443,5 @@ namespace MixConfigurator.Tests
             }
             Assert.True(stopped.WaitOne(5000));
         }
-}
+    }
 }

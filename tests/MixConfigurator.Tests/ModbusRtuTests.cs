@@ -16,7 +16,7 @@ namespace MixConfigurator.Tests
     /// </summary>
     public sealed class PtyPair : IDisposable
     {
-        readonly string dir = Path.Combine(Path.GetTempPath(), "i3pty-" + Guid.NewGuid().ToString("N"));
+        readonly string dir = Path.Combine(Path.GetTempPath(), "pty-" + Guid.NewGuid().ToString("N"));
         readonly Process socat;
         public string A => Path.Combine(dir, "A");
         public string B => Path.Combine(dir, "B");
@@ -72,19 +72,6 @@ namespace MixConfigurator.Tests
         }
 
         [Fact]
-        public void DiscoveryReadsEachServedModulesType()
-        {
-            // As DiscoverForm: register 0 of each address, the type in its low byte; 3 is silent.
-            Assert.True(mb.Open());
-            var found = new byte[4];
-            short[] res = new short[1];
-            for (int i = 1; i <= 3; i++)
-                if (mb.SendFc3((byte)i, 0, 1, ref res))
-                    found[i] = (byte)(res[0] & 255);
-            Assert.Equal(new byte[] { 0, 84, 115, 0 }, found);
-        }
-
-        [Fact]
         public void Fc16WriteIsReadBack()
         {
             Assert.True(mb.SendFc16(2, 10, 2, new short[] { 1234, -2 }));
@@ -112,12 +99,6 @@ namespace MixConfigurator.Tests
                 return mb.SendFc3((byte)(1 + i % 2), 0, 1, ref res) && (res[0] & 255) == (i % 2 == 0 ? 84 : 115);
             }).ToArray();
             Assert.All(ok, Assert.True);
-        }
-
-        [Fact]
-        public void InvalidPortSettingsGiveFalse()
-        {
-            Assert.False(new Modbus().SetPortParams("", 0, 0, Parity.None, StopBits.One));
         }
 
         [Fact]

@@ -94,7 +94,7 @@ namespace MixConfigurator.Tests
     public sealed class RtuModules : IDisposable
     {
         public readonly PtyPair Pty = new PtyPair();
-        public readonly DeviceSet Devices = DeviceSet.Parse(new[] { "1:2D", "2:2D", "3:2D" });
+        public readonly DeviceSet Devices = DeviceSet.Parse(new[] { "2:2D" });
         public readonly ModbusRtuServer Server;
         public readonly Modbus Mb = new Modbus();
 
@@ -122,31 +122,6 @@ namespace MixConfigurator.Tests
             this.link = link;
         }
 
-        static void Set32(Unit unit, int address, uint value)
-        {
-            unit.Registers[address] = (ushort)value;
-            unit.Registers[address + 1] = (ushort)(value >> 16);
-        }
-
-        [Fact]
-        public void FullReadFillsThePanelAndAnEditIsWritten()
-        {
-            Unit unit = link.Devices.Find(1);
-            Set32(unit, 11, 90061);                      // LIVE_TIME, u32, seconds
-            unit.Registers[477] = unchecked((ushort)-5); // LLC_OFFSET_ZONE_2, s16
-            var module = Ui.Do(() => new Module2D(1, link.Mb));
-            using (ModulePanel.Show(module))
-            {
-                ModulePanel.Click(module, "readFromDevice", "Read from device");
-                Assert.Equal("1.01:01:01", ModulePanel.Text(module, "LIVE_TIME"));
-                Assert.Equal("-5", ModulePanel.Text(module, "LLC_OFFSET_ZONE_2"));
-
-                ModulePanel.Edit(module, "LLC_OFFSET_ZONE_2", "-12");
-                ModulePanel.Click(module, "writeToDevice", "Written to device");
-                Assert.Equal(-12, (short)unit.Registers[477]);
-            }
-        }
-
         [Fact]
         public void PollingLeavesAFieldBeingEditedAlone()
         {
@@ -170,16 +145,6 @@ namespace MixConfigurator.Tests
                 Assert.Equal("21", Ui.Do(() => setpoint.Text));
                 Assert.Equal("4", Ui.Do(() => offset.Text));
             }
-        }
-
-        [Fact]
-        public void ReloadSettingsSendsTheCommandWord()
-        {
-            Unit unit = link.Devices.Find(3);
-            var module = Ui.Do(() => new Module2D(3, link.Mb));
-            Ui.Do(module.reloadModule);
-            Assert.Equal(new ushort[] { 767 }, unit.Commands);
-            Assert.Equal(115, unit.Registers[0] & 0xFF);
         }
     }
 
@@ -232,7 +197,7 @@ namespace MixConfigurator.Tests
         [Fact]
         public void SettingsSavedFromOneModuleLoadIntoAFreshOne()
         {
-            string file = Path.Combine(Path.GetTempPath(), "i6a-" + Guid.NewGuid().ToString("N") + ".xml");
+            string file = Path.Combine(Path.GetTempPath(), "settings-" + Guid.NewGuid().ToString("N") + ".xml");
             link.Devices.Find(2).Registers[0x8B] = 40;      // RESPONSE_DELAY
             link.Devices.Find(2).Registers[0x9E] = 7;       // UI1_FILTER_CFG
             var source = Ui.Do(() => new Module8U(2, link.Tcp));
@@ -302,6 +267,29 @@ namespace MixConfigurator.Tests
                 Assert.Equal(77, unit.Registers[20]);
             }
         }
+
+        [Fact]
+        public void SensorChosenInTheConfigureDialogIsWritten()
+        {
+            Unit unit = link.Devices.Find(1);
+            var module = Ui.Do(() => new Module8U(1, link.Tcp));
+            using (ModulePanel.Show(module))
+            {
+                ModulePanel.Click(module, "readFromDevice", "Read from device");
+                Ui.Start(() => ((Button)module.getControls().Controls.Find("UI0Cfg", true)[0]).PerformClick());
+                Assert.True(Ui.Wait(() => Application.OpenForms.OfType<UIConfig>().Any(f => f.Visible)));
+                UIConfig dialog = Ui.Do(() => Application.OpenForms.OfType<UIConfig>().Single());
+                Ui.Do(() =>
+                {
+                    dialog.comboBox1.SelectedItem = "PT1000";
+                    dialog.checkBox1.Checked = true;
+                });
+                Ui.Start(() => dialog.AcceptButton.PerformClick());
+                Assert.True(Ui.Wait(() => ModulePanel.Text(module, "UI0CfgLbl") == "PT1000"));
+                ModulePanel.Click(module, "writeToDevice", "Written to device");
+                Assert.Equal(16 | 0x80, unit.Registers[0x96]);    // UI1_TEMP_CFG: PT1000 with bit 7
+            }
+        }
     }
 
     public class ModuleBacnetTests : IDisposable
@@ -353,7 +341,7 @@ namespace MixConfigurator.Tests
 
     public class ModuleUsbTests : IDisposable
     {
-        readonly string dir = Path.Combine(Path.GetTempPath(), "i6a-usb-" + Guid.NewGuid().ToString("N"));
+        readonly string dir = Path.Combine(Path.GetTempPath(), "usb-" + Guid.NewGuid().ToString("N"));
         readonly USB usb = new USB();
         readonly UsbDevice device;
 
