@@ -729,8 +729,13 @@ namespace MixConfigurator.Modules
         {
             readControls();
             // A Modbus name (str) edited or loaded as text is saved as the number the device holds.
-            Func<Reg, object> saved = r => r.size != RegisterSize.str || devInterface == DeviceInterface.BACNET || !(r.value is string) ? r.value
-                : fromWords(r.size, (ushort)toWords(r.size, r.value)[0], (ushort)toWords(r.size, r.value)[1]);
+            Func<Reg, object> saved = r =>
+            {
+                if (r.size != RegisterSize.str || devInterface == DeviceInterface.BACNET || !(r.value is string))
+                    return r.value;
+                short[] w = toWords(r.size, r.value);
+                return fromWords(r.size, (ushort)w[0], (ushort)w[1]);
+            };
             Func<string, IEnumerable<KeyValuePair<string, object>>, XElement> table = (name, entries) =>
                 new XElement(name, entries.Where(v => v.Value != null).Select(v =>
                     new XElement("Value", new XAttribute("Key", v.Key), Convert.ToString(v.Value, CultureInfo.InvariantCulture))));

@@ -39,8 +39,9 @@ namespace DeviceStandIn
                 UdpClient udp = BacnetIpUdpProtocolTransport.Bind(new IPEndPoint(new IPAddress(address), first.Port), true);
                 if (modbusPort != 0)
                 {
-                    modbus.Add(new ModbusTcpServer(unit, new IPEndPoint(new IPAddress(address), modbusPort)));
-                    modbus[modbus.Count - 1].Start();
+                    var tcp = new ModbusTcpServer(unit, new IPEndPoint(new IPAddress(address), modbusPort));
+                    tcp.Start();
+                    modbus.Add(tcp);
                 }
                 address[3]++;
                 deviceSockets[device] = udp;
