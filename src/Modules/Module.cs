@@ -455,10 +455,12 @@ namespace MixConfigurator.Modules
             }
         }
 
+        /// <summary>Closes the link; its status keeps the last request's text for the status line.</summary>
         private void closeLink()
         {
-            if (devInterface == DeviceInterface.RTU) mb.Close();
-            else if (devInterface == DeviceInterface.TCP) tcp.Close();
+            string status = linkStatus();
+            if (devInterface == DeviceInterface.RTU) { mb.Close(); mb.modbusStatus = status; }
+            else if (devInterface == DeviceInterface.TCP) { tcp.Close(); tcp.tcpStatus = status; }
         }
 
         private bool readWords(ushort start, ushort count, ref short[] words)
@@ -685,12 +687,24 @@ namespace MixConfigurator.Modules
             }
         }
 
-        /// <summary>Sends a SpecialCommands word to the command register; BACnet modules have none.</summary>
+        /// <summary>
+        /// Sends a SpecialCommands word to the command register; a BACnet/IP module takes it over
+        /// Modbus TCP at its own address, unit 1, as UpgradeForm sends BOOTLOADER; MS/TP has no Modbus link.
+        /// </summary>
         private void sendCommand(MainWindow.SpecialCommands command, string done)
         {
             if (devInterface == DeviceInterface.BACNET)
             {
-                showStatus("Not sent: BACnet modules take no module commands");
+                if (bacnetClient.Transport.Type == BacnetAddressTypes.MSTP)
+                {
+                    showStatus("Not sent: BACnet MS/TP modules take no module commands");
+                    return;
+                }
+                TCP ip = new TCP();
+                bool sent = ip.Open(bacDevice.adr.ToString().Split(':')[0], int.Parse(Settings.Default.ModbusIpPort)) && ip.SendFc16(1, commandRegister, 1, new[] { (short)command });
+                string status = ip.tcpStatus;
+                ip.Close();
+                showStatus(sent ? done : "Command failed: " + status);
                 return;
             }
             bool ok;

@@ -256,10 +256,11 @@ namespace MixConfigurator.Tests
             int port;
             using (var probe = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
                 port = ((IPEndPoint)probe.Client.LocalEndPoint).Port;
-            string oldPort = settings.BacnetIpPort;
+            string oldPort = settings.BacnetIpPort, modbusPort = settings.ModbusIpPort;
             settings.BacnetIpPort = port.ToString();
+            settings.ModbusIpPort = FreePort().ToString();
             var devices = DeviceSet.Parse(new[] { "1:8U-IP", "2:4TO-H-IP" });
-            using (var server = new BacnetIpServer(devices, new IPEndPoint(IPAddress.Parse("127.0.0.2"), port)))
+            using (var server = new BacnetIpServer(devices, new IPEndPoint(IPAddress.Parse("127.0.0.2"), port), int.Parse(settings.ModbusIpPort)))
             using (var ui = new WindowUnderTest())
             {
                 server.Start();
@@ -267,10 +268,14 @@ namespace MixConfigurator.Tests
                 {
                     Assert.Equal(new[] { "8U-IP (1:127.0.0.2)", "4TO-H-IP (2:127.0.0.3)" }, StartAndDiscoverBacnet(ui, IP, "IP"));
 
-                    // A BACnet module gets no command; its status says so.
+                    // A BACnet/IP module takes the command over Modbus TCP at its own address.
                     ui.Menu(ui.Node(IP, 0), "Reset Module");
                     var status = ((ModuleTag)ui.Node(IP, 0).Tag).getModule().getControls().Controls.Find("moduleStatus", true)[0];
-                    ui.WaitUntil(() => status.Text == "Not sent: BACnet modules take no module commands");
+                    ui.WaitUntil(() => status.Text == "Module reset");
+                    Assert.Contains((ushort)MainWindow.SpecialCommands.RESET_DEVICE, devices.Find(1).Commands);
+                    settings.ModbusIpPort = FreePort().ToString();
+                    ui.Menu(ui.Node(IP, 0), "Reload Settings");
+                    ui.WaitUntil(() => status.Text.StartsWith("Command failed: Error opening 127.0.0.2@"));
 
                     ui.Menu(ui.Node(IP, 0), "Change BACnet ID");
                     var change = ui.Dialog<ChangeBacnetId>();
@@ -284,6 +289,7 @@ namespace MixConfigurator.Tests
                 finally
                 {
                     settings.BacnetIpPort = oldPort;
+                    settings.ModbusIpPort = modbusPort;
                 }
             }
         }
@@ -303,6 +309,10 @@ namespace MixConfigurator.Tests
                 try
                 {
                     Assert.Equal(new[] { "8U (1:1)", "4TO-H (2:2)" }, StartAndDiscoverBacnet(ui, MSTP, "MSTP"));
+                    // An MS/TP module has no Modbus link for a command; its status says so.
+                    ui.Menu(ui.Node(MSTP, 0), "Reset Module");
+                    var status = ((ModuleTag)ui.Node(MSTP, 0).Tag).getModule().getControls().Controls.Find("moduleStatus", true)[0];
+                    ui.WaitUntil(() => status.Text == "Not sent: BACnet MS/TP modules take no module commands");
                     StopBacnet(ui, MSTP, "MSTP");
                 }
                 finally
