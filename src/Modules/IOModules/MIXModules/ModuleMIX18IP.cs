@@ -562,12 +562,13 @@ namespace MixConfigurator.Modules.IOModules.MIXModules
                                 if (!readWriteWorker.IsBusy)
                                 {
                                     // Argument 1 asks the worker for a write. The worker runs
-                                    // asynchronously, so the reload below is not guaranteed to
-                                    // follow a finished write.
+                                    // asynchronously, so the loop below waits for it to finish
+                                    // before the reload.
                                     readWriteWorker.RunWorkerAsync(1);
 
-                                    // Wait for the write operation to be activated
-                                    Thread.Sleep(100);  // 100ms should do the work
+                                    // Wait for the write operation to complete
+                                    while (readWriteWorker.IsBusy)
+                                        Application.DoEvents();
 
                                 }
                                 else
