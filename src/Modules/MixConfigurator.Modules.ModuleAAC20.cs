@@ -1820,6 +1820,8 @@ namespace MixConfigurator.Modules {
                         // 129 & 0x7F = 1 gives "10K3A1 NTC B=3975K", and 254 & 0x7F = 126 gives
                         // "Resistance Input".
                         string[] temp = new string[128];
+                        temp[16] = "PT1000";
+                        temp[17] = "NI1000";
                         temp[0] = "DISABLE  RESISTANCE INPUT";
                         temp[1] = "10K3A1 NTC B=3975K";
                         temp[2] = "10K4A1 NTC B=3695K";
@@ -1949,6 +1951,8 @@ namespace MixConfigurator.Modules {
                         break;
                     case 2:
                         string[] temp = new string[128];
+                        temp[16] = "PT1000";
+                        temp[17] = "NI1000";
                         temp[0] = "DISABLE  RESISTANCE INPUT";
                         temp[1] = "10K3A1 NTC B=3975K";
                         temp[2] = "10K4A1 NTC B=3695K";
