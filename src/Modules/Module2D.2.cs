@@ -2708,11 +2708,13 @@ namespace MixConfigurator.Modules {
 					if(!onlineSwitch.Checked) {
 						if(MessageBox.Show("Online mode is not turned on - it is needed to force write data to the device before performing reload action. Do you want to write data to the device and then reload settings?", "Online Mode", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes) {
 							if (!readWriteWorker.IsBusy) {
-								// Runs the write in the background and waits a fixed 1.5 s on the
-								// UI thread. Nothing checks that the write has finished before
-								// reloadModule runs.
+								// Runs the write in the background; reloadModule runs once the
+								// write has finished.
 								readWriteWorker.RunWorkerAsync(1);
-								Thread.Sleep(1500);
+								while (readWriteWorker.IsBusy) {
+									Application.DoEvents();
+									Thread.Sleep(10);
+								}
 							} else {
 								MessageBox.Show("Another read/write operation in progress. Please try again.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 								return;
