@@ -2532,11 +2532,13 @@ namespace MixConfigurator.Modules {
 				if (!onlineSwitch.Checked) {
 					if (MessageBox.Show("Online mode is not turned on - it is needed to force write data to the device before performing reload action. Do you want to write data to the device and then reload settings?", "Online Mode", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes) {
 						if (!readWriteWorker.IsBusy) {
-							// The worker is started with argument 1. Sleep then blocks the UI
-							// thread for 1.5 s, and the reload follows whether or not the worker
-							// has finished.
+							// The worker is started with argument 1. Messages keep being
+							// processed until the worker has finished, and only then does the
+							// reload follow.
 							readWriteWorker.RunWorkerAsync((int)(1));
-							System.Threading.Thread.Sleep(1500);
+							while (readWriteWorker.IsBusy) {
+								Application.DoEvents();
+							}
 						} else {
 							MessageBox.Show("Another read/write operation in progress. Please try again.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 							return;
