@@ -13,6 +13,7 @@ namespace MixConfigurator.Modules
 {
     public partial class Module2D1B : Module
     {
+        private RegisterStatus statusBeforeEdit;
         /// <summary>
         /// Pulses one command bit: writes the register with the bit cleared, waits, then writes it
         /// with the bit set, so the device sees a low-to-high edge. SHL is the bit index within the
@@ -124,6 +125,7 @@ namespace MixConfigurator.Modules
             oldValue = textBox.Text;
 
             var reg = registers[textBox.Name];
+            statusBeforeEdit = reg.status;
             reg.status = RegisterStatus.Blocked;
             registers[textBox.Name] = reg;
         }
@@ -146,6 +148,8 @@ namespace MixConfigurator.Modules
                     if (!ushort.TryParse(textBox.Text, out ucc))
                     {
                         textBox.Text = oldValue;
+                        reg.status = statusBeforeEdit;
+                        registers[textBox.Name] = reg;
                         return;
                     }
                     break;
@@ -156,6 +160,8 @@ namespace MixConfigurator.Modules
                     if (!short.TryParse(textBox.Text, out cc))
                     {
                         textBox.Text = oldValue;
+                        reg.status = statusBeforeEdit;
+                        registers[textBox.Name] = reg;
                         return;
                     }
                     break;
@@ -166,6 +172,8 @@ namespace MixConfigurator.Modules
                     if (!uint.TryParse(textBox.Text, out ul))
                     {
                         textBox.Text = oldValue;
+                        reg.status = statusBeforeEdit;
+                        registers[textBox.Name] = reg;
                         return;
                     }
                     break;
@@ -176,6 +184,8 @@ namespace MixConfigurator.Modules
                     if (!int.TryParse(textBox.Text, out l))
                     {
                         textBox.Text = oldValue;
+                        reg.status = statusBeforeEdit;
+                        registers[textBox.Name] = reg;
                         return;
                     }
                     break;
