@@ -515,10 +515,14 @@ namespace MixConfigurator.Modules
                         {
                             if (!readWriteWorker.IsBusy)
                             {
-                                // The write runs on the background worker. The short sleep gives
-                                // it a head start before reloadModule is called on this thread.
+                                // The write runs on the background worker. Messages are pumped
+                                // until it completes, so reloadModule is called after the write.
                                 readWriteWorker.RunWorkerAsync(1);
-                                System.Threading.Thread.Sleep(100);
+                                while (readWriteWorker.IsBusy)
+                                {
+                                    Application.DoEvents();
+                                    System.Threading.Thread.Sleep(100);
+                                }
                             }
                             else
                             {
@@ -773,7 +777,7 @@ namespace MixConfigurator.Modules
                         // default derived from the DIP value.
                         if (val == 0xFFFFFFFF)
                         {
-                            int bacvalue = 826000 + (ushort)registers["ADDR_DIP_BACNET"].value; // set device id to default 
+                            int bacvalue = (isBacNetSlave ? 826126 : 826000) + (ushort)registers["ADDR_DIP_BACNET"].value; // set device id to default 
                             (controlCollection.Find("BacnetId", true)[0] as TextBox).Text = bacvalue.ToString();
                         }
                         else
