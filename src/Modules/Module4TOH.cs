@@ -2316,8 +2316,8 @@ namespace MixConfigurator.Modules
                 registers["USER_BAUDRATE"] = r;
 
                 r = registers["STOP_BITS"];
-                // The biasing bit 0x100 is lost here, since the stored value is just index + 1.
-                r.value = (ctrls.Find(string.Format("stopbits"), true)[0] as ComboBox).SelectedIndex + 1;
+                // The stored value is index + 1, keeping the biasing bit 0x100 already in the register.
+                r.value = (ushort)(((ctrls.Find(string.Format("stopbits"), true)[0] as ComboBox).SelectedIndex + 1) | (Convert.ToUInt16(r.value) & 0x100));
                 registers["STOP_BITS"] = r;
                 r = registers["DATA_BITS"];
                 r.value = (ctrls.Find(string.Format("databits"), true)[0] as ComboBox).SelectedIndex + 7;
@@ -2420,7 +2420,7 @@ namespace MixConfigurator.Modules
                             (ctrls.Find(string.Format("databits"), true)[0] as ComboBox).Enabled = true;
                             (ctrls.Find(string.Format("parity"), true)[0] as ComboBox).Enabled = true;
                             (ctrls.Find(string.Format("response"), true)[0] as TextBox).Enabled = true;
-                            (ctrls.Find(string.Format("stopbits"), true)[0] as ComboBox).SelectedIndex = Convert.ToUInt16(registers["STOP_BITS"].value.ToString()) - 1;
+                            (ctrls.Find(string.Format("stopbits"), true)[0] as ComboBox).SelectedIndex = (Convert.ToUInt16(registers["STOP_BITS"].value.ToString()) & 0xFF) - 1;
                             (ctrls.Find(string.Format("databits"), true)[0] as ComboBox).SelectedIndex = Convert.ToUInt16(registers["DATA_BITS"].value.ToString()) - 7;
                             (ctrls.Find(string.Format("parity"), true)[0] as ComboBox).SelectedIndex = Convert.ToUInt16(registers["PARITY_BITS"].value.ToString());
                             (ctrls.Find(string.Format("response"), true)[0] as TextBox).Text = registers["RESPONSE_DELAY"].value.ToString();
