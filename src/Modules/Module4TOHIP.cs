@@ -546,10 +546,14 @@ namespace MixConfigurator.Modules
                             // reload.
                             if (!readWriteWorker.IsBusy)
                             {
-                                // The write is queued on the worker and given a short head start
-                                // before the reload. Nothing waits for it to finish.
+                                // The write is queued on the worker and the reload waits for it
+                                // to finish while the UI keeps processing messages.
                                 readWriteWorker.RunWorkerAsync(1);
-                                System.Threading.Thread.Sleep(100);
+                                while (readWriteWorker.IsBusy)
+                                {
+                                    Application.DoEvents();
+                                    System.Threading.Thread.Sleep(10);
+                                }
                             }
                             else
                             {
@@ -632,6 +636,12 @@ namespace MixConfigurator.Modules
                 (controls.Find("reloadSettingsIP", true)[0] as Button).Text = "! Reload Settings !";
 
                 (getControls().Controls.Find("reloadIPSettingsInfoLabel", true)[0] as Label).Text = "It is necessary to perform reload settings action AFTER writing information to the module in order to save changed settings.";
+            }
+            else
+            {
+                Module.SpecialReg reg = specialRegisters[tb.Name];
+                reg.status = Module.RegisterStatus.Unblocked;
+                specialRegisters[tb.Name] = reg;
             }
         }
 
@@ -780,12 +790,12 @@ namespace MixConfigurator.Modules
                                 // shifted inside a 16-bit value.
                                 UInt32 value = ((UInt32)(UInt16)registers[String.Format("BACNET_DEVICE_ID_HI")].value << 16) + (UInt16)registers[String.Format("BACNET_DEVICE_ID_LO")].value;
                                 // The all-ones pair written by the Leave handler means the default
-                                // id. It is shown as 826000 plus the DIP value, while a real id is
+                                // id. It is shown as the mode's default base plus the DIP value, while a real id is
                                 // shown as the joined 32-bit number, HI shifted left by 16 plus
                                 // LO.
                                 if (value == 0xFFFFFFFF)
                                 {
-                                    (ctrls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = (826000 + (UInt16)registers["ADDR_DIP_BACNET"].value).ToString();
+                                    (ctrls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = (((isBacNetSlave == true) ? 826126 : 826000) + (UInt16)registers["ADDR_DIP_BACNET"].value).ToString();
                                 }
                                 else (ctrls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = value.ToString();                      
                             }
