@@ -1174,7 +1174,8 @@ namespace MixConfigurator.Modules
                         }
                         else
                         {
-                            // For 1 or 2 the register is set to index + 1. The 257/258 branch adds
+                            // For 1 or 2 the register is set to index + 1, keeping any biasing
+                            // bit 0x100 already in the register. The 257/258 branch adds
                             // 256 to the same value, e.g. index 1 gives 258. For any other parsed
                             // value the register keeps its earlier value but is still marked
                             // Changed.
@@ -1183,7 +1184,7 @@ namespace MixConfigurator.Modules
                                 case 1:
                                 case 2:
                                 {
-                                    reg.value = (ushort)((sender as ComboBox).SelectedIndex + 1);
+                                    reg.value = (ushort)(((sender as ComboBox).SelectedIndex + 1) | (Convert.ToUInt16(reg.value) & 0x100));
                                     break;
                                 }
                                 case 257:
@@ -1348,12 +1349,12 @@ namespace MixConfigurator.Modules
 
                         if (temp.Checked)
                         {
-                            // The cast assumes reg.value already holds a boxed ushort.
-                            reg.value = ((ushort)reg.value) | 0x100;
+                            // The value is converted to ushort and stored back as a ushort.
+                            reg.value = (ushort)(Convert.ToUInt16(reg.value) | 0x100);
                         }
                         else
                         {
-                            reg.value = ((ushort)reg.value) & ~0x100;
+                            reg.value = (ushort)(Convert.ToUInt16(reg.value) & ~0x100);
                         }
 
                         reg.status = RegisterStatus.Changed;
@@ -2026,8 +2027,8 @@ namespace MixConfigurator.Modules
 
             roleadSett.Click += delegate (object sender, EventArgs e)
             {
-                // Offline, the reload first starts an async write and then waits 1.5 s on the UI
-                // thread before reloading. If the worker is busy, or the user declines, the reload
+                // Offline, the reload first starts an async write and then waits for that write
+                // to finish before reloading. If the worker is busy, or the user declines, the reload
                 // is cancelled.
                 if (!onlineSwitch.Checked)
                 {
@@ -2036,7 +2037,11 @@ namespace MixConfigurator.Modules
                         if (!readWriteWorker.IsBusy)
                         {
                             readWriteWorker.RunWorkerAsync((object)ProtocolDirection.ProtocolDirectionWrite);
-                            Thread.Sleep(1500);
+                            while (readWriteWorker.IsBusy)
+                            {
+                                Application.DoEvents();
+                                Thread.Sleep(10);
+                            }
                         }
                         else
                         {
