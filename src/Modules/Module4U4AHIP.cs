@@ -408,7 +408,7 @@ namespace MixConfigurator.Modules
                     {
                         // If parsing fails, or the ID equals the computed value (826126 for a
                         // slave, otherwise 826000, plus ADDR_DIP_BACNET), both halves become
-                        // 0xFFFF. Page 3 reads 0xFFFFFFFF back and shows 826000 plus the DIP
+                        // 0xFFFF. Page 3 reads 0xFFFFFFFF back and shows that same computed
                         // value.
                         if ((int)id == ((isBacNetSlave ? 826126 : 826000) + (ushort)registers["ADDR_DIP_BACNET"].value) || !parseSuccess)
                         {
@@ -466,11 +466,14 @@ namespace MixConfigurator.Modules
                         {
                             if (!readWriteWorker.IsBusy)
                             {
-                                // After starting the write, the UI thread pauses for 100 ms before
-                                // reloadModule runs. This call does not wait for the worker to
-                                // finish.
+                                // After starting the write, the UI thread keeps pumping messages
+                                // until the worker finishes, and only then does reloadModule run.
                                 readWriteWorker.RunWorkerAsync(1);
-                                Thread.Sleep(100);
+                                while (readWriteWorker.IsBusy)
+                                {
+                                    Application.DoEvents();
+                                    Thread.Sleep(10);
+                                }
                             }
                             else
                             {
@@ -730,10 +733,10 @@ namespace MixConfigurator.Modules
                         {
                             // update bacnet id and check status
                             uint id = (((uint)(ushort)registers["BACNET_DEVICE_ID_HI"].value) << 16) + ((ushort)registers["BACNET_DEVICE_ID_LO"].value);
-                            // All ones is displayed as 826000 plus the DIP value, without the
-                            // slave offset that the Leave handler uses.
+                            // All ones is displayed as the same default the Leave handler uses:
+                            // 826126 for a slave, otherwise 826000, plus the DIP value.
                             if (id == 0xFFFFFFFF)
-                                (controls.Find(string.Format("BacnetId"), true)[0] as TextBox).Text = (826000 + (ushort)registers["ADDR_DIP_BACNET"].value).ToString();
+                                (controls.Find(string.Format("BacnetId"), true)[0] as TextBox).Text = ((isBacNetSlave ? 826126 : 826000) + (ushort)registers["ADDR_DIP_BACNET"].value).ToString();
                             else (controls.Find(string.Format("BacnetId"), true)[0] as TextBox).Text = id.ToString();
                         }
                         break;
