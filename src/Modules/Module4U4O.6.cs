@@ -14,6 +14,8 @@ namespace MixConfigurator.Modules
         protected override void updateControlsWithDataFromFile(bool fileLoadedFromModbusDevice, int page)
         {
             silentUpdate = true;
+            try
+            {
 
             // Each Find(...)[0] below requires a control with that exact name to exist, or
             // indexing throws. It must also be of the cast type, or the "as" cast yields null and
@@ -480,7 +482,11 @@ namespace MixConfigurator.Modules
                 }
             }
 
-            silentUpdate = false;
+            }
+            finally
+            {
+                silentUpdate = false;
+            }
         }
     }
 }
