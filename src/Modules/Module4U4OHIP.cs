@@ -533,9 +533,13 @@ namespace MixConfigurator.Modules
                             if (readWriteWorker.IsBusy == false)
                             {
                                 readWriteWorker.RunWorkerAsync(argument: 1);
-                                // The short pause gives the asynchronous write a head start before
-                                // reloadModule runs.
-                                Thread.Sleep(100);
+                                // The window keeps processing messages until the asynchronous write
+                                // has finished, and only then does reloadModule run.
+                                while (readWriteWorker.IsBusy)
+                                {
+                                    Application.DoEvents();
+                                    Thread.Sleep(10);
+                                }
                             }
                             else
                             {
@@ -616,6 +620,12 @@ namespace MixConfigurator.Modules
                 (controls.Find("reloadSettingsIP", true)[0] as Button).Text = "! Reload Settings !";
                 (getControls().Controls.Find("reloadIPSettingsInfoLabel", true)[0] as Label).Text = "It is necessary to perform reload settings action AFTER writing information to the module in order to save changed settings.";
 
+            }
+            else
+            {
+                SpecialReg sreg = specialRegisters[txtBox.Name];
+                sreg.status = RegisterStatus.Unblocked;
+                specialRegisters[txtBox.Name] = sreg;
             }
         }
 
