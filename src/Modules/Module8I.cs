@@ -460,7 +460,7 @@ namespace MixConfigurator.Modules
                         {
                             textbox.Text = "0";
                         }
-                        reg.value = textbox.Text;
+                        reg.value = (ushort)value;
                         registers["USER_BAUDRATE"] = reg;
                         textbox.ForeColor = Color.Red;
                         var controls = getControls().Controls;
@@ -2075,7 +2075,7 @@ namespace MixConfigurator.Modules
                                 (controls.Find("parity", true)[0] as ComboBox).Enabled = true;
                                 (controls.Find("response", true)[0] as TextBox).Enabled = true;
                                 uint value;
-                                (controls.Find("stopbits", true)[0] as ComboBox).SelectedIndex = Convert.ToUInt16(registers["STOP_BITS"].value.ToString()) - 1;
+                                (controls.Find("stopbits", true)[0] as ComboBox).SelectedIndex = (Convert.ToUInt16(registers["STOP_BITS"].value.ToString()) & 0x00FF) - 1;
                                 (controls.Find("databits", true)[0] as ComboBox).SelectedIndex = Convert.ToUInt16(registers["DATA_BITS"].value.ToString()) - 7;
                                 (controls.Find("parity", true)[0] as ComboBox).SelectedIndex = Convert.ToUInt16(registers["PARITY_BITS"].value.ToString());
                                 (controls.Find("response", true)[0] as TextBox).Text = registers["RESPONSE_DELAY"].value.ToString();
