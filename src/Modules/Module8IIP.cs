@@ -500,11 +500,14 @@ namespace MixConfigurator.Modules
                             // It is needed to perform write action before all operations
                             if (!readWriteWorker.IsBusy)
                             {
-                                // Argument 1 starts a write on the worker. The short sleep gives
-                                // that write a head start before reloadModule runs, but nothing
-                                // here waits for the write to finish.
+                                // Argument 1 starts a write on the worker. The loop keeps the UI
+                                // responsive and waits for the write to finish before reloadModule runs.
                                 readWriteWorker.RunWorkerAsync(1);
-                                System.Threading.Thread.Sleep(100);
+                                while (readWriteWorker.IsBusy)
+                                {
+                                    Application.DoEvents();
+                                    System.Threading.Thread.Sleep(10);
+                                }
                             }
                             else
                             {
@@ -754,12 +757,12 @@ namespace MixConfigurator.Modules
                                 registers[String.Format("BACNET_DEVICE_ID_HI")].status == RegisterStatus.Unblocked)
                 {
                     // Rebuilds the 32-bit id as HI << 16 plus LO. Both words at 0xFFFF give
-                    // 0xFFFFFFFF, which is shown as 826000 plus the DIP value. This display base
-                    // is always 826000, while the Leave handler uses 826126 for a BACnet slave.
+                    // 0xFFFFFFFF, which is shown as the default base plus the DIP value. The base
+                    // is 826126 for a BACnet slave, otherwise 826000, as in the Leave handler.
                     uint value = ((uint)((ushort)registers[String.Format("BACNET_DEVICE_ID_HI")].value << 16) + (ushort)registers[String.Format("BACNET_DEVICE_ID_LO")].value);
                     if (value == 0xFFFFFFFF)
                     {
-                        (controls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = (826000 + (ushort)registers[String.Format("ADDR_DIP_BACNET")].value).ToString();
+                        (controls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = (((isBacNetSlave == true) ? 826126 : 826000) + (ushort)registers[String.Format("ADDR_DIP_BACNET")].value).ToString();
                     }
                     else
                         (controls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = value.ToString();
