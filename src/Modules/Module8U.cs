@@ -2583,9 +2583,8 @@ namespace MixConfigurator.Modules
                 registers[string.Format($"USER_BAUDRATE")] = r;
 
                 r = registers[string.Format($"STOP_BITS")];
-                // Rebuilt from the combo index only, so a biasing bit 8 held in STOP_BITS is not
-                // kept here.
-                r.value = (cc.Find(string.Format($"stopbits"), true)[0] as ComboBox).SelectedIndex + 1;
+                // Rebuilt from the combo index, keeping a biasing bit 8 held in STOP_BITS.
+                r.value = (ushort)(((cc.Find(string.Format($"stopbits"), true)[0] as ComboBox).SelectedIndex + 1) | (Convert.ToUInt16(r.value) & (1 << 8)));
                 registers[string.Format($"STOP_BITS")] = r;
                 r = registers[string.Format($"DATA_BITS")];
                 r.value = (cc.Find(string.Format($"databits"), true)[0] as ComboBox).SelectedIndex + 7;
@@ -2695,7 +2694,7 @@ namespace MixConfigurator.Modules
                             (cc.Find(string.Format($"parity"), true)[0] as ComboBox).Enabled = true;
                             (cc.Find(string.Format($"response"), true)[0] as TextBox).Enabled = true;
                             (cc.Find(string.Format($"stopbits"), true)[0] as ComboBox).SelectedIndex =
-                                Convert.ToUInt16(registers[string.Format($"STOP_BITS")].value.ToString()) - 1;
+                                (Convert.ToUInt16(registers[string.Format($"STOP_BITS")].value.ToString()) & 0xff) - 1;
                             (cc.Find(string.Format($"databits"), true)[0] as ComboBox).SelectedIndex =
                                 Convert.ToUInt16(registers[string.Format($"DATA_BITS")].value.ToString()) - 7;
                             (cc.Find(string.Format($"parity"), true)[0] as ComboBox).SelectedIndex =
