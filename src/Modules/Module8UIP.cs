@@ -504,6 +504,11 @@ namespace MixConfigurator.Modules {
                 (controls.Find("reloadSettingsIP", true)[0] as Button).Text = "! Reload Settings !";
                 (this.getControls().Controls.Find("reloadIPSettingsInfoLabel", true)[0] as Label).Text = "It is necessary to perform reload settings action AFTER writing information to the module in order to save changed settings.";
             }
+            else {
+                SpecialReg specRegToUnblock = this.specialRegisters[textbox.Name];
+                specRegToUnblock.status = RegisterStatus.Unblocked;
+                this.specialRegisters[textbox.Name] = specRegToUnblock;
+            }
         }
 
         protected override void updateControlsPageByPage(int page) {
@@ -642,11 +647,11 @@ namespace MixConfigurator.Modules {
                             if (this.registers[string.Format("BACNET_DEVICE_ID_LO")].status == RegisterStatus.Unblocked
                                 && this.registers[string.Format("BACNET_DEVICE_ID_HI")].status == RegisterStatus.Unblocked) {
                                 // HI and LO are joined back into one 32-bit id. Both at 0xFFFF
-                                // gives uint.MaxValue, which the next lines show as 826000 plus
-                                // the DIP address.
+                                // gives uint.MaxValue, which the next lines show as the default
+                                // id (826126 for a BACnet slave, else 826000) plus the DIP address.
                                 uint bacNetId = ((uint)(ushort)this.registers[string.Format("BACNET_DEVICE_ID_HI")].value << 16) + (ushort)this.registers[string.Format("BACNET_DEVICE_ID_LO")].value;
                                 if (bacNetId == uint.MaxValue) {
-                                    (controls.Find(string.Format("BacnetId"), true)[0] as TextBox).Text = (826000 + (ushort)this.registers[string.Format("ADDR_DIP_BACNET")].value).ToString();
+                                    (controls.Find(string.Format("BacnetId"), true)[0] as TextBox).Text = (((this.isBacNetSlave) ? 826126u : 826000u) + (ushort)this.registers[string.Format("ADDR_DIP_BACNET")].value).ToString();
                                 }
                                 else
                                     (controls.Find(string.Format("BacnetId"), true)[0] as TextBox).Text = bacNetId.ToString();
