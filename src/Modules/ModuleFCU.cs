@@ -897,15 +897,15 @@ namespace MixConfigurator.Modules
                 tmp = registers["STOP_BITS"];
                 // This uses the same index-to-value mapping as the combo-box handlers: +1 for stop
                 // bits, +7 for data bits, and the raw index for parity.
-                tmp.value = (controls.Find("stopbits", true)[0] as ComboBox).SelectedIndex + 1;
+                tmp.value = (ushort)((controls.Find("stopbits", true)[0] as ComboBox).SelectedIndex + 1);
                 registers["STOP_BITS"] = tmp;
 
                 tmp = registers["DATA_BITS"];
-                tmp.value = (controls.Find("databits", true)[0] as ComboBox).SelectedIndex + 7;
+                tmp.value = (ushort)((controls.Find("databits", true)[0] as ComboBox).SelectedIndex + 7);
                 registers["DATA_BITS"] = tmp;
 
                 tmp = registers["PARITY_BITS"];
-                tmp.value = (controls.Find("parity", true)[0] as ComboBox).SelectedIndex;
+                tmp.value = (ushort)((controls.Find("parity", true)[0] as ComboBox).SelectedIndex);
                 registers["PARITY_BITS"] = tmp;
 
                 tmp = registers["REPLY_DELAY"];
