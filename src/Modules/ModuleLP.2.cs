@@ -4112,11 +4112,17 @@ namespace MixConfigurator.Modules
                     // field does not flag the reload button.
                     if (!tb.Text.Equals(oldValue))
                     {
-                        r.status = RegisterStatus.Changed;
                         ushort value = 0;
-                        // Text that does not parse, or that exceeds 65535, leaves value at 0, and
-                        // 0 is what gets written.
-                        ushort.TryParse((s as TextBox).Text, out value);
+                        // Text that does not parse, or that exceeds 65535, restores the previous
+                        // text, and nothing is written.
+                        if (!ushort.TryParse((s as TextBox).Text, out value))
+                        {
+                            tb.Text = oldValue;
+                            r.status = RegisterStatus.Unblocked;
+                            registers["BOUD_RATE"] = r;
+                            return;
+                        }
+                        r.status = RegisterStatus.Changed;
                         r.value = value;
                         registers["BOUD_RATE"] = r;
                         tb.ForeColor = Color.Red;
@@ -4420,8 +4426,8 @@ namespace MixConfigurator.Modules
                 reloadSettings.Click += (s, e) =>
                 {
                     // A reload without online mode first needs the pending changes written. The
-                    // write is started asynchronously, and the fixed 1.5 s pause gives it time to
-                    // run before reloadModule.
+                    // write is started asynchronously, and reloadModule waits until it has
+                    // finished.
                     if (!onlineSwitch.Checked)
                     {
                         if (MessageBox.Show("Online mode is not turned on - it is needed" +
@@ -4435,7 +4441,11 @@ namespace MixConfigurator.Modules
                             if (!readWriteWorker.IsBusy)
                             {
                                 readWriteWorker.RunWorkerAsync(1);
-                                System.Threading.Thread.Sleep(1500);
+                                while (readWriteWorker.IsBusy)
+                                {
+                                    Application.DoEvents();
+                                    System.Threading.Thread.Sleep(10);
+                                }
                             }
                             else
                             {
