@@ -58,8 +58,8 @@ namespace MixConfigurator.Modules
 				case RegisterSize.u32:
 					{
 						{
-							ushort result;
-							if (!ushort.TryParse(tb.Text, out result))
+							uint result;
+							if (!uint.TryParse(tb.Text, out result))
 							{
 								tb.Text = oldValue;
 								return;
@@ -70,8 +70,8 @@ namespace MixConfigurator.Modules
 				case RegisterSize.s32:
 					{
 						{
-							ushort result;
-							if (!ushort.TryParse(tb.Text, out result))
+							int result;
+							if (!int.TryParse(tb.Text, out result))
 							{
 								tb.Text = oldValue;
 								return;
