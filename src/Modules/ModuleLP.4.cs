@@ -7,9 +7,11 @@ namespace MixConfigurator.Modules
     {
         protected override void updateControlsPageByPage(int page)
         {
-            // The flag stays set while values are written into controls and is reset only at the
-            // end of this method, so every path must reach the final line.
+            // The flag stays set while values are written into controls and is reset in the
+            // finally block at the end of this method, so every path resets it.
             silentUpdate = true;
+            try
+            {
             #region controls
 
             // Find searches nested containers. Indexing [0] throws if a control name is absent, so
@@ -508,7 +510,11 @@ namespace MixConfigurator.Modules
                         break;
                 }
             }
-            silentUpdate = false;
+            }
+            finally
+            {
+                silentUpdate = false;
+            }
         }
     }
 }
