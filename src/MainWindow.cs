@@ -2367,6 +2367,8 @@ namespace MixConfigurator
                                 deviceTreeView.Nodes[index].Nodes.AddRange((searchOption == SearchOptions.BACnetMSTP) ? df.ListOfBacnetMstpDevices.ToArray() : df.ListOfBacnetIpDevices.ToArray());
                                 deviceTreeView.Nodes[index].ExpandAll();
                             }
+                            // Disposing the closed form takes its I-Am handler off the client.
+                            df.Dispose();
                         }
                         else
                         {

@@ -594,6 +594,10 @@ namespace MixConfigurator.Widgets
 
 		protected override void Dispose(bool disposing)
 		{
+			if (disposing && bacnetClient != null)
+			{
+				bacnetClient.OnIam -= handler_OnIAm;
+			}
 			if (disposing && (components != null))
 			{
 				components.Dispose();
