@@ -1516,14 +1516,16 @@ namespace MixConfigurator.Modules
             _btn.Text = "Reload Settings";
             _btn.Click += new EventHandler((s, e) => {
                 // Offline mode gets a forced write first. Argument 1 is passed to the worker, and
-                // the fixed 1.5 s sleep on the UI thread gives that write time before the reload
-                // is issued.
+                // the reload is issued once that write has finished.
                 if(!onlineSwitch.Checked) {
                     // Ask if user want to write data to device
                     if(MessageBox.Show("Online mode is not turned on - it is needed to force write data to the device before performing reload action. Do you want to write data to the device and then reload settings?", "Online Mode", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes) {
                         if(!readWriteWorker.IsBusy) {
                             readWriteWorker.RunWorkerAsync((int)1);
-                            Thread.Sleep(1500);
+                            while(readWriteWorker.IsBusy) {
+                                Application.DoEvents();
+                                Thread.Sleep(10);
+                            }
                         }
                         else {
                             MessageBox.Show("Another read/write operation in progress. Please try again.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);

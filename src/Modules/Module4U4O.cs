@@ -2560,10 +2560,13 @@ namespace MixConfigurator.Modules
                         if (!readWriteWorker.IsBusy)
                         {
                             readWriteWorker.RunWorkerAsync(1);
-                            // RunWorkerAsync returns at once. The fixed 1.5-second pause blocks
-                            // the UI thread to give the write time to go out before the reload
-                            // command, but it does not wait for the worker to finish.
-                            Thread.Sleep(1500);
+                            // RunWorkerAsync returns at once. Messages keep being processed until
+                            // the write has finished, and only then does the reload command go out.
+                            while (readWriteWorker.IsBusy)
+                            {
+                                Application.DoEvents();
+                                Thread.Sleep(10);
+                            }
                         }
                         else
                         {

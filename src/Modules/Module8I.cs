@@ -1239,12 +1239,16 @@ namespace MixConfigurator.Modules
                     if (result == DialogResult.Yes)
                     {
                         // With online mode off, the reload first starts a forced write (argument
-                        // 1). The fixed 1.5 s sleep blocks the UI thread to give that write time
-                        // to start before the reload command. Without Yes, the reload is aborted.
+                        // 1), and the reload command waits until that write has finished.
+                        // Without Yes, the reload is aborted.
                         if (!readWriteWorker.IsBusy)
                         {
                             readWriteWorker.RunWorkerAsync(1);
-                            Thread.Sleep(1500);
+                            while (readWriteWorker.IsBusy)
+                            {
+                                Application.DoEvents();
+                                Thread.Sleep(10);
+                            }
                         }
                         else
                         {

@@ -1570,8 +1570,7 @@ namespace MixConfigurator.Modules
             btn2.Click += (s, e) =>
             {
                 // Offline, the module must first write pending changes. The worker is started and
-                // the thread sleeps 1.5 s before reloading, so the write can start first. This
-                // blocks the UI for that time.
+                // the reload waits until it has finished.
                 if (!onlineSwitch.Checked)
                 {
                     if (MessageBox.Show("Online mode is not turned on - it is needed to force write data to the device before performing reload action. Do you want to write data to the device and then reload settings?", "Online Mode", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
@@ -1579,7 +1578,11 @@ namespace MixConfigurator.Modules
                         if (!readWriteWorker.IsBusy)
                         {
                             this.readWriteWorker.RunWorkerAsync(1);
-                             System.Threading.Thread.Sleep(1500);
+                            while (readWriteWorker.IsBusy)
+                            {
+                                Application.DoEvents();
+                                System.Threading.Thread.Sleep(10);
+                            }
                         }
                         else
                         {

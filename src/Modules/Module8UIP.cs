@@ -428,8 +428,11 @@ namespace MixConfigurator.Modules {
                             == DialogResult.Yes) {
                             if (!this.readWriteWorker.IsBusy) {
                                 this.readWriteWorker.RunWorkerAsync(1);
-                                // Short pause so the worker can start before reloadModule runs.
-                                Thread.Sleep(100);
+                                // reloadModule runs once the write has finished.
+                                while (this.readWriteWorker.IsBusy) {
+                                    Application.DoEvents();
+                                    Thread.Sleep(10);
+                                }
                             }
                             else {
                                 MessageBox.Show("Another read/write operation in progress. Please try again.",

@@ -1946,9 +1946,12 @@ namespace MixConfigurator.Modules
                         if (!readWriteWorker.IsBusy)
                         {
                             readWriteWorker.RunWorkerAsync(1);
-                            // The fixed 1.5 s pause blocks the UI thread. It gives the write
-                            // worker time to start before the reload.
-                            System.Threading.Thread.Sleep(1500);
+                            // The reload waits until the write worker has finished.
+                            while (readWriteWorker.IsBusy)
+                            {
+                                Application.DoEvents();
+                                System.Threading.Thread.Sleep(10);
+                            }
                         }
                         else
                         {
