@@ -588,8 +588,8 @@ namespace MixConfigurator.Modules
         }
 
         /// <summary>
-        /// The register stays Blocked when the text is unchanged. Once edited, it becomes Changed
-        /// with the new text, and the reload button and info label warn that a reload is needed
+        /// The register is Unblocked again when the text is unchanged. Once edited, it becomes
+        /// Changed with the new text, and the reload button and info label warn that a reload is needed
         /// after writing.
         /// </summary>
         private void textBoxLeave(object sender, EventArgs e)
@@ -614,6 +614,12 @@ namespace MixConfigurator.Modules
                 (controlCollection.Find("reloadSettingsIP", true)[0] as Button).Text = "! Reload Settings !";
 
                 (getControls().Controls.Find("reloadIPSettingsInfoLabel", true)[0] as Label).Text = "It is necessary to perform reload settings action AFTER writing information to the module in order to save changed settings.";
+            }
+            else
+            {
+                SpecialReg sr = specialRegisters[textBox.Name];
+                sr.status = RegisterStatus.Unblocked;
+                specialRegisters[textBox.Name] = sr;
             }
         }
 

@@ -544,8 +544,8 @@ namespace MixConfigurator.Modules
                 return;
 
             TextBox tb = sender as TextBox;
-            // If the text is unchanged, the status stays Blocked, not Unblocked. This matters for
-            // updateControls page 3, which refreshes only Unblocked registers.
+            // If the text is unchanged, the status goes back to Unblocked, since updateControls
+            // page 3 refreshes only Unblocked registers.
             if (!tb.Text.Equals(oldValue))
             {
                 // The raw text is stored without checking its format. MaxLength is the only limit
@@ -559,6 +559,12 @@ namespace MixConfigurator.Modules
                 (controls.Find("reloadSettingsIP", true)[0] as Button).ForeColor = Color.Red;
                 (controls.Find("reloadSettingsIP", true)[0] as Button).Text = "! Reload Settings !";
                 (getControls().Controls.Find("reloadIPSettingsInfoLabel", true)[0] as Label).Text = "It is necessary to perform reload settings action AFTER writing information to the module in order to save changed settings.";
+            }
+            else
+            {
+                SpecialReg reg = specialRegisters[tb.Name];
+                reg.status = RegisterStatus.Unblocked;
+                specialRegisters[tb.Name] = reg;
             }
         }
 

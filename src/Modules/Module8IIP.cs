@@ -576,8 +576,8 @@ namespace MixConfigurator.Modules
 
         /// <summary>
         /// If the text differs from what it was on Enter, stores it as a Changed register value,
-        /// marks the field red and flags the reload button. An unchanged field stays Blocked after
-        /// leaving.
+        /// marks the field red and flags the reload button. An unchanged field is Unblocked again
+        /// after leaving.
         /// </summary>
         private void textBoxLeave(object sender, EventArgs e)
         {
@@ -600,6 +600,12 @@ namespace MixConfigurator.Modules
                 (controls.Find("reloadSettingsIP", true)[0] as Button).Text = "! Reload Settings !";
                 (getControls().Controls.Find("reloadIPSettingsInfoLabel", true)[0] as Label).Text = "It is necessary to perform reload settings action AFTER writing information " +
                         "to the module in order to save changed settings.";
+            }
+            else
+            {
+                SpecialReg tempSP = specialRegisters[control.Name];
+                tempSP.status = RegisterStatus.Unblocked;
+                specialRegisters[control.Name] = tempSP;
             }
         }
 

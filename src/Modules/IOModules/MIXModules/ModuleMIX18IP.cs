@@ -649,8 +649,8 @@ namespace MixConfigurator.Modules.IOModules.MIXModules
             if (silentUpdate)
                 return;
             TextBox t = sender as TextBox;
-            // Unchanged text leaves the register Blocked, with no Changed mark and no reload
-            // prompt.
+            // Unchanged text sets the register back to Unblocked, with no Changed mark and no
+            // reload prompt.
             if (!t.Text.Equals(oldValue))
             {
                 SpecialReg reg = specialRegisters[t.Name];
@@ -667,6 +667,12 @@ namespace MixConfigurator.Modules.IOModules.MIXModules
                 (controllCollection.Find("reloadSettingsIP", true)[0] as Button).Text = "! Reload Settings !";
 
                 (getControls().Controls.Find("reloadIPSettingsInfoLabel", true)[0] as Label).Text = "It is necessary to perform reload settings action AFTER writing information to the module in order to save changed settings.";
+            }
+            else
+            {
+                SpecialReg reg = specialRegisters[t.Name];
+                reg.status = RegisterStatus.Unblocked;
+                specialRegisters[t.Name] = reg;
             }
         }
 
