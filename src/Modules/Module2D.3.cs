@@ -127,6 +127,7 @@ namespace MixConfigurator.Modules
             return maxWidth;
         }
 
+        private RegisterStatus statusBeforeEdit;
         /// <summary>
         /// Saves the text before editing so textBoxLeave can restore it when the new entry does not
         /// parse. Also blocks refresh of this register while it is edited.
@@ -136,6 +137,7 @@ namespace MixConfigurator.Modules
             var senderControl = sender as TextBox;
             oldValue = senderControl.Text;
             Reg r = registers[senderControl.Name];
+            statusBeforeEdit = r.status;
             r.status = RegisterStatus.Blocked;
             registers[senderControl.Name] = r;
         }
@@ -143,7 +145,7 @@ namespace MixConfigurator.Modules
         /// <summary>
         /// Accepts the edit only if the text parses in the range of the register's size. For
         /// example, "70000" fails for u16 and "-1" fails for u32, and the text reverts to oldValue.
-        /// The register then keeps its previous status, which may still be Blocked.
+        /// The register then gets back the status it had before textBoxEnter blocked it.
         /// </summary>
         void textBoxLeave(object sender, EventArgs e)
         {
@@ -161,6 +163,8 @@ namespace MixConfigurator.Modules
                     if (!UInt16.TryParse(senderControl.Text, out uTmp))
                     {
                         senderControl.Text = oldValue;
+                        r.status = statusBeforeEdit;
+                        registers[senderControl.Name] = r;
                         return;
                     }
                     break;
@@ -169,6 +173,8 @@ namespace MixConfigurator.Modules
                     if (!Int16.TryParse(senderControl.Text, out sTmp))
                     {
                         senderControl.Text = oldValue;
+                        r.status = statusBeforeEdit;
+                        registers[senderControl.Name] = r;
                         return;
                     }
                     break;
@@ -177,6 +183,8 @@ namespace MixConfigurator.Modules
                     if (!UInt32.TryParse(senderControl.Text, out uTmp1))
                     {
                         senderControl.Text = oldValue;
+                        r.status = statusBeforeEdit;
+                        registers[senderControl.Name] = r;
                         return;
                     }
                     break;
@@ -185,6 +193,8 @@ namespace MixConfigurator.Modules
                     if (!Int32.TryParse(senderControl.Text, out sTmp1))
                     {
                         senderControl.Text = oldValue;
+                        r.status = statusBeforeEdit;
+                        registers[senderControl.Name] = r;
                         return;
                     }
                     break;

@@ -8,6 +8,7 @@ namespace MixConfigurator.Modules
 	public partial class ModuleLP : Module
 	{
 		#region Private members
+		private RegisterStatus statusBeforeEdit;
 		/// <summary>
 		/// Remembers the text so a failed check on leave can restore it, and blocks the register
 		/// while it is being edited.
@@ -17,6 +18,7 @@ namespace MixConfigurator.Modules
 			TextBox tb = sender as TextBox;
 			oldValue = tb.Text;
 			Reg me = registers[tb.Name];
+			statusBeforeEdit = me.status;
 			me.status = RegisterStatus.Blocked;
 			registers[tb.Name] = me;
 		}
@@ -37,6 +39,8 @@ namespace MixConfigurator.Modules
 							if (!ushort.TryParse(tb.Text, out r))
 							{
 								tb.Text = oldValue;
+								me.status = statusBeforeEdit;
+								registers[tb.Name] = me;
 								return;
 							}
 						}
@@ -50,6 +54,8 @@ namespace MixConfigurator.Modules
 							if (!short.TryParse(tb.Text, out r))
 							{
 								tb.Text = oldValue;
+								me.status = statusBeforeEdit;
+								registers[tb.Name] = me;
 								return;
 							}
 						}
@@ -62,6 +68,8 @@ namespace MixConfigurator.Modules
 							if (!uint.TryParse(tb.Text, out result))
 							{
 								tb.Text = oldValue;
+								me.status = statusBeforeEdit;
+								registers[tb.Name] = me;
 								return;
 							}
 						}
@@ -74,6 +82,8 @@ namespace MixConfigurator.Modules
 							if (!int.TryParse(tb.Text, out result))
 							{
 								tb.Text = oldValue;
+								me.status = statusBeforeEdit;
+								registers[tb.Name] = me;
 								return;
 							}
 						}
@@ -114,6 +124,9 @@ namespace MixConfigurator.Modules
 			if (tb.Text.Length > 4)
 			{
 				tb.Text = oldValue;
+				Reg me = registers[tb.Name];
+				me.status = statusBeforeEdit;
+				registers[tb.Name] = me;
 				(getControls().Controls.Find(tb.Name + "_LABEL", true)[0] as Label).Text = "Name must contain max 4 ASCII characters.";
 				(getControls().Controls.Find(tb.Name + "_LABEL", true)[0] as Label).ForeColor = Color.Red;
 				return;
@@ -125,6 +138,9 @@ namespace MixConfigurator.Modules
 				if (((z < '0' || z > ']') && !(z >= 'a' && z <= 'z')) && !(z == ' '))
 				{
 					tb.Text = oldValue;
+					Reg me = registers[tb.Name];
+					me.status = statusBeforeEdit;
+					registers[tb.Name] = me;
 					(getControls().Controls.Find(tb.Name + "_LABEL", true)[0] as Label).Text = "Name must contain max 4 ASCII characters.";
 					(getControls().Controls.Find(tb.Name + "_LABEL", true)[0] as Label).ForeColor = Color.Red;
 					return;
