@@ -144,9 +144,11 @@ namespace MixConfigurator.Modules
         /// </summary>
         protected override void updateControlsWithDataFromFile(bool fileLoadedFromModbusDevice, int page)
         {
-            // silentUpdate is only cleared at the end of the method. Every case returns early, so
-            // it stays true after any handled page and is cleared only when page matches no case.
+            // silentUpdate is cleared in the finally block at the end of the method, also for the
+            // cases that return early.
             silentUpdate = true;
+            try
+            {
             var controls = getControls().Controls;
             if (!isBacnetModule)
             {
@@ -553,7 +555,11 @@ namespace MixConfigurator.Modules
                 }
             }
 
-            silentUpdate = false;
+            }
+            finally
+            {
+                silentUpdate = false;
+            }
         }
     }
 }

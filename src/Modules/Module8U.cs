@@ -2607,12 +2607,13 @@ namespace MixConfigurator.Modules
         /// <summary>
         /// Shows values loaded from a file. The file may come from either transport, so values are
         /// converted between Modbus and BACnet encodings when the flag and the current module type
-        /// differ. Each page returns before silentUpdate is reset, so only the default branch
-        /// clears it.
+        /// differ. silentUpdate is cleared in the finally block, also for the pages that return.
         /// </summary>
         protected override void updateControlsWithDataFromFile(bool fileLoadedFromModbusDevice, int page)
         {
             this.silentUpdate = true;
+            try
+            {
             Control.ControlCollection cc = getControls().Controls;
             if (!isBacnetModule)
             {
@@ -2910,7 +2911,11 @@ namespace MixConfigurator.Modules
                         break;
                 }
             }
-            silentUpdate = false;
+            }
+            finally
+            {
+                silentUpdate = false;
+            }
         }
     }
 }

@@ -14,9 +14,11 @@ namespace MixConfigurator.Modules
         protected override void updateControls(Int32 pageId)
         {
             // Raised while controls are filled from registers, so code that checks silentUpdate
-            // can tell these changes from user edits. It is lowered again only at the end of the
-            // method.
+            // can tell these changes from user edits. It is lowered again in the finally block at
+            // the end of the method.
             silentUpdate = true;
+            try
+            {
 
             // Controls.Find with searchAllChildren true also searches nested containers. Each
             // lookup indexes [0], so a control with that exact name must exist on the page.
@@ -503,7 +505,11 @@ namespace MixConfigurator.Modules
                         break;
                 }
             }
-            silentUpdate = false;
+            }
+            finally
+            {
+                silentUpdate = false;
+            }
         }
     }
 }

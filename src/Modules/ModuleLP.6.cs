@@ -63,9 +63,11 @@ namespace MixConfigurator.Modules
         protected override void updateControlsWithDataFromFile(bool fileLoadedFromModbusDevice, int page)
         {
             // Set while controls are filled so change handlers can tell that an edit came from
-            // code rather than the user. It is cleared only at the end of the method, so an
-            // exception part way through leaves it set.
+            // code rather than the user. It is cleared in the finally block at the end of the
+            // method, also after an exception part way through.
             silentUpdate = true;
+            try
+            {
             Control.ControlCollection controlsInTab = getControls().Controls;
 
             
@@ -358,7 +360,11 @@ namespace MixConfigurator.Modules
                 }    
             }
             // Change handlers react normally again from here on.
-            silentUpdate = false;
+            }
+            finally
+            {
+                silentUpdate = false;
+            }
         }
     }
 }

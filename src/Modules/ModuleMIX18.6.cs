@@ -17,10 +17,11 @@ namespace MixConfigurator.Modules
         /// </summary>
         protected override void updateControlsWithDataFromFile(bool fileLoadedFromModbusDevice, int page)
         {
-            // Suppresses change handlers while controls are filled; only the DI, UI, AO, serial
-            // and non-IP final paths reach the reset at the end, and every other page returns
-            // before it, leaving the flag set.
+            // Suppresses change handlers while controls are filled; the finally block at the end
+            // resets it, also for the pages that return early.
             silentUpdate = true;
+            try
+            {
             // Form Fields
             Control.ControlCollection ctrlCol = getControls().Controls;
 
@@ -36,7 +37,6 @@ namespace MixConfigurator.Modules
                         {
                             (ctrlCol.Find("DI" + diindex + "Counter", true)[0] as TextBox).Text = ((uint)registers["DI" + (diindex + 1) + "_COUNTER"].value).ToString();
                         }
-                        // Returning here skips the silentUpdate reset at the end of the method.
                         return;
                     case 1:
                         //Digital outputs
@@ -265,8 +265,7 @@ namespace MixConfigurator.Modules
                         (ctrlCol.Find("baudrate", true)[0] as TextBox).Text = registers["USER_BAUDRATE"].value.ToString();
                         return;
                     case 5:
-                        // Network settings are shown only on IP modules; this path breaks out and
-                        // resets silentUpdate.
+                        // Network settings are shown only on IP modules.
                         if (isIpModule)
                         {
                             
@@ -498,7 +497,11 @@ namespace MixConfigurator.Modules
                         return;
                 }
             }
-            silentUpdate = false;
+            }
+            finally
+            {
+                silentUpdate = false;
+            }
         }
     }
 }
