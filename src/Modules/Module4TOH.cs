@@ -850,7 +850,7 @@ namespace MixConfigurator.Modules
                             switch(val) {
                                 case 1:
                                 case 2:
-                                    r.value = (ushort)((s as ComboBox).SelectedIndex + 1);
+                                    r.value = (ushort)(((s as ComboBox).SelectedIndex + 1) | (Convert.ToUInt16(r.value) & 0x100));
                                     break;
                                 // The combo only offers "1" and "2", so the 257/258 cases are not
                                 // reached from this handler. The bit 0x100 is used by the biasing
@@ -991,11 +991,11 @@ namespace MixConfigurator.Modules
                         Reg r = registers["STOP_BITS"];
                         if (_s.Checked)
                         {
-                            r.value = (ushort)r.value | (ushort)0x100;
+                            r.value = (ushort)(Convert.ToUInt16(r.value) | 0x100);
                         }
                         else
                         {
-                            r.value = (ushort)r.value & ~0x100;
+                            r.value = (ushort)(Convert.ToUInt16(r.value) & ~0x100);
                         }
 
                         r.status = RegisterStatus.Changed;
@@ -2322,10 +2322,10 @@ namespace MixConfigurator.Modules
                 r.value = (ushort)(((ctrls.Find(string.Format("stopbits"), true)[0] as ComboBox).SelectedIndex + 1) | (Convert.ToUInt16(r.value) & 0x100));
                 registers["STOP_BITS"] = r;
                 r = registers["DATA_BITS"];
-                r.value = (ctrls.Find(string.Format("databits"), true)[0] as ComboBox).SelectedIndex + 7;
+                r.value = (ushort)((ctrls.Find(string.Format("databits"), true)[0] as ComboBox).SelectedIndex + 7);
                 registers["DATA_BITS"] = r;
                 r = registers["PARITY_BITS"];
-                r.value = (ctrls.Find(string.Format("parity"), true)[0] as ComboBox).SelectedIndex;
+                r.value = (ushort)(ctrls.Find(string.Format("parity"), true)[0] as ComboBox).SelectedIndex;
                 registers["PARITY_BITS"] = r;
                 r = registers["RESPONSE_DELAY"];
                 sTmp = 0;

@@ -104,19 +104,19 @@ namespace MixConfigurator.Modules
                 r = registers[string.Format("STOP_BITS", (object)(0))];
                 // Stop bits are stored as 1-based values: index 0 writes 1 and index 1 writes 2. A
                 // combo box with no selection (index -1) writes 0.
-                r.value = ((ComboBox)controls.Find(string.Format("stopbits", (object)(0)), true)[0]).SelectedIndex + 1;
+                r.value = (ushort)((((ComboBox)controls.Find(string.Format("stopbits", (object)(0)), true)[0]).SelectedIndex + 1) | (Convert.ToUInt16(r.value) & 0x100));
                 registers[string.Format("STOP_BITS", (object)(0))] = r;
 
                 r = registers[string.Format("DATA_BITS", (object)(0))];
                 // Data bits start at 7, so index 0 writes 7 and index 1 writes 8. The combo items
                 // must stay in that order.
-                r.value = ((ComboBox)controls.Find(string.Format("databits", (object)(0)), true)[0]).SelectedIndex + 7;
+                r.value = (ushort)(((ComboBox)controls.Find(string.Format("databits", (object)(0)), true)[0]).SelectedIndex + 7);
                 registers[string.Format("DATA_BITS", (object)(0))] = r;
 
                 r = registers[string.Format("PARITY_BITS", (object)(0))];
                 // Parity is stored as the raw combo index, so the item order must match the device
                 // encoding.
-                r.value = ((ComboBox)controls.Find(string.Format("parity", (object)(0)), true)[0]).SelectedIndex;
+                r.value = (ushort)((ComboBox)controls.Find(string.Format("parity", (object)(0)), true)[0]).SelectedIndex;
                 registers[string.Format("PARITY_BITS", (object)(0))] = r;
 
                 r = registers[string.Format("RESPONSE_DELAY", (object)(0))];
@@ -299,7 +299,7 @@ namespace MixConfigurator.Modules
                             ((ComboBox)controls.Find(string.Format("parity", (object)(0)), true)[0]).Enabled = true;
                             ((TextBox)controls.Find(string.Format("response", (object)(0)), true)[0]).Enabled = true;
 
-                            ((ComboBox)controls.Find(string.Format("stopbits", (object)(0)), true)[0]).SelectedIndex = Convert.ToUInt16(registers[string.Format("STOP_BITS", (object)(0))].value.ToString()) - 1;
+                            ((ComboBox)controls.Find(string.Format("stopbits", (object)(0)), true)[0]).SelectedIndex = (Convert.ToUInt16(registers[string.Format("STOP_BITS", (object)(0))].value.ToString()) & 0xFF) - 1;
                             ((ComboBox)controls.Find(string.Format("databits", (object)(0)), true)[0]).SelectedIndex = Convert.ToUInt16(registers[string.Format("DATA_BITS", (object)(0))].value.ToString()) - 7;
                             ((ComboBox)controls.Find(string.Format("parity", (object)(0)), true)[0]).SelectedIndex = Convert.ToUInt16(registers[string.Format("PARITY_BITS", (object)(0))].value.ToString());
                             ((TextBox)controls.Find(string.Format("response", (object)(0)), true)[0]).Text = registers[string.Format("RESPONSE_DELAY", (object)(0))].value.ToString();

@@ -119,18 +119,18 @@ namespace MixConfigurator.Modules
                 register = registers[String.Format("STOP_BITS")];
                 // Index 0 stores 1 stop bit. With no selection, SelectedIndex is -1 and 0 is
                 // stored.
-                register.value = (controls.Find(String.Format("stopbits"), true)[0] as ComboBox).SelectedIndex + 1;
+                register.value = (ushort)(((controls.Find(String.Format("stopbits"), true)[0] as ComboBox).SelectedIndex + 1) | (Convert.ToUInt16(register.value) & 0x100));
                 registers[String.Format("STOP_BITS")] = register;
 
                 register = registers[String.Format("DATA_BITS")];
                 // Index 0 stores 7 data bits and index 1 stores 8; the combo order must match this
                 // offset.
-                register.value = (controls.Find(String.Format("databits"), true)[0] as ComboBox).SelectedIndex + 7;
+                register.value = (ushort)((controls.Find(String.Format("databits"), true)[0] as ComboBox).SelectedIndex + 7);
                 registers[String.Format("DATA_BITS")] = register;
 
                 register = registers[String.Format("PARITY_BITS")];
                 // The parity index is stored unchanged, so it is -1 when nothing is selected.
-                register.value = (controls.Find(String.Format("parity"), true)[0] as ComboBox).SelectedIndex;
+                register.value = (ushort)(controls.Find(String.Format("parity"), true)[0] as ComboBox).SelectedIndex;
                 registers[String.Format("PARITY_BITS")] = register;
 
                 register = registers[String.Format("RESPONSE_DELAY")];

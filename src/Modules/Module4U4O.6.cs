@@ -191,7 +191,7 @@ namespace MixConfigurator.Modules
                             (ctrls.Find($"parity", true)[0] as ComboBox).Enabled = true;
                             (ctrls.Find($"response", true)[0] as TextBox).Enabled = true;
 
-                            (ctrls.Find($"stopbits", true)[0] as ComboBox).SelectedIndex = Convert.ToUInt16(registers[$"STOP_BITS"].value.ToString()) - 1;
+                            (ctrls.Find($"stopbits", true)[0] as ComboBox).SelectedIndex = (Convert.ToUInt16(registers[$"STOP_BITS"].value.ToString()) & 0xFF) - 1;
                             (ctrls.Find($"databits", true)[0] as ComboBox).SelectedIndex = Convert.ToUInt16(registers[$"DATA_BITS"].value.ToString()) - 7;
                             (ctrls.Find($"parity", true)[0] as ComboBox).SelectedIndex = Convert.ToUInt16(registers[$"PARITY_BITS"].value.ToString());
                             (ctrls.Find($"response", true)[0] as TextBox).Text = registers[$"RESPONSE_DELAY"].value.ToString();

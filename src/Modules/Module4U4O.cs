@@ -1498,7 +1498,7 @@ namespace MixConfigurator.Modules
                             {
                                 case 1:
                                 case 2:
-                                    r.value = (ushort)((s as ComboBox).SelectedIndex + 1);
+                                    r.value = (ushort)(((s as ComboBox).SelectedIndex + 1) | (Convert.ToUInt16(r.value) & 0x100));
                                     break;
                                 case 257:
                                 case 258:

@@ -516,13 +516,12 @@ namespace MixConfigurator.Modules
                         if (UInt32.TryParse(textbox.Text, out value))
                         {
                             // The combo only offers "1" and "2", so the 257/258 cases are never
-                            // matched from here. Selecting a value therefore writes 1 or 2, which
-                            // clears bit 8.
+                            // matched from here. Selecting a value writes 1 or 2, keeping bit 8.
                             switch (value)
                             {
                                 case 1: // without biasing RS485 resistors
                                 case 2:
-                                    reg.value = (ushort)((s as ComboBox).SelectedIndex + 1);
+                                    reg.value = (ushort)(((s as ComboBox).SelectedIndex + 1) | (Convert.ToUInt16(reg.value) & 0x100));
                                     break;
                                 case 257: // biasing RS485 resistors
                                 case 258:
@@ -670,11 +669,11 @@ namespace MixConfigurator.Modules
                         {
                             // Toggles only bit 8 of STOP_BITS and keeps the stop-bit count in the
                             // low byte. For example, 2 with biasing on becomes 0x0102 = 258.
-                            reg.value = (ushort)reg.value | 0x0100;
+                            reg.value = (ushort)(Convert.ToUInt16(reg.value) | 0x0100);
                         }
                         else
                         {
-                            reg.value = (ushort)reg.value & ~0x0100;
+                            reg.value = (ushort)(Convert.ToUInt16(reg.value) & ~0x0100);
                         }
                         reg.status = RegisterStatus.Changed;
                         registers["STOP_BITS"] = reg;
@@ -2020,16 +2019,16 @@ namespace MixConfigurator.Modules
 
                 tmp = registers["STOP_BITS"];
                 // readControls takes the register values straight from the widgets. STOP_BITS is
-                // written as 1 or 2 here, so bit 8 (biasing) is not kept by this path.
-                tmp.value = (controls.Find("stopbits", true)[0] as ComboBox).SelectedIndex + 1;
+                // written as 1 or 2 here, keeping bit 8 (biasing) already in the register.
+                tmp.value = (ushort)(((controls.Find("stopbits", true)[0] as ComboBox).SelectedIndex + 1) | (Convert.ToUInt16(tmp.value) & 0x100));
                 registers["STOP_BITS"] = tmp;
 
                 tmp = registers["DATA_BITS"];
-                tmp.value = (controls.Find("databits", true)[0] as ComboBox).SelectedIndex + 7;
+                tmp.value = (ushort)((controls.Find("databits", true)[0] as ComboBox).SelectedIndex + 7);
                 registers["DATA_BITS"] = tmp;
 
                 tmp = registers["PARITY_BITS"];
-                tmp.value = (controls.Find("parity", true)[0] as ComboBox).SelectedIndex;
+                tmp.value = (ushort)(controls.Find("parity", true)[0] as ComboBox).SelectedIndex;
                 registers["PARITY_BITS"] = tmp;
 
                 tmp = registers["RESPONSE_DELAY"];

@@ -822,7 +822,7 @@ namespace MixConfigurator.Modules
                             // branch applies. The 257/258 branch would keep bit 8 set.
                             if (LongValue == 1 || LongValue == 2)
                             {
-                                r.value = (ushort)((s as ComboBox).SelectedIndex % 2 + 1);
+                                r.value = (ushort)(((s as ComboBox).SelectedIndex % 2 + 1) | (Convert.ToUInt16(r.value) & (1 << 8)));
                             }
                             else if (LongValue == 257 || LongValue == 258)
                             {
@@ -976,13 +976,11 @@ namespace MixConfigurator.Modules
                         Reg r = registers["STOP_BITS"];
                         if (cb.Checked)
                         {
-                            // r.value must already hold a ushort. This runs only after an update
-                            // has filled STOP_BITS.
-                            r.value = (ushort)r.value | (1 << 8);
+                            r.value = (ushort)(Convert.ToUInt16(r.value) | (1 << 8));
                         }
                         else
                         {
-                            r.value = (ushort)r.value & ~(1 << 8);
+                            r.value = (ushort)(Convert.ToUInt16(r.value) & ~(1 << 8));
                         }
                         r.status = RegisterStatus.Changed;
                         registers["STOP_BITS"] = r;
@@ -2590,10 +2588,10 @@ namespace MixConfigurator.Modules
                 r.value = (ushort)(((cc.Find(string.Format($"stopbits"), true)[0] as ComboBox).SelectedIndex + 1) | (Convert.ToUInt16(r.value) & (1 << 8)));
                 registers[string.Format($"STOP_BITS")] = r;
                 r = registers[string.Format($"DATA_BITS")];
-                r.value = (cc.Find(string.Format($"databits"), true)[0] as ComboBox).SelectedIndex + 7;
+                r.value = (ushort)((cc.Find(string.Format($"databits"), true)[0] as ComboBox).SelectedIndex + 7);
                 registers[string.Format($"DATA_BITS")] = r;
                 r = registers[string.Format($"PARITY_BITS")];
-                r.value = (cc.Find(string.Format($"parity"), true)[0] as ComboBox).SelectedIndex;
+                r.value = (ushort)(cc.Find(string.Format($"parity"), true)[0] as ComboBox).SelectedIndex;
                 registers[string.Format($"PARITY_BITS")] = r;
 
                 r = registers[string.Format($"RESPONSE_DELAY")];

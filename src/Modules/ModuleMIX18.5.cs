@@ -136,19 +136,19 @@ namespace MixConfigurator.Modules
                 r = registers[string.Format("STOP_BITS")];
                 // A combo index of 0 becomes 1 stop bit. With nothing selected the index is -1, so
                 // 0 is stored.
-                r.value = ((ComboBox)c.Find(string.Format("stopbits"), true)[0]).SelectedIndex + 1;
+                r.value = (ushort)(((ComboBox)c.Find(string.Format("stopbits"), true)[0]).SelectedIndex + 1);
                 registers[string.Format("STOP_BITS")] = r;
 
                 r = registers[string.Format("DATA_BITS")];
                 // Index 0 becomes 7 data bits and index 1 becomes 8, so the list order must start
                 // at 7.
-                r.value = ((ComboBox)c.Find(string.Format("databits"), true)[0]).SelectedIndex + 7;
+                r.value = (ushort)(((ComboBox)c.Find(string.Format("databits"), true)[0]).SelectedIndex + 7);
                 registers[string.Format("DATA_BITS")] = r;
 
                 r = registers[string.Format("PARITY_BITS")];
                 // The parity code is the raw list index, so the items must stay in the device's
                 // code order.
-                r.value = ((ComboBox)c.Find(string.Format("parity"), true)[0]).SelectedIndex;
+                r.value = (ushort)((ComboBox)c.Find(string.Format("parity"), true)[0]).SelectedIndex;
                 registers[string.Format("PARITY_BITS")] = r;
 
                 r = registers[string.Format("RESPONSE_DELAY")];
