@@ -1772,7 +1772,7 @@ namespace MixConfigurator.Modules
                             if (isBacNetSlave && !isIpModule)
                                 (ctrls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = (826128 + (ushort)registers["ADDR_DIP_SWITCH"].value).ToString();
                             else
-                                (ctrls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = (826000 + (ushort)registers["ADDR_DIP_SWITCH"].value).ToString();
+                                (ctrls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + (ushort)registers[isIpModule ? "ADDR_DIP_BACNET" : "ADDR_DIP_SWITCH"].value).ToString();
                         }
                         else
                             (ctrls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = value.ToString();
@@ -2110,7 +2110,7 @@ namespace MixConfigurator.Modules
                                     if (isBacNetSlave)
                                         (ctrls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = (826128 + (ushort)registers["ADDR_DIP_SWITCH"].value).ToString();
                                     else
-                                        (ctrls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = (826000 + (ushort)registers["ADDR_DIP_SWITCH"].value).ToString();
+                                        (ctrls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + (ushort)registers[isIpModule ? "ADDR_DIP_BACNET" : "ADDR_DIP_SWITCH"].value).ToString();
                                 }
                                 else
                                     (ctrls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = value.ToString();
@@ -2432,7 +2432,7 @@ namespace MixConfigurator.Modules
                                 if (isBacNetSlave && !isIpModule)
                                     (ctrls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = (826128 + Convert.ToUInt16(registers["ADDR_DIP_SWITCH"].value.ToString())).ToString();
                                 else
-                                    (ctrls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = (826000 + Convert.ToUInt16(registers["ADDR_DIP_SWITCH"].value.ToString())).ToString();
+                                    (ctrls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + Convert.ToUInt16(registers[isIpModule ? "ADDR_DIP_BACNET" : "ADDR_DIP_SWITCH"].value.ToString())).ToString();
                             }
                             else
                                 (ctrls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = value.ToString();

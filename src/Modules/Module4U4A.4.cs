@@ -238,7 +238,7 @@ namespace MixConfigurator.Modules
                             if (isBacNetSlave && !isIpModule)
                                 (controls.Find(string.Format("BacnetId"), true)[0] as TextBox).Text = (826128 + (ushort)registers[string.Format("ADDR_DIP_SWITCH")].value).ToString();
                             else
-                                (controls.Find(string.Format("BacnetId"), true)[0] as TextBox).Text = (826000 + (ushort)registers[string.Format("ADDR_DIP_SWITCH")].value).ToString();
+                                (controls.Find(string.Format("BacnetId"), true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + (ushort)registers[string.Format(isIpModule ? "ADDR_DIP_BACNET" : "ADDR_DIP_SWITCH")].value).ToString();
                         else (controls.Find(string.Format("BacnetId"), true)[0] as TextBox).Text = deviceId.ToString();
                         // A Modbus address is shown only for serial modules.
                         if (!isIpModule)

@@ -374,7 +374,7 @@ namespace MixConfigurator.Modules
                                             (826128 +(ushort) registers[$"ADDR_DIP_SWITCH"].value).ToString();
                                     else
                                         (controls.Find($"BacnetId", true)[0] as TextBox).Text =
-                                            (826000 +(ushort) registers[$"ADDR_DIP_SWITCH"].value).ToString();
+                                            (((isBacNetSlave && isIpModule) ? 826126 : 826000) +(ushort) registers[isIpModule ? $"ADDR_DIP_BACNET" : $"ADDR_DIP_SWITCH"].value).ToString();
                                     
                                 }
                                 else

@@ -323,9 +323,9 @@ namespace MixConfigurator.Modules
                                         ((TextBox) controls.Find(string.Format("BacnetId", (object) (0)),
                                             true)[0])
                                             .Text =
-                                        (826000 +
+                                        (((isBacNetSlave && isIpModule) ? 826126 : 826000) +
                                          Convert.ToUInt16(
-                                             registers[string.Format("ADDR_DIP_SWITCH", (object) (0))].value.ToString()))
+                                             registers[string.Format(isIpModule ? "ADDR_DIP_BACNET" : "ADDR_DIP_SWITCH", (object) (0))].value.ToString()))
                                             .ToString();
                             }
                             else ((TextBox)controls.Find(string.Format("BacnetId", (object)(0)), true)[0]).Text = deviceId.ToString();

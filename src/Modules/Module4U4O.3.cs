@@ -276,7 +276,7 @@ namespace MixConfigurator.Modules
                             }
                             else
                             {
-                                ((TextBox) ((TextBox) controls.Find(string.Format("BacnetId", new object[0]), true)[0])).Text = (826000 + ((ushort) base.registers[string.Format("ADDR_DIP_SWITCH", new object[0])].value)).ToString();
+                                ((TextBox) ((TextBox) controls.Find(string.Format("BacnetId", new object[0]), true)[0])).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + ((ushort) base.registers[string.Format(isIpModule ? "ADDR_DIP_BACNET" : "ADDR_DIP_SWITCH", new object[0])].value)).ToString();
                             }
                         }
                         else

@@ -206,7 +206,7 @@ namespace MixConfigurator.Modules
                                 if (isBacNetSlave && !isIpModule)
                                     (ctrls.Find($"BacnetId", true)[0] as TextBox).Text = (826128 + Convert.ToUInt16(registers[$"ADDR_DIP_SWITCH"].value.ToString())).ToString();
                                 else
-                                    (ctrls.Find($"BacnetId", true)[0] as TextBox).Text = (826000 + Convert.ToUInt16(registers[$"ADDR_DIP_SWITCH"].value.ToString())).ToString();
+                                    (ctrls.Find($"BacnetId", true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + Convert.ToUInt16(registers[isIpModule ? $"ADDR_DIP_BACNET" : $"ADDR_DIP_SWITCH"].value.ToString())).ToString();
                             }
                             else
                                 (ctrls.Find($"BacnetId", true)[0] as TextBox).Text = bac_addr.ToString();

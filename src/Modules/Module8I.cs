@@ -1498,7 +1498,7 @@ namespace MixConfigurator.Modules
                                 if (isBacNetSlave && !isIpModule)
                                     (controls.Find("BacnetId", true)[0] as TextBox).Text = (826128 + (ushort)registers["ADDR_DIP_SWITCH"].value).ToString();
                                 else
-                                    (controls.Find("BacnetId", true)[0] as TextBox).Text = (826000 + (ushort)registers["ADDR_DIP_SWITCH"].value).ToString();
+                                    (controls.Find("BacnetId", true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + (ushort)registers[isIpModule ? "ADDR_DIP_BACNET" : "ADDR_DIP_SWITCH"].value).ToString();
                             }
                             else
                                 (controls.Find("BacnetId", true)[0] as TextBox).Text = value.ToString();
@@ -1824,7 +1824,7 @@ namespace MixConfigurator.Modules
                                         if (isBacNetSlave)
                                             (controls.Find("BacnetId", true)[0] as TextBox).Text = (826128 + (ushort)registers["ADDR_DIP_SWITCH"].value).ToString();
                                         else
-                                            (controls.Find("BacnetId", true)[0] as TextBox).Text = (826000 + (ushort)registers["ADDR_DIP_SWITCH"].value).ToString();
+                                            (controls.Find("BacnetId", true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + (ushort)registers[isIpModule ? "ADDR_DIP_BACNET" : "ADDR_DIP_SWITCH"].value).ToString();
                                     }
                                     else
                                         (controls.Find("BacnetId", true)[0] as TextBox).Text = value.ToString();
@@ -2088,7 +2088,7 @@ namespace MixConfigurator.Modules
                                     if (isBacNetSlave && !isIpModule)
                                         (controls.Find("BacnetId", true)[0] as TextBox).Text = (826128 + Convert.ToUInt16(registers["ADDR_DIP_SWITCH"].value.ToString())).ToString();
                                     else
-                                        (controls.Find("BacnetId", true)[0] as TextBox).Text = (826000 + Convert.ToUInt16(registers["ADDR_DIP_SWITCH"].value.ToString())).ToString();
+                                        (controls.Find("BacnetId", true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + Convert.ToUInt16(registers[isIpModule ? "ADDR_DIP_BACNET" : "ADDR_DIP_SWITCH"].value.ToString())).ToString();
                                 }
                                 else
                                     (controls.Find("BacnetId", true)[0] as TextBox).Text = value.ToString();

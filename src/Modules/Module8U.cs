@@ -1887,7 +1887,7 @@ namespace MixConfigurator.Modules
                             if (isBacNetSlave && !isIpModule)
                                 (cc.Find(string.Format($"BacnetId"), true)[0] as TextBox).Text = (826128 + (ushort)registers[string.Format($"ADDR_DIP_SWITCH")].value).ToString();
                             else
-                                (cc.Find(string.Format($"BacnetId"), true)[0] as TextBox).Text = (826000 + (ushort)registers[string.Format($"ADDR_DIP_SWITCH")].value).ToString();
+                                (cc.Find(string.Format($"BacnetId"), true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + (ushort)registers[string.Format(isIpModule ? $"ADDR_DIP_BACNET" : $"ADDR_DIP_SWITCH")].value).ToString();
                         }
                         else
                             (cc.Find(string.Format($"BacnetId"), true)[0] as TextBox).Text =
@@ -2327,7 +2327,7 @@ namespace MixConfigurator.Modules
                                     if (isBacNetSlave)
                                         (cc.Find(string.Format($"BacnetId"), true)[0] as TextBox).Text = (826128 + (ushort)registers[string.Format($"ADDR_DIP_SWITCH")].value).ToString();
                                     else
-                                        (cc.Find(string.Format($"BacnetId"), true)[0] as TextBox).Text = (826000 + (ushort)registers[string.Format($"ADDR_DIP_SWITCH")].value).ToString();
+                                        (cc.Find(string.Format($"BacnetId"), true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + (ushort)registers[string.Format(isIpModule ? $"ADDR_DIP_BACNET" : $"ADDR_DIP_SWITCH")].value).ToString();
                                 }
                                 else
                                     (cc.Find(string.Format($"BacnetId"), true)[0] as TextBox).Text =
@@ -2709,7 +2709,7 @@ namespace MixConfigurator.Modules
                                 if (isBacNetSlave && !isIpModule)
                                     (cc.Find(string.Format($"BacnetId"), true)[0] as TextBox).Text = (826128 + (ushort)Convert.ToUInt16(registers[string.Format($"ADDR_DIP_SWITCH")].value.ToString())).ToString();
                                 else
-                                    (cc.Find(string.Format($"BacnetId"), true)[0] as TextBox).Text = (826000 + Convert.ToUInt16(registers[string.Format($"ADDR_DIP_SWITCH")].value.ToString())).ToString();
+                                    (cc.Find(string.Format($"BacnetId"), true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + Convert.ToUInt16(registers[string.Format(isIpModule ? $"ADDR_DIP_BACNET" : $"ADDR_DIP_SWITCH")].value.ToString())).ToString();
                             }
                             else
                                 (cc.Find(string.Format($"BacnetId"), true)[0] as TextBox).Text =

@@ -258,7 +258,7 @@ namespace MixConfigurator.Modules
                             if (isBacNetSlave && !isIpModule)
                                 (controls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = (826128 + (ushort)registers[String.Format("ADDR_DIP_SWITCH")].value).ToString();
                             else
-                                (controls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = (826000 + (ushort)registers[String.Format("ADDR_DIP_SWITCH")].value).ToString();
+                                (controls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + (ushort)registers[String.Format(isIpModule ? "ADDR_DIP_BACNET" : "ADDR_DIP_SWITCH")].value).ToString();
                         }
                         else
                             (controls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = id.ToString();

@@ -341,7 +341,7 @@ namespace MixConfigurator.Modules
                                     if (isBacNetSlave)
                                         (cc.Find(string.Format("BacnetId"), true)[0] as TextBox).Text = (826128 + (ushort)registers["ADDR_DIP_SWITCH"].value).ToString();
                                     else
-                                        (cc.Find(string.Format("BacnetId"), true)[0] as TextBox).Text = (826000 + (ushort)registers["ADDR_DIP_SWITCH"].value).ToString();
+                                        (cc.Find(string.Format("BacnetId"), true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + (ushort)registers[isIpModule ? "ADDR_DIP_BACNET" : "ADDR_DIP_SWITCH"].value).ToString();
                                 }
                                 else
                                     (cc.Find(string.Format("BacnetId"), true)[0] as TextBox).Text = tmp.ToString();
