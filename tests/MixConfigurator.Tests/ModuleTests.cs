@@ -62,6 +62,14 @@ namespace MixConfigurator.Tests
             Assert.Equal(expected, Ui.Do(() => status.Text));
         }
 
+        /// <summary>Waits for the message box the panel opens and answers it.</summary>
+        public static void Answer(DialogResult answer)
+        {
+            Func<Form> box = () => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "MessageBoxForm");
+            Assert.True(Ui.Wait(() => box() != null));
+            Ui.Start(() => box().DialogResult = answer);
+        }
+
         /// <summary>Raises Enter or Leave on a control, as focus moving in and out does.</summary>
         public static void Focus(Control control, bool enter)
         {
@@ -150,7 +158,7 @@ namespace MixConfigurator.Tests
 
     public sealed class TcpModules : IDisposable
     {
-        public readonly DeviceSet Devices = DeviceSet.Parse(new[] { "1:8U", "2:8U", "3:8U", "4:LP", "5:FCU" });
+        public readonly DeviceSet Devices = DeviceSet.Parse(new[] { "1:8U", "2:8U", "3:8U", "4:LP", "5:FCU", "6:8U-IP" });
         public readonly ModbusTcpServer Server;
         public readonly TCP Tcp = new TCP();
 
@@ -191,6 +199,22 @@ namespace MixConfigurator.Tests
                 ModulePanel.Edit(module, "response", "25");
                 ModulePanel.Click(module, "writeToDevice", "Written to device");
                 Assert.Equal(25, unit.Registers[0x8B]);
+
+                // Offline, Reload Settings writes the pending edit first and reloads after it.
+                var statuses = new System.Collections.Generic.List<string>();
+                Label status = ModulePanel.Find<Label>(module, "moduleStatus");
+                Ui.Do(() =>
+                {
+                    status.Text = "";
+                    status.TextChanged += (s, e) => statuses.Add(status.Text);
+                });
+                ModulePanel.Edit(module, "response", "30");
+                ModulePanel.ShowPageOf(module, "reloadSettings");
+                Ui.Start(() => ModulePanel.Find<Button>(module, "reloadSettings").PerformClick());
+                ModulePanel.Answer(DialogResult.Yes);
+                Assert.True(Ui.Wait(() => statuses.Contains("Settings reloaded") && statuses.Contains("Written to device")));
+                Assert.Equal(new[] { "Written to device", "Settings reloaded" }, statuses);
+                Assert.Equal(30, unit.Registers[0x8B]);
             }
         }
 
@@ -220,11 +244,31 @@ namespace MixConfigurator.Tests
         }
 
         [Fact]
+        public void BiasingTickedOnAnIpModuleIsWritten()
+        {
+            Unit unit = link.Devices.Find(6);
+            unit.Registers[0] = 94 | 60 << 8;               // 8U-IP, firmware 6.0
+            unit.Registers[0x88] = 2;                       // STOP_BITS: two, biasing off
+            var module = Ui.Do(() => new Module8UIP(6, link.Tcp));
+            using (ModulePanel.Show(module))
+            {
+                ModulePanel.Click(module, "readFromDevice", "Read from device");
+                var biasing = ModulePanel.Find<CheckBox>(module, "RS485_BIASING");
+                Ui.Do(() => biasing.Checked = true);
+                Ui.Do(() => biasing.Checked = false);
+                Ui.Do(() => biasing.Checked = true);
+                ModulePanel.Click(module, "writeToDevice", "Written to device");
+                Assert.Equal(0x102, unit.Registers[0x88]);
+            }
+        }
+
+        [Fact]
         public void LpReadsItsNamesWritesAnEditAndSavesIt()
         {
             Unit unit = link.Devices.Find(4);
             unit.Registers[0x135] = 'H' << 8 | 'A';        // TEMPERATURE_NAME "HALL", each register high byte first
             unit.Registers[0x136] = 'L' << 8 | 'L';
+            unit.Registers[0x10] = 960;                     // BOUD_RATE, baud / 10
             var module = Ui.Do(() => new ModuleLP(4, link.Tcp));
             using (ModulePanel.Show(module))
             {
@@ -232,9 +276,12 @@ namespace MixConfigurator.Tests
                 Assert.Equal("HALL", ModulePanel.Text(module, "TEMPERATURE_NAME"));
 
                 ModulePanel.Edit(module, "TEMPERATURE_NAME", "hal");
+                ModulePanel.Edit(module, "baudrate", "9600x");   // not a number: the old text stays, nothing is written
                 ModulePanel.Click(module, "writeToDevice", "Written to device");
                 Assert.Equal('H' << 8 | 'A', unit.Registers[0x135]);
                 Assert.Equal('L' << 8, unit.Registers[0x136]);
+                Assert.Equal("960", ModulePanel.Text(module, "baudrate"));
+                Assert.Equal(960, unit.Registers[0x10]);
 
                 // Saved and loaded again, the edited name is the same.
                 string file = Path.Combine(Path.GetTempPath(), "lp-" + Guid.NewGuid().ToString("N") + ".xml");
