@@ -29,7 +29,7 @@ namespace MixConfigurator.Modules
                 // the loop index for the same reason.
                 for (byte i = 1; i <= this.noOfUI; i = (byte) (i + 1))
                 {
-                    ((TextBox) ((TextBox) controls.Find(string.Format("UCI{0}", i), true)[0])).ReadOnly = version < new Version("5.0");
+                    ((TextBox) controls.Find(string.Format("UCI{0}", i), true)[0]).ReadOnly = version < new Version("5.0");
                 }
                 switch (page)
                 {
@@ -37,24 +37,24 @@ namespace MixConfigurator.Modules
                         for (byte j = 0; j < this.noOfUI; j = (byte) (j + 1))
                         {
                             ((SFAR.LED.LED) ((SFAR.LED.LED) controls.Find(string.Format("UI{0}State", j), true)[0])).Active = Convert.ToBoolean((ushort) (((ushort) (base.registers["UNIVERSAL_INPUT_FLAG"].value ?? (ushort) 0)) & (((int) 1) << j)));
-                            ((Label) ((Label) controls.Find(string.Format("UI{0}Voltage", j), true)[0])).Text = string.Format("{0} mV", ((ushort) (base.registers[string.Format("UI{0}_VOLTAGE", j)].value ?? (ushort) 0)).ToString());
+                            ((Label) controls.Find(string.Format("UI{0}Voltage", j), true)[0]).Text = string.Format("{0} mV", ((ushort) (base.registers[string.Format("UI{0}_VOLTAGE", j)].value ?? (ushort) 0)).ToString());
                             // Only the low seven bits of UI n_TEMP_CFG carry the sensor type. The
                             // type key is then looked up in the Modbus name table, and any unknown
                             // code shows the unknown-sensor text.
                             int sensorType = ((short) base.registers[string.Format("UI{0}_TEMP_CFG", j + 1)].value) & 0x7f;
-                            ((Label) ((Label) controls.Find(string.Format("UI{0}CfgLbl", j), true)[0])).Text = UIConfig.SensorTypes.ModbusSensorsRegisterValuesAndNames.ContainsKey(sensorType) ? UIConfig.SensorTypes.ModbusSensorsRegisterValuesAndNames[sensorType] : UIConfig.SensorTypes.UnknownSensor;
+                            ((Label) controls.Find(string.Format("UI{0}CfgLbl", j), true)[0]).Text = UIConfig.SensorTypes.ModbusSensorsRegisterValuesAndNames.ContainsKey(sensorType) ? UIConfig.SensorTypes.ModbusSensorsRegisterValuesAndNames[sensorType] : UIConfig.SensorTypes.UnknownSensor;
                             // The previous unit for this input is passed in, so the helper's
                             // result can depend on it. The unit is stored per input because the
                             // setpoint and difference labels below reuse it.
                             this.universalInputTemperatureUnits[j] = UIConfig.SensorTypes.GetTemperatureUnitForModbus(sensorType, this.universalInputTemperatureUnits[j]);
-                            ((Label) ((Label) controls.Find(string.Format("UI{0}Temperature", j), true)[0])).Text = string.Format("{0} {1}", ((short) (base.registers[string.Format("UI{0}_TEMP", j)].value ?? (short) 0)) / 10.0, this.universalInputTemperatureUnits[j]);
-                            ((TextBox) ((TextBox) controls.Find(string.Format("UI{0}_TIME", j), true)[0])).Text = ((ushort) base.registers[string.Format("UI{0}_TIME", j + 1)].value).ToString();
-                            ((TextBox) ((TextBox) controls.Find(string.Format("UI{0}Setpoint", j), true)[0])).Text = (((short) base.registers[string.Format("UI{0}_SETPOINT", j + 1)].value) / 10f).ToString("0.0");
-                            ((Label) ((Label) controls.Find(string.Format("UniversalInput{0}Setpoint", j), true)[0])).Text = this.universalInputTemperatureUnits[j];
-                            ((TextBox) ((TextBox) controls.Find(string.Format("UI{0}Hysteresis", j), true)[0])).Text = (((ushort) base.registers[string.Format("UI{0}_HYSTERESIS", j + 1)].value) / 10f).ToString("0.0");
-                            ((Label) ((Label) controls.Find(string.Format("UniversalInput{0}Difference", j), true)[0])).Text = this.universalInputTemperatureUnits[j];
-                            ((CheckBox) ((CheckBox) controls.Find(string.Format("UI{0}Block", j), true)[0])).Checked = Convert.ToBoolean((ushort) (((ushort) base.registers["INPUT_BLOCKING"].value) & (((int) 1) << j)));
-                            ((CheckBox) ((CheckBox) controls.Find(string.Format("UI{0}Flag", j), true)[0])).Checked = Convert.ToBoolean((ushort) (((ushort) base.registers["DIGITAL_COMMAND"].value) & (((int) 1) << j)));
+                            ((Label) controls.Find(string.Format("UI{0}Temperature", j), true)[0]).Text = string.Format("{0} {1}", ((short) (base.registers[string.Format("UI{0}_TEMP", j)].value ?? (short) 0)) / 10.0, this.universalInputTemperatureUnits[j]);
+                            ((TextBox) controls.Find(string.Format("UI{0}_TIME", j), true)[0]).Text = ((ushort) base.registers[string.Format("UI{0}_TIME", j + 1)].value).ToString();
+                            ((TextBox) controls.Find(string.Format("UI{0}Setpoint", j), true)[0]).Text = (((short) base.registers[string.Format("UI{0}_SETPOINT", j + 1)].value) / 10f).ToString("0.0");
+                            ((Label) controls.Find(string.Format("UniversalInput{0}Setpoint", j), true)[0]).Text = this.universalInputTemperatureUnits[j];
+                            ((TextBox) controls.Find(string.Format("UI{0}Hysteresis", j), true)[0]).Text = (((ushort) base.registers[string.Format("UI{0}_HYSTERESIS", j + 1)].value) / 10f).ToString("0.0");
+                            ((Label) controls.Find(string.Format("UniversalInput{0}Difference", j), true)[0]).Text = this.universalInputTemperatureUnits[j];
+                            ((CheckBox) controls.Find(string.Format("UI{0}Block", j), true)[0]).Checked = Convert.ToBoolean((ushort) (((ushort) base.registers["INPUT_BLOCKING"].value) & (((int) 1) << j)));
+                            ((CheckBox) controls.Find(string.Format("UI{0}Flag", j), true)[0]).Checked = Convert.ToBoolean((ushort) (((ushort) base.registers["DIGITAL_COMMAND"].value) & (((int) 1) << j)));
                             base.setCombo((ComboBox) controls.Find(string.Format("UI{0}_CFG", j), true)[0], (ushort) base.registers[string.Format("UI{0}_INPUT_MODE", j + 1)].value);
                             // Only sensor types listed as 16-bit get resistance in tenths of an
                             // ohm, and only on firmware 4.0 or later. A raw 12345 is then shown as
@@ -65,30 +65,30 @@ namespace MixConfigurator.Modules
                                 Version sensorFirmwareVersion = new Version(string.Format("{0}.{1}", versionCode / 10, versionCode % 10));
                                 if (sensorFirmwareVersion >= new Version("4.0"))
                                 {
-                                    ((Label) ((Label) controls.Find(string.Format("UI{0}Resistance", j), true)[0])).Text = string.Format("{0:0.0} Ω", ((uint) (base.registers[string.Format("UI{0}_RESISTANCE", j)].value ?? 0u)) / 10.0);
+                                    ((Label) controls.Find(string.Format("UI{0}Resistance", j), true)[0]).Text = string.Format("{0:0.0} Ω", ((uint) (base.registers[string.Format("UI{0}_RESISTANCE", j)].value ?? 0u)) / 10.0);
                                 }
                                 else
                                 {
-                                    ((Label) ((Label) controls.Find(string.Format("UI{0}Resistance", j), true)[0])).Text = string.Format("{0} Ω", (uint) (base.registers[string.Format("UI{0}_RESISTANCE", j)].value ?? 0u));
+                                    ((Label) controls.Find(string.Format("UI{0}Resistance", j), true)[0]).Text = string.Format("{0} Ω", (uint) (base.registers[string.Format("UI{0}_RESISTANCE", j)].value ?? 0u));
                                 }
                             }
                             else
                             {
-                                ((Label) ((Label) controls.Find(string.Format("UI{0}Resistance", j), true)[0])).Text = string.Format("{0} Ω", (uint) (base.registers[string.Format("UI{0}_RESISTANCE", j)].value ?? 0u));
+                                ((Label) controls.Find(string.Format("UI{0}Resistance", j), true)[0]).Text = string.Format("{0} Ω", (uint) (base.registers[string.Format("UI{0}_RESISTANCE", j)].value ?? 0u));
                             }
-                            ((TextBox) ((TextBox) controls.Find(string.Format("UI{0}Filter", j), true)[0])).Text = ((ushort) base.registers[string.Format("UI{0}_FILTER_CFG", j + 1)].value).ToString();
+                            ((TextBox) controls.Find(string.Format("UI{0}Filter", j), true)[0]).Text = ((ushort) base.registers[string.Format("UI{0}_FILTER_CFG", j + 1)].value).ToString();
                             // A set bit j in UNIVERSAL_INPUT_RESOLUTION_FLAG means 16-bit
                             // resolution for input j. Both radio buttons are written, so exactly
                             // one is checked.
                             if (Convert.ToBoolean((ushort) (((ushort) base.registers["UNIVERSAL_INPUT_RESOLUTION_FLAG"].value) & (((int) 1) << j))))
                             {
-                                ((RadioButton) ((RadioButton) controls.Find(string.Format("UI{0}Resolution12", j), true)[0])).Checked = false;
-                                ((RadioButton) ((RadioButton) controls.Find(string.Format("UI{0}Resolution16", j), true)[0])).Checked = true;
+                                ((RadioButton) controls.Find(string.Format("UI{0}Resolution12", j), true)[0]).Checked = false;
+                                ((RadioButton) controls.Find(string.Format("UI{0}Resolution16", j), true)[0]).Checked = true;
                             }
                             else
                             {
-                                ((RadioButton) ((RadioButton) controls.Find(string.Format("UI{0}Resolution12", j), true)[0])).Checked = true;
-                                ((RadioButton) ((RadioButton) controls.Find(string.Format("UI{0}Resolution16", j), true)[0])).Checked = false;
+                                ((RadioButton) controls.Find(string.Format("UI{0}Resolution12", j), true)[0]).Checked = true;
+                                ((RadioButton) controls.Find(string.Format("UI{0}Resolution16", j), true)[0]).Checked = false;
                             }
                         }
                         // Special registers are shown only from firmware 5.0, the same threshold
@@ -103,7 +103,7 @@ namespace MixConfigurator.Modules
                                 {
                                     if (controls.Find(key, true)[0] is TextBox)
                                     {
-                                        ((TextBox) ((TextBox) controls.Find(key, true)[0])).Text = base.specialRegisters[key].value.ToString();
+                                        ((TextBox) controls.Find(key, true)[0]).Text = base.specialRegisters[key].value.ToString();
                                     }
                                 }
                             }
@@ -113,11 +113,11 @@ namespace MixConfigurator.Modules
                     case 1:
                         for (byte k = 0; k < this.noOfDO; k = (byte) (k + 1))
                         {
-                            ((CheckBox) ((CheckBox) controls.Find(string.Format("DO{0}State", k), true)[0])).Checked = Convert.ToBoolean((ushort) (((ushort) base.registers["DIGITAL_OUTPUT"].value) & (((int) 1) << k)));
-                            ((CheckBox) ((CheckBox) controls.Find(string.Format("DO{0}DefState", k), true)[0])).Checked = Convert.ToBoolean((ushort) (((ushort) base.registers["DIGITAL_OUTPUT_STATEONPOWERUP"].value) & (((int) 1) << k)));
+                            ((CheckBox) controls.Find(string.Format("DO{0}State", k), true)[0]).Checked = Convert.ToBoolean((ushort) (((ushort) base.registers["DIGITAL_OUTPUT"].value) & (((int) 1) << k)));
+                            ((CheckBox) controls.Find(string.Format("DO{0}DefState", k), true)[0]).Checked = Convert.ToBoolean((ushort) (((ushort) base.registers["DIGITAL_OUTPUT_STATEONPOWERUP"].value) & (((int) 1) << k)));
                             ((HandLabel) ((HandLabel) controls.Find(string.Format("DO{0}HandState", k), true)[0])).setState((ushort) ((((ushort) base.registers["OUTPUT_HAND_STATUS"].value) & (3 << ((k * 2) & 0x1f))) >> k * 2));
                         }
-                        ((TextBox) ((TextBox) controls.Find(string.Format("watchdog", new object[0]), true)[0])).Text = ((ushort) base.registers[string.Format("WATCHDOG_TIME_CFG", new object[0])].value).ToString();
+                        ((TextBox) controls.Find(string.Format("watchdog", new object[0]), true)[0]).Text = ((ushort) base.registers[string.Format("WATCHDOG_TIME_CFG", new object[0])].value).ToString();
                         break;
 
                     case 2:
@@ -130,35 +130,35 @@ namespace MixConfigurator.Modules
                             switch (configDipSwitch & 7)
                             {
                                 case 1:
-                                    ((TextBox) ((TextBox) controls.Find(string.Format("actualBaudrate", new object[0]), true)[0])).Text = "19200 baud";
+                                    ((TextBox) controls.Find(string.Format("actualBaudrate", new object[0]), true)[0]).Text = "19200 baud";
                                     break;
 
                                 case 2:
-                                    ((TextBox) ((TextBox) controls.Find(string.Format("actualBaudrate", new object[0]), true)[0])).Text = "4800 baud";
+                                    ((TextBox) controls.Find(string.Format("actualBaudrate", new object[0]), true)[0]).Text = "4800 baud";
                                     break;
 
                                 case 3:
-                                    ((TextBox) ((TextBox) controls.Find(string.Format("actualBaudrate", new object[0]), true)[0])).Text = "57600 baud";
+                                    ((TextBox) controls.Find(string.Format("actualBaudrate", new object[0]), true)[0]).Text = "57600 baud";
                                     break;
 
                                 case 4:
-                                    ((TextBox) ((TextBox) controls.Find(string.Format("actualBaudrate", new object[0]), true)[0])).Text = "76800 baud";
+                                    ((TextBox) controls.Find(string.Format("actualBaudrate", new object[0]), true)[0]).Text = "76800 baud";
                                     break;
 
                                 case 5:
-                                    ((TextBox) ((TextBox) controls.Find(string.Format("actualBaudrate", new object[0]), true)[0])).Text = "38400 baud";
+                                    ((TextBox) controls.Find(string.Format("actualBaudrate", new object[0]), true)[0]).Text = "38400 baud";
                                     break;
 
                                 case 6:
-                                    ((TextBox) ((TextBox) controls.Find(string.Format("actualBaudrate", new object[0]), true)[0])).Text = "9600 baud";
+                                    ((TextBox) controls.Find(string.Format("actualBaudrate", new object[0]), true)[0]).Text = "9600 baud";
                                     break;
 
                                 case 7:
-                                    ((TextBox) ((TextBox) controls.Find(string.Format("actualBaudrate", new object[0]), true)[0])).Text = "115200 baud";
+                                    ((TextBox) controls.Find(string.Format("actualBaudrate", new object[0]), true)[0]).Text = "115200 baud";
                                     break;
 
                                 default:
-                                    ((TextBox) ((TextBox) controls.Find(string.Format("actualBaudrate", new object[0]), true)[0])).Text = ((ushort) base.registers["USER_BAUDRATE"].value * 10).ToString() + " baud";
+                                    ((TextBox) controls.Find(string.Format("actualBaudrate", new object[0]), true)[0]).Text = ((ushort) base.registers["USER_BAUDRATE"].value * 10).ToString() + " baud";
                                     break;
                             }
                             // This is cleared before the protocol switch so that only case 3 sets
@@ -192,7 +192,7 @@ namespace MixConfigurator.Modules
                                     protocol = "Unknown";
                                     break;
                             }
-                            ((TextBox) ((TextBox) controls.Find(string.Format("ProtocolType", new object[0]), true)[0])).Text = protocol;
+                            ((TextBox) controls.Find(string.Format("ProtocolType", new object[0]), true)[0]).Text = protocol;
                             if (this.isIpModule)
                             {
                                 // RS485 biasing is read from bit 8 of STOP_BITS only from firmware
@@ -200,13 +200,13 @@ namespace MixConfigurator.Modules
                                 // disabled, so no stale state stays visible.
                                 if (version >= new Version("6.0"))
                                 {
-                                    ((CheckBox) ((CheckBox) controls.Find("RS485_BIASING", true)[0])).Enabled = true;
-                                    ((CheckBox) ((CheckBox) controls.Find("RS485_BIASING", true)[0])).Checked = (((ushort) base.registers["STOP_BITS"].value) & 0x100) == 0x100;
+                                    ((CheckBox) controls.Find("RS485_BIASING", true)[0]).Enabled = true;
+                                    ((CheckBox) controls.Find("RS485_BIASING", true)[0]).Checked = (((ushort) base.registers["STOP_BITS"].value) & 0x100) == 0x100;
                                 }
                                 else
                                 {
-                                    ((CheckBox) ((CheckBox) controls.Find("RS485_BIASING", true)[0])).Checked = false;
-                                    ((CheckBox) ((CheckBox) controls.Find("RS485_BIASING", true)[0])).Enabled = false;
+                                    ((CheckBox) controls.Find("RS485_BIASING", true)[0]).Checked = false;
+                                    ((CheckBox) controls.Find("RS485_BIASING", true)[0]).Enabled = false;
                                 }
                             }
                             // A substring test is used so that both "Modbus RTU" and "Modbus
@@ -214,10 +214,10 @@ namespace MixConfigurator.Modules
                             // are disabled and show fixed values.
                             if (protocol.Contains("Modbus"))
                             {
-                                ((ComboBox) ((ComboBox) controls.Find(string.Format("stopbits", new object[0]), true)[0])).Enabled = true;
-                                ((ComboBox) ((ComboBox) controls.Find(string.Format("databits", new object[0]), true)[0])).Enabled = true;
-                                ((ComboBox) ((ComboBox) controls.Find(string.Format("parity", new object[0]), true)[0])).Enabled = true;
-                                ((TextBox) ((TextBox) controls.Find(string.Format("response", new object[0]), true)[0])).Enabled = true;
+                                ((ComboBox) controls.Find(string.Format("stopbits", new object[0]), true)[0]).Enabled = true;
+                                ((ComboBox) controls.Find(string.Format("databits", new object[0]), true)[0]).Enabled = true;
+                                ((ComboBox) controls.Find(string.Format("parity", new object[0]), true)[0]).Enabled = true;
+                                ((TextBox) controls.Find(string.Format("response", new object[0]), true)[0]).Enabled = true;
                                 // The low byte of STOP_BITS holds the stop-bit count, and bit 8
                                 // (0x100) holds the RS485 biasing flag read above. Values 1 and 2
                                 // map to combo indices 0 and 1, and 0x101 and 0x102 map to the
@@ -226,40 +226,40 @@ namespace MixConfigurator.Modules
                                 switch (((ushort) base.registers["STOP_BITS"].value))
                                 {
                                     case 1:
-                                        ((ComboBox) ((ComboBox) controls.Find(string.Format("stopbits", new object[0]), true)[0])).SelectedIndex = ((ushort) base.registers[string.Format("STOP_BITS", new object[0])].value) - 1;
+                                        ((ComboBox) controls.Find(string.Format("stopbits", new object[0]), true)[0]).SelectedIndex = ((ushort) base.registers[string.Format("STOP_BITS", new object[0])].value) - 1;
                                         break;
 
                                     case 2:
-                                        ((ComboBox) ((ComboBox) controls.Find(string.Format("stopbits", new object[0]), true)[0])).SelectedIndex = ((ushort) base.registers[string.Format("STOP_BITS", new object[0])].value) - 1;
+                                        ((ComboBox) controls.Find(string.Format("stopbits", new object[0]), true)[0]).SelectedIndex = ((ushort) base.registers[string.Format("STOP_BITS", new object[0])].value) - 1;
                                         break;
 
                                     case 0x101:
-                                        ((ComboBox) ((ComboBox) controls.Find(string.Format("stopbits", new object[0]), true)[0])).SelectedIndex = 0;
+                                        ((ComboBox) controls.Find(string.Format("stopbits", new object[0]), true)[0]).SelectedIndex = 0;
                                         break;
 
                                     case 0x102:
-                                        ((ComboBox) ((ComboBox) controls.Find(string.Format("stopbits", new object[0]), true)[0])).SelectedIndex = 1;
+                                        ((ComboBox) controls.Find(string.Format("stopbits", new object[0]), true)[0]).SelectedIndex = 1;
                                         break;
                                 }
-                                ((ComboBox) ((ComboBox) controls.Find(string.Format("databits", new object[0]), true)[0])).SelectedIndex = ((ushort) base.registers[string.Format("DATA_BITS", new object[0])].value) - 7;
-                                ((ComboBox) ((ComboBox) controls.Find(string.Format("parity", new object[0]), true)[0])).SelectedIndex = (int) ((ushort) base.registers[string.Format("PARITY_BITS", new object[0])].value);
-                                ((TextBox) ((TextBox) controls.Find(string.Format("response", new object[0]), true)[0])).Text = ((ushort) base.registers[string.Format("RESPONSE_DELAY", new object[0])].value).ToString();
+                                ((ComboBox) controls.Find(string.Format("databits", new object[0]), true)[0]).SelectedIndex = ((ushort) base.registers[string.Format("DATA_BITS", new object[0])].value) - 7;
+                                ((ComboBox) controls.Find(string.Format("parity", new object[0]), true)[0]).SelectedIndex = (int) ((ushort) base.registers[string.Format("PARITY_BITS", new object[0])].value);
+                                ((TextBox) controls.Find(string.Format("response", new object[0]), true)[0]).Text = ((ushort) base.registers[string.Format("RESPONSE_DELAY", new object[0])].value).ToString();
                             }
                             else
                             {
-                                ((ComboBox) ((ComboBox) controls.Find(string.Format("stopbits", new object[0]), true)[0])).Enabled = false;
-                                ((ComboBox) ((ComboBox) controls.Find(string.Format("databits", new object[0]), true)[0])).Enabled = false;
-                                ((ComboBox) ((ComboBox) controls.Find(string.Format("parity", new object[0]), true)[0])).Enabled = false;
-                                ((TextBox) ((TextBox) controls.Find(string.Format("response", new object[0]), true)[0])).Enabled = false;
-                                ((ComboBox) ((ComboBox) controls.Find(string.Format("stopbits", new object[0]), true)[0])).Text = "1";
-                                ((ComboBox) ((ComboBox) controls.Find(string.Format("databits", new object[0]), true)[0])).Text = "8";
-                                ((ComboBox) ((ComboBox) controls.Find(string.Format("parity", new object[0]), true)[0])).Text = "None";
-                                ((TextBox) ((TextBox) controls.Find(string.Format("response", new object[0]), true)[0])).Text = "0";
+                                ((ComboBox) controls.Find(string.Format("stopbits", new object[0]), true)[0]).Enabled = false;
+                                ((ComboBox) controls.Find(string.Format("databits", new object[0]), true)[0]).Enabled = false;
+                                ((ComboBox) controls.Find(string.Format("parity", new object[0]), true)[0]).Enabled = false;
+                                ((TextBox) controls.Find(string.Format("response", new object[0]), true)[0]).Enabled = false;
+                                ((ComboBox) controls.Find(string.Format("stopbits", new object[0]), true)[0]).Text = "1";
+                                ((ComboBox) controls.Find(string.Format("databits", new object[0]), true)[0]).Text = "8";
+                                ((ComboBox) controls.Find(string.Format("parity", new object[0]), true)[0]).Text = "None";
+                                ((TextBox) controls.Find(string.Format("response", new object[0]), true)[0]).Text = "0";
                             }
                         }
                         else
                         {
-                            ((TextBox) ((TextBox) controls.Find(string.Format("actualBaudrate", new object[0]), true)[0])).Text = ((ushort) base.registers["USER_BAUDRATE"].value * 10).ToString() + " baud";
+                            ((TextBox) controls.Find(string.Format("actualBaudrate", new object[0]), true)[0]).Text = ((ushort) base.registers["USER_BAUDRATE"].value * 10).ToString() + " baud";
                         }
                         // The 32-bit BACnet device ID is split over two 16-bit registers, HI
                         // shifted left by 16 plus LO. For example, HI 0x000C and LO 0x9F10 give
@@ -272,48 +272,48 @@ namespace MixConfigurator.Modules
                         {
                             if (this.isBacNetSlave && !this.isIpModule)
                             {
-                                ((TextBox) ((TextBox) controls.Find(string.Format("BacnetId", new object[0]), true)[0])).Text = (826128 + ((ushort) base.registers[string.Format("ADDR_DIP_SWITCH", new object[0])].value)).ToString();
+                                ((TextBox) controls.Find(string.Format("BacnetId", new object[0]), true)[0]).Text = (826128 + ((ushort) base.registers[string.Format("ADDR_DIP_SWITCH", new object[0])].value)).ToString();
                             }
                             else
                             {
-                                ((TextBox) ((TextBox) controls.Find(string.Format("BacnetId", new object[0]), true)[0])).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + ((ushort) base.registers[string.Format(isIpModule ? "ADDR_DIP_BACNET" : "ADDR_DIP_SWITCH", new object[0])].value)).ToString();
+                                ((TextBox) controls.Find(string.Format("BacnetId", new object[0]), true)[0]).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + ((ushort) base.registers[string.Format(isIpModule ? "ADDR_DIP_BACNET" : "ADDR_DIP_SWITCH", new object[0])].value)).ToString();
                             }
                         }
                         else
                         {
-                            ((TextBox) ((TextBox) controls.Find(string.Format("BacnetId", new object[0]), true)[0])).Text = bacnetId.ToString();
+                            ((TextBox) controls.Find(string.Format("BacnetId", new object[0]), true)[0]).Text = bacnetId.ToString();
                         }
                         // The address DIP switch is shown as the Modbus address only on serial
                         // modules.
                         if (!this.isIpModule)
                         {
-                            ((TextBox) ((TextBox) controls.Find(string.Format("ModbusAddress", new object[0]), true)[0])).Text = ((ushort) base.registers[string.Format("ADDR_DIP_SWITCH", new object[0])].value).ToString();
+                            ((TextBox) controls.Find(string.Format("ModbusAddress", new object[0]), true)[0]).Text = ((ushort) base.registers[string.Format("ADDR_DIP_SWITCH", new object[0])].value).ToString();
                         }
-                        ((TextBox) ((TextBox) controls.Find(string.Format("baudrate", new object[0]), true)[0])).Text = ((ushort) base.registers["USER_BAUDRATE"].value).ToString();
-                        ((TextBox) ((TextBox) controls.Find(string.Format("watchdog", new object[0]), true)[0])).Text = ((ushort) base.registers[string.Format("WATCHDOG_TIME_CFG", new object[0])].value).ToString();
+                        ((TextBox) controls.Find(string.Format("baudrate", new object[0]), true)[0]).Text = ((ushort) base.registers["USER_BAUDRATE"].value).ToString();
+                        ((TextBox) controls.Find(string.Format("watchdog", new object[0]), true)[0]).Text = ((ushort) base.registers[string.Format("WATCHDOG_TIME_CFG", new object[0])].value).ToString();
                         // This recomputes the same firmware code as at the top of the method, for
                         // the firmware label.
                         firmwareCode = ((ushort) ((ushort) base.registers[string.Format("MODULE_TYPE_VERSION", new object[0])].value & 0xff00)) >> 8;
-                        ((Label) ((Label) controls.Find(string.Format("FirmwareVersion", new object[0]), true)[0])).Text = string.Format("{0}.{1}", firmwareCode / 10, firmwareCode % 10);
+                        ((Label) controls.Find(string.Format("FirmwareVersion", new object[0]), true)[0]).Text = string.Format("{0}.{1}", firmwareCode / 10, firmwareCode % 10);
                         if (version >= new Version("5.6"))
                         {
                             // The hardware version is a two-digit code read only from firmware 5.6
                             // on. A value of 12 is shown as "1.2".
                             int hardwareVersion = (ushort) base.registers["HARDWARE_VERSION"].value;
-                            ((Label) ((Label) controls.Find("HARDWARE_VERSION", true)[0])).Text = string.Format("{0}.{1}", hardwareVersion / 10, hardwareVersion % 10);
+                            ((Label) controls.Find("HARDWARE_VERSION", true)[0]).Text = string.Format("{0}.{1}", hardwareVersion / 10, hardwareVersion % 10);
                         }
                         else
                         {
-                            ((Label) ((Label) controls.Find("HARDWARE_VERSION", true)[0])).Text = "Not supported by this firmware";
+                            ((Label) controls.Find("HARDWARE_VERSION", true)[0]).Text = "Not supported by this firmware";
                         }
-                        ((TextBox) ((TextBox) controls.Find(string.Format("RECEIVED_FRAMES_COUNTER", new object[0]), true)[0])).Text = ((uint) base.registers[string.Format("RECEIVED_FRAMES_COUNTER", new object[0])].value).ToString();
-                        ((TextBox) ((TextBox) controls.Find(string.Format("ERROR_FRAMES_COUNTER", new object[0]), true)[0])).Text = ((uint) base.registers[string.Format("ERROR_FRAMES_COUNTER", new object[0])].value).ToString();
-                        ((TextBox) ((TextBox) controls.Find(string.Format("TRANSMITTED_FRAME_COUNTER", new object[0]), true)[0])).Text = ((uint) base.registers[string.Format("TRANSMITTED_FRAME_COUNTER", new object[0])].value).ToString();
+                        ((TextBox) controls.Find(string.Format("RECEIVED_FRAMES_COUNTER", new object[0]), true)[0]).Text = ((uint) base.registers[string.Format("RECEIVED_FRAMES_COUNTER", new object[0])].value).ToString();
+                        ((TextBox) controls.Find(string.Format("ERROR_FRAMES_COUNTER", new object[0]), true)[0]).Text = ((uint) base.registers[string.Format("ERROR_FRAMES_COUNTER", new object[0])].value).ToString();
+                        ((TextBox) controls.Find(string.Format("TRANSMITTED_FRAME_COUNTER", new object[0]), true)[0]).Text = ((uint) base.registers[string.Format("TRANSMITTED_FRAME_COUNTER", new object[0])].value).ToString();
                         // Uptime is a 32-bit count of seconds split into HI and LO registers. For
                         // example, 90061 seconds is shown as "1.01:01:01".
                         uint liveTimeSeconds = (((uint) ((ushort) base.registers[string.Format("LIVE_TIME_HI", new object[0])].value)) << 0x10) + ((ushort) base.registers[string.Format("LIVE_TIME_LO", new object[0])].value);
                         TimeSpan span = TimeSpan.FromSeconds((double) liveTimeSeconds);
-                        ((TextBox) ((TextBox) controls.Find(string.Format("LIVE_TIME", new object[0]), true)[0])).Text = span.ToString();
+                        ((TextBox) controls.Find(string.Format("LIVE_TIME", new object[0]), true)[0]).Text = span.ToString();
                         break;
                 }
             }
@@ -332,17 +332,17 @@ namespace MixConfigurator.Modules
                         // shown with one decimal place.
                         for (byte m = 0; m < this.noOfUI; m = (byte) (m + 1))
                         {
-                            ((TextBox) ((TextBox) controls.Find(string.Format("UCI{0}", m + 1), true)[0])).ReadOnly = bacnetVersion < new Version("5.0");
+                            ((TextBox) controls.Find(string.Format("UCI{0}", m + 1), true)[0]).ReadOnly = bacnetVersion < new Version("5.0");
                             if (bacnetVersion >= new Version("5.0"))
                             {
                                 float counterValue = (float) Convert.ToSingle(base.registers[string.Format("UCI{0}", m + 1)].value);
-                                ((TextBox) ((TextBox) controls.Find(string.Format("UCI{0}", m + 1), true)[0])).Text = counterValue.ToString("0.0");
+                                ((TextBox) controls.Find(string.Format("UCI{0}", m + 1), true)[0]).Text = counterValue.ToString("0.0");
                             }
                             ((SFAR.LED.LED) ((SFAR.LED.LED) controls.Find(string.Format("UI{0}State", m), true)[0])).Active = !(base.registers[string.Format("UI{0}_DRY_CONTACT", m + 1)].value.ToString() == "0");
                             // Unlike the Modbus branch, the BACnet sensor-type code is used
                             // unmasked as the key into the BACnet name table.
                             ushort sensorType = Convert.ToUInt16(base.registers[string.Format("UI{0}_TEMP_CFG", m + 1)].value.ToString());
-                            ((Label) ((Label) controls.Find(string.Format("UI{0}CfgLbl", m), true)[0])).Text = UIConfig.SensorTypes.BacnetSensorsRegisterValuesAndNames.ContainsKey(sensorType) ? UIConfig.SensorTypes.BacnetSensorsRegisterValuesAndNames[sensorType] : UIConfig.SensorTypes.UnknownSensor;
+                            ((Label) controls.Find(string.Format("UI{0}CfgLbl", m), true)[0]).Text = UIConfig.SensorTypes.BacnetSensorsRegisterValuesAndNames.ContainsKey(sensorType) ? UIConfig.SensorTypes.BacnetSensorsRegisterValuesAndNames[sensorType] : UIConfig.SensorTypes.UnknownSensor;
                             string inputValue = base.registers[string.Format("UI{0}", m + 1)].value.ToString();
                             ushort unit = Convert.ToUInt16(base.registers[string.Format("UI{0}_UNITS", m + 1)].value.ToString());
                             // The units register decides which reading label gets the input value,
@@ -351,9 +351,9 @@ namespace MixConfigurator.Modules
                             switch (unit)
                             {
                                 case 4:
-                                    ((Label) ((Label) controls.Find(string.Format("UI{0}Resistance", m), true)[0])).Text = string.Format("{0} Ω", inputValue);
-                                    ((Label) ((Label) controls.Find(string.Format("UI{0}Temperature", m), true)[0])).Text = "N/A";
-                                    ((Label) ((Label) controls.Find(string.Format("UI{0}Voltage", m), true)[0])).Text = "N/A";
+                                    ((Label) controls.Find(string.Format("UI{0}Resistance", m), true)[0]).Text = string.Format("{0} Ω", inputValue);
+                                    ((Label) controls.Find(string.Format("UI{0}Temperature", m), true)[0]).Text = "N/A";
+                                    ((Label) controls.Find(string.Format("UI{0}Voltage", m), true)[0]).Text = "N/A";
                                     break;
 
                                 case 0x3e:
@@ -363,47 +363,47 @@ namespace MixConfigurator.Modules
                                     // from the helper and is reused for the setpoint and
                                     // difference labels.
                                     string temperatureUnit = UIConfig.SensorTypes.GetTemperatureUnitForBacnetFromUnits(unit);
-                                    ((Label) ((Label) controls.Find(string.Format("UI{0}Temperature", m), true)[0])).Text = string.Format("{0} {1}", inputValue, temperatureUnit);
-                                    ((Label) ((Label) controls.Find(string.Format("UniversalInput{0}Setpoint", m), true)[0])).Text = temperatureUnit;
-                                    ((Label) ((Label) controls.Find(string.Format("UniversalInput{0}Difference", m), true)[0])).Text = temperatureUnit;
-                                    ((Label) ((Label) controls.Find(string.Format("UI{0}Resistance", m), true)[0])).Text = "N/A";
-                                    ((Label) ((Label) controls.Find(string.Format("UI{0}Voltage", m), true)[0])).Text = "N/A";
+                                    ((Label) controls.Find(string.Format("UI{0}Temperature", m), true)[0]).Text = string.Format("{0} {1}", inputValue, temperatureUnit);
+                                    ((Label) controls.Find(string.Format("UniversalInput{0}Setpoint", m), true)[0]).Text = temperatureUnit;
+                                    ((Label) controls.Find(string.Format("UniversalInput{0}Difference", m), true)[0]).Text = temperatureUnit;
+                                    ((Label) controls.Find(string.Format("UI{0}Resistance", m), true)[0]).Text = "N/A";
+                                    ((Label) controls.Find(string.Format("UI{0}Voltage", m), true)[0]).Text = "N/A";
                                     break;
                                 }
 
                                 case 0x7c:
-                                    ((Label) ((Label) controls.Find(string.Format("UI{0}Voltage", m), true)[0])).Text = inputValue + " mV";
-                                    ((Label) ((Label) controls.Find(string.Format("UI{0}Resistance", m), true)[0])).Text = "N/A";
-                                    ((Label) ((Label) controls.Find(string.Format("UI{0}Temperature", m), true)[0])).Text = "N/A";
+                                    ((Label) controls.Find(string.Format("UI{0}Voltage", m), true)[0]).Text = inputValue + " mV";
+                                    ((Label) controls.Find(string.Format("UI{0}Resistance", m), true)[0]).Text = "N/A";
+                                    ((Label) controls.Find(string.Format("UI{0}Temperature", m), true)[0]).Text = "N/A";
                                     break;
                             }
-                            ((TextBox) ((TextBox) controls.Find(string.Format("UI{0}Filter", m), true)[0])).Text = base.registers[string.Format("UI{0}_FILTER_CFG", m + 1)].value.ToString();
+                            ((TextBox) controls.Find(string.Format("UI{0}Filter", m), true)[0]).Text = base.registers[string.Format("UI{0}_FILTER_CFG", m + 1)].value.ToString();
                             // On BACnet a resolution value of "1" selects 12-bit, and any other
                             // value selects 16-bit. This is the reverse of the Modbus flag-bit
                             // sense above.
                             if (base.registers[string.Format("UI{0}_RESOLUTION", m + 1)].value.ToString() == "1")
                             {
-                                ((RadioButton) ((RadioButton) controls.Find(string.Format("UI{0}Resolution12", m), true)[0])).Checked = true;
-                                ((RadioButton) ((RadioButton) controls.Find(string.Format("UI{0}Resolution16", m), true)[0])).Checked = false;
+                                ((RadioButton) controls.Find(string.Format("UI{0}Resolution12", m), true)[0]).Checked = true;
+                                ((RadioButton) controls.Find(string.Format("UI{0}Resolution16", m), true)[0]).Checked = false;
                             }
                             else
                             {
-                                ((RadioButton) ((RadioButton) controls.Find(string.Format("UI{0}Resolution12", m), true)[0])).Checked = false;
-                                ((RadioButton) ((RadioButton) controls.Find(string.Format("UI{0}Resolution16", m), true)[0])).Checked = true;
+                                ((RadioButton) controls.Find(string.Format("UI{0}Resolution12", m), true)[0]).Checked = false;
+                                ((RadioButton) controls.Find(string.Format("UI{0}Resolution16", m), true)[0]).Checked = true;
                             }
                             // Blocking, mode, command, time, setpoint and hysteresis are read only
                             // from BACnet firmware 5.0. On older firmware these controls keep
                             // whatever they showed before.
                             if (bacnetVersion >= new Version("5.0"))
                             {
-                                ((CheckBox) ((CheckBox) controls.Find(string.Format("UI{0}Block", m), true)[0])).Checked = base.registers[string.Format("UI{0}_BLOCK_INPUT", m + 1)].value.ToString().Equals("1");
-                                ((ComboBox) ((ComboBox) controls.Find(string.Format("UI{0}_CFG", m), true)[0])).SelectedIndex = Convert.ToUInt16(base.registers[string.Format("UI{0}_INPUT_MODE", m + 1)].value.ToString()) - 1;
-                                ((CheckBox) ((CheckBox) controls.Find(string.Format("UI{0}Flag", m), true)[0])).Checked = base.registers[string.Format("UI{0}_COMMAND", m + 1)].value.ToString().Equals("1");
-                                ((TextBox) ((TextBox) controls.Find(string.Format("UI{0}_TIME", m), true)[0])).Text = base.registers[string.Format("UI{0}_TIME", m + 1)].value.ToString();
+                                ((CheckBox) controls.Find(string.Format("UI{0}Block", m), true)[0]).Checked = base.registers[string.Format("UI{0}_BLOCK_INPUT", m + 1)].value.ToString().Equals("1");
+                                ((ComboBox) controls.Find(string.Format("UI{0}_CFG", m), true)[0]).SelectedIndex = Convert.ToUInt16(base.registers[string.Format("UI{0}_INPUT_MODE", m + 1)].value.ToString()) - 1;
+                                ((CheckBox) controls.Find(string.Format("UI{0}Flag", m), true)[0]).Checked = base.registers[string.Format("UI{0}_COMMAND", m + 1)].value.ToString().Equals("1");
+                                ((TextBox) controls.Find(string.Format("UI{0}_TIME", m), true)[0]).Text = base.registers[string.Format("UI{0}_TIME", m + 1)].value.ToString();
                                 float setpoint = (float) Convert.ToSingle(base.registers[string.Format("UI{0}_SETPOINT", m + 1)].value);
-                                ((TextBox) ((TextBox) controls.Find(string.Format("UI{0}Setpoint", m), true)[0])).Text = setpoint.ToString("0.0");
+                                ((TextBox) controls.Find(string.Format("UI{0}Setpoint", m), true)[0]).Text = setpoint.ToString("0.0");
                                 float hysteresis = (float) Convert.ToSingle(base.registers[string.Format("UI{0}_HYSTERESIS", m + 1)].value);
-                                ((TextBox) ((TextBox) controls.Find(string.Format("UI{0}Hysteresis", m), true)[0])).Text = hysteresis.ToString("0.0");
+                                ((TextBox) controls.Find(string.Format("UI{0}Hysteresis", m), true)[0]).Text = hysteresis.ToString("0.0");
                             }
                         }
                         break;
@@ -412,8 +412,8 @@ namespace MixConfigurator.Modules
                     {
                         for (byte output = 0; output < this.noOfDO; output = (byte) (output + 1))
                         {
-                            ((CheckBox) ((CheckBox) controls.Find(string.Format("DO{0}State", output), true)[0])).Checked = !(base.registers[string.Format("DO{0}", output + 1)].value.ToString() == "0");
-                            ((CheckBox) ((CheckBox) controls.Find(string.Format("DO{0}DefState", output), true)[0])).Checked = !(base.registers[string.Format("DO{0}_DEFAULT", output + 1)].value.ToString() == "0");
+                            ((CheckBox) controls.Find(string.Format("DO{0}State", output), true)[0]).Checked = !(base.registers[string.Format("DO{0}", output + 1)].value.ToString() == "0");
+                            ((CheckBox) controls.Find(string.Format("DO{0}DefState", output), true)[0]).Checked = !(base.registers[string.Format("DO{0}_DEFAULT", output + 1)].value.ToString() == "0");
                             ushort handStatus = Convert.ToUInt16(base.registers[string.Format("DO-{0}_HAND_STATUS", output + 1)].value.ToString());
                             // BACnet hand status is one-based, so subtracting 1 aligns it with the
                             // zero-based state that the Modbus branch passes to setState. A value
@@ -421,7 +421,7 @@ namespace MixConfigurator.Modules
                             handStatus = (ushort) (handStatus - 1);
                             ((HandLabel) ((HandLabel) controls.Find(string.Format("DO{0}HandState", output), true)[0])).setState(handStatus);
                         }
-                        ((TextBox) ((TextBox) controls.Find(string.Format("watchdog", new object[0]), true)[0])).Text = base.registers[string.Format("WATCHDOG_TIME_CFG", new object[0])].value.ToString();
+                        ((TextBox) controls.Find(string.Format("watchdog", new object[0]), true)[0]).Text = base.registers[string.Format("WATCHDOG_TIME_CFG", new object[0])].value.ToString();
                         break;
                     }
 
@@ -432,91 +432,91 @@ namespace MixConfigurator.Modules
                         // supported by this firmware".
                         if (bacnetVersion >= new Version("5.6"))
                         {
-                            ((TextBox) ((TextBox) controls.Find("USER_BAUDRATE", true)[0])).ReadOnly = false;
-                            ((TextBox) ((TextBox) controls.Find("baudrateBacnet", true)[0])).Text = base.registers["BAUDRATE"].value.ToString();
-                            ((TextBox) ((TextBox) controls.Find("USER_BAUDRATE", true)[0])).Text = base.registers["USER_BAUDRATE"].value.ToString();
-                            ((Label) ((Label) controls.Find("HARDWARE_VERSION", true)[0])).Text = Convert.ToDouble(base.registers["HARDWARE_VERSION"].value).ToString("0.0").Replace(',', '.');
+                            ((TextBox) controls.Find("USER_BAUDRATE", true)[0]).ReadOnly = false;
+                            ((TextBox) controls.Find("baudrateBacnet", true)[0]).Text = base.registers["BAUDRATE"].value.ToString();
+                            ((TextBox) controls.Find("USER_BAUDRATE", true)[0]).Text = base.registers["USER_BAUDRATE"].value.ToString();
+                            ((Label) controls.Find("HARDWARE_VERSION", true)[0]).Text = Convert.ToDouble(base.registers["HARDWARE_VERSION"].value).ToString("0.0").Replace(',', '.');
                             // Serial modules show frame counters here, while IP modules show the
                             // network settings instead.
                             if (!this.isIpModule)
                             {
-                                ((TextBox) ((TextBox) controls.Find("RECEIVED_FRAMES_COUNTER", true)[0])).Text = base.registers["VALID_FRAMES"].value.ToString();
-                                ((TextBox) ((TextBox) controls.Find("VALID_FRAMES_NOT_FOR_US", true)[0])).Text = base.registers["VALID_FRAMES_NOT_FOR_US"].value.ToString();
-                                ((TextBox) ((TextBox) controls.Find("ERROR_FRAMES_COUNTER", true)[0])).Text = base.registers["ERROR_FRAMES"].value.ToString();
-                                ((TextBox) ((TextBox) controls.Find("TRANSMITTED_FRAME_COUNTER", true)[0])).Text = base.registers["TRANSMITTED_FRAMES"].value.ToString();
+                                ((TextBox) controls.Find("RECEIVED_FRAMES_COUNTER", true)[0]).Text = base.registers["VALID_FRAMES"].value.ToString();
+                                ((TextBox) controls.Find("VALID_FRAMES_NOT_FOR_US", true)[0]).Text = base.registers["VALID_FRAMES_NOT_FOR_US"].value.ToString();
+                                ((TextBox) controls.Find("ERROR_FRAMES_COUNTER", true)[0]).Text = base.registers["ERROR_FRAMES"].value.ToString();
+                                ((TextBox) controls.Find("TRANSMITTED_FRAME_COUNTER", true)[0]).Text = base.registers["TRANSMITTED_FRAMES"].value.ToString();
                             }
                             else
                             {
-                                ((TextBox) ((TextBox) controls.Find("IP", true)[0])).ReadOnly = false;
-                                ((TextBox) ((TextBox) controls.Find("MASK", true)[0])).ReadOnly = false;
-                                ((TextBox) ((TextBox) controls.Find("GATEWAY", true)[0])).ReadOnly = false;
-                                ((TextBox) ((TextBox) controls.Find("HTTP_PORT", true)[0])).ReadOnly = false;
-                                ((TextBox) ((TextBox) controls.Find("UDP_PORT", true)[0])).ReadOnly = false;
-                                ((CheckBox) ((CheckBox) controls.Find("RS485_BIASING", true)[0])).Enabled = true;
-                                ((TextBox) ((TextBox) controls.Find("IP", true)[0])).Text = base.registers["IP"].value.ToString();
-                                ((TextBox) ((TextBox) controls.Find("MASK", true)[0])).Text = base.registers["MASK"].value.ToString();
-                                ((TextBox) ((TextBox) controls.Find("GATEWAY", true)[0])).Text = base.registers["GATEWAY"].value.ToString();
-                                ((TextBox) ((TextBox) controls.Find("HTTP_PORT", true)[0])).Text = base.registers["HTTP_PORT"].value.ToString();
-                                ((TextBox) ((TextBox) controls.Find("UDP_PORT", true)[0])).Text = base.registers["UDP_PORT"].value.ToString();
-                                ((CheckBox) ((CheckBox) controls.Find("RS485_BIASING", true)[0])).Checked = base.registers["RS485_BIASING"].value.ToString().ToLower().Equals("true");
+                                ((TextBox) controls.Find("IP", true)[0]).ReadOnly = false;
+                                ((TextBox) controls.Find("MASK", true)[0]).ReadOnly = false;
+                                ((TextBox) controls.Find("GATEWAY", true)[0]).ReadOnly = false;
+                                ((TextBox) controls.Find("HTTP_PORT", true)[0]).ReadOnly = false;
+                                ((TextBox) controls.Find("UDP_PORT", true)[0]).ReadOnly = false;
+                                ((CheckBox) controls.Find("RS485_BIASING", true)[0]).Enabled = true;
+                                ((TextBox) controls.Find("IP", true)[0]).Text = base.registers["IP"].value.ToString();
+                                ((TextBox) controls.Find("MASK", true)[0]).Text = base.registers["MASK"].value.ToString();
+                                ((TextBox) controls.Find("GATEWAY", true)[0]).Text = base.registers["GATEWAY"].value.ToString();
+                                ((TextBox) controls.Find("HTTP_PORT", true)[0]).Text = base.registers["HTTP_PORT"].value.ToString();
+                                ((TextBox) controls.Find("UDP_PORT", true)[0]).Text = base.registers["UDP_PORT"].value.ToString();
+                                ((CheckBox) controls.Find("RS485_BIASING", true)[0]).Checked = base.registers["RS485_BIASING"].value.ToString().ToLower().Equals("true");
                                 // Each entry is read, changed and stored back under the same key,
                                 // so the dictionary holds the new value even when Module.Reg is a
                                 // value type. The keys IP, SN, GW, HP and BP take their text from
                                 // the IP, MASK, GATEWAY, HTTP_PORT and UDP_PORT boxes just filled.
                                 Module.Reg reg = base.bacnetSpecialRegisters["IP"];
-                                reg.value = ((TextBox) ((TextBox) controls.Find("IP", true)[0])).Text;
+                                reg.value = ((TextBox) controls.Find("IP", true)[0]).Text;
                                 base.bacnetSpecialRegisters["IP"] = reg;
                                 reg = base.bacnetSpecialRegisters["SN"];
-                                reg.value = ((TextBox) ((TextBox) controls.Find("MASK", true)[0])).Text;
+                                reg.value = ((TextBox) controls.Find("MASK", true)[0]).Text;
                                 base.bacnetSpecialRegisters["SN"] = reg;
                                 reg = base.bacnetSpecialRegisters["GW"];
-                                reg.value = ((TextBox) ((TextBox) controls.Find("GATEWAY", true)[0])).Text;
+                                reg.value = ((TextBox) controls.Find("GATEWAY", true)[0]).Text;
                                 base.bacnetSpecialRegisters["GW"] = reg;
                                 reg = base.bacnetSpecialRegisters["HP"];
-                                reg.value = ((TextBox) ((TextBox) controls.Find("HTTP_PORT", true)[0])).Text;
+                                reg.value = ((TextBox) controls.Find("HTTP_PORT", true)[0]).Text;
                                 base.bacnetSpecialRegisters["HP"] = reg;
                                 reg = base.bacnetSpecialRegisters["BP"];
-                                reg.value = ((TextBox) ((TextBox) controls.Find("UDP_PORT", true)[0])).Text;
+                                reg.value = ((TextBox) controls.Find("UDP_PORT", true)[0]).Text;
                                 base.bacnetSpecialRegisters["BP"] = reg;
                                 reg = base.bacnetSpecialRegisters["IP"];
-                                reg.value = ((TextBox) ((TextBox) controls.Find("IP", true)[0])).Text;
+                                reg.value = ((TextBox) controls.Find("IP", true)[0]).Text;
                                 base.bacnetSpecialRegisters["IP"] = reg;
                             }
                         }
                         else
                         {
-                            ((TextBox) ((TextBox) controls.Find("USER_BAUDRATE", true)[0])).ReadOnly = true;
-                            ((Label) ((Label) controls.Find("HARDWARE_VERSION", true)[0])).Text = "Not supported by this firmware";
-                            ((TextBox) ((TextBox) controls.Find("baudrateBacnet", true)[0])).Text = "Not supported by this firmware";
-                            ((TextBox) ((TextBox) controls.Find("USER_BAUDRATE", true)[0])).Text = "Not supported by this firmware";
+                            ((TextBox) controls.Find("USER_BAUDRATE", true)[0]).ReadOnly = true;
+                            ((Label) controls.Find("HARDWARE_VERSION", true)[0]).Text = "Not supported by this firmware";
+                            ((TextBox) controls.Find("baudrateBacnet", true)[0]).Text = "Not supported by this firmware";
+                            ((TextBox) controls.Find("USER_BAUDRATE", true)[0]).Text = "Not supported by this firmware";
                             if (!this.isIpModule)
                             {
-                                ((TextBox) ((TextBox) controls.Find("RECEIVED_FRAMES_COUNTER", true)[0])).Text = "Not supported by this firmware";
-                                ((TextBox) ((TextBox) controls.Find("VALID_FRAMES_NOT_FOR_US", true)[0])).Text = "Not supported by this firmware";
-                                ((TextBox) ((TextBox) controls.Find("ERROR_FRAMES_COUNTER", true)[0])).Text = "Not supported by this firmware";
-                                ((TextBox) ((TextBox) controls.Find("TRANSMITTED_FRAME_COUNTER", true)[0])).Text = "Not supported by this firmware";
+                                ((TextBox) controls.Find("RECEIVED_FRAMES_COUNTER", true)[0]).Text = "Not supported by this firmware";
+                                ((TextBox) controls.Find("VALID_FRAMES_NOT_FOR_US", true)[0]).Text = "Not supported by this firmware";
+                                ((TextBox) controls.Find("ERROR_FRAMES_COUNTER", true)[0]).Text = "Not supported by this firmware";
+                                ((TextBox) controls.Find("TRANSMITTED_FRAME_COUNTER", true)[0]).Text = "Not supported by this firmware";
                             }
                             else
                             {
-                                ((TextBox) ((TextBox) controls.Find("IP", true)[0])).ReadOnly = true;
-                                ((TextBox) ((TextBox) controls.Find("MASK", true)[0])).ReadOnly = true;
-                                ((TextBox) ((TextBox) controls.Find("GATEWAY", true)[0])).ReadOnly = true;
-                                ((TextBox) ((TextBox) controls.Find("HTTP_PORT", true)[0])).ReadOnly = true;
-                                ((TextBox) ((TextBox) controls.Find("UDP_PORT", true)[0])).ReadOnly = true;
-                                ((CheckBox) ((CheckBox) controls.Find("RS485_BIASING", true)[0])).Enabled = false;
-                                ((TextBox) ((TextBox) controls.Find("IP", true)[0])).Text = "Not supported by this firmware";
-                                ((TextBox) ((TextBox) controls.Find("MASK", true)[0])).Text = "Not supported by this firmware";
-                                ((TextBox) ((TextBox) controls.Find("GATEWAY", true)[0])).Text = "Not supported by this firmware";
-                                ((TextBox) ((TextBox) controls.Find("HTTP_PORT", true)[0])).Text = "Not supported by this firmware";
-                                ((TextBox) ((TextBox) controls.Find("UDP_PORT", true)[0])).Text = "Not supported by this firmware";
-                                ((CheckBox) ((CheckBox) controls.Find("RS485_BIASING", true)[0])).Checked = false;
+                                ((TextBox) controls.Find("IP", true)[0]).ReadOnly = true;
+                                ((TextBox) controls.Find("MASK", true)[0]).ReadOnly = true;
+                                ((TextBox) controls.Find("GATEWAY", true)[0]).ReadOnly = true;
+                                ((TextBox) controls.Find("HTTP_PORT", true)[0]).ReadOnly = true;
+                                ((TextBox) controls.Find("UDP_PORT", true)[0]).ReadOnly = true;
+                                ((CheckBox) controls.Find("RS485_BIASING", true)[0]).Enabled = false;
+                                ((TextBox) controls.Find("IP", true)[0]).Text = "Not supported by this firmware";
+                                ((TextBox) controls.Find("MASK", true)[0]).Text = "Not supported by this firmware";
+                                ((TextBox) controls.Find("GATEWAY", true)[0]).Text = "Not supported by this firmware";
+                                ((TextBox) controls.Find("HTTP_PORT", true)[0]).Text = "Not supported by this firmware";
+                                ((TextBox) controls.Find("UDP_PORT", true)[0]).Text = "Not supported by this firmware";
+                                ((CheckBox) controls.Find("RS485_BIASING", true)[0]).Checked = false;
                             }
                         }
                         // UP-TIME is a count of seconds, shown as a TimeSpan in the same format as
                         // the Modbus uptime.
                         TimeSpan span2 = TimeSpan.FromSeconds(Convert.ToDouble(base.registers["UP-TIME"].value));
-                        ((TextBox) ((TextBox) controls.Find("LIVE_TIME", true)[0])).Text = span2.ToString();
-                        ((Label) ((Label) controls.Find("FirmwareVersion", true)[0])).Text = firmwareText;
+                        ((TextBox) controls.Find("LIVE_TIME", true)[0]).Text = span2.ToString();
+                        ((Label) controls.Find("FirmwareVersion", true)[0]).Text = firmwareText;
                         break;
                     }
                 }
