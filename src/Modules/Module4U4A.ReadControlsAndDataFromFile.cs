@@ -84,53 +84,53 @@ namespace MixConfigurator.Modules
 
                 // Formatting with argument 0 leaves the key as it is, since the name has no
                 // placeholder.
-                r = registers[string.Format("ANALOG_OUTPUT_FLAG", (object)(0))];
+                r = registers["ANALOG_OUTPUT_FLAG"];
                 r.value = flags;
-                registers[string.Format("ANALOG_OUTPUT_FLAG", (object)(0))] = r;
+                registers["ANALOG_OUTPUT_FLAG"] = r;
 
-                r = registers[string.Format("ANALOG_OUTPUT_FLAG_STATEONPOWERUP", (object)(0))];
+                r = registers["ANALOG_OUTPUT_FLAG_STATEONPOWERUP"];
                 r.value = flagsd;
-                registers[string.Format("ANALOG_OUTPUT_FLAG_STATEONPOWERUP", (object)(0))] = r;
+                registers["ANALOG_OUTPUT_FLAG_STATEONPOWERUP"] = r;
 
                 // The baud rate is kept exactly as typed. The BACnet path multiplies or divides
                 // this register by 10, so its unit depends on which layout is loaded.
                 r = registers["USER_BAUDRATE"];
                 value = 0;
-                ushort.TryParse(((TextBox)controls.Find(string.Format("baudrate", (object)(0)), true)[0]).Text,
+                ushort.TryParse(((TextBox)controls.Find("baudrate", true)[0]).Text,
                     out value);
                 r.value = value;
                 registers["USER_BAUDRATE"] = r;
 
-                r = registers[string.Format("STOP_BITS", (object)(0))];
+                r = registers["STOP_BITS"];
                 // Stop bits are stored as 1-based values: index 0 writes 1 and index 1 writes 2. A
                 // combo box with no selection (index -1) writes 0.
-                r.value = (ushort)((((ComboBox)controls.Find(string.Format("stopbits", (object)(0)), true)[0]).SelectedIndex + 1) | (Convert.ToUInt16(r.value) & 0x100));
-                registers[string.Format("STOP_BITS", (object)(0))] = r;
+                r.value = (ushort)((((ComboBox)controls.Find("stopbits", true)[0]).SelectedIndex + 1) | (Convert.ToUInt16(r.value) & 0x100));
+                registers["STOP_BITS"] = r;
 
-                r = registers[string.Format("DATA_BITS", (object)(0))];
+                r = registers["DATA_BITS"];
                 // Data bits start at 7, so index 0 writes 7 and index 1 writes 8. The combo items
                 // must stay in that order.
-                r.value = (ushort)(((ComboBox)controls.Find(string.Format("databits", (object)(0)), true)[0]).SelectedIndex + 7);
-                registers[string.Format("DATA_BITS", (object)(0))] = r;
+                r.value = (ushort)(((ComboBox)controls.Find("databits", true)[0]).SelectedIndex + 7);
+                registers["DATA_BITS"] = r;
 
-                r = registers[string.Format("PARITY_BITS", (object)(0))];
+                r = registers["PARITY_BITS"];
                 // Parity is stored as the raw combo index, so the item order must match the device
                 // encoding.
-                r.value = (ushort)((ComboBox)controls.Find(string.Format("parity", (object)(0)), true)[0]).SelectedIndex;
-                registers[string.Format("PARITY_BITS", (object)(0))] = r;
+                r.value = (ushort)((ComboBox)controls.Find("parity", true)[0]).SelectedIndex;
+                registers["PARITY_BITS"] = r;
 
-                r = registers[string.Format("RESPONSE_DELAY", (object)(0))];
+                r = registers["RESPONSE_DELAY"];
                 value = 0;
-                ushort.TryParse(((TextBox)controls.Find(string.Format("response", (object)(0)), true)[0]).Text,
+                ushort.TryParse(((TextBox)controls.Find("response", true)[0]).Text,
                     out value);
                 r.value = value;
-                registers[string.Format("RESPONSE_DELAY", (object)(0))] = r;
+                registers["RESPONSE_DELAY"] = r;
 
                 // Unparsable text writes a watchdog value of 0, in the same way as the other
                 // numeric fields.
                 r = registers["WATCHDOG-AO"];
                 value = 0;
-                ushort.TryParse(((TextBox)controls.Find(string.Format("watchdog", (object)(0)), true)[0]).Text,
+                ushort.TryParse(((TextBox)controls.Find("watchdog", true)[0]).Text,
                     out value);
                 r.value = value;
                 registers["WATCHDOG-AO"] = r;
@@ -277,7 +277,7 @@ namespace MixConfigurator.Modules
                             ((Label)controls.Find((string.Format("AO{0}CfgLbl", (object)i)), true)[0]).Text = outputTypes[Convert.ToUInt16(registers[string.Format("AO{0}_CFG", (i + 1))].value.ToString()) & 7];
                         }
 
-                        ((TextBox)controls.Find(string.Format("watchdog", (object)(0)), true)[0]).Text = registers["WATCHDOG-AO"].value.ToString();
+                        ((TextBox)controls.Find("watchdog", true)[0]).Text = registers["WATCHDOG-AO"].value.ToString();
 
                         foreach (var k in new System.Collections.Generic.List<string>(specialRegisters.Keys))
                         {
@@ -294,55 +294,55 @@ namespace MixConfigurator.Modules
                         // device. Otherwise fixed defaults are shown and the fields are disabled.
                         if (fileLoadedFromModbusDevice)
                         {
-                            ((ComboBox)controls.Find(string.Format("stopbits", (object)(0)), true)[0]).Enabled = true;
-                            ((ComboBox)controls.Find(string.Format("databits", (object)(0)), true)[0]).Enabled = true;
-                            ((ComboBox)controls.Find(string.Format("parity", (object)(0)), true)[0]).Enabled = true;
-                            ((TextBox)controls.Find(string.Format("response", (object)(0)), true)[0]).Enabled = true;
+                            ((ComboBox)controls.Find("stopbits", true)[0]).Enabled = true;
+                            ((ComboBox)controls.Find("databits", true)[0]).Enabled = true;
+                            ((ComboBox)controls.Find("parity", true)[0]).Enabled = true;
+                            ((TextBox)controls.Find("response", true)[0]).Enabled = true;
 
-                            ((ComboBox)controls.Find(string.Format("stopbits", (object)(0)), true)[0]).SelectedIndex = (Convert.ToUInt16(registers[string.Format("STOP_BITS", (object)(0))].value.ToString()) & 0xFF) - 1;
-                            ((ComboBox)controls.Find(string.Format("databits", (object)(0)), true)[0]).SelectedIndex = Convert.ToUInt16(registers[string.Format("DATA_BITS", (object)(0))].value.ToString()) - 7;
-                            ((ComboBox)controls.Find(string.Format("parity", (object)(0)), true)[0]).SelectedIndex = Convert.ToUInt16(registers[string.Format("PARITY_BITS", (object)(0))].value.ToString());
-                            ((TextBox)controls.Find(string.Format("response", (object)(0)), true)[0]).Text = registers[string.Format("RESPONSE_DELAY", (object)(0))].value.ToString();
+                            ((ComboBox)controls.Find("stopbits", true)[0]).SelectedIndex = (Convert.ToUInt16(registers["STOP_BITS"].value.ToString()) & 0xFF) - 1;
+                            ((ComboBox)controls.Find("databits", true)[0]).SelectedIndex = Convert.ToUInt16(registers["DATA_BITS"].value.ToString()) - 7;
+                            ((ComboBox)controls.Find("parity", true)[0]).SelectedIndex = Convert.ToUInt16(registers["PARITY_BITS"].value.ToString());
+                            ((TextBox)controls.Find("response", true)[0]).Text = registers["RESPONSE_DELAY"].value.ToString();
 
                             // The device ID is built from two 16-bit registers, high word shifted
                             // by 16. For example, HI=12 and LO=38160 give 12*65536+38160 = 824592.
-                            var deviceId = (uint)(Convert.ToUInt16(registers[string.Format("BACNET_DEVICE_ID_HI", (object)(0))].value) << 16) + Convert.ToUInt16(registers[string.Format("BACNET_DEVICE_ID_LO", (object)(0))].value);
+                            var deviceId = (uint)(Convert.ToUInt16(registers["BACNET_DEVICE_ID_HI"].value) << 16) + Convert.ToUInt16(registers["BACNET_DEVICE_ID_LO"].value);
                             // An all-ones ID counts as unset, so a default is shown based on the
                             // DIP switch address: 826128 + address for serial BACnet slaves,
                             // 826000 + address otherwise.
                             if (deviceId == 0xFFFFFFFF)
                             {
                                 if (isBacNetSlave && !isIpModule)
-                                        ((TextBox) controls.Find(string.Format("BacnetId", (object) (0)), true)[0]).
+                                        ((TextBox) controls.Find("BacnetId", true)[0]).
                                             Text =
                                         (826128 +
                                          Convert.ToUInt16(
-                                             registers[string.Format("ADDR_DIP_SWITCH", (object) (0))].value.ToString()))
+                                             registers["ADDR_DIP_SWITCH"].value.ToString()))
                                         .ToString();
                                     else
-                                        ((TextBox) controls.Find(string.Format("BacnetId", (object) (0)),
+                                        ((TextBox) controls.Find("BacnetId",
                                             true)[0])
                                             .Text =
                                         (((isBacNetSlave && isIpModule) ? 826126 : 826000) +
                                          Convert.ToUInt16(
-                                             registers[string.Format(isIpModule ? "ADDR_DIP_BACNET" : "ADDR_DIP_SWITCH", (object) (0))].value.ToString()))
+                                             registers[isIpModule ? "ADDR_DIP_BACNET" : "ADDR_DIP_SWITCH"].value.ToString()))
                                             .ToString();
                             }
-                            else ((TextBox)controls.Find(string.Format("BacnetId", (object)(0)), true)[0]).Text = deviceId.ToString();
+                            else ((TextBox)controls.Find("BacnetId", true)[0]).Text = deviceId.ToString();
                         }
                         else
                         {
-                            ((ComboBox)controls.Find(string.Format("stopbits", (object)(0)), true)[0]).Enabled = false;
-                            ((ComboBox)controls.Find(string.Format("databits", (object)(0)), true)[0]).Enabled = false;
-                            ((ComboBox)controls.Find(string.Format("parity", (object)(0)), true)[0]).Enabled = false;
-                            ((TextBox)controls.Find(string.Format("response", (object)(0)), true)[0]).Enabled = false;
+                            ((ComboBox)controls.Find("stopbits", true)[0]).Enabled = false;
+                            ((ComboBox)controls.Find("databits", true)[0]).Enabled = false;
+                            ((ComboBox)controls.Find("parity", true)[0]).Enabled = false;
+                            ((TextBox)controls.Find("response", true)[0]).Enabled = false;
 
-                            ((ComboBox)controls.Find(string.Format("stopbits", (object)(0)), true)[0]).Text = "1";
-                            ((ComboBox)controls.Find(string.Format("databits", (object)(0)), true)[0]).Text = "8";
-                            ((ComboBox)controls.Find(string.Format("parity", (object)(0)), true)[0]).Text = "None";
-                            ((TextBox)controls.Find(string.Format("response", (object)(0)), true)[0]).Text = "0";
+                            ((ComboBox)controls.Find("stopbits", true)[0]).Text = "1";
+                            ((ComboBox)controls.Find("databits", true)[0]).Text = "8";
+                            ((ComboBox)controls.Find("parity", true)[0]).Text = "None";
+                            ((TextBox)controls.Find("response", true)[0]).Text = "0";
 
-                            ((TextBox)controls.Find(string.Format("BacnetId", (object)(0)), true)[0]).Text = "826000";
+                            ((TextBox)controls.Find("BacnetId", true)[0]).Text = "826000";
                         }
                         int value = Convert.ToInt32(registers["USER_BAUDRATE"].value.ToString());
                         if (!fileLoadedFromModbusDevice)
@@ -355,7 +355,7 @@ namespace MixConfigurator.Modules
                             baudrateRegister.status = RegisterStatus.Changed;
                             registers["USER_BAUDRATE"] = baudrateRegister;
                         }
-                        ((TextBox)controls.Find(string.Format("baudrate", (object)(0)), true)[0]).Text = registers["USER_BAUDRATE"].value.ToString();
+                        ((TextBox)controls.Find("baudrate", true)[0]).Text = registers["USER_BAUDRATE"].value.ToString();
                         return;
                     // Network page. It is only filled for IP modules.
                     case 3:
@@ -497,7 +497,7 @@ namespace MixConfigurator.Modules
                                 ((TextBox)controls.Find(string.Format("ACI{0}", (i + 1)), true)[0]).Text = temp.ToString("0.0");
                             }
                         }
-                        ((TextBox)controls.Find(string.Format("watchdog", (object)(0)), true)[0]).Text = registers["WATCHDOG-AO"].value.ToString();
+                        ((TextBox)controls.Find("watchdog", true)[0]).Text = registers["WATCHDOG-AO"].value.ToString();
 
                         return;
                     case 2: //Serial

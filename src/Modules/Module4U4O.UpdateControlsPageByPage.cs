@@ -22,7 +22,7 @@ namespace MixConfigurator.Modules
                 // decimal code. Tens are the major part and units the minor part, so a high byte
                 // of 0x38 (56) becomes version 5.6. A null register value makes this unboxing cast
                 // throw.
-                int firmwareCode = ((ushort) ((ushort) base.registers[string.Format("MODULE_TYPE_VERSION", new object[0])].value & 0xff00)) >> 8;
+                int firmwareCode = ((ushort) ((ushort) base.registers["MODULE_TYPE_VERSION"].value & 0xff00)) >> 8;
                 Version version = new Version(string.Format("{0}.{1}", firmwareCode / 10, firmwareCode % 10));
                 // The counter boxes are named UCI1..UCIn, one-based, while most other input
                 // controls are zero-based, such as UI0State. The Modbus register names add one to
@@ -61,7 +61,7 @@ namespace MixConfigurator.Modules
                             // "1234.5 Ω". Everything else shows the raw value as whole ohms.
                             if (UIConfig.SensorTypes.SensorsWith16BitAccuracy.Contains(sensorType))
                             {
-                                int versionCode = ((ushort) ((ushort) base.registers[string.Format("MODULE_TYPE_VERSION", new object[0])].value & 0xff00)) >> 8;
+                                int versionCode = ((ushort) ((ushort) base.registers["MODULE_TYPE_VERSION"].value & 0xff00)) >> 8;
                                 Version sensorFirmwareVersion = new Version(string.Format("{0}.{1}", versionCode / 10, versionCode % 10));
                                 if (sensorFirmwareVersion >= new Version("4.0"))
                                 {
@@ -117,48 +117,48 @@ namespace MixConfigurator.Modules
                             ((CheckBox) controls.Find(string.Format("DO{0}DefState", k), true)[0]).Checked = Convert.ToBoolean((ushort) (((ushort) base.registers["DIGITAL_OUTPUT_STATEONPOWERUP"].value) & (((int) 1) << k)));
                             ((HandLabel) ((HandLabel) controls.Find(string.Format("DO{0}HandState", k), true)[0])).setState((ushort) ((((ushort) base.registers["OUTPUT_HAND_STATUS"].value) & (3 << ((k * 2) & 0x1f))) >> k * 2));
                         }
-                        ((TextBox) controls.Find(string.Format("watchdog", new object[0]), true)[0]).Text = ((ushort) base.registers[string.Format("WATCHDOG_TIME_CFG", new object[0])].value).ToString();
+                        ((TextBox) controls.Find("watchdog", true)[0]).Text = ((ushort) base.registers["WATCHDOG_TIME_CFG"].value).ToString();
                         break;
 
                     case 2:
-                        if (base.registers[string.Format("CFG_DIP_SWITCH", new object[0])].value != null)
+                        if (base.registers["CFG_DIP_SWITCH"].value != null)
                         {
-                            ushort configDipSwitch = (ushort) base.registers[string.Format("CFG_DIP_SWITCH", new object[0])].value;
+                            ushort configDipSwitch = (ushort) base.registers["CFG_DIP_SWITCH"].value;
                             // The low three bits of CFG_DIP_SWITCH select a fixed baud rate. Code
                             // 0 falls to the default branch, which shows USER_BAUDRATE times ten,
                             // so a stored 960 is shown as "9600 baud".
                             switch (configDipSwitch & 7)
                             {
                                 case 1:
-                                    ((TextBox) controls.Find(string.Format("actualBaudrate", new object[0]), true)[0]).Text = "19200 baud";
+                                    ((TextBox) controls.Find("actualBaudrate", true)[0]).Text = "19200 baud";
                                     break;
 
                                 case 2:
-                                    ((TextBox) controls.Find(string.Format("actualBaudrate", new object[0]), true)[0]).Text = "4800 baud";
+                                    ((TextBox) controls.Find("actualBaudrate", true)[0]).Text = "4800 baud";
                                     break;
 
                                 case 3:
-                                    ((TextBox) controls.Find(string.Format("actualBaudrate", new object[0]), true)[0]).Text = "57600 baud";
+                                    ((TextBox) controls.Find("actualBaudrate", true)[0]).Text = "57600 baud";
                                     break;
 
                                 case 4:
-                                    ((TextBox) controls.Find(string.Format("actualBaudrate", new object[0]), true)[0]).Text = "76800 baud";
+                                    ((TextBox) controls.Find("actualBaudrate", true)[0]).Text = "76800 baud";
                                     break;
 
                                 case 5:
-                                    ((TextBox) controls.Find(string.Format("actualBaudrate", new object[0]), true)[0]).Text = "38400 baud";
+                                    ((TextBox) controls.Find("actualBaudrate", true)[0]).Text = "38400 baud";
                                     break;
 
                                 case 6:
-                                    ((TextBox) controls.Find(string.Format("actualBaudrate", new object[0]), true)[0]).Text = "9600 baud";
+                                    ((TextBox) controls.Find("actualBaudrate", true)[0]).Text = "9600 baud";
                                     break;
 
                                 case 7:
-                                    ((TextBox) controls.Find(string.Format("actualBaudrate", new object[0]), true)[0]).Text = "115200 baud";
+                                    ((TextBox) controls.Find("actualBaudrate", true)[0]).Text = "115200 baud";
                                     break;
 
                                 default:
-                                    ((TextBox) controls.Find(string.Format("actualBaudrate", new object[0]), true)[0]).Text = ((ushort) base.registers["USER_BAUDRATE"].value * 10).ToString() + " baud";
+                                    ((TextBox) controls.Find("actualBaudrate", true)[0]).Text = ((ushort) base.registers["USER_BAUDRATE"].value * 10).ToString() + " baud";
                                     break;
                             }
                             // This is cleared before the protocol switch so that only case 3 sets
@@ -192,7 +192,7 @@ namespace MixConfigurator.Modules
                                     protocol = "Unknown";
                                     break;
                             }
-                            ((TextBox) controls.Find(string.Format("ProtocolType", new object[0]), true)[0]).Text = protocol;
+                            ((TextBox) controls.Find("ProtocolType", true)[0]).Text = protocol;
                             if (this.isIpModule)
                             {
                                 // RS485 biasing is read from bit 8 of STOP_BITS only from firmware
@@ -214,10 +214,10 @@ namespace MixConfigurator.Modules
                             // are disabled and show fixed values.
                             if (protocol.Contains("Modbus"))
                             {
-                                ((ComboBox) controls.Find(string.Format("stopbits", new object[0]), true)[0]).Enabled = true;
-                                ((ComboBox) controls.Find(string.Format("databits", new object[0]), true)[0]).Enabled = true;
-                                ((ComboBox) controls.Find(string.Format("parity", new object[0]), true)[0]).Enabled = true;
-                                ((TextBox) controls.Find(string.Format("response", new object[0]), true)[0]).Enabled = true;
+                                ((ComboBox) controls.Find("stopbits", true)[0]).Enabled = true;
+                                ((ComboBox) controls.Find("databits", true)[0]).Enabled = true;
+                                ((ComboBox) controls.Find("parity", true)[0]).Enabled = true;
+                                ((TextBox) controls.Find("response", true)[0]).Enabled = true;
                                 // The low byte of STOP_BITS holds the stop-bit count, and bit 8
                                 // (0x100) holds the RS485 biasing flag read above. Values 1 and 2
                                 // map to combo indices 0 and 1, and 0x101 and 0x102 map to the
@@ -226,45 +226,45 @@ namespace MixConfigurator.Modules
                                 switch (((ushort) base.registers["STOP_BITS"].value))
                                 {
                                     case 1:
-                                        ((ComboBox) controls.Find(string.Format("stopbits", new object[0]), true)[0]).SelectedIndex = ((ushort) base.registers[string.Format("STOP_BITS", new object[0])].value) - 1;
+                                        ((ComboBox) controls.Find("stopbits", true)[0]).SelectedIndex = ((ushort) base.registers["STOP_BITS"].value) - 1;
                                         break;
 
                                     case 2:
-                                        ((ComboBox) controls.Find(string.Format("stopbits", new object[0]), true)[0]).SelectedIndex = ((ushort) base.registers[string.Format("STOP_BITS", new object[0])].value) - 1;
+                                        ((ComboBox) controls.Find("stopbits", true)[0]).SelectedIndex = ((ushort) base.registers["STOP_BITS"].value) - 1;
                                         break;
 
                                     case 0x101:
-                                        ((ComboBox) controls.Find(string.Format("stopbits", new object[0]), true)[0]).SelectedIndex = 0;
+                                        ((ComboBox) controls.Find("stopbits", true)[0]).SelectedIndex = 0;
                                         break;
 
                                     case 0x102:
-                                        ((ComboBox) controls.Find(string.Format("stopbits", new object[0]), true)[0]).SelectedIndex = 1;
+                                        ((ComboBox) controls.Find("stopbits", true)[0]).SelectedIndex = 1;
                                         break;
                                 }
-                                ((ComboBox) controls.Find(string.Format("databits", new object[0]), true)[0]).SelectedIndex = ((ushort) base.registers[string.Format("DATA_BITS", new object[0])].value) - 7;
-                                ((ComboBox) controls.Find(string.Format("parity", new object[0]), true)[0]).SelectedIndex = (int) ((ushort) base.registers[string.Format("PARITY_BITS", new object[0])].value);
-                                ((TextBox) controls.Find(string.Format("response", new object[0]), true)[0]).Text = ((ushort) base.registers[string.Format("RESPONSE_DELAY", new object[0])].value).ToString();
+                                ((ComboBox) controls.Find("databits", true)[0]).SelectedIndex = ((ushort) base.registers["DATA_BITS"].value) - 7;
+                                ((ComboBox) controls.Find("parity", true)[0]).SelectedIndex = (int) ((ushort) base.registers["PARITY_BITS"].value);
+                                ((TextBox) controls.Find("response", true)[0]).Text = ((ushort) base.registers["RESPONSE_DELAY"].value).ToString();
                             }
                             else
                             {
-                                ((ComboBox) controls.Find(string.Format("stopbits", new object[0]), true)[0]).Enabled = false;
-                                ((ComboBox) controls.Find(string.Format("databits", new object[0]), true)[0]).Enabled = false;
-                                ((ComboBox) controls.Find(string.Format("parity", new object[0]), true)[0]).Enabled = false;
-                                ((TextBox) controls.Find(string.Format("response", new object[0]), true)[0]).Enabled = false;
-                                ((ComboBox) controls.Find(string.Format("stopbits", new object[0]), true)[0]).Text = "1";
-                                ((ComboBox) controls.Find(string.Format("databits", new object[0]), true)[0]).Text = "8";
-                                ((ComboBox) controls.Find(string.Format("parity", new object[0]), true)[0]).Text = "None";
-                                ((TextBox) controls.Find(string.Format("response", new object[0]), true)[0]).Text = "0";
+                                ((ComboBox) controls.Find("stopbits", true)[0]).Enabled = false;
+                                ((ComboBox) controls.Find("databits", true)[0]).Enabled = false;
+                                ((ComboBox) controls.Find("parity", true)[0]).Enabled = false;
+                                ((TextBox) controls.Find("response", true)[0]).Enabled = false;
+                                ((ComboBox) controls.Find("stopbits", true)[0]).Text = "1";
+                                ((ComboBox) controls.Find("databits", true)[0]).Text = "8";
+                                ((ComboBox) controls.Find("parity", true)[0]).Text = "None";
+                                ((TextBox) controls.Find("response", true)[0]).Text = "0";
                             }
                         }
                         else
                         {
-                            ((TextBox) controls.Find(string.Format("actualBaudrate", new object[0]), true)[0]).Text = ((ushort) base.registers["USER_BAUDRATE"].value * 10).ToString() + " baud";
+                            ((TextBox) controls.Find("actualBaudrate", true)[0]).Text = ((ushort) base.registers["USER_BAUDRATE"].value * 10).ToString() + " baud";
                         }
                         // The 32-bit BACnet device ID is split over two 16-bit registers, HI
                         // shifted left by 16 plus LO. For example, HI 0x000C and LO 0x9F10 give
                         // 0x000C9F10 = 827152.
-                        uint bacnetId = (((uint) ((ushort) base.registers[string.Format("BACNET_DEVICE_ID_HI", new object[0])].value)) << 0x10) + ((ushort) base.registers[string.Format("BACNET_DEVICE_ID_LO", new object[0])].value);
+                        uint bacnetId = (((uint) ((ushort) base.registers["BACNET_DEVICE_ID_HI"].value)) << 0x10) + ((ushort) base.registers["BACNET_DEVICE_ID_LO"].value);
                         // An all-ones ID, with both halves 0xFFFF, is treated as unset. The
                         // display then falls back to a base number plus the address DIP switch.
                         // Address 5 gives 826005, or 826133 for a serial BACnet slave.
@@ -272,29 +272,29 @@ namespace MixConfigurator.Modules
                         {
                             if (this.isBacNetSlave && !this.isIpModule)
                             {
-                                ((TextBox) controls.Find(string.Format("BacnetId", new object[0]), true)[0]).Text = (826128 + ((ushort) base.registers[string.Format("ADDR_DIP_SWITCH", new object[0])].value)).ToString();
+                                ((TextBox) controls.Find("BacnetId", true)[0]).Text = (826128 + ((ushort) base.registers["ADDR_DIP_SWITCH"].value)).ToString();
                             }
                             else
                             {
-                                ((TextBox) controls.Find(string.Format("BacnetId", new object[0]), true)[0]).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + ((ushort) base.registers[string.Format(isIpModule ? "ADDR_DIP_BACNET" : "ADDR_DIP_SWITCH", new object[0])].value)).ToString();
+                                ((TextBox) controls.Find("BacnetId", true)[0]).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + ((ushort) base.registers[isIpModule ? "ADDR_DIP_BACNET" : "ADDR_DIP_SWITCH"].value)).ToString();
                             }
                         }
                         else
                         {
-                            ((TextBox) controls.Find(string.Format("BacnetId", new object[0]), true)[0]).Text = bacnetId.ToString();
+                            ((TextBox) controls.Find("BacnetId", true)[0]).Text = bacnetId.ToString();
                         }
                         // The address DIP switch is shown as the Modbus address only on serial
                         // modules.
                         if (!this.isIpModule)
                         {
-                            ((TextBox) controls.Find(string.Format("ModbusAddress", new object[0]), true)[0]).Text = ((ushort) base.registers[string.Format("ADDR_DIP_SWITCH", new object[0])].value).ToString();
+                            ((TextBox) controls.Find("ModbusAddress", true)[0]).Text = ((ushort) base.registers["ADDR_DIP_SWITCH"].value).ToString();
                         }
-                        ((TextBox) controls.Find(string.Format("baudrate", new object[0]), true)[0]).Text = ((ushort) base.registers["USER_BAUDRATE"].value).ToString();
-                        ((TextBox) controls.Find(string.Format("watchdog", new object[0]), true)[0]).Text = ((ushort) base.registers[string.Format("WATCHDOG_TIME_CFG", new object[0])].value).ToString();
+                        ((TextBox) controls.Find("baudrate", true)[0]).Text = ((ushort) base.registers["USER_BAUDRATE"].value).ToString();
+                        ((TextBox) controls.Find("watchdog", true)[0]).Text = ((ushort) base.registers["WATCHDOG_TIME_CFG"].value).ToString();
                         // This recomputes the same firmware code as at the top of the method, for
                         // the firmware label.
-                        firmwareCode = ((ushort) ((ushort) base.registers[string.Format("MODULE_TYPE_VERSION", new object[0])].value & 0xff00)) >> 8;
-                        ((Label) controls.Find(string.Format("FirmwareVersion", new object[0]), true)[0]).Text = string.Format("{0}.{1}", firmwareCode / 10, firmwareCode % 10);
+                        firmwareCode = ((ushort) ((ushort) base.registers["MODULE_TYPE_VERSION"].value & 0xff00)) >> 8;
+                        ((Label) controls.Find("FirmwareVersion", true)[0]).Text = string.Format("{0}.{1}", firmwareCode / 10, firmwareCode % 10);
                         if (version >= new Version("5.6"))
                         {
                             // The hardware version is a two-digit code read only from firmware 5.6
@@ -306,14 +306,14 @@ namespace MixConfigurator.Modules
                         {
                             ((Label) controls.Find("HARDWARE_VERSION", true)[0]).Text = "Not supported by this firmware";
                         }
-                        ((TextBox) controls.Find(string.Format("RECEIVED_FRAMES_COUNTER", new object[0]), true)[0]).Text = ((uint) base.registers[string.Format("RECEIVED_FRAMES_COUNTER", new object[0])].value).ToString();
-                        ((TextBox) controls.Find(string.Format("ERROR_FRAMES_COUNTER", new object[0]), true)[0]).Text = ((uint) base.registers[string.Format("ERROR_FRAMES_COUNTER", new object[0])].value).ToString();
-                        ((TextBox) controls.Find(string.Format("TRANSMITTED_FRAME_COUNTER", new object[0]), true)[0]).Text = ((uint) base.registers[string.Format("TRANSMITTED_FRAME_COUNTER", new object[0])].value).ToString();
+                        ((TextBox) controls.Find("RECEIVED_FRAMES_COUNTER", true)[0]).Text = ((uint) base.registers["RECEIVED_FRAMES_COUNTER"].value).ToString();
+                        ((TextBox) controls.Find("ERROR_FRAMES_COUNTER", true)[0]).Text = ((uint) base.registers["ERROR_FRAMES_COUNTER"].value).ToString();
+                        ((TextBox) controls.Find("TRANSMITTED_FRAME_COUNTER", true)[0]).Text = ((uint) base.registers["TRANSMITTED_FRAME_COUNTER"].value).ToString();
                         // Uptime is a 32-bit count of seconds split into HI and LO registers. For
                         // example, 90061 seconds is shown as "1.01:01:01".
-                        uint liveTimeSeconds = (((uint) ((ushort) base.registers[string.Format("LIVE_TIME_HI", new object[0])].value)) << 0x10) + ((ushort) base.registers[string.Format("LIVE_TIME_LO", new object[0])].value);
+                        uint liveTimeSeconds = (((uint) ((ushort) base.registers["LIVE_TIME_HI"].value)) << 0x10) + ((ushort) base.registers["LIVE_TIME_LO"].value);
                         TimeSpan span = TimeSpan.FromSeconds((double) liveTimeSeconds);
-                        ((TextBox) controls.Find(string.Format("LIVE_TIME", new object[0]), true)[0]).Text = span.ToString();
+                        ((TextBox) controls.Find("LIVE_TIME", true)[0]).Text = span.ToString();
                         break;
                 }
             }
@@ -421,7 +421,7 @@ namespace MixConfigurator.Modules
                             handStatus = (ushort) (handStatus - 1);
                             ((HandLabel) ((HandLabel) controls.Find(string.Format("DO{0}HandState", output), true)[0])).setState(handStatus);
                         }
-                        ((TextBox) controls.Find(string.Format("watchdog", new object[0]), true)[0]).Text = base.registers[string.Format("WATCHDOG_TIME_CFG", new object[0])].value.ToString();
+                        ((TextBox) controls.Find("watchdog", true)[0]).Text = base.registers["WATCHDOG_TIME_CFG"].value.ToString();
                         break;
                     }
 

@@ -1010,7 +1010,7 @@ namespace MixConfigurator.Modules
                 lbl = new Label();
                 lbl.AutoSize = true;
                 lbl.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                lbl.Text = string.Format("Baudrate", new object[0]);
+                lbl.Text = "Baudrate";
                 lbl.TextAlign = ContentAlignment.MiddleCenter;
                 tlpCOMM.Controls.Add(lbl, 0, counter);
 
@@ -1086,7 +1086,7 @@ namespace MixConfigurator.Modules
                 lbl = new Label();
                 lbl.AutoSize = true;
                 lbl.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                lbl.Text = string.Format("Statistics", new object[0]);
+                lbl.Text = "Statistics";
                 lbl.TextAlign = ContentAlignment.MiddleCenter;
                 tlpCOMM.Controls.Add(lbl, 0, counter++);
                 tlpCOMM.SetColumnSpan(lbl, 2);
@@ -1094,7 +1094,7 @@ namespace MixConfigurator.Modules
                 lbl = new Label();
                 lbl.AutoSize = true;
                 lbl.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                lbl.Text = string.Format("Received Frames", new object[0]);
+                lbl.Text = "Received Frames";
                 lbl.Name = "ReceivedFrames";
                 lbl.TextAlign = ContentAlignment.MiddleCenter;
                 tlpCOMM.Controls.Add(lbl, 0, counter);
@@ -1102,7 +1102,7 @@ namespace MixConfigurator.Modules
                 TextBox tbtemp = new TextBox();
                 tbtemp.AutoSize = true;
                 tbtemp.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                tbtemp.Name = string.Format("RECEIVED_FRAMES_COUNTER", new object[0]);
+                tbtemp.Name = "RECEIVED_FRAMES_COUNTER";
                 tbtemp.Text = "0";
                 tbtemp.ReadOnly = true;
                 tlpCOMM.Controls.Add(tbtemp, 1, counter++);
@@ -1114,7 +1114,7 @@ namespace MixConfigurator.Modules
                     lbl = new Label();
                     lbl.AutoSize = true;
                     lbl.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                    lbl.Text = string.Format("Received Frames Not For Us", new object[0]);
+                    lbl.Text = "Received Frames Not For Us";
                     lbl.Name = "receivedFramesNotForUs";
                     lbl.TextAlign = ContentAlignment.MiddleCenter;
                     tlpCOMM.Controls.Add(lbl, 0, counter);
@@ -1131,7 +1131,7 @@ namespace MixConfigurator.Modules
                 lbl = new Label();
                 lbl.AutoSize = true;
                 lbl.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                lbl.Text = string.Format("Error Frames", new object[0]);
+                lbl.Text = "Error Frames";
                 lbl.Name = "ErrorFrames";
                 lbl.TextAlign = ContentAlignment.MiddleCenter;
                 tlpCOMM.Controls.Add(lbl, 0, counter);
@@ -1139,7 +1139,7 @@ namespace MixConfigurator.Modules
                 tbtemp = new TextBox();
                 tbtemp.AutoSize = true;
                 tbtemp.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                tbtemp.Name = string.Format("ERROR_FRAMES_COUNTER", new object[0]);
+                tbtemp.Name = "ERROR_FRAMES_COUNTER";
                 tbtemp.Text = "0";
                 tbtemp.ReadOnly = true;
                 tlpCOMM.Controls.Add(tbtemp, 1, counter++);
@@ -1147,7 +1147,7 @@ namespace MixConfigurator.Modules
                 lbl = new Label();
                 lbl.AutoSize = true;
                 lbl.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                lbl.Text = string.Format("Transmitted Frames", new object[0]);
+                lbl.Text = "Transmitted Frames";
                 lbl.Name = "TransmittedFrames";
                 lbl.TextAlign = ContentAlignment.MiddleCenter;
                 tlpCOMM.Controls.Add(lbl, 0, counter);
@@ -1155,7 +1155,7 @@ namespace MixConfigurator.Modules
                 tbtemp = new TextBox();
                 tbtemp.AutoSize = true;
                 tbtemp.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                tbtemp.Name = string.Format("TRANSMITTED_FRAME_COUNTER", new object[0]);
+                tbtemp.Name = "TRANSMITTED_FRAME_COUNTER";
                 tbtemp.Text = "0";
                 tbtemp.ReadOnly = true;
                 tlpCOMM.Controls.Add(tbtemp, 1, counter++);
@@ -1170,7 +1170,7 @@ namespace MixConfigurator.Modules
             lbl = new Label();
             lbl.AutoSize = true;
             lbl.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-            lbl.Text = string.Format("Information", new object[0]);
+            lbl.Text = "Information";
             lbl.TextAlign = ContentAlignment.MiddleCenter;
             tlpCOMM.Controls.Add(lbl, 0, counter++);
             tlpCOMM.SetColumnSpan(lbl, 2);
@@ -1178,7 +1178,7 @@ namespace MixConfigurator.Modules
             lbl = new Label();
             lbl.AutoSize = true;
             lbl.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-            lbl.Text = string.Format("Uptime", new object[0]);
+            lbl.Text = "Uptime";
             lbl.Name = "LiveTime";
             lbl.TextAlign = ContentAlignment.MiddleCenter;
             tlpCOMM.Controls.Add(lbl, 0, counter);
@@ -1186,7 +1186,7 @@ namespace MixConfigurator.Modules
             TextBox dodajSkrolBar = new TextBox();
             dodajSkrolBar.AutoSize = true;
             dodajSkrolBar.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-            dodajSkrolBar.Name = string.Format("LIVE_TIME", new object[0]);
+            dodajSkrolBar.Name = "LIVE_TIME";
             dodajSkrolBar.Text = "0";
             dodajSkrolBar.ReadOnly = true;
             tlpCOMM.Controls.Add(dodajSkrolBar, 1, counter++);
@@ -1211,7 +1211,7 @@ namespace MixConfigurator.Modules
             lbl = new Label();
             lbl.AutoSize = true;
             lbl.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-            lbl.Text = string.Format("Hardware Version", new object[0]);
+            lbl.Text = "Hardware Version";
             lbl.TextAlign = ContentAlignment.MiddleCenter;
             tlpCOMM.Controls.Add(lbl, 0, counter);
 
@@ -1227,7 +1227,7 @@ namespace MixConfigurator.Modules
             b.AutoSize = true;
             b.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
             b.Name = "reloadSettings";
-            b.Text = string.Format("Reload Settings", new object[0]);
+            b.Text = "Reload Settings";
             b.Click += (s, e) =>
             {
                 // if online is not checked
