@@ -450,19 +450,19 @@ namespace MixConfigurator.Modules
                                     protocol_text = "Unknown";
                                     break;
                             }
-                            (tbs.Find(string.Format("ProtocolType"), true)[0] as TextBox).Text = protocol_text;
+                            (tbs.Find("ProtocolType", true)[0] as TextBox).Text = protocol_text;
                         }
                         else
                             (tbs.Find("actualBaudrate", true)[0] as TextBox).Text = ((ushort)registers["BOUD_RATE"].value * 10).ToString() + " baud";
                         // The uptime is in seconds. For example, 90061 is shown as 1.01:01:01.
-                        uint uptime = (uint)registers[string.Format("LIVE_TIME")].value;
+                        uint uptime = (uint)registers["LIVE_TIME"].value;
                         TimeSpan tt = TimeSpan.FromSeconds(uptime);
-                        (tbs.Find(string.Format("LIVE_TIME"), true)[0] as TextBox).Text = tt.ToString();
+                        (tbs.Find("LIVE_TIME", true)[0] as TextBox).Text = tt.ToString();
 
                         // The version sits in the high byte as one decimal number. For example,
                         // 0x0F00 gives 15, shown as 1.5.
-                        int fw = (((ushort)registers[string.Format("FIRMWARE_VERSION")].value) & 0xFF00) >> 8;
-                        (tbs.Find(string.Format("FIRMWARE_VERSION"), true)[0] as Label).Text = string.Format("{0}.{1}", fw / 10, fw % 10);
+                        int fw = (((ushort)registers["FIRMWARE_VERSION"].value) & 0xFF00) >> 8;
+                        (tbs.Find("FIRMWARE_VERSION", true)[0] as Label).Text = string.Format("{0}.{1}", fw / 10, fw % 10);
                         if (registers["MODBUS_ADDRESS"].status == RegisterStatus.Unblocked)
                             (tbs.Find("MODBUS_ADDRESS", true)[0] as TextBox).Text = registers["MODBUS_ADDRESS"].value.ToString();
                         if (registers["BOUD_RATE"].status == RegisterStatus.Unblocked)

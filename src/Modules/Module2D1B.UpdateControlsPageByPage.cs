@@ -411,19 +411,19 @@ namespace MixConfigurator.Modules
                                 protocolValue = "Unknown";
                                 break;
                         }
-                        ((TextBox)controls.Find(String.Format("ProtocolType"), true)[0]).Text = protocolValue;
+                        ((TextBox)controls.Find("ProtocolType", true)[0]).Text = protocolValue;
                     }
                     else
                         ((TextBox)controls.Find("actualBaudrate", true)[0]).Text = ((UInt16)registers["BOUD_RATE"].value * 10).ToString() + " baud";
                     // The uptime is in whole seconds. For example, 90061 is formatted by TimeSpan
                     // as "1.01:01:01".
-                    UInt32 liveTime = (UInt32)registers[String.Format("LIVE_TIME")].value;
+                    UInt32 liveTime = (UInt32)registers["LIVE_TIME"].value;
                     TimeSpan spanLiveTime = TimeSpan.FromSeconds(liveTime);
-                    ((TextBox)controls.Find(String.Format("LIVE_TIME"), true)[0]).Text = spanLiveTime.ToString();
+                    ((TextBox)controls.Find("LIVE_TIME", true)[0]).Text = spanLiveTime.ToString();
                     // Only the high byte holds the version, and its tens and units become
                     // major.minor. For example, 0x1700 has a high byte of 23 and shows as "2.3".
-                    int firmwareVersion = ((((UInt16)registers[String.Format("FIRMWARE_VERSION")].value & 0xFF00) >> 8));
-                    ((Label)controls.Find(String.Format("FIRMWARE_VERSION"), true)[0]).Text = String.Format("{0}.{1}", firmwareVersion / 10, firmwareVersion % 10);
+                    int firmwareVersion = ((((UInt16)registers["FIRMWARE_VERSION"].value & 0xFF00) >> 8));
+                    ((Label)controls.Find("FIRMWARE_VERSION", true)[0]).Text = String.Format("{0}.{1}", firmwareVersion / 10, firmwareVersion % 10);
                     ((TextBox)controls.Find("MODBUS_ADDRESS", true)[0]).Text = registers["MODBUS_ADDRESS"].value.ToString();
                     ((TextBox)controls.Find("baudrate", true)[0]).Text = ((UInt16)registers["BOUD_RATE"].value).ToString();
                     ((TextBox)controls.Find("response", true)[0]).Text = ((UInt16)registers["REPLY_DELAY"].value).ToString();

@@ -778,7 +778,7 @@ namespace MixConfigurator.Modules
                     {
                         // Rebuilds the 32-bit id as (HI << 16) + LO. Example: HI 1, LO 34464 gives
                         // 100000.
-                        var val = (((uint)(ushort)registers[string.Format("BACNET_DEVICE_ID_HI")].value << 16) + (ushort)registers["BACNET_DEVICE_ID_LO"].value);
+                        var val = (((uint)(ushort)registers["BACNET_DEVICE_ID_HI"].value << 16) + (ushort)registers["BACNET_DEVICE_ID_LO"].value);
                         // Both halves at 0xFFFF mean no explicit id is set, so the box shows the
                         // default derived from the DIP value.
                         if (val == 0xFFFFFFFF)

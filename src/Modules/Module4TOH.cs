@@ -420,12 +420,12 @@ namespace MixConfigurator.Modules
                             }
                         }
 
-                        Reg r = registers[string.Format("DIGITAL_OUTPUT")];
+                        Reg r = registers["DIGITAL_OUTPUT"];
                         r.value = value;
                         r.status = RegisterStatus.Changed;
                         // Reg is written back after changing it, which suggests it is a value
                         // type. Edits to the copy would otherwise be lost.
-                        registers[string.Format("DIGITAL_OUTPUT")] = r;
+                        registers["DIGITAL_OUTPUT"] = r;
                     }
                     else {
                         // BACnet has one binary output per channel. The 0-based digit from the
@@ -514,10 +514,10 @@ namespace MixConfigurator.Modules
                             }
                         }
 
-                        Reg r = registers[string.Format("DIGITAL_OUTPUT_STATEONPOWERUP")];
+                        Reg r = registers["DIGITAL_OUTPUT_STATEONPOWERUP"];
                         r.value = value;
                         r.status = RegisterStatus.Changed;
-                        registers[string.Format("DIGITAL_OUTPUT_STATEONPOWERUP")] = r;
+                        registers["DIGITAL_OUTPUT_STATEONPOWERUP"] = r;
                     }
                     else {
                         string c = (a as CheckBox).Name.Substring(2, 1);
@@ -673,14 +673,14 @@ namespace MixConfigurator.Modules
             _l = new Label();
             _l.AutoSize = true;
             _l.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-            _l.Text = string.Format("Watchdog time [s]");
+            _l.Text = "Watchdog time [s]";
             _l.TextAlign = ContentAlignment.MiddleCenter;
             tlpAO.Controls.Add(_l, 0, 1 + noOfAO);
 
             _tb = new Widgets.Components.BackColorChangingTextBox();
             _tb.AutoSize = true;
             _tb.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-            _tb.Name = string.Format("watchdog");
+            _tb.Name = "watchdog";
             // Placeholder until the first device read. Leave parses into ushort, so values above
             // 65535 or non-numeric text store 0.
             _tb.Text = "10000";
@@ -934,7 +934,7 @@ namespace MixConfigurator.Modules
                 cmb.AutoSize = true;
                 cmb.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                 cmb.SelectedIndex = 0;
-                cmb.Name = string.Format("parity");
+                cmb.Name = "parity";
                 cmb.Enter += new EventHandler((s, e) => {
                     Reg r = registers["PARITY_BITS"];
                     r.status = RegisterStatus.Blocked;
@@ -1645,7 +1645,7 @@ namespace MixConfigurator.Modules
                             (ctrls.Find(string.Format("AO{0}HandState", i), true)[0] as HandLabel).setState((ushort)(((ushort)registers["OUTPUT_HAND_STATUS"].value & (3 << (i * 2))) >> (i * 2)));
                         }
 
-                        (ctrls.Find(string.Format("watchdog"), true)[0] as TextBox).Text = ((ushort)registers["WATCHDOG_TIME_CFG"].value).ToString();
+                        (ctrls.Find("watchdog", true)[0] as TextBox).Text = ((ushort)registers["WATCHDOG_TIME_CFG"].value).ToString();
                         break;
                     }
                     #endregion AO Page
@@ -1709,7 +1709,7 @@ namespace MixConfigurator.Modules
                                     protocol = "Unknown";
                                     break;
                             }
-                            (ctrls.Find(string.Format("ProtocolType"), true)[0] as TextBox).Text = protocol;
+                            (ctrls.Find("ProtocolType", true)[0] as TextBox).Text = protocol;
 
                             if (isIpModule) {
                                 if (fwVersion >= new Version("6.0"))
@@ -1725,10 +1725,10 @@ namespace MixConfigurator.Modules
                             }
 
                             if (protocol.Contains("Modbus")) {
-                                (ctrls.Find(string.Format("stopbits"), true)[0] as ComboBox).Enabled = true;
-                                (ctrls.Find(string.Format("databits"), true)[0] as ComboBox).Enabled = true;
-                                (ctrls.Find(string.Format("parity"), true)[0] as ComboBox).Enabled = true;
-                                (ctrls.Find(string.Format("response"), true)[0] as TextBox).Enabled = true;
+                                (ctrls.Find("stopbits", true)[0] as ComboBox).Enabled = true;
+                                (ctrls.Find("databits", true)[0] as ComboBox).Enabled = true;
+                                (ctrls.Find("parity", true)[0] as ComboBox).Enabled = true;
+                                (ctrls.Find("response", true)[0] as TextBox).Enabled = true;
 
 
                                 // The stop-bits register may carry bit 0x100 for biasing, so the
@@ -1736,30 +1736,30 @@ namespace MixConfigurator.Modules
                                 switch ((ushort)registers["STOP_BITS"].value - 1) {
                                     case 0:
                                     case 1:
-                                        (ctrls.Find(string.Format("stopbits"), true)[0] as ComboBox).SelectedIndex = (int)((ushort)registers[string.Format("STOP_BITS")].value - 1);
+                                        (ctrls.Find("stopbits", true)[0] as ComboBox).SelectedIndex = (int)((ushort)registers["STOP_BITS"].value - 1);
                                         break;
                                     case (256):
-                                        (ctrls.Find(string.Format("stopbits"), true)[0] as ComboBox).SelectedIndex = 0;
+                                        (ctrls.Find("stopbits", true)[0] as ComboBox).SelectedIndex = 0;
                                         break;
                                     case (257):
-                                        (ctrls.Find(string.Format("stopbits"), true)[0] as ComboBox).SelectedIndex = 1;
+                                        (ctrls.Find("stopbits", true)[0] as ComboBox).SelectedIndex = 1;
                                         break;
                                 }
 
-                                (ctrls.Find(string.Format("databits"), true)[0] as ComboBox).SelectedIndex = (int)((ushort)registers[string.Format("DATA_BITS")].value - 7);
-                                (ctrls.Find(string.Format("parity"), true)[0] as ComboBox).SelectedIndex = (int)(ushort)registers[string.Format("PARITY_BITS")].value;
-                                (ctrls.Find(string.Format("response"), true)[0] as TextBox).Text = ((ushort)registers[string.Format("RESPONSE_DELAY")].value).ToString();
+                                (ctrls.Find("databits", true)[0] as ComboBox).SelectedIndex = (int)((ushort)registers["DATA_BITS"].value - 7);
+                                (ctrls.Find("parity", true)[0] as ComboBox).SelectedIndex = (int)(ushort)registers["PARITY_BITS"].value;
+                                (ctrls.Find("response", true)[0] as TextBox).Text = ((ushort)registers["RESPONSE_DELAY"].value).ToString();
                             }
                             else {
-                                (ctrls.Find(string.Format("stopbits"), true)[0] as ComboBox).Enabled = false;
-                                (ctrls.Find(string.Format("databits"), true)[0] as ComboBox).Enabled = false;
-                                (ctrls.Find(string.Format("parity"), true)[0] as ComboBox).Enabled = false;
-                                (ctrls.Find(string.Format("response"), true)[0] as TextBox).Enabled = false;
+                                (ctrls.Find("stopbits", true)[0] as ComboBox).Enabled = false;
+                                (ctrls.Find("databits", true)[0] as ComboBox).Enabled = false;
+                                (ctrls.Find("parity", true)[0] as ComboBox).Enabled = false;
+                                (ctrls.Find("response", true)[0] as TextBox).Enabled = false;
 
-                                (ctrls.Find(string.Format("stopbits"), true)[0] as ComboBox).Text = "1";
-                                (ctrls.Find(string.Format("databits"), true)[0] as ComboBox).Text = "8";
-                                (ctrls.Find(string.Format("parity"), true)[0] as ComboBox).Text = "None";
-                                (ctrls.Find(string.Format("response"), true)[0] as TextBox).Text = "0";
+                                (ctrls.Find("stopbits", true)[0] as ComboBox).Text = "1";
+                                (ctrls.Find("databits", true)[0] as ComboBox).Text = "8";
+                                (ctrls.Find("parity", true)[0] as ComboBox).Text = "None";
+                                (ctrls.Find("response", true)[0] as TextBox).Text = "0";
                             }
 
                         }
@@ -1767,23 +1767,23 @@ namespace MixConfigurator.Modules
 
                         // 0xFFFFFFFF means no custom ID was set, and the default is shown as
                         // 826128 or 826000 plus the DIP address.
-                        uint value = ((uint)(ushort)registers[String.Format("BACNET_DEVICE_ID_HI")].value << 16) + (ushort)registers[String.Format("BACNET_DEVICE_ID_LO")].value;
+                        uint value = ((uint)(ushort)registers["BACNET_DEVICE_ID_HI"].value << 16) + (ushort)registers["BACNET_DEVICE_ID_LO"].value;
                         if (value == 0xFFFFFFFF) {
                             if (isBacNetSlave && !isIpModule)
-                                (ctrls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = (826128 + (ushort)registers["ADDR_DIP_SWITCH"].value).ToString();
+                                (ctrls.Find("BacnetId", true)[0] as TextBox).Text = (826128 + (ushort)registers["ADDR_DIP_SWITCH"].value).ToString();
                             else
-                                (ctrls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + (ushort)registers[isIpModule ? "ADDR_DIP_BACNET" : "ADDR_DIP_SWITCH"].value).ToString();
+                                (ctrls.Find("BacnetId", true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + (ushort)registers[isIpModule ? "ADDR_DIP_BACNET" : "ADDR_DIP_SWITCH"].value).ToString();
                         }
                         else
-                            (ctrls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = value.ToString();
+                            (ctrls.Find("BacnetId", true)[0] as TextBox).Text = value.ToString();
 
                         if (!isIpModule)
-                            (ctrls.Find(string.Format("ModbusAddress"), true)[0] as TextBox).Text = ((ushort)registers["ADDR_DIP_SWITCH"].value).ToString();
-                        (ctrls.Find(string.Format("baudrate"), true)[0] as TextBox).Text = ((ushort)registers["USER_BAUDRATE"].value).ToString();
-                        (ctrls.Find(String.Format("watchdog"), true)[0] as TextBox).Text = ((ushort)registers["WATCHDOG_TIME_CFG"].value).ToString();
+                            (ctrls.Find("ModbusAddress", true)[0] as TextBox).Text = ((ushort)registers["ADDR_DIP_SWITCH"].value).ToString();
+                        (ctrls.Find("baudrate", true)[0] as TextBox).Text = ((ushort)registers["USER_BAUDRATE"].value).ToString();
+                        (ctrls.Find("watchdog", true)[0] as TextBox).Text = ((ushort)registers["WATCHDOG_TIME_CFG"].value).ToString();
 
                         firmwareVer = ((ushort)registers["MODULE_TYPE_VERSION"].value & 0xFF00) >> 8;
-                        (ctrls.Find(String.Format("FirmwareVersion"), true)[0] as Label).Text = String.Format("{0}.{1}", firmwareVer / 10, firmwareVer % 10);
+                        (ctrls.Find("FirmwareVersion", true)[0] as Label).Text = String.Format("{0}.{1}", firmwareVer / 10, firmwareVer % 10);
                         // Hardware version exists only from firmware 5.6. The value is tenths: 12
                         // shows as "1.2".
                         if (fwVersion >= new Version("5.6")) {
@@ -1794,14 +1794,14 @@ namespace MixConfigurator.Modules
                             (ctrls.Find("HARDWARE_VERSION", true)[0] as Label).Text = "Not supported by this firmware";
                         }
 
-                        (ctrls.Find(String.Format("RECEIVED_FRAMES_COUNTER"), true)[0] as TextBox).Text = ((uint)registers["RECEIVED_FRAMES_COUNTER"].value).ToString();
-                        (ctrls.Find(String.Format("ERROR_FRAMES_COUNTER"), true)[0] as TextBox).Text = ((uint)registers["ERROR_FRAMES_COUNTER"].value).ToString();
-                        (ctrls.Find(String.Format("TRANSMITTED_FRAME_COUNTER"), true)[0] as TextBox).Text = ((uint)registers["TRANSMITTED_FRAME_COUNTER"].value).ToString();
+                        (ctrls.Find("RECEIVED_FRAMES_COUNTER", true)[0] as TextBox).Text = ((uint)registers["RECEIVED_FRAMES_COUNTER"].value).ToString();
+                        (ctrls.Find("ERROR_FRAMES_COUNTER", true)[0] as TextBox).Text = ((uint)registers["ERROR_FRAMES_COUNTER"].value).ToString();
+                        (ctrls.Find("TRANSMITTED_FRAME_COUNTER", true)[0] as TextBox).Text = ((uint)registers["TRANSMITTED_FRAME_COUNTER"].value).ToString();
 
                         UInt32 lt = ((uint)(UInt16)registers["LIVE_TIME_HI"].value << 16) + (UInt16)registers["LIVE_TIME_LO"].value;
                         TimeSpan tspan = TimeSpan.FromSeconds(lt);
 
-                        (ctrls.Find(String.Format("LIVE_TIME"), true)[0] as TextBox).Text = tspan.ToString();
+                        (ctrls.Find("LIVE_TIME", true)[0] as TextBox).Text = tspan.ToString();
                         break;
                     }
                     #endregion Pages
@@ -1847,7 +1847,7 @@ namespace MixConfigurator.Modules
                             (ctrls.Find(string.Format("AO{0}CfgLbl", i), true)[0] as Label).Text = aoType[index - 1];
                         }
 
-                        (ctrls.Find(string.Format("watchdog"), true)[0] as TextBox).Text = registers["WATCHDOG_TIME_CFG"].value.ToString();
+                        (ctrls.Find("watchdog", true)[0] as TextBox).Text = registers["WATCHDOG_TIME_CFG"].value.ToString();
                         break;
                     }
                     #endregion AO Page
@@ -1934,8 +1934,8 @@ namespace MixConfigurator.Modules
                         }
                         TimeSpan tspan = TimeSpan.FromSeconds(Convert.ToDouble(registers["UP-TIME"].value));
 
-                        (ctrls.Find(String.Format("LIVE_TIME"), true)[0] as TextBox).Text = tspan.ToString();
-                        (ctrls.Find(String.Format("FirmwareVersion"), true)[0] as Label).Text = tmpVer;
+                        (ctrls.Find("LIVE_TIME", true)[0] as TextBox).Text = tspan.ToString();
+                        (ctrls.Find("FirmwareVersion", true)[0] as Label).Text = tmpVer;
 
                         break;
                     }
@@ -1980,38 +1980,38 @@ namespace MixConfigurator.Modules
                             (ctrls.Find(string.Format("AO{0}HandState", i), true)[0] as HandLabel).setState((ushort)(((ushort)registers["OUTPUT_HAND_STATUS"].value >> (i * 2)) & 3));
                         }
 
-                        if(registers[string.Format("WATCHDOG_TIME_CFG")].status == RegisterStatus.Unblocked) (ctrls.Find(string.Format("watchdog"), true)[0] as TextBox).Text = ((ushort)registers[string.Format("WATCHDOG_TIME_CFG")].value).ToString();
+                        if(registers["WATCHDOG_TIME_CFG"].status == RegisterStatus.Unblocked) (ctrls.Find("watchdog", true)[0] as TextBox).Text = ((ushort)registers["WATCHDOG_TIME_CFG"].value).ToString();
                         break;
                     }
                     case 1:
                     {
-                        if(registers[string.Format("CFG_DIP_SWITCH")].value != null) {
-                            ushort devAddr = (ushort)registers[string.Format("CFG_DIP_SWITCH")].value;
+                        if(registers["CFG_DIP_SWITCH"].value != null) {
+                            ushort devAddr = (ushort)registers["CFG_DIP_SWITCH"].value;
 
                             switch (devAddr & 0x07) {
                                 case 1:
-                                    (ctrls.Find(string.Format("actualBaudrate"), true)[0] as TextBox).Text = "19200 baud";
+                                    (ctrls.Find("actualBaudrate", true)[0] as TextBox).Text = "19200 baud";
                                     break;
                                 case 2:
-                                    (ctrls.Find(string.Format("actualBaudrate"), true)[0] as TextBox).Text = "4800 baud";
+                                    (ctrls.Find("actualBaudrate", true)[0] as TextBox).Text = "4800 baud";
                                     break;
                                 case 3:
-                                    (ctrls.Find(string.Format("actualBaudrate"), true)[0] as TextBox).Text = "57600 baud";
+                                    (ctrls.Find("actualBaudrate", true)[0] as TextBox).Text = "57600 baud";
                                     break;
                                 case 4:
-                                    (ctrls.Find(string.Format("actualBaudrate"), true)[0] as TextBox).Text = "76800 baud";
+                                    (ctrls.Find("actualBaudrate", true)[0] as TextBox).Text = "76800 baud";
                                     break;
                                 case 5:
-                                    (ctrls.Find(string.Format("actualBaudrate"), true)[0] as TextBox).Text = "38400 baud";
+                                    (ctrls.Find("actualBaudrate", true)[0] as TextBox).Text = "38400 baud";
                                     break;
                                 case 6:
-                                    (ctrls.Find(string.Format("actualBaudrate"), true)[0] as TextBox).Text = "9600 baud";
+                                    (ctrls.Find("actualBaudrate", true)[0] as TextBox).Text = "9600 baud";
                                     break;
                                 case 7:
-                                    (ctrls.Find(string.Format("actualBaudrate"), true)[0] as TextBox).Text = "115200 baud";
+                                    (ctrls.Find("actualBaudrate", true)[0] as TextBox).Text = "115200 baud";
                                     break;
                                 default:
-                                    (ctrls.Find(string.Format("actualBaudrate"), true)[0] as TextBox).Text = ((ushort)registers["USER_BAUDRATE"].value * 10).ToString() + " baud";
+                                    (ctrls.Find("actualBaudrate", true)[0] as TextBox).Text = ((ushort)registers["USER_BAUDRATE"].value * 10).ToString() + " baud";
                                     break;
                             }
 
@@ -2036,7 +2036,7 @@ namespace MixConfigurator.Modules
                                     protocol = "Unknown";
                                     break;
                             }
-                            (ctrls.Find(string.Format("ProtocolType"), true)[0] as TextBox).Text = protocol;
+                            (ctrls.Find("ProtocolType", true)[0] as TextBox).Text = protocol;
 
 
                             if (isIpModule)
@@ -2057,73 +2057,73 @@ namespace MixConfigurator.Modules
                             }
 
                             if (protocol.Contains("Modbus")) {
-                                (ctrls.Find(string.Format("stopbits"), true)[0] as ComboBox).Enabled = true;
-                                (ctrls.Find(string.Format("databits"), true)[0] as ComboBox).Enabled = true;
-                                (ctrls.Find(string.Format("parity"), true)[0] as ComboBox).Enabled = true;
-                                (ctrls.Find(string.Format("response"), true)[0] as TextBox).Enabled = true;
+                                (ctrls.Find("stopbits", true)[0] as ComboBox).Enabled = true;
+                                (ctrls.Find("databits", true)[0] as ComboBox).Enabled = true;
+                                (ctrls.Find("parity", true)[0] as ComboBox).Enabled = true;
+                                (ctrls.Find("response", true)[0] as TextBox).Enabled = true;
 
-                                if (registers[string.Format("STOP_BITS")].status == RegisterStatus.Unblocked)
+                                if (registers["STOP_BITS"].status == RegisterStatus.Unblocked)
                                 {
                                     switch ((ushort)registers["STOP_BITS"].value - 1) {
                                         case 0:
                                         case 1:
-                                            (ctrls.Find(string.Format("stopbits"), true)[0] as ComboBox).SelectedIndex = (int)((ushort)registers[string.Format("STOP_BITS")].value - 1);
+                                            (ctrls.Find("stopbits", true)[0] as ComboBox).SelectedIndex = (int)((ushort)registers["STOP_BITS"].value - 1);
                                             break;
                                         case (256):
-                                            (ctrls.Find(string.Format("stopbits"), true)[0] as ComboBox).SelectedIndex = 0;
+                                            (ctrls.Find("stopbits", true)[0] as ComboBox).SelectedIndex = 0;
                                             break;
                                         case (257):
-                                            (ctrls.Find(string.Format("stopbits"), true)[0] as ComboBox).SelectedIndex = 1;
+                                            (ctrls.Find("stopbits", true)[0] as ComboBox).SelectedIndex = 1;
                                             break;
                                     }
                                 }
 
-                                if (registers[string.Format("DATA_BITS")].status == RegisterStatus.Unblocked) (ctrls.Find(string.Format("databits"), true)[0] as ComboBox).SelectedIndex = (int)((ushort)registers[string.Format("DATA_BITS")].value - 7);
-                                if (registers[string.Format("PARITY_BITS")].status == RegisterStatus.Unblocked) (ctrls.Find(string.Format("parity"), true)[0] as ComboBox).SelectedIndex = (int)(ushort)registers[string.Format("PARITY_BITS")].value;
-                                if (registers[string.Format("RESPONSE_DELAY")].status == RegisterStatus.Unblocked) (ctrls.Find(string.Format("response"), true)[0] as TextBox).Text = ((ushort)registers[string.Format("RESPONSE_DELAY")].value).ToString();
+                                if (registers["DATA_BITS"].status == RegisterStatus.Unblocked) (ctrls.Find("databits", true)[0] as ComboBox).SelectedIndex = (int)((ushort)registers["DATA_BITS"].value - 7);
+                                if (registers["PARITY_BITS"].status == RegisterStatus.Unblocked) (ctrls.Find("parity", true)[0] as ComboBox).SelectedIndex = (int)(ushort)registers["PARITY_BITS"].value;
+                                if (registers["RESPONSE_DELAY"].status == RegisterStatus.Unblocked) (ctrls.Find("response", true)[0] as TextBox).Text = ((ushort)registers["RESPONSE_DELAY"].value).ToString();
                             }
                             else {
-                                (ctrls.Find(string.Format("stopbits"), true)[0] as ComboBox).Enabled = false;
-                                (ctrls.Find(string.Format("databits"), true)[0] as ComboBox).Enabled = false;
-                                (ctrls.Find(string.Format("parity"), true)[0] as ComboBox).Enabled = false;
-                                (ctrls.Find(string.Format("response"), true)[0] as TextBox).Enabled = false;
+                                (ctrls.Find("stopbits", true)[0] as ComboBox).Enabled = false;
+                                (ctrls.Find("databits", true)[0] as ComboBox).Enabled = false;
+                                (ctrls.Find("parity", true)[0] as ComboBox).Enabled = false;
+                                (ctrls.Find("response", true)[0] as TextBox).Enabled = false;
 
-                                (ctrls.Find(string.Format("stopbits"), true)[0] as ComboBox).Text = "1";
-                                (ctrls.Find(string.Format("databits"), true)[0] as ComboBox).Text = "8";
-                                (ctrls.Find(string.Format("parity"), true)[0] as ComboBox).Text = "None";
-                                (ctrls.Find(string.Format("response"), true)[0] as TextBox).Text = "0";
+                                (ctrls.Find("stopbits", true)[0] as ComboBox).Text = "1";
+                                (ctrls.Find("databits", true)[0] as ComboBox).Text = "8";
+                                (ctrls.Find("parity", true)[0] as ComboBox).Text = "None";
+                                (ctrls.Find("response", true)[0] as TextBox).Text = "0";
                             }
 
                         }
-                        else (ctrls.Find(string.Format("actualBaudrate"), true)[0] as TextBox).Text = ((ushort)registers["USER_BAUDRATE"].value * 10).ToString() + " baud";
+                        else (ctrls.Find("actualBaudrate", true)[0] as TextBox).Text = ((ushort)registers["USER_BAUDRATE"].value * 10).ToString() + " baud";
 
                         // Only non-IP Modbus modules have BacnetId and ModbusAddress boxes. The IP
                         // layout omits them, and Find would throw.
                         if(!isIpModule) {
                             // update bacnet only if he is not changing this register write on the other side - in that
                             // case it is impossible to perform correct write operation so don't update this value
-                            if(registers[string.Format("BACNET_DEVICE_ID_LO")].status == RegisterStatus.Unblocked && registers[string.Format("BACNET_DEVICE_ID_HI")].status == RegisterStatus.Unblocked) {
-                                uint value = ((uint)(ushort)registers[String.Format("BACNET_DEVICE_ID_HI")].value << 16) + (ushort)registers[String.Format("BACNET_DEVICE_ID_LO")].value;
+                            if(registers["BACNET_DEVICE_ID_LO"].status == RegisterStatus.Unblocked && registers["BACNET_DEVICE_ID_HI"].status == RegisterStatus.Unblocked) {
+                                uint value = ((uint)(ushort)registers["BACNET_DEVICE_ID_HI"].value << 16) + (ushort)registers["BACNET_DEVICE_ID_LO"].value;
                                 if (value == 0xFFFFFFFF) {
                                     // Unlike the page-by-page refresh, this check does not also
                                     // test !isIpModule. Both are inside the non-IP branch here.
                                     if (isBacNetSlave)
-                                        (ctrls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = (826128 + (ushort)registers["ADDR_DIP_SWITCH"].value).ToString();
+                                        (ctrls.Find("BacnetId", true)[0] as TextBox).Text = (826128 + (ushort)registers["ADDR_DIP_SWITCH"].value).ToString();
                                     else
-                                        (ctrls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + (ushort)registers[isIpModule ? "ADDR_DIP_BACNET" : "ADDR_DIP_SWITCH"].value).ToString();
+                                        (ctrls.Find("BacnetId", true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + (ushort)registers[isIpModule ? "ADDR_DIP_BACNET" : "ADDR_DIP_SWITCH"].value).ToString();
                                 }
                                 else
-                                    (ctrls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = value.ToString();
+                                    (ctrls.Find("BacnetId", true)[0] as TextBox).Text = value.ToString();
                             }
 
-                            (ctrls.Find(string.Format("ModbusAddress"), true)[0] as TextBox).Text = ((ushort)registers["ADDR_DIP_SWITCH"].value).ToString();
+                            (ctrls.Find("ModbusAddress", true)[0] as TextBox).Text = ((ushort)registers["ADDR_DIP_SWITCH"].value).ToString();
                         }
 
-                        if (registers["USER_BAUDRATE"].status == RegisterStatus.Unblocked) (ctrls.Find(string.Format("baudrate"), true)[0] as TextBox).Text = ((ushort)registers["USER_BAUDRATE"].value).ToString();
-                        if (registers[String.Format("WATCHDOG_TIME_CFG")].status == RegisterStatus.Unblocked) (ctrls.Find(String.Format("watchdog"), true)[0] as TextBox).Text = ((ushort)registers["WATCHDOG_TIME_CFG"].value).ToString();
+                        if (registers["USER_BAUDRATE"].status == RegisterStatus.Unblocked) (ctrls.Find("baudrate", true)[0] as TextBox).Text = ((ushort)registers["USER_BAUDRATE"].value).ToString();
+                        if (registers["WATCHDOG_TIME_CFG"].status == RegisterStatus.Unblocked) (ctrls.Find("watchdog", true)[0] as TextBox).Text = ((ushort)registers["WATCHDOG_TIME_CFG"].value).ToString();
 
                         firmwareVer = ((ushort)registers["MODULE_TYPE_VERSION"].value & 0xFF00) >> 8;
-                        (ctrls.Find(String.Format("FirmwareVersion"), true)[0] as Label).Text = String.Format("{0}.{1}", firmwareVer / 10, firmwareVer % 10);
+                        (ctrls.Find("FirmwareVersion", true)[0] as Label).Text = String.Format("{0}.{1}", firmwareVer / 10, firmwareVer % 10);
                         if (fwVersion >= new Version("5.6")) {
                             int hardVer = (UInt16)registers["HARDWARE_VERSION"].value;
                             (ctrls.Find("HARDWARE_VERSION", true)[0] as Label).Text = String.Format("{0}.{1}", hardVer / 10, hardVer % 10);
@@ -2132,14 +2132,14 @@ namespace MixConfigurator.Modules
                             (ctrls.Find("HARDWARE_VERSION", true)[0] as Label).Text = "Not supported by this firmware";
                         }
 
-                        (ctrls.Find(string.Format("RECEIVED_FRAMES_COUNTER"), true)[0] as TextBox).Text = ((uint)registers["RECEIVED_FRAMES_COUNTER"].value).ToString();
-                        (ctrls.Find(string.Format("ERROR_FRAMES_COUNTER"), true)[0] as TextBox).Text = ((uint)registers["ERROR_FRAMES_COUNTER"].value).ToString();
-                        (ctrls.Find(string.Format("TRANSMITTED_FRAME_COUNTER"), true)[0] as TextBox).Text = ((uint)registers["TRANSMITTED_FRAME_COUNTER"].value).ToString();
+                        (ctrls.Find("RECEIVED_FRAMES_COUNTER", true)[0] as TextBox).Text = ((uint)registers["RECEIVED_FRAMES_COUNTER"].value).ToString();
+                        (ctrls.Find("ERROR_FRAMES_COUNTER", true)[0] as TextBox).Text = ((uint)registers["ERROR_FRAMES_COUNTER"].value).ToString();
+                        (ctrls.Find("TRANSMITTED_FRAME_COUNTER", true)[0] as TextBox).Text = ((uint)registers["TRANSMITTED_FRAME_COUNTER"].value).ToString();
 
                         UInt32 lt = ((uint)(UInt16)registers["LIVE_TIME_HI"].value << 16) + (UInt16)registers["LIVE_TIME_LO"].value;
                         TimeSpan tspan = TimeSpan.FromSeconds(lt);
 
-                        (ctrls.Find(String.Format("LIVE_TIME"), true)[0] as TextBox).Text = tspan.ToString();
+                        (ctrls.Find("LIVE_TIME", true)[0] as TextBox).Text = tspan.ToString();
                         break;
                     }
                     default: break;
@@ -2174,7 +2174,7 @@ namespace MixConfigurator.Modules
                             (ctrls.Find(string.Format("AO{0}HandState", i), true)[0] as HandLabel).setState(hand, true);
                         }
 
-                        if(registers[String.Format("WATCHDOG_TIME_CFG")].status == RegisterStatus.Unblocked) (ctrls.Find(String.Format("watchdog"), true)[0] as TextBox).Text = registers[String.Format("WATCHDOG_TIME_CFG")].value.ToString();
+                        if(registers["WATCHDOG_TIME_CFG"].status == RegisterStatus.Unblocked) (ctrls.Find("watchdog", true)[0] as TextBox).Text = registers["WATCHDOG_TIME_CFG"].value.ToString();
                         break;
                     }
                     case 1:
@@ -2259,8 +2259,8 @@ namespace MixConfigurator.Modules
 
                         TimeSpan tspan = TimeSpan.FromSeconds(Convert.ToDouble(registers["UP-TIME"].value));
 
-                        (ctrls.Find(String.Format("LIVE_TIME"), true)[0] as TextBox).Text = tspan.ToString();
-                        (ctrls.Find(String.Format("FirmwareVersion"), true)[0] as Label).Text = registers["FIRMWARE-VERSION"].value.ToString();
+                        (ctrls.Find("LIVE_TIME", true)[0] as TextBox).Text = tspan.ToString();
+                        (ctrls.Find("FirmwareVersion", true)[0] as Label).Text = registers["FIRMWARE-VERSION"].value.ToString();
 
                         break;
                     }
@@ -2313,29 +2313,29 @@ namespace MixConfigurator.Modules
 
                 r = registers["USER_BAUDRATE"];
                 sTmp = 0;
-                ushort.TryParse((ctrls.Find(string.Format("baudrate"), true)[0] as TextBox).Text, out sTmp);
+                ushort.TryParse((ctrls.Find("baudrate", true)[0] as TextBox).Text, out sTmp);
                 r.value = sTmp;
                 registers["USER_BAUDRATE"] = r;
 
                 r = registers["STOP_BITS"];
                 // The stored value is index + 1, keeping the biasing bit 0x100 already in the register.
-                r.value = (ushort)(((ctrls.Find(string.Format("stopbits"), true)[0] as ComboBox).SelectedIndex + 1) | (Convert.ToUInt16(r.value) & 0x100));
+                r.value = (ushort)(((ctrls.Find("stopbits", true)[0] as ComboBox).SelectedIndex + 1) | (Convert.ToUInt16(r.value) & 0x100));
                 registers["STOP_BITS"] = r;
                 r = registers["DATA_BITS"];
-                r.value = (ushort)((ctrls.Find(string.Format("databits"), true)[0] as ComboBox).SelectedIndex + 7);
+                r.value = (ushort)((ctrls.Find("databits", true)[0] as ComboBox).SelectedIndex + 7);
                 registers["DATA_BITS"] = r;
                 r = registers["PARITY_BITS"];
-                r.value = (ushort)(ctrls.Find(string.Format("parity"), true)[0] as ComboBox).SelectedIndex;
+                r.value = (ushort)(ctrls.Find("parity", true)[0] as ComboBox).SelectedIndex;
                 registers["PARITY_BITS"] = r;
                 r = registers["RESPONSE_DELAY"];
                 sTmp = 0;
-                ushort.TryParse((ctrls.Find(string.Format("response"), true)[0] as TextBox).Text, out sTmp);
+                ushort.TryParse((ctrls.Find("response", true)[0] as TextBox).Text, out sTmp);
                 r.value = sTmp;
                 registers["RESPONSE_DELAY"] = r;
 
                 r = registers["WATCHDOG_TIME_CFG"];
                 sTmp = 0;
-                ushort.TryParse((ctrls.Find(string.Format("watchdog"), true)[0] as TextBox).Text, out sTmp);
+                ushort.TryParse((ctrls.Find("watchdog", true)[0] as TextBox).Text, out sTmp);
                 r.value = sTmp;
                 registers["WATCHDOG_TIME_CFG"] = r;
             }
@@ -2404,7 +2404,7 @@ namespace MixConfigurator.Modules
                             (ctrls.Find(string.Format("AO{0}CfgLbl", i), true)[0] as Label).Text = conf[Convert.ToUInt16(registers[String.Format("TO{0}_CFG", i + 1)].value.ToString()) & 0x07];
                         }
 
-                        (ctrls.Find(string.Format("watchdog"), true)[0] as TextBox).Text = registers["WATCHDOG_TIME_CFG"].value.ToString();
+                        (ctrls.Find("watchdog", true)[0] as TextBox).Text = registers["WATCHDOG_TIME_CFG"].value.ToString();
 
                         // Update special registers
                         foreach (string s in new List<string>(specialRegisters.Keys)) {
@@ -2418,36 +2418,36 @@ namespace MixConfigurator.Modules
                         break;
                     case 1:
                         if (fileLoadedFromModbusDevice) {
-                            (ctrls.Find(string.Format("stopbits"), true)[0] as ComboBox).Enabled = true;
-                            (ctrls.Find(string.Format("databits"), true)[0] as ComboBox).Enabled = true;
-                            (ctrls.Find(string.Format("parity"), true)[0] as ComboBox).Enabled = true;
-                            (ctrls.Find(string.Format("response"), true)[0] as TextBox).Enabled = true;
-                            (ctrls.Find(string.Format("stopbits"), true)[0] as ComboBox).SelectedIndex = (Convert.ToUInt16(registers["STOP_BITS"].value.ToString()) & 0xFF) - 1;
-                            (ctrls.Find(string.Format("databits"), true)[0] as ComboBox).SelectedIndex = Convert.ToUInt16(registers["DATA_BITS"].value.ToString()) - 7;
-                            (ctrls.Find(string.Format("parity"), true)[0] as ComboBox).SelectedIndex = Convert.ToUInt16(registers["PARITY_BITS"].value.ToString());
-                            (ctrls.Find(string.Format("response"), true)[0] as TextBox).Text = registers["RESPONSE_DELAY"].value.ToString();
-                            UInt32 value = ((uint)Convert.ToUInt16(registers[String.Format("BACNET_DEVICE_ID_HI")].value) << 16) 
-                                + Convert.ToUInt16(registers[String.Format("BACNET_DEVICE_ID_LO")].value);
+                            (ctrls.Find("stopbits", true)[0] as ComboBox).Enabled = true;
+                            (ctrls.Find("databits", true)[0] as ComboBox).Enabled = true;
+                            (ctrls.Find("parity", true)[0] as ComboBox).Enabled = true;
+                            (ctrls.Find("response", true)[0] as TextBox).Enabled = true;
+                            (ctrls.Find("stopbits", true)[0] as ComboBox).SelectedIndex = (Convert.ToUInt16(registers["STOP_BITS"].value.ToString()) & 0xFF) - 1;
+                            (ctrls.Find("databits", true)[0] as ComboBox).SelectedIndex = Convert.ToUInt16(registers["DATA_BITS"].value.ToString()) - 7;
+                            (ctrls.Find("parity", true)[0] as ComboBox).SelectedIndex = Convert.ToUInt16(registers["PARITY_BITS"].value.ToString());
+                            (ctrls.Find("response", true)[0] as TextBox).Text = registers["RESPONSE_DELAY"].value.ToString();
+                            UInt32 value = ((uint)Convert.ToUInt16(registers["BACNET_DEVICE_ID_HI"].value) << 16) 
+                                + Convert.ToUInt16(registers["BACNET_DEVICE_ID_LO"].value);
                             if (value == 0xFFFFFFFF) {
                                 if (isBacNetSlave && !isIpModule)
-                                    (ctrls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = (826128 + Convert.ToUInt16(registers["ADDR_DIP_SWITCH"].value.ToString())).ToString();
+                                    (ctrls.Find("BacnetId", true)[0] as TextBox).Text = (826128 + Convert.ToUInt16(registers["ADDR_DIP_SWITCH"].value.ToString())).ToString();
                                 else
-                                    (ctrls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + Convert.ToUInt16(registers[isIpModule ? "ADDR_DIP_BACNET" : "ADDR_DIP_SWITCH"].value.ToString())).ToString();
+                                    (ctrls.Find("BacnetId", true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + Convert.ToUInt16(registers[isIpModule ? "ADDR_DIP_BACNET" : "ADDR_DIP_SWITCH"].value.ToString())).ToString();
                             }
                             else
-                                (ctrls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = value.ToString();
+                                (ctrls.Find("BacnetId", true)[0] as TextBox).Text = value.ToString();
                         }
                         else {
-                            (ctrls.Find(string.Format("stopbits"), true)[0] as ComboBox).Enabled = false;
-                            (ctrls.Find(string.Format("databits"), true)[0] as ComboBox).Enabled = false;
-                            (ctrls.Find(string.Format("parity"), true)[0] as ComboBox).Enabled = false;
-                            (ctrls.Find(string.Format("response"), true)[0] as TextBox).Enabled = false;
+                            (ctrls.Find("stopbits", true)[0] as ComboBox).Enabled = false;
+                            (ctrls.Find("databits", true)[0] as ComboBox).Enabled = false;
+                            (ctrls.Find("parity", true)[0] as ComboBox).Enabled = false;
+                            (ctrls.Find("response", true)[0] as TextBox).Enabled = false;
 
-                            (ctrls.Find(string.Format("stopbits"), true)[0] as ComboBox).Text = "1";
-                            (ctrls.Find(string.Format("databits"), true)[0] as ComboBox).Text = "8";
-                            (ctrls.Find(string.Format("parity"), true)[0] as ComboBox).Text = "None";
-                            (ctrls.Find(string.Format("response"), true)[0] as TextBox).Text = "0";
-                            (ctrls.Find(string.Format("BacnetId"), true)[0] as TextBox).Text = "826000";
+                            (ctrls.Find("stopbits", true)[0] as ComboBox).Text = "1";
+                            (ctrls.Find("databits", true)[0] as ComboBox).Text = "8";
+                            (ctrls.Find("parity", true)[0] as ComboBox).Text = "None";
+                            (ctrls.Find("response", true)[0] as TextBox).Text = "0";
+                            (ctrls.Find("BacnetId", true)[0] as TextBox).Text = "826000";
                         }
 
                         int iTmp = Convert.ToInt32(registers["USER_BAUDRATE"].value.ToString());
@@ -2460,7 +2460,7 @@ namespace MixConfigurator.Modules
                             r.status = RegisterStatus.Changed;
                             registers["USER_BAUDRATE"] = r;
                         }
-                        (ctrls.Find(string.Format("baudrate"), true)[0] as TextBox).Text = registers["USER_BAUDRATE"].value.ToString();
+                        (ctrls.Find("baudrate", true)[0] as TextBox).Text = registers["USER_BAUDRATE"].value.ToString();
                         break;
                     // Page 2 is not built by this class. Find returns an empty array for absent
                     // names, so [0] would throw if the branch runs.
@@ -2532,7 +2532,7 @@ namespace MixConfigurator.Modules
                             }
                         }
 
-                        (ctrls.Find(string.Format("watchdog"), true)[0] as TextBox).Text = registers["WATCHDOG_TIME_CFG"].value.ToString();
+                        (ctrls.Find("watchdog", true)[0] as TextBox).Text = registers["WATCHDOG_TIME_CFG"].value.ToString();
                         break;
                     case 1:
                         int intTmp = Convert.ToInt32(registers["USER_BAUDRATE"].value.ToString());

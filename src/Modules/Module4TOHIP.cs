@@ -758,9 +758,9 @@ namespace MixConfigurator.Modules
                             (ctrls.Find("deviceModbusAddress", true)[0] as TextBox).Text = registers["MODBUS_DEVICE_ADDRESS"].value.ToString();
 
                             /* Get module protocol type */
-                            if (registers[String.Format("CFG_PROTOCOL_TYPE")].value != null)
+                            if (registers["CFG_PROTOCOL_TYPE"].value != null)
                             {
-                                UInt16 value = (UInt16)registers[String.Format("CFG_PROTOCOL_TYPE")].value;
+                                UInt16 value = (UInt16)registers["CFG_PROTOCOL_TYPE"].value;
 
                                 // The flag is reset before each decode so that a change away from
                                 // slave mode is not kept.
@@ -777,27 +777,27 @@ namespace MixConfigurator.Modules
                                     case 3: valueS = "BACnet"; isBacNetSlave = true; break;
                                     default: valueS = "Unknown"; break;
                                 }
-                                (ctrls.Find(String.Format("ProtocolType"), true)[0] as TextBox).Text = valueS;
+                                (ctrls.Find("ProtocolType", true)[0] as TextBox).Text = valueS;
                             }
 
                             // The id is refreshed only when LO and HI are both Unblocked. While
                             // the box has focus both are Blocked, so typed text is not overwritten
                             // during editing.
-                            if(registers[String.Format("BACNET_DEVICE_ID_LO")].status == Module.RegisterStatus.Unblocked && 
-                                registers[String.Format("BACNET_DEVICE_ID_HI")].status == Module.RegisterStatus.Unblocked)
+                            if(registers["BACNET_DEVICE_ID_LO"].status == Module.RegisterStatus.Unblocked && 
+                                registers["BACNET_DEVICE_ID_HI"].status == Module.RegisterStatus.Unblocked)
                             {
                                 // The cast to UInt32 must come before the shift so that HI is not
                                 // shifted inside a 16-bit value.
-                                UInt32 value = ((UInt32)(UInt16)registers[String.Format("BACNET_DEVICE_ID_HI")].value << 16) + (UInt16)registers[String.Format("BACNET_DEVICE_ID_LO")].value;
+                                UInt32 value = ((UInt32)(UInt16)registers["BACNET_DEVICE_ID_HI"].value << 16) + (UInt16)registers["BACNET_DEVICE_ID_LO"].value;
                                 // The all-ones pair written by the Leave handler means the default
                                 // id. It is shown as the mode's default base plus the DIP value, while a real id is
                                 // shown as the joined 32-bit number, HI shifted left by 16 plus
                                 // LO.
                                 if (value == 0xFFFFFFFF)
                                 {
-                                    (ctrls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = (((isBacNetSlave == true) ? 826126 : 826000) + (UInt16)registers["ADDR_DIP_BACNET"].value).ToString();
+                                    (ctrls.Find("BacnetId", true)[0] as TextBox).Text = (((isBacNetSlave == true) ? 826126 : 826000) + (UInt16)registers["ADDR_DIP_BACNET"].value).ToString();
                                 }
-                                else (ctrls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = value.ToString();                      
+                                else (ctrls.Find("BacnetId", true)[0] as TextBox).Text = value.ToString();                      
                             }
                             break;
                         }

@@ -370,10 +370,10 @@ namespace MixConfigurator.Modules
                                 resulution += (ushort)(1 << j);
                             }
                         }
-                        Reg reg = registers[string.Format("UNIVERSAL_INPUT_RESOLUTION_FLAG")];
+                        Reg reg = registers["UNIVERSAL_INPUT_RESOLUTION_FLAG"];
                         reg.value = resulution;
                         reg.status = RegisterStatus.Changed;
-                        registers[string.Format("UNIVERSAL_INPUT_RESOLUTION_FLAG")] = reg;
+                        registers["UNIVERSAL_INPUT_RESOLUTION_FLAG"] = reg;
                     }
                     else
                     {
@@ -635,10 +635,10 @@ namespace MixConfigurator.Modules
                                 flags += (ushort)(1 << j);
                             }
                         }
-                        Reg reg = registers[string.Format("ANALOG_OUTPUT_FLAG")];
+                        Reg reg = registers["ANALOG_OUTPUT_FLAG"];
                         reg.value = flags;
                         reg.status = RegisterStatus.Changed;
-                        registers[string.Format("ANALOG_OUTPUT_FLAG")] = reg;
+                        registers["ANALOG_OUTPUT_FLAG"] = reg;
                     }
                     else
                     {
@@ -748,10 +748,10 @@ namespace MixConfigurator.Modules
                                 flags += (ushort)(1 << j);
                             }
                         }
-                        Reg reg = registers[string.Format("ANALOG_OUTPUT_FLAG_STATEONPOWERUP")];
+                        Reg reg = registers["ANALOG_OUTPUT_FLAG_STATEONPOWERUP"];
                         reg.value = flags;
                         reg.status = RegisterStatus.Changed;
-                        registers[string.Format("ANALOG_OUTPUT_FLAG_STATEONPOWERUP")] = reg;
+                        registers["ANALOG_OUTPUT_FLAG_STATEONPOWERUP"] = reg;
                     }
                     else
                     {
@@ -817,7 +817,7 @@ namespace MixConfigurator.Modules
                 helpLabel.AutoSize = true;
                 helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
                 helpLabel.Name = string.Format("AO{0}CfgLbl", i);
-                helpLabel.Text = string.Format("0-10V");
+                helpLabel.Text = "0-10V";
                 helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 
                 // The unit labels follow the type label: any type text containing "PWM" shows "%",
@@ -940,7 +940,7 @@ namespace MixConfigurator.Modules
             helpLabel = new Label();
             helpLabel.AutoSize = true;
             helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-            helpLabel.Text = string.Format("Watchdog time [s]");
+            helpLabel.Text = "Watchdog time [s]";
             helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 
             tlpAO.Controls.Add(helpLabel, 0, 1 + noOfAO);
@@ -1026,7 +1026,7 @@ namespace MixConfigurator.Modules
                 helpLabel = new Label();
                 helpLabel.AutoSize = true;
                 helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                helpLabel.Text = string.Format("Communication Configuration");
+                helpLabel.Text = "Communication Configuration";
                 helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 
                 tlpCOMM.Controls.Add(helpLabel, 0, tRow++);
@@ -1035,7 +1035,7 @@ namespace MixConfigurator.Modules
                 helpLabel = new Label();
                 helpLabel.AutoSize = true;
                 helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                helpLabel.Text = string.Format("Actual baud rate");
+                helpLabel.Text = "Actual baud rate";
                 helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 
                 tlpCOMM.Controls.Add(helpLabel, 0, tRow);
@@ -1044,8 +1044,8 @@ namespace MixConfigurator.Modules
                 helpTextbox = new TextBox();
                 helpTextbox.AutoSize = true;
                 helpTextbox.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                helpTextbox.Name = string.Format("actualBaudrate");
-                helpTextbox.Text = string.Format("0 baud");
+                helpTextbox.Name = "actualBaudrate";
+                helpTextbox.Text = "0 baud";
                 helpTextbox.ReadOnly = true;
 
                 tlpCOMM.Controls.Add(helpTextbox, 1, tRow++);
@@ -1282,7 +1282,7 @@ namespace MixConfigurator.Modules
                 resol3.AutoSize = true;
                 resol3.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
                 resol3.SelectedIndex = 0;
-                resol3.Name = string.Format("parity");
+                resol3.Name = "parity";
 
                 resol3.Enter += delegate (object sender, EventArgs e)
                 {
@@ -1326,7 +1326,7 @@ namespace MixConfigurator.Modules
                     helpLabel = new Label();
                     helpLabel.AutoSize = true;
                     helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                    helpLabel.Text = string.Format("RS485 Biasing Resistors");
+                    helpLabel.Text = "RS485 Biasing Resistors";
                     helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 
                     tlpCOMM.Controls.Add(helpLabel, 0, tRow);
@@ -1336,7 +1336,7 @@ namespace MixConfigurator.Modules
                     // This checkbox starts disabled.
                     cbRS485Biasing.Enabled = false;
                     cbRS485Biasing.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                    cbRS485Biasing.Name = string.Format("RS485_BIASING");
+                    cbRS485Biasing.Name = "RS485_BIASING";
 
                     cbRS485Biasing.CheckedChanged += delegate (object sender, EventArgs e)
                     {
@@ -1370,7 +1370,7 @@ namespace MixConfigurator.Modules
                 helpLabel = new Label();
                 helpLabel.AutoSize = true;
                 helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                helpLabel.Text = string.Format("Response delay [ms]");
+                helpLabel.Text = "Response delay [ms]";
                 helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 
                 tlpCOMM.Controls.Add(helpLabel, 0, tRow);
@@ -1379,28 +1379,28 @@ namespace MixConfigurator.Modules
                 helpTextbox = new Widgets.Components.BackColorChangingTextBox();
                 helpTextbox.AutoSize = true;
                 helpTextbox.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                helpTextbox.Name = string.Format("response");
+                helpTextbox.Name = "response";
                 helpTextbox.Text = "0";
 
                 helpTextbox.Enter += delegate (object sender, EventArgs e)
                 {
-                    Reg reg = registers[string.Format("RESPONSE_DELAY")];
+                    Reg reg = registers["RESPONSE_DELAY"];
                     reg.status = RegisterStatus.Blocked;
-                    registers[string.Format("RESPONSE_DELAY")] = reg;
+                    registers["RESPONSE_DELAY"] = reg;
                 };
 
                 // Unlike the baud rate, the response delay is written on every Leave, even when
                 // unchanged. Text that is not a valid ushort is written as 0.
                 helpTextbox.Leave += delegate (object sender, EventArgs e)
                 {
-                    Reg reg = registers[string.Format("RESPONSE_DELAY")];
+                    Reg reg = registers["RESPONSE_DELAY"];
                     reg.status = RegisterStatus.Changed;
 
                     ushort tVal_ = 0;
                     ushort.TryParse((sender as TextBox).Text, out tVal_);
                     reg.value = tVal_;
 
-                    registers[string.Format("RESPONSE_DELAY")] = reg;
+                    registers["RESPONSE_DELAY"] = reg;
                 };
 
                 tlpCOMM.Controls.Add(helpTextbox, 1, tRow++);
@@ -1420,7 +1420,7 @@ namespace MixConfigurator.Modules
                     helpLabel = new Label();
                     helpLabel.AutoSize = true;
                     helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                    helpLabel.Text = string.Format("Device Configuration");
+                    helpLabel.Text = "Device Configuration";
                     helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 
                     tlpCOMM.Controls.Add(helpLabel, 0, tRow++);
@@ -1429,7 +1429,7 @@ namespace MixConfigurator.Modules
                     helpLabel = new Label();
                     helpLabel.AutoSize = true;
                     helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                    helpLabel.Text = string.Format("MAC Address");
+                    helpLabel.Text = "MAC Address";
                     helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 
                     tlpCOMM.Controls.Add(helpLabel, 0, tRow);
@@ -1438,7 +1438,7 @@ namespace MixConfigurator.Modules
                     helpTextbox = new TextBox();
                     helpTextbox.AutoSize = true;
                     helpTextbox.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                    helpTextbox.Name = string.Format("ModbusAddress");
+                    helpTextbox.Name = "ModbusAddress";
                     helpTextbox.Text = "0";
                     helpTextbox.ReadOnly = true;
 
@@ -1449,7 +1449,7 @@ namespace MixConfigurator.Modules
                     helpLabel = new Label();
                     helpLabel.AutoSize = true;
                     helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                    helpLabel.Text = string.Format("BACnet Id");
+                    helpLabel.Text = "BACnet Id";
                     helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 
                     tlpCOMM.Controls.Add(helpLabel, 0, tRow);
@@ -1458,7 +1458,7 @@ namespace MixConfigurator.Modules
                     helpTextbox = new Widgets.Components.BackColorChangingTextBox();
                     helpTextbox.AutoSize = true;
                     helpTextbox.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                    helpTextbox.Name = string.Format("BacnetId");
+                    helpTextbox.Name = "BacnetId";
                     helpTextbox.Text = "0";
 
                     // Handle update
@@ -1466,22 +1466,22 @@ namespace MixConfigurator.Modules
                     {
                         // The device ID spans two 16-bit registers, so both halves are blocked
                         // together.
-                        Reg reg = registers[string.Format("BACNET_DEVICE_ID_LO")];
+                        Reg reg = registers["BACNET_DEVICE_ID_LO"];
                         reg.status = RegisterStatus.Blocked;
-                        registers[string.Format("BACNET_DEVICE_ID_LO")] = reg;
+                        registers["BACNET_DEVICE_ID_LO"] = reg;
 
-                        reg = registers[string.Format("BACNET_DEVICE_ID_HI")];
+                        reg = registers["BACNET_DEVICE_ID_HI"];
                         reg.status = RegisterStatus.Blocked;
-                        registers[string.Format("BACNET_DEVICE_ID_HI")] = reg;
+                        registers["BACNET_DEVICE_ID_HI"] = reg;
                     };
 
                     // Handle update
                     helpTextbox.Leave += delegate (object sender, EventArgs e)
                     {
-                        Reg reg = registers[string.Format("BACNET_DEVICE_ID_LO")];
+                        Reg reg = registers["BACNET_DEVICE_ID_LO"];
                         reg.status = RegisterStatus.Changed;
 
-                        Reg reg2 = registers[string.Format("BACNET_DEVICE_ID_HI")];
+                        Reg reg2 = registers["BACNET_DEVICE_ID_HI"];
                         reg2.status = RegisterStatus.Changed;
 
                         uint tVal_ = 0;
@@ -1512,8 +1512,8 @@ namespace MixConfigurator.Modules
                             reg2.value = (ushort)(0xFFFF);
                         }
 
-                        registers[string.Format("BACNET_DEVICE_ID_LO")] = reg;
-                        registers[string.Format("BACNET_DEVICE_ID_HI")] = reg2;
+                        registers["BACNET_DEVICE_ID_LO"] = reg;
+                        registers["BACNET_DEVICE_ID_HI"] = reg2;
                     };
 
                     tlpCOMM.Controls.Add(helpTextbox, 1, tRow++);
@@ -1522,7 +1522,7 @@ namespace MixConfigurator.Modules
                     helpLabel = new Label();
                     helpLabel.AutoSize = true;
                     helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                    helpLabel.Text = string.Format("Protocol Type");
+                    helpLabel.Text = "Protocol Type";
                     helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 
                     tlpCOMM.Controls.Add(helpLabel, 0, tRow);
@@ -1531,8 +1531,8 @@ namespace MixConfigurator.Modules
                     helpTextbox = new TextBox();
                     helpTextbox.AutoSize = true;
                     helpTextbox.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                    helpTextbox.Name = string.Format("ProtocolType");
-                    helpTextbox.Text = string.Format("Unknown");
+                    helpTextbox.Name = "ProtocolType";
+                    helpTextbox.Text = "Unknown";
                     helpTextbox.ReadOnly = true;
 
                     tlpCOMM.Controls.Add(helpTextbox, 1, tRow++);
@@ -1554,7 +1554,7 @@ namespace MixConfigurator.Modules
                     helpLabel = new Label();
                     helpLabel.AutoSize = true;
                     helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                    helpLabel.Text = string.Format("Network Information");
+                    helpLabel.Text = "Network Information";
                     helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                     tlpCOMM.SetColumnSpan(helpLabel, 2);
 
@@ -1564,7 +1564,7 @@ namespace MixConfigurator.Modules
                     helpLabel = new Label();
                     helpLabel.AutoSize = true;
                     helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                    helpLabel.Text = string.Format("Ip Address");
+                    helpLabel.Text = "Ip Address";
                     helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 
                     tlpCOMM.Controls.Add(helpLabel, 0, tRow);
@@ -1572,7 +1572,7 @@ namespace MixConfigurator.Modules
                     TextBox tNetworkInfoIP = new Widgets.Components.BackColorChangingTextBox();
                     tNetworkInfoIP.AutoSize = true;
                     tNetworkInfoIP.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                    tNetworkInfoIP.Name = string.Format("IP");
+                    tNetworkInfoIP.Name = "IP";
                     tNetworkInfoIP.Text = "192.168.1.123";
                     tNetworkInfoIP.MaxLength = 15;
                     // The network boxes use the shared textBoxEnter and textBoxLeave handlers
@@ -1587,7 +1587,7 @@ namespace MixConfigurator.Modules
                     helpLabel = new Label();
                     helpLabel.AutoSize = true;
                     helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                    helpLabel.Text = string.Format("BACnet UDP Port");
+                    helpLabel.Text = "BACnet UDP Port";
                     helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 
                     tlpCOMM.Controls.Add(helpLabel, 0, tRow);
@@ -1595,7 +1595,7 @@ namespace MixConfigurator.Modules
                     TextBox tNetworkInfoPort = new Widgets.Components.BackColorChangingTextBox();
                     tNetworkInfoPort.AutoSize = true;
                     tNetworkInfoPort.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                    tNetworkInfoPort.Name = string.Format("UDP_PORT");
+                    tNetworkInfoPort.Name = "UDP_PORT";
                     tNetworkInfoPort.Text = "Unknown";
                     tNetworkInfoPort.Enter += textBoxEnter;
                     tNetworkInfoPort.Leave += textBoxLeave;
@@ -1606,7 +1606,7 @@ namespace MixConfigurator.Modules
                     helpLabel = new Label();
                     helpLabel.AutoSize = true;
                     helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                    helpLabel.Text = string.Format("Mask");
+                    helpLabel.Text = "Mask";
                     helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 
                     tlpCOMM.Controls.Add(helpLabel, 0, tRow);
@@ -1614,7 +1614,7 @@ namespace MixConfigurator.Modules
                     TextBox tNetworkInfoMask = new Widgets.Components.BackColorChangingTextBox();
                     tNetworkInfoMask.AutoSize = true;
                     tNetworkInfoMask.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                    tNetworkInfoMask.Name = string.Format("MASK");
+                    tNetworkInfoMask.Name = "MASK";
                     tNetworkInfoMask.Text = "Unknown";
                     tNetworkInfoMask.Enter += textBoxEnter;
                     tNetworkInfoMask.Leave += textBoxLeave;
@@ -1625,7 +1625,7 @@ namespace MixConfigurator.Modules
                     helpLabel = new Label();
                     helpLabel.AutoSize = true;
                     helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                    helpLabel.Text = string.Format("Gateway");
+                    helpLabel.Text = "Gateway";
                     helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 
                     tlpCOMM.Controls.Add(helpLabel, 0, tRow);
@@ -1633,7 +1633,7 @@ namespace MixConfigurator.Modules
                     TextBox tNetworkInfoGateway = new Widgets.Components.BackColorChangingTextBox();
                     tNetworkInfoGateway.AutoSize = true;
                     tNetworkInfoGateway.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                    tNetworkInfoGateway.Name = string.Format("GATEWAY");
+                    tNetworkInfoGateway.Name = "GATEWAY";
                     tNetworkInfoGateway.Text = "Unknown";
                     tNetworkInfoGateway.Enter += textBoxEnter;
                     tNetworkInfoGateway.Leave += textBoxLeave;
@@ -1644,7 +1644,7 @@ namespace MixConfigurator.Modules
                     helpLabel = new Label();
                     helpLabel.AutoSize = true;
                     helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                    helpLabel.Text = string.Format("HTTP Port");
+                    helpLabel.Text = "HTTP Port";
                     helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 
                     tlpCOMM.Controls.Add(helpLabel, 0, tRow);
@@ -1652,7 +1652,7 @@ namespace MixConfigurator.Modules
                     TextBox tNetworkInfoHTTP = new Widgets.Components.BackColorChangingTextBox();
                     tNetworkInfoHTTP.AutoSize = true;
                     tNetworkInfoHTTP.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                    tNetworkInfoHTTP.Name = string.Format("HTTP_PORT");
+                    tNetworkInfoHTTP.Name = "HTTP_PORT";
                     tNetworkInfoHTTP.Text = "Unknown";
                     tNetworkInfoHTTP.Enter += textBoxEnter;
                     tNetworkInfoHTTP.Leave += textBoxLeave;
@@ -1662,7 +1662,7 @@ namespace MixConfigurator.Modules
                     helpLabel = new Label();
                     helpLabel.AutoSize = true;
                     helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                    helpLabel.Text = string.Format("Protocol Type");
+                    helpLabel.Text = "Protocol Type";
                     helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 
                     tlpCOMM.Controls.Add(helpLabel, 0, tRow);
@@ -1671,7 +1671,7 @@ namespace MixConfigurator.Modules
                     helpTextbox = new TextBox();
                     helpTextbox.AutoSize = true;
                     helpTextbox.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                    helpTextbox.Name = string.Format("ProtocolType");
+                    helpTextbox.Name = "ProtocolType";
                     // bacnetClient must already exist when the controls are built, since its
                     // transport type is read here.
                     helpTextbox.Text = string.Format("BACnet {0}", bacnetClient.Transport.Type.ToString());
@@ -1683,7 +1683,7 @@ namespace MixConfigurator.Modules
                     helpLabel = new Label();
                     helpLabel.AutoSize = true;
                     helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                    helpLabel.Text = string.Format("RS485 Biasing Resistors");
+                    helpLabel.Text = "RS485 Biasing Resistors";
                     helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 
                     tlpCOMM.Controls.Add(helpLabel, 0, tRow);
@@ -1692,7 +1692,7 @@ namespace MixConfigurator.Modules
                     cbRS485Biasing.AutoSize = true;
                     cbRS485Biasing.Enabled = false;
                     cbRS485Biasing.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                    cbRS485Biasing.Name = string.Format("RS485_BIASING");
+                    cbRS485Biasing.Name = "RS485_BIASING";
 
                     cbRS485Biasing.CheckedChanged += delegate (object sender, EventArgs e)
                     {
@@ -1734,7 +1734,7 @@ namespace MixConfigurator.Modules
                 helpLabel = new Label();
                 helpLabel.AutoSize = true;
                 helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                helpLabel.Text = string.Format("BACnet Information");
+                helpLabel.Text = "BACnet Information";
                 helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMM.SetColumnSpan(helpLabel, 2);
 
@@ -1744,7 +1744,7 @@ namespace MixConfigurator.Modules
                 helpLabel = new Label();
                 helpLabel.AutoSize = true;
                 helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                helpLabel.Text = string.Format("BACnet Id");
+                helpLabel.Text = "BACnet Id";
                 helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 
                 tlpCOMM.Controls.Add(helpLabel, 0, tRow);
@@ -1752,7 +1752,7 @@ namespace MixConfigurator.Modules
                 TextBox tBACnetInfo = new TextBox();
                 tBACnetInfo.AutoSize = true;
                 tBACnetInfo.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                tBACnetInfo.Name = string.Format("BacnetId");
+                tBACnetInfo.Name = "BacnetId";
                 tBACnetInfo.ReadOnly = true;
                 // bacDevice must be set before CreateControls runs. The ID is shown read-only, and
                 // changes go through changeBacnetID.
@@ -1763,8 +1763,8 @@ namespace MixConfigurator.Modules
                 Button tBACnetInfoButton = new Button();
                 tBACnetInfoButton.AutoSize = true;
                 tBACnetInfoButton.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                tBACnetInfoButton.Name = string.Format("changeBacnetId");
-                tBACnetInfoButton.Text = string.Format("Change BACnet ID");
+                tBACnetInfoButton.Name = "changeBacnetId";
+                tBACnetInfoButton.Text = "Change BACnet ID";
 
                 tBACnetInfoButton.Click += delegate (object sender, EventArgs e)
                 {
@@ -1776,7 +1776,7 @@ namespace MixConfigurator.Modules
                 helpLabel = new Label();
                 helpLabel.AutoSize = true;
                 helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                helpLabel.Text = string.Format("Baudrate");
+                helpLabel.Text = "Baudrate";
                 helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 
                 tlpCOMM.Controls.Add(helpLabel, 0, tRow);
@@ -1784,7 +1784,7 @@ namespace MixConfigurator.Modules
                 TextBox tBACnetInfoBaud = new TextBox();
                 tBACnetInfoBaud.AutoSize = true;
                 tBACnetInfoBaud.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                tBACnetInfoBaud.Name = string.Format("baudrateBacnet");
+                tBACnetInfoBaud.Name = "baudrateBacnet";
                 tBACnetInfoBaud.ReadOnly = true;
                 tBACnetInfoBaud.Text = "Unknown";
 
@@ -1795,7 +1795,7 @@ namespace MixConfigurator.Modules
                 helpLabel = new Label();
                 helpLabel.AutoSize = true;
                 helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                helpLabel.Text = string.Format("User Baudrate");
+                helpLabel.Text = "User Baudrate";
                 helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 
                 tlpCOMM.Controls.Add(helpLabel, 0, tRow);
@@ -1805,7 +1805,7 @@ namespace MixConfigurator.Modules
                 tBACnetInfoBaud.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
                 // The name matches the "USER_BAUDRATE" register so the shared handlers can find it
                 // by name.
-                tBACnetInfoBaud.Name = string.Format("USER_BAUDRATE");
+                tBACnetInfoBaud.Name = "USER_BAUDRATE";
                 tBACnetInfoBaud.Text = "Unknown";
                 tBACnetInfoBaud.Enter += textBoxEnter;
                 tBACnetInfoBaud.Leave += textBoxLeave;
@@ -1816,8 +1816,8 @@ namespace MixConfigurator.Modules
                 helpLabel = new Label();
                 helpLabel.AutoSize = true;
                 helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                helpLabel.Text = string.Format("Vendor ID");
-                helpLabel.Name = string.Format("vendorId");
+                helpLabel.Text = "Vendor ID";
+                helpLabel.Name = "vendorId";
                 helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 
                 tlpCOMM.Controls.Add(helpLabel, 0, tRow);
@@ -1826,8 +1826,8 @@ namespace MixConfigurator.Modules
                 helpTextbox = new TextBox();
                 helpTextbox.AutoSize = true;
                 helpTextbox.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                helpTextbox.Name = string.Format("deviceVendorId");
-                helpTextbox.Text = string.Format("826");
+                helpTextbox.Name = "deviceVendorId";
+                helpTextbox.Text = "826";
                 helpTextbox.ReadOnly = true;
 
                 tlpCOMM.Controls.Add(helpTextbox, 1, tRow++);
@@ -1836,8 +1836,8 @@ namespace MixConfigurator.Modules
                 helpLabel = new Label();
                 helpLabel.AutoSize = true;
                 helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                helpLabel.Text = string.Format("Vendor Name");
-                helpLabel.Name = string.Format("vendorName");
+                helpLabel.Text = "Vendor Name";
+                helpLabel.Name = "vendorName";
                 helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 
                 tlpCOMM.Controls.Add(helpLabel, 0, tRow);
@@ -1846,8 +1846,8 @@ namespace MixConfigurator.Modules
                 helpTextbox = new TextBox();
                 helpTextbox.AutoSize = true;
                 helpTextbox.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                helpTextbox.Name = string.Format("deviceVendorName");
-                helpTextbox.Text = string.Format("Example Automation");
+                helpTextbox.Name = "deviceVendorName";
+                helpTextbox.Text = "Example Automation";
                 helpTextbox.ReadOnly = true;
 
                 tlpCOMM.Controls.Add(helpTextbox, 1, tRow++);
@@ -1867,7 +1867,7 @@ namespace MixConfigurator.Modules
                 helpLabel = new Label();
                 helpLabel.AutoSize = true;
                 helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                helpLabel.Text = string.Format("Statistics");
+                helpLabel.Text = "Statistics";
                 helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 
                 tlpCOMM.Controls.Add(helpLabel, 0, tRow++);
@@ -1876,15 +1876,15 @@ namespace MixConfigurator.Modules
                 helpLabel = new Label();
                 helpLabel.AutoSize = true;
                 helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                helpLabel.Text = string.Format("Received Frames");
-                helpLabel.Name = string.Format("ReceivedFrames");
+                helpLabel.Text = "Received Frames";
+                helpLabel.Name = "ReceivedFrames";
                 helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMM.Controls.Add(helpLabel, 0, tRow);
 
                 helpTextbox = new TextBox();
                 helpTextbox.AutoSize = true;
                 helpTextbox.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                helpTextbox.Name = string.Format("RECEIVED_FRAMES_COUNTER");
+                helpTextbox.Name = "RECEIVED_FRAMES_COUNTER";
                 helpTextbox.Text = "0";
                 helpTextbox.ReadOnly = true;
                 tlpCOMM.Controls.Add(helpTextbox, 1, tRow++);
@@ -1895,15 +1895,15 @@ namespace MixConfigurator.Modules
                     helpLabel = new Label();
                     helpLabel.AutoSize = true;
                     helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                    helpLabel.Text = string.Format("Received Frames Not For Us");
-                    helpLabel.Name = string.Format("receivedFramesNotForUs");
+                    helpLabel.Text = "Received Frames Not For Us";
+                    helpLabel.Name = "receivedFramesNotForUs";
                     helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                     tlpCOMM.Controls.Add(helpLabel, 0, tRow);
 
                     TextBox SFNFULabel = new TextBox();
                     SFNFULabel.AutoSize = true;
                     SFNFULabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                    SFNFULabel.Name = string.Format("VALID_FRAMES_NOT_FOR_US");
+                    SFNFULabel.Name = "VALID_FRAMES_NOT_FOR_US";
                     SFNFULabel.Text = "0";
                     SFNFULabel.ReadOnly = true;
                     tlpCOMM.Controls.Add(SFNFULabel, 1, tRow++);
@@ -1912,15 +1912,15 @@ namespace MixConfigurator.Modules
                 helpLabel = new Label();
                 helpLabel.AutoSize = true;
                 helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                helpLabel.Text = string.Format("Error Frames");
-                helpLabel.Name = string.Format("ErrorFrames");
+                helpLabel.Text = "Error Frames";
+                helpLabel.Name = "ErrorFrames";
                 helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMM.Controls.Add(helpLabel, 0, tRow);
 
                 helpTextbox = new TextBox();
                 helpTextbox.AutoSize = true;
                 helpTextbox.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                helpTextbox.Name = string.Format("ERROR_FRAMES_COUNTER");
+                helpTextbox.Name = "ERROR_FRAMES_COUNTER";
                 helpTextbox.Text = "0";
                 helpTextbox.ReadOnly = true;
                 tlpCOMM.Controls.Add(helpTextbox, 1, tRow++);
@@ -1928,8 +1928,8 @@ namespace MixConfigurator.Modules
                 helpLabel = new Label();
                 helpLabel.AutoSize = true;
                 helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                helpLabel.Text = string.Format("Transmitted Frames");
-                helpLabel.Name = string.Format("TransmittedFrames");
+                helpLabel.Text = "Transmitted Frames";
+                helpLabel.Name = "TransmittedFrames";
                 helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 
                 tlpCOMM.Controls.Add(helpLabel, 0, tRow);
@@ -1938,7 +1938,7 @@ namespace MixConfigurator.Modules
                 helpTextbox = new TextBox();
                 helpTextbox.AutoSize = true;
                 helpTextbox.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-                helpTextbox.Name = string.Format("TRANSMITTED_FRAME_COUNTER");
+                helpTextbox.Name = "TRANSMITTED_FRAME_COUNTER";
                 helpTextbox.Text = "0";
                 helpTextbox.ReadOnly = true;
 
@@ -1956,7 +1956,7 @@ namespace MixConfigurator.Modules
             helpLabel = new Label();
             helpLabel.AutoSize = true;
             helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-            helpLabel.Text = string.Format("Information");
+            helpLabel.Text = "Information";
             helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             tlpCOMM.Controls.Add(helpLabel, 0, tRow++);
             tlpCOMM.SetColumnSpan(helpLabel, 2);
@@ -1965,15 +1965,15 @@ namespace MixConfigurator.Modules
             helpLabel = new Label();
             helpLabel.AutoSize = true;
             helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-            helpLabel.Text = string.Format("Uptime");
-            helpLabel.Name = string.Format("LiveTime");
+            helpLabel.Text = "Uptime";
+            helpLabel.Name = "LiveTime";
             helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             tlpCOMM.Controls.Add(helpLabel, 0, tRow);
 
             helpTextbox = new TextBox();
             helpTextbox.AutoSize = true;
             helpTextbox.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-            helpTextbox.Name = string.Format("LIVE_TIME");
+            helpTextbox.Name = "LIVE_TIME";
             helpTextbox.Text = "0";
             helpTextbox.ReadOnly = true;
             tlpCOMM.Controls.Add(helpTextbox, 1, tRow++);
@@ -1982,7 +1982,7 @@ namespace MixConfigurator.Modules
             helpLabel = new Label();
             helpLabel.AutoSize = true;
             helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-            helpLabel.Text = string.Format("Firmware Version");
+            helpLabel.Text = "Firmware Version";
             helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 
             tlpCOMM.Controls.Add(helpLabel, 0, tRow);
@@ -1990,8 +1990,8 @@ namespace MixConfigurator.Modules
             helpLabel = new Label();
             helpLabel.AutoSize = true;
             helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-            helpLabel.Text = string.Format("?.?");
-            helpLabel.Name = string.Format("FirmwareVersion");
+            helpLabel.Text = "?.?";
+            helpLabel.Name = "FirmwareVersion";
             helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 
             tlpCOMM.Controls.Add(helpLabel, 1, tRow++);
@@ -2000,7 +2000,7 @@ namespace MixConfigurator.Modules
             helpLabel = new Label();
             helpLabel.AutoSize = true;
             helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-            helpLabel.Text = string.Format("Hardware Version");
+            helpLabel.Text = "Hardware Version";
             helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 
             tlpCOMM.Controls.Add(helpLabel, 0, tRow);
@@ -2009,8 +2009,8 @@ namespace MixConfigurator.Modules
             helpLabel = new Label();
             helpLabel.AutoSize = true;
             helpLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
-            helpLabel.Text = string.Format("?.?");
-            helpLabel.Name = string.Format("HARDWARE_VERSION");
+            helpLabel.Text = "?.?";
+            helpLabel.Name = "HARDWARE_VERSION";
             helpLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
 
             tlpCOMM.Controls.Add(helpLabel, 1, tRow++);

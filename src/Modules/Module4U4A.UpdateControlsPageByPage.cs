@@ -18,7 +18,7 @@ namespace MixConfigurator.Modules
             {
                 // The firmware version is the high byte of MODULE_TYPE_VERSION, with tens as major
                 // and units as minor. For example, 0x3200 gives 50, which reads as "5.0".
-                int moduleVersion = ((((ushort)registers[string.Format("MODULE_TYPE_VERSION")].value & 0xFF00) >> 8));
+                int moduleVersion = ((((ushort)registers["MODULE_TYPE_VERSION"].value & 0xFF00) >> 8));
                 Version oModuleVersion = new Version(string.Format("{0}.{1}", moduleVersion / 10, moduleVersion % 10));
                 // The UCI and ACI boxes are numbered from 1 and stay read-only below firmware 5.0.
                 for (byte ui = 1; ui <= noOfUI; ui++)
@@ -59,7 +59,7 @@ namespace MixConfigurator.Modules
                             // sensors report whole ohms.
                             if (UIConfig.SensorTypes.SensorsWith16BitAccuracy.Contains(sensor))
                             {
-                                int moduleVersion2 = ((((ushort)registers[string.Format("MODULE_TYPE_VERSION")].value & 0xFF00) >> 8));
+                                int moduleVersion2 = ((((ushort)registers["MODULE_TYPE_VERSION"].value & 0xFF00) >> 8));
                                 Version currentModuleVersion = new Version(string.Format("{0}.{1}", moduleVersion2 / 10, moduleVersion2 % 10));
                                 //high accuracy sensor, must convert to decimal value
                                 if (currentModuleVersion >= new Version("4.0"))
@@ -105,40 +105,40 @@ namespace MixConfigurator.Modules
                                 handActive
                                 );
                         }
-                        (controls.Find(string.Format("watchdog"), true)[0] as TextBox).Text = ((ushort)registers["WATCHDOG-AO"].value).ToString();
+                        (controls.Find("watchdog", true)[0] as TextBox).Text = ((ushort)registers["WATCHDOG-AO"].value).ToString();
                         break;
                     case 2: //settings and information page update
-                        if (registers[string.Format("CFG_DIP_SWITCH")].value != null)
+                        if (registers["CFG_DIP_SWITCH"].value != null)
                         {
-                            ushort dipSwitchReg = ((ushort)registers[string.Format("CFG_DIP_SWITCH")].value);
+                            ushort dipSwitchReg = ((ushort)registers["CFG_DIP_SWITCH"].value);
                             // The low three bits of the DIP register are a fixed baud code. Code 0
                             // falls back to USER_BAUDRATE, which holds the rate divided by 10, so
                             // 960 shows as 9600 baud.
                             switch (dipSwitchReg & 7)
                             {
                                 case 1:
-                                    (controls.Find(string.Format("actualBaudrate"), true)[0] as TextBox).Text = "19200 baud";
+                                    (controls.Find("actualBaudrate", true)[0] as TextBox).Text = "19200 baud";
                                     break;
                                 case 2:
-                                    (controls.Find(string.Format("actualBaudrate"), true)[0] as TextBox).Text = "4800 baud";
+                                    (controls.Find("actualBaudrate", true)[0] as TextBox).Text = "4800 baud";
                                     break;
                                 case 3:
-                                    (controls.Find(string.Format("actualBaudrate"), true)[0] as TextBox).Text = "57600 baud";
+                                    (controls.Find("actualBaudrate", true)[0] as TextBox).Text = "57600 baud";
                                     break;
                                 case 4:
-                                    (controls.Find(string.Format("actualBaudrate"), true)[0] as TextBox).Text = "76800 baud";
+                                    (controls.Find("actualBaudrate", true)[0] as TextBox).Text = "76800 baud";
                                     break;
                                 case 5:
-                                    (controls.Find(string.Format("actualBaudrate"), true)[0] as TextBox).Text = "38400 baud";
+                                    (controls.Find("actualBaudrate", true)[0] as TextBox).Text = "38400 baud";
                                     break;
                                 case 6:
-                                    (controls.Find(string.Format("actualBaudrate"), true)[0] as TextBox).Text = "9600 baud";
+                                    (controls.Find("actualBaudrate", true)[0] as TextBox).Text = "9600 baud";
                                     break;
                                 case 7:
-                                    (controls.Find(string.Format("actualBaudrate"), true)[0] as TextBox).Text = "115200 baud";
+                                    (controls.Find("actualBaudrate", true)[0] as TextBox).Text = "115200 baud";
                                     break;
                                 default:
-                                    (controls.Find(string.Format("actualBaudrate"), true)[0] as TextBox).Text = ((ushort)registers["USER_BAUDRATE"].value * 10).ToString() + " baud";
+                                    (controls.Find("actualBaudrate", true)[0] as TextBox).Text = ((ushort)registers["USER_BAUDRATE"].value * 10).ToString() + " baud";
                                     break;
                             }
                             // Reset before decoding so the BACnet ID below uses the serial-slave
@@ -167,7 +167,7 @@ namespace MixConfigurator.Modules
                                     protocol_modbustype = "Unknown";
                                     break;
                             }
-                            (controls.Find(string.Format("ProtocolType"), true)[0] as TextBox).Text = protocol_modbustype;
+                            (controls.Find("ProtocolType", true)[0] as TextBox).Text = protocol_modbustype;
 
                             if (isIpModule)
                             {
@@ -175,13 +175,13 @@ namespace MixConfigurator.Modules
                                 // register. Older firmware shows the box cleared and disabled.
                                 if (oModuleVersion >= new Version("6.0"))
                                 {
-                                    (controls.Find(string.Format("RS485_BIASING"), true)[0] as CheckBox).Enabled = true;
-                                    (controls.Find(string.Format("RS485_BIASING"), true)[0] as CheckBox).Checked = (((ushort)registers["STOP_BITS"].value & 0x100) == 0x100);
+                                    (controls.Find("RS485_BIASING", true)[0] as CheckBox).Enabled = true;
+                                    (controls.Find("RS485_BIASING", true)[0] as CheckBox).Checked = (((ushort)registers["STOP_BITS"].value & 0x100) == 0x100);
                                 }
                                 else
                                 {
-                                    (controls.Find(string.Format("RS485_BIASING"), true)[0] as CheckBox).Checked = false;
-                                    (controls.Find(string.Format("RS485_BIASING"), true)[0] as CheckBox).Enabled = false;
+                                    (controls.Find("RS485_BIASING", true)[0] as CheckBox).Checked = false;
+                                    (controls.Find("RS485_BIASING", true)[0] as CheckBox).Enabled = false;
                                 }
                             }
 
@@ -190,10 +190,10 @@ namespace MixConfigurator.Modules
                             // values of 8 data bits, no parity, 1 stop bit and 0 delay.
                             if (protocol_modbustype.Contains("Modbus"))
                             {
-                                (controls.Find(string.Format("stopbits"), true)[0] as ComboBox).Enabled = true;
-                                (controls.Find(string.Format("databits"), true)[0] as ComboBox).Enabled = true;
-                                (controls.Find(string.Format("parity"), true)[0] as ComboBox).Enabled = true;
-                                (controls.Find(string.Format("response"), true)[0] as TextBox).Enabled = true;
+                                (controls.Find("stopbits", true)[0] as ComboBox).Enabled = true;
+                                (controls.Find("databits", true)[0] as ComboBox).Enabled = true;
+                                (controls.Find("parity", true)[0] as ComboBox).Enabled = true;
+                                (controls.Find("response", true)[0] as TextBox).Enabled = true;
                                 // STOP_BITS can carry the biasing flag 0x100, so raw values 1 and
                                 // 257 both mean one stop bit (index 0), and 2 and 258 mean two
                                 // (index 1). Any other value leaves the selection unchanged.
@@ -201,54 +201,54 @@ namespace MixConfigurator.Modules
                                 {
                                     case 0:
                                     case 1:
-                                        (controls.Find(string.Format("stopbits"), true)[0] as ComboBox).SelectedIndex = ((ushort)registers[string.Format("STOP_BITS")].value) - 1;
+                                        (controls.Find("stopbits", true)[0] as ComboBox).SelectedIndex = ((ushort)registers["STOP_BITS"].value) - 1;
                                         break;
                                     case 256:
-                                        (controls.Find(string.Format("stopbits"), true)[0] as ComboBox).SelectedIndex = 0;
+                                        (controls.Find("stopbits", true)[0] as ComboBox).SelectedIndex = 0;
                                         break;
                                     case 257:
-                                        (controls.Find(string.Format("stopbits"), true)[0] as ComboBox).SelectedIndex = 1;
+                                        (controls.Find("stopbits", true)[0] as ComboBox).SelectedIndex = 1;
                                         break;
                                 }
-                                (controls.Find(string.Format("databits"), true)[0] as ComboBox).SelectedIndex = ((ushort)registers[string.Format("DATA_BITS")].value) - 7;
-                                (controls.Find(string.Format("parity"), true)[0] as ComboBox).SelectedIndex = ((ushort)registers[string.Format("PARITY_BITS")].value);
-                                (controls.Find(string.Format("response"), true)[0] as TextBox).Text = ((ushort)registers[string.Format("RESPONSE_DELAY")].value).ToString();
+                                (controls.Find("databits", true)[0] as ComboBox).SelectedIndex = ((ushort)registers["DATA_BITS"].value) - 7;
+                                (controls.Find("parity", true)[0] as ComboBox).SelectedIndex = ((ushort)registers["PARITY_BITS"].value);
+                                (controls.Find("response", true)[0] as TextBox).Text = ((ushort)registers["RESPONSE_DELAY"].value).ToString();
                             }
                             else
                             {
-                                (controls.Find(string.Format("stopbits"), true)[0] as ComboBox).Enabled = false;
-                                (controls.Find(string.Format("databits"), true)[0] as ComboBox).Enabled = false;
-                                (controls.Find(string.Format("parity"), true)[0] as ComboBox).Enabled = false;
-                                (controls.Find(string.Format("response"), true)[0] as TextBox).Enabled = false;
-                                (controls.Find(string.Format("stopbits"), true)[0] as ComboBox).Text = "1";
-                                (controls.Find(string.Format("databits"), true)[0] as ComboBox).Text = "8";
-                                (controls.Find(string.Format("parity"), true)[0] as ComboBox).Text = "None";
-                                (controls.Find(string.Format("response"), true)[0] as TextBox).Text = "0";
+                                (controls.Find("stopbits", true)[0] as ComboBox).Enabled = false;
+                                (controls.Find("databits", true)[0] as ComboBox).Enabled = false;
+                                (controls.Find("parity", true)[0] as ComboBox).Enabled = false;
+                                (controls.Find("response", true)[0] as TextBox).Enabled = false;
+                                (controls.Find("stopbits", true)[0] as ComboBox).Text = "1";
+                                (controls.Find("databits", true)[0] as ComboBox).Text = "8";
+                                (controls.Find("parity", true)[0] as ComboBox).Text = "None";
+                                (controls.Find("response", true)[0] as TextBox).Text = "0";
                             }
                         }
                         else //old physical module / CODESYS mockup - no DIP settings
-                            (controls.Find(string.Format("actualBaudrate"), true)[0] as TextBox).Text = ((ushort)registers["USER_BAUDRATE"].value * 10).ToString() + " baud";
+                            (controls.Find("actualBaudrate", true)[0] as TextBox).Text = ((ushort)registers["USER_BAUDRATE"].value * 10).ToString() + " baud";
                         // The device ID is built from two 16-bit words, high word first. For
                         // example, 0x0001 and 0x0002 give 65538.
-                        uint deviceId = ((uint)(ushort)registers[string.Format("BACNET_DEVICE_ID_HI")].value << 16) + (ushort)registers[string.Format("BACNET_DEVICE_ID_LO")].value;
+                        uint deviceId = ((uint)(ushort)registers["BACNET_DEVICE_ID_HI"].value << 16) + (ushort)registers["BACNET_DEVICE_ID_LO"].value;
                         // All ones means no ID is configured, so the shown ID is derived from the
                         // DIP address. The base is 826128 for a serial BACnet slave and 826000
                         // otherwise; address 5 with base 826000 gives 826005.
                         if (deviceId == 0xFFFFFFFF)
                             if (isBacNetSlave && !isIpModule)
-                                (controls.Find(string.Format("BacnetId"), true)[0] as TextBox).Text = (826128 + (ushort)registers[string.Format("ADDR_DIP_SWITCH")].value).ToString();
+                                (controls.Find("BacnetId", true)[0] as TextBox).Text = (826128 + (ushort)registers["ADDR_DIP_SWITCH"].value).ToString();
                             else
-                                (controls.Find(string.Format("BacnetId"), true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + (ushort)registers[string.Format(isIpModule ? "ADDR_DIP_BACNET" : "ADDR_DIP_SWITCH")].value).ToString();
-                        else (controls.Find(string.Format("BacnetId"), true)[0] as TextBox).Text = deviceId.ToString();
+                                (controls.Find("BacnetId", true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + (ushort)registers[string.Format(isIpModule ? "ADDR_DIP_BACNET" : "ADDR_DIP_SWITCH")].value).ToString();
+                        else (controls.Find("BacnetId", true)[0] as TextBox).Text = deviceId.ToString();
                         // A Modbus address is shown only for serial modules.
                         if (!isIpModule)
-                            (controls.Find(string.Format("ModbusAddress"), true)[0] as TextBox).Text = ((ushort)registers[string.Format("ADDR_DIP_SWITCH")].value).ToString();
-                        (controls.Find(string.Format("baudrate"), true)[0] as TextBox).Text = ((ushort)registers["USER_BAUDRATE"].value).ToString();
-                        (controls.Find(string.Format("watchdog"), true)[0] as TextBox).Text = ((ushort)registers["WATCHDOG-AO"].value).ToString();
+                            (controls.Find("ModbusAddress", true)[0] as TextBox).Text = ((ushort)registers["ADDR_DIP_SWITCH"].value).ToString();
+                        (controls.Find("baudrate", true)[0] as TextBox).Text = ((ushort)registers["USER_BAUDRATE"].value).ToString();
+                        (controls.Find("watchdog", true)[0] as TextBox).Text = ((ushort)registers["WATCHDOG-AO"].value).ToString();
                         // This reads the same register again. The version checks below still use
                         // oModuleVersion, which was parsed at the top.
-                        moduleVersion = ((((ushort)registers[string.Format("MODULE_TYPE_VERSION")].value & 0xFF00) >> 8));
-                        (controls.Find(string.Format("FirmwareVersion"), true)[0] as Label).Text = string.Format("{0}.{1}", moduleVersion / 10, moduleVersion % 10);
+                        moduleVersion = ((((ushort)registers["MODULE_TYPE_VERSION"].value & 0xFF00) >> 8));
+                        (controls.Find("FirmwareVersion", true)[0] as Label).Text = string.Format("{0}.{1}", moduleVersion / 10, moduleVersion % 10);
                         // HARDWARE_VERSION is read only from firmware 5.6 on. It uses the same
                         // tens and units form, so 12 shows as "1.2".
                         if (oModuleVersion >= new Version("5.6"))
@@ -260,14 +260,14 @@ namespace MixConfigurator.Modules
                         {
                             (controls.Find("HARDWARE_VERSION", true)[0] as Label).Text = "Not supported by this firmware";
                         }
-                        (controls.Find(string.Format("RECEIVED_FRAMES_COUNTER"), true)[0] as TextBox).Text = ((uint)registers[string.Format("RECEIVED_FRAMES_COUNTER")].value).ToString();
-                        (controls.Find(string.Format("ERROR_FRAMES_COUNTER"), true)[0] as TextBox).Text = ((uint)registers[string.Format("ERROR_FRAMES_COUNTER")].value).ToString();
-                        (controls.Find(string.Format("TRANSMITTED_FRAME_COUNTER"), true)[0] as TextBox).Text = ((uint)registers[string.Format("TRANSMITTED_FRAME_COUNTER")].value).ToString();
+                        (controls.Find("RECEIVED_FRAMES_COUNTER", true)[0] as TextBox).Text = ((uint)registers["RECEIVED_FRAMES_COUNTER"].value).ToString();
+                        (controls.Find("ERROR_FRAMES_COUNTER", true)[0] as TextBox).Text = ((uint)registers["ERROR_FRAMES_COUNTER"].value).ToString();
+                        (controls.Find("TRANSMITTED_FRAME_COUNTER", true)[0] as TextBox).Text = ((uint)registers["TRANSMITTED_FRAME_COUNTER"].value).ToString();
                         // Uptime is a 32-bit count of seconds split into two words. For example,
                         // 90061 seconds shows as 1.01:01:01.
-                        uint uptime = ((uint)(ushort)registers[string.Format("LIVE_TIME_HI")].value << 16) + (ushort)registers[string.Format("LIVE_TIME_LO")].value;
+                        uint uptime = ((uint)(ushort)registers["LIVE_TIME_HI"].value << 16) + (ushort)registers["LIVE_TIME_LO"].value;
                         TimeSpan t = TimeSpan.FromSeconds(uptime);
-                        (controls.Find(string.Format("LIVE_TIME"), true)[0] as TextBox).Text = t.ToString();
+                        (controls.Find("LIVE_TIME", true)[0] as TextBox).Text = t.ToString();
                         break;
                 }
             }
@@ -422,7 +422,7 @@ namespace MixConfigurator.Modules
                                 Convert.ToUInt16(registers[string.Format("AO{0}_HAND_VALUE", output_item + 1)].value.ToString()), true);
                         }
 
-                        (controls.Find(string.Format("watchdog"), true)[0] as TextBox).Text = registers["WATCHDOG-AO"].value.ToString();
+                        (controls.Find("watchdog", true)[0] as TextBox).Text = registers["WATCHDOG-AO"].value.ToString();
 
                         break;
                     case 2:

@@ -730,7 +730,7 @@ namespace MixConfigurator.Modules
                                 case 3: PTtype = "BACnet"; isBacNetSlave = true; break;
                                 default: PTtype = "Unknown"; break;
                             }
-                            (controls.Find(string.Format("ProtocolType"), true)[0] as TextBox).Text = PTtype;
+                            (controls.Find("ProtocolType", true)[0] as TextBox).Text = PTtype;
                         }
 
                         // Both halves must be Unblocked, so a half written by the Leave handler
@@ -742,8 +742,8 @@ namespace MixConfigurator.Modules
                             // All ones is displayed as the same default the Leave handler uses:
                             // 826126 for a slave, otherwise 826000, plus the DIP value.
                             if (id == 0xFFFFFFFF)
-                                (controls.Find(string.Format("BacnetId"), true)[0] as TextBox).Text = ((isBacNetSlave ? 826126 : 826000) + (ushort)registers["ADDR_DIP_BACNET"].value).ToString();
-                            else (controls.Find(string.Format("BacnetId"), true)[0] as TextBox).Text = id.ToString();
+                                (controls.Find("BacnetId", true)[0] as TextBox).Text = ((isBacNetSlave ? 826126 : 826000) + (ushort)registers["ADDR_DIP_BACNET"].value).ToString();
+                            else (controls.Find("BacnetId", true)[0] as TextBox).Text = id.ToString();
                         }
                         break;
                     default: break;

@@ -33,13 +33,13 @@ namespace MixConfigurator.Modules
                         digitalOutputOnPowerup |= (ushort)(1 << i);
                     }
                 }
-                register = registers[String.Format("DIGITAL_OUTPUT")];
+                register = registers["DIGITAL_OUTPUT"];
                 register.value = digitalOutput;
-                registers[String.Format("DIGITAL_OUTPUT")] = register;
+                registers["DIGITAL_OUTPUT"] = register;
 
-                register = registers[String.Format("DIGITAL_OUTPUT_STATEONPOWERUP")];
+                register = registers["DIGITAL_OUTPUT_STATEONPOWERUP"];
                 register.value = digitalOutputOnPowerup;
-                registers[String.Format("DIGITAL_OUTPUT_STATEONPOWERUP")] = register;
+                registers["DIGITAL_OUTPUT_STATEONPOWERUP"] = register;
 
                 // Universal inputs
                 ushort resolution = 0;
@@ -97,53 +97,53 @@ namespace MixConfigurator.Modules
                     registers[String.Format("UI{0}_TIME", i + 1)] = register;
                 }
 
-                register = registers[String.Format("UNIVERSAL_INPUT_RESOLUTION_FLAG")];
+                register = registers["UNIVERSAL_INPUT_RESOLUTION_FLAG"];
                 register.value = resolution;
-                registers[String.Format("UNIVERSAL_INPUT_RESOLUTION_FLAG")] = register;
+                registers["UNIVERSAL_INPUT_RESOLUTION_FLAG"] = register;
 
-                register = registers[String.Format("INPUT_BLOCKING")];
+                register = registers["INPUT_BLOCKING"];
                 register.value = block;
-                registers[String.Format("INPUT_BLOCKING")] = register;
+                registers["INPUT_BLOCKING"] = register;
 
-                register = registers[String.Format("DIGITAL_COMMAND")];
+                register = registers["DIGITAL_COMMAND"];
                 register.value = digital;
-                registers[String.Format("DIGITAL_COMMAND")] = register;
+                registers["DIGITAL_COMMAND"] = register;
 
                 // RS485
                 register = registers["USER_BAUDRATE"];
                 ushort trgister = 0;
-                ushort.TryParse((controls.Find(String.Format("baudrate"), true)[0] as TextBox).Text, out trgister);
+                ushort.TryParse((controls.Find("baudrate", true)[0] as TextBox).Text, out trgister);
                 register.value = trgister;
                 registers["USER_BAUDRATE"] = register;
 
-                register = registers[String.Format("STOP_BITS")];
+                register = registers["STOP_BITS"];
                 // Index 0 stores 1 stop bit. With no selection, SelectedIndex is -1 and 0 is
                 // stored.
-                register.value = (ushort)(((controls.Find(String.Format("stopbits"), true)[0] as ComboBox).SelectedIndex + 1) | (Convert.ToUInt16(register.value) & 0x100));
-                registers[String.Format("STOP_BITS")] = register;
+                register.value = (ushort)(((controls.Find("stopbits", true)[0] as ComboBox).SelectedIndex + 1) | (Convert.ToUInt16(register.value) & 0x100));
+                registers["STOP_BITS"] = register;
 
-                register = registers[String.Format("DATA_BITS")];
+                register = registers["DATA_BITS"];
                 // Index 0 stores 7 data bits and index 1 stores 8; the combo order must match this
                 // offset.
-                register.value = (ushort)((controls.Find(String.Format("databits"), true)[0] as ComboBox).SelectedIndex + 7);
-                registers[String.Format("DATA_BITS")] = register;
+                register.value = (ushort)((controls.Find("databits", true)[0] as ComboBox).SelectedIndex + 7);
+                registers["DATA_BITS"] = register;
 
-                register = registers[String.Format("PARITY_BITS")];
+                register = registers["PARITY_BITS"];
                 // The parity index is stored unchanged, so it is -1 when nothing is selected.
-                register.value = (ushort)(controls.Find(String.Format("parity"), true)[0] as ComboBox).SelectedIndex;
-                registers[String.Format("PARITY_BITS")] = register;
+                register.value = (ushort)(controls.Find("parity", true)[0] as ComboBox).SelectedIndex;
+                registers["PARITY_BITS"] = register;
 
-                register = registers[String.Format("RESPONSE_DELAY")];
+                register = registers["RESPONSE_DELAY"];
                 trgister = 0;
-                ushort.TryParse((controls.Find(String.Format("response"), true)[0] as TextBox).Text, out trgister);
+                ushort.TryParse((controls.Find("response", true)[0] as TextBox).Text, out trgister);
                 register.value = trgister;
-                registers[String.Format("RESPONSE_DELAY")] = register;
+                registers["RESPONSE_DELAY"] = register;
 
-                register = registers[String.Format("WATCHDOG_TIME_CFG")];
+                register = registers["WATCHDOG_TIME_CFG"];
                 trgister = 0;
-                ushort.TryParse((controls.Find(String.Format("watchdog"), true)[0] as TextBox).Text, out trgister);
+                ushort.TryParse((controls.Find("watchdog", true)[0] as TextBox).Text, out trgister);
                 register.value = trgister;
-                registers[String.Format("WATCHDOG_TIME_CFG")] = register;
+                registers["WATCHDOG_TIME_CFG"] = register;
             }
         }
     }

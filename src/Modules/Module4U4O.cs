@@ -611,10 +611,10 @@ namespace MixConfigurator.Modules
                         for (byte iterator = 0; iterator < noOfUI; iterator++)
                             if ((controls.Find(string.Format("UI{0}Resolution16", iterator), true)[0] as RadioButton).Checked) value |= (ushort)(1 << iterator);
 
-                        Reg r = registers[string.Format("UNIVERSAL_INPUT_RESOLUTION_FLAG")];
+                        Reg r = registers["UNIVERSAL_INPUT_RESOLUTION_FLAG"];
                         r.value = value;
                         r.status = RegisterStatus.Changed;
-                        registers[string.Format("UNIVERSAL_INPUT_RESOLUTION_FLAG")] = r;
+                        registers["UNIVERSAL_INPUT_RESOLUTION_FLAG"] = r;
                     }
                     else
                     {
@@ -763,10 +763,10 @@ namespace MixConfigurator.Modules
                         for (byte iterator = 0; iterator < noOfUI; iterator++)
                             if ((controls.Find(string.Format("UI{0}Block", iterator), true)[0] as CheckBox).Checked) value |= (ushort)(1 << iterator);
 
-                        Reg r = registers[string.Format("INPUT_BLOCKING")];
+                        Reg r = registers["INPUT_BLOCKING"];
                         r.value = value;
                         r.status = RegisterStatus.Changed;
-                        registers[string.Format("INPUT_BLOCKING")] = r;
+                        registers["INPUT_BLOCKING"] = r;
                     }
                     else
                     {
@@ -865,10 +865,10 @@ namespace MixConfigurator.Modules
                         for (byte iterator = 0; iterator < noOfUI; iterator++)
                             if ((controls.Find(string.Format("UI{0}Flag", iterator), true)[0] as CheckBox).Checked) value |= (ushort)(1 << iterator);
 
-                        Reg r = registers[string.Format("DIGITAL_COMMAND")];
+                        Reg r = registers["DIGITAL_COMMAND"];
                         r.value = value;
                         r.status = RegisterStatus.Changed;
-                        registers[string.Format("DIGITAL_COMMAND")] = r;
+                        registers["DIGITAL_COMMAND"] = r;
                     }
                     else
                     {
@@ -1161,10 +1161,10 @@ namespace MixConfigurator.Modules
                         for (byte iterator = 0; iterator < noOfDO; iterator++)
                             if ((controls.Find(string.Format("DO{0}State", iterator), true)[0] as CheckBox).Checked) value |= (ushort)(1 << iterator);
 
-                        Reg r = registers[string.Format("DIGITAL_OUTPUT")];
+                        Reg r = registers["DIGITAL_OUTPUT"];
                         r.value = value;
                         r.status = RegisterStatus.Changed;
-                        registers[string.Format("DIGITAL_OUTPUT")] = r;
+                        registers["DIGITAL_OUTPUT"] = r;
                     }
                     else
                     {
@@ -1211,10 +1211,10 @@ namespace MixConfigurator.Modules
 
                         // The power-up default states use the same per-output bitmask layout as
                         // DIGITAL_OUTPUT.
-                        Reg r = registers[string.Format("DIGITAL_OUTPUT_STATEONPOWERUP")];
+                        Reg r = registers["DIGITAL_OUTPUT_STATEONPOWERUP"];
                         r.value = value;
                         r.status = RegisterStatus.Changed;
-                        registers[string.Format("DIGITAL_OUTPUT_STATEONPOWERUP")] = r;
+                        registers["DIGITAL_OUTPUT_STATEONPOWERUP"] = r;
                     }
                     else
                     {
@@ -1253,7 +1253,7 @@ namespace MixConfigurator.Modules
                 | AnchorStyles.Left
                 | AnchorStyles.Right
             );
-            lDOtimewatchdog.Text = string.Format("Watchdog time [s]");
+            lDOtimewatchdog.Text = "Watchdog time [s]";
             lDOtimewatchdog.TextAlign = ContentAlignment.MiddleCenter;
             tlpDO.Controls.Add(lDOtimewatchdog, 0, 1 + noOfDO);
 
@@ -1271,19 +1271,19 @@ namespace MixConfigurator.Modules
             tbDOtimewatchdog.Text = "10000";
             tbDOtimewatchdog.Enter += (s, e) =>
             {
-                Reg r = registers[string.Format("WATCHDOG_TIME_CFG")];
+                Reg r = registers["WATCHDOG_TIME_CFG"];
                 r.status = RegisterStatus.Blocked;
-                registers[string.Format("WATCHDOG_TIME_CFG")] = r;
+                registers["WATCHDOG_TIME_CFG"] = r;
             };
             tbDOtimewatchdog.Leave += (s, e) =>
             {
-                Reg r = registers[string.Format("WATCHDOG_TIME_CFG")];
+                Reg r = registers["WATCHDOG_TIME_CFG"];
                 r.status = RegisterStatus.Changed;
                 ushort adr = 0;
                 // Text that does not parse, or is above 65535, is written as 0.
                 UInt16.TryParse((s as TextBox).Text, out adr);
                 r.value = adr;
-                registers[string.Format("WATCHDOG_TIME_CFG")] = r;
+                registers["WATCHDOG_TIME_CFG"] = r;
             };
             tlpDO.Controls.Add(tbDOtimewatchdog, 1, 1 + noOfDO);
             #endregion
@@ -1608,7 +1608,7 @@ namespace MixConfigurator.Modules
                     | AnchorStyles.Right
                 );
                 cbParitybits.SelectedIndex = 0;
-                cbParitybits.Name = String.Format("parity");
+                cbParitybits.Name = "parity";
                 cbParitybits.Enter += (s, e) =>
                 {
                     Reg r = registers["PARITY_BITS"];

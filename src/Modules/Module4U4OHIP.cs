@@ -792,7 +792,7 @@ namespace MixConfigurator.Modules
                                     protocolType = "Unknown";
                                     break;
                             }
-                            (controls.Find(String.Format("ProtocolType"), true)[0] as TextBox).Text = protocolType;
+                            (controls.Find("ProtocolType", true)[0] as TextBox).Text = protocolType;
                         }
 
                         //read special BACNET registers
@@ -807,10 +807,10 @@ namespace MixConfigurator.Modules
                             if (number == 0xffffffff)
                             {
 
-                                (controls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = ((isBacNetSlave ? 826126 : 826000) + (ushort)registers[string.Format(RegisterAddress.ADDR_DIP_BACNET.ToString())].value).ToString();
+                                (controls.Find("BacnetId", true)[0] as TextBox).Text = ((isBacNetSlave ? 826126 : 826000) + (ushort)registers[string.Format(RegisterAddress.ADDR_DIP_BACNET.ToString())].value).ToString();
                             }
                             else
-                                (controls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = number.ToString();
+                                (controls.Find("BacnetId", true)[0] as TextBox).Text = number.ToString();
                         }
 
                         break;

@@ -392,7 +392,7 @@ namespace MixConfigurator.Modules
                 lbl = new Label();
                 lbl.AutoSize = true;
                 lbl.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                lbl.Text = string.Format("Communication Configuration");
+                lbl.Text = "Communication Configuration";
                 lbl.TextAlign = ContentAlignment.MiddleCenter;
                 tlpCOMM.Controls.Add(lbl, 0, counter++);
                 tlpCOMM.SetColumnSpan(lbl, 2);
@@ -400,7 +400,7 @@ namespace MixConfigurator.Modules
                 lbl = new Label();
                 lbl.AutoSize = true;
                 lbl.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                lbl.Text = string.Format("Actual baud rate");
+                lbl.Text = "Actual baud rate";
                 lbl.TextAlign = ContentAlignment.MiddleCenter;
                 tlpCOMM.Controls.Add(lbl, 0, counter);
 
@@ -408,8 +408,8 @@ namespace MixConfigurator.Modules
                 TextBox tbtemp = new TextBox();
                 tbtemp.AutoSize = true;
                 tbtemp.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                tbtemp.Name = string.Format("actualBaudrate");
-                tbtemp.Text = string.Format("0 baud");
+                tbtemp.Name = "actualBaudrate";
+                tbtemp.Text = "0 baud";
                 tbtemp.ReadOnly = true;
                 tlpCOMM.Controls.Add(tbtemp, 1, counter++);
 
@@ -611,7 +611,7 @@ namespace MixConfigurator.Modules
                 cbtemp.AutoSize = true;
                 cbtemp.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
                 cbtemp.SelectedIndex = 0;
-                cbtemp.Name = string.Format("parity");
+                cbtemp.Name = "parity";
                 cbtemp.Enter += (s, e) =>
                 {
                     // block registers
@@ -684,14 +684,14 @@ namespace MixConfigurator.Modules
                 lbl = new Label();
                 lbl.AutoSize = true;
                 lbl.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                lbl.Text = string.Format("Response delay [ms]");
+                lbl.Text = "Response delay [ms]";
                 lbl.TextAlign = ContentAlignment.MiddleCenter;
                 tlpCOMM.Controls.Add(lbl, 0, counter);
 
                 tbtemp = new MixConfigurator.Widgets.Components.BackColorChangingTextBox();
                 tbtemp.AutoSize = true;
                 tbtemp.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                tbtemp.Name = string.Format("response");
+                tbtemp.Name = "response";
                 tbtemp.Text = "0";
                 tbtemp.Enter += (s, e) =>
                 {
@@ -735,7 +735,7 @@ namespace MixConfigurator.Modules
                     tbtemp = new TextBox();
                     tbtemp.AutoSize = true;
                     tbtemp.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                    tbtemp.Name = string.Format("ModbusAddress");
+                    tbtemp.Name = "ModbusAddress";
                     tbtemp.Text = "0";
                     tbtemp.ReadOnly = true;
                     tlpCOMM.Controls.Add(tbtemp, 1, counter++);
@@ -750,7 +750,7 @@ namespace MixConfigurator.Modules
                     tbtemp = new MixConfigurator.Widgets.Components.BackColorChangingTextBox();
                     tbtemp.AutoSize = true;
                     tbtemp.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                    tbtemp.Name = string.Format("BacnetId");
+                    tbtemp.Name = "BacnetId";
                     tbtemp.Text = "0";
                     tbtemp.Enter += (s, e) =>
                     {
@@ -803,14 +803,14 @@ namespace MixConfigurator.Modules
                     lbl = new Label();
                     lbl.AutoSize = true;
                     lbl.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                    lbl.Text = string.Format("Protocol Type");
+                    lbl.Text = "Protocol Type";
                     lbl.TextAlign = ContentAlignment.MiddleCenter;
                     tlpCOMM.Controls.Add(lbl, 0, counter);
 
                     tbtemp = new TextBox();
                     tbtemp.AutoSize = true;
                     tbtemp.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                    tbtemp.Name = string.Format("ProtocolType");
+                    tbtemp.Name = "ProtocolType";
                     tbtemp.Text = "Unknown";
                     tbtemp.ReadOnly = true;
                     tlpCOMM.Controls.Add(tbtemp, 1, counter++);
@@ -847,7 +847,7 @@ namespace MixConfigurator.Modules
                     TextBox tb = new MixConfigurator.Widgets.Components.BackColorChangingTextBox();
                     tb.AutoSize = true;
                     tb.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                    tb.Name = string.Format("IP");
+                    tb.Name = "IP";
                     tb.Text = "192.168.1.123";
                     tb.MaxLength = 15;
                     tb.Enter += textBoxEnter;
@@ -857,7 +857,7 @@ namespace MixConfigurator.Modules
                     lbl1 = new Label();
                     lbl1.AutoSize = true;
                     lbl1.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                    lbl1.Text = string.Format("BACnet UDP Port");
+                    lbl1.Text = "BACnet UDP Port";
                     lbl1.TextAlign = ContentAlignment.MiddleCenter;
                     tlpCOMM.Controls.Add(lbl1, 0, counter);
 
@@ -890,7 +890,7 @@ namespace MixConfigurator.Modules
                     lbl1 = new Label();
                     lbl1.AutoSize = true;
                     lbl1.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                    lbl1.Text = string.Format("Gateway");
+                    lbl1.Text = "Gateway";
                     lbl1.TextAlign = ContentAlignment.MiddleCenter;
                     tlpCOMM.Controls.Add(lbl1, 0, counter);
 
@@ -906,7 +906,7 @@ namespace MixConfigurator.Modules
                     lbl1 = new Label();
                     lbl1.AutoSize = true;
                     lbl1.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                    lbl1.Text = string.Format("HTTP Port");
+                    lbl1.Text = "HTTP Port";
                     lbl1.TextAlign = ContentAlignment.MiddleCenter;
                     tlpCOMM.Controls.Add(lbl1, 0, counter);
 
@@ -922,7 +922,7 @@ namespace MixConfigurator.Modules
                     lbl1 = new Label();
                     lbl1.AutoSize = true;
                     lbl1.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                    lbl1.Text = string.Format("Protocol Type");
+                    lbl1.Text = "Protocol Type";
                     lbl1.TextAlign = ContentAlignment.MiddleCenter;
                     tlpCOMM.Controls.Add(lbl1, 0, counter);
 
@@ -1025,7 +1025,7 @@ namespace MixConfigurator.Modules
                 lbl = new Label();
                 lbl.AutoSize = true;
                 lbl.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                lbl.Text = string.Format("User Baudrate");
+                lbl.Text = "User Baudrate";
                 lbl.TextAlign = ContentAlignment.MiddleCenter;
                 tlpCOMM.Controls.Add(lbl, 0, counter);
 
@@ -1043,7 +1043,7 @@ namespace MixConfigurator.Modules
                 lbl = new Label();
                 lbl.AutoSize = true;
                 lbl.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                lbl.Text = string.Format("Vendor ID");
+                lbl.Text = "Vendor ID";
                 lbl.Name = "vendorId";
                 lbl.TextAlign = ContentAlignment.MiddleCenter;
                 tlpCOMM.Controls.Add(lbl, 0, counter);
@@ -1059,7 +1059,7 @@ namespace MixConfigurator.Modules
                 lbl = new Label();
                 lbl.AutoSize = true;
                 lbl.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                lbl.Text = string.Format("Vendor Name");
+                lbl.Text = "Vendor Name";
                 lbl.Name = "vendorName";
                 lbl.TextAlign = ContentAlignment.MiddleCenter;
                 tlpCOMM.Controls.Add(lbl, 0, counter);

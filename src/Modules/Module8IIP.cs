@@ -629,7 +629,7 @@ namespace MixConfigurator.Modules
                 // The high byte of MODULE_TYPE_VERSION holds the version times ten. Example:
                 // 0x2800 gives 40, which becomes version 4.0 and enables the Send Modbus Errors
                 // box; 39 gives 3.9 and leaves it disabled.
-                int modTypeVersion = ((ushort)registers[String.Format("MODULE_TYPE_VERSION")].value & 0xFF00) >> 8;
+                int modTypeVersion = ((ushort)registers["MODULE_TYPE_VERSION"].value & 0xFF00) >> 8;
                 version = new Version(String.Format("{0}.{1}", modTypeVersion / 10, modTypeVersion % 10));
                 sendModbusErrors.Enabled = version >= new Version("4.0") ? true : false;
 
@@ -660,7 +660,7 @@ namespace MixConfigurator.Modules
                     }
                 }
 
-                (controls.Find("deviceModbusAddress", true)[0] as TextBox).Text = registers[String.Format("MODBUS_DEVICE_ADDRESS")].value.ToString();
+                (controls.Find("deviceModbusAddress", true)[0] as TextBox).Text = registers["MODBUS_DEVICE_ADDRESS"].value.ToString();
 
             }
 
@@ -687,7 +687,7 @@ namespace MixConfigurator.Modules
                 // recomputes it.
                 if (doOnce == false )
                 {
-                    int modTypeVersion = ((ushort)registers[String.Format("MODULE_TYPE_VERSION")].value & 0xFF00) >> 8;
+                    int modTypeVersion = ((ushort)registers["MODULE_TYPE_VERSION"].value & 0xFF00) >> 8;
                     version = new Version(String.Format("{0}.{1}", modTypeVersion / 10, modTypeVersion % 10));
                     sendModbusErrors.Enabled = version >= new Version("4.0") ? true : false;
 
@@ -724,9 +724,9 @@ namespace MixConfigurator.Modules
                 (controls.Find("deviceModbusAddress", true)[0] as TextBox).Text = registers["MODBUS_DEVICE_ADDRESS"].value.ToString();
 
                 // Protocol type
-                if (registers[String.Format("CFG_PROTOCOL_TYPE")].value != null)
+                if (registers["CFG_PROTOCOL_TYPE"].value != null)
                 {
-                    ushort regValue = (ushort)registers[String.Format("CFG_PROTOCOL_TYPE")].value;
+                    ushort regValue = (ushort)registers["CFG_PROTOCOL_TYPE"].value;
 
                     // Cleared before the switch so that only case 3 leaves it true. The BacnetId
                     // Leave handler reads it to choose the default id base.
@@ -755,23 +755,23 @@ namespace MixConfigurator.Modules
                             break;
                     }
 
-                    (controls.Find(String.Format("ProtocolType"), true)[0] as TextBox).Text = result;
+                    (controls.Find("ProtocolType", true)[0] as TextBox).Text = result;
                 }
 
                 // BACnet Device Id
-                if (registers[String.Format("BACNET_DEVICE_ID_LO")].status == RegisterStatus.Unblocked &&
-                                registers[String.Format("BACNET_DEVICE_ID_HI")].status == RegisterStatus.Unblocked)
+                if (registers["BACNET_DEVICE_ID_LO"].status == RegisterStatus.Unblocked &&
+                                registers["BACNET_DEVICE_ID_HI"].status == RegisterStatus.Unblocked)
                 {
                     // Rebuilds the 32-bit id as HI << 16 plus LO. Both words at 0xFFFF give
                     // 0xFFFFFFFF, which is shown as the default base plus the DIP value. The base
                     // is 826126 for a BACnet slave, otherwise 826000, as in the Leave handler.
-                    uint value = ((uint)((ushort)registers[String.Format("BACNET_DEVICE_ID_HI")].value << 16) + (ushort)registers[String.Format("BACNET_DEVICE_ID_LO")].value);
+                    uint value = ((uint)((ushort)registers["BACNET_DEVICE_ID_HI"].value << 16) + (ushort)registers["BACNET_DEVICE_ID_LO"].value);
                     if (value == 0xFFFFFFFF)
                     {
-                        (controls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = (((isBacNetSlave == true) ? 826126 : 826000) + (ushort)registers[String.Format("ADDR_DIP_BACNET")].value).ToString();
+                        (controls.Find("BacnetId", true)[0] as TextBox).Text = (((isBacNetSlave == true) ? 826126 : 826000) + (ushort)registers["ADDR_DIP_BACNET"].value).ToString();
                     }
                     else
-                        (controls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = value.ToString();
+                        (controls.Find("BacnetId", true)[0] as TextBox).Text = value.ToString();
                 }
 
             }

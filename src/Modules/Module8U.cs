@@ -109,15 +109,15 @@ namespace MixConfigurator.Modules
         {
             // All inputs start in °C. The unit is refined later from each input's sensor type.
             this.universalInputTemperatureUnits = new string[this.noOfUI];
-            registers.Add(string.Format($"MODULE_TYPE_VERSION"), new Reg(1, 0x00, Module.RegisterSize.u16, RegisterType.RO, (ushort)0));
-            registers.Add(string.Format($"HARDWARE_VERSION"), new Reg(1, 0x81, Module.RegisterSize.u16, RegisterType.RO));
-            registers.Add(string.Format($"ADDR_DIP_SWITCH"), new Reg(1, 0x01, Module.RegisterSize.u16, RegisterType.RO));
-            registers.Add(string.Format($"CFG_DIP_SWITCH"), new Reg(1, 0x02, Module.RegisterSize.u16, RegisterType.RO));
+            registers.Add("MODULE_TYPE_VERSION", new Reg(1, 0x00, Module.RegisterSize.u16, RegisterType.RO, (ushort)0));
+            registers.Add("HARDWARE_VERSION", new Reg(1, 0x81, Module.RegisterSize.u16, RegisterType.RO));
+            registers.Add("ADDR_DIP_SWITCH", new Reg(1, 0x01, Module.RegisterSize.u16, RegisterType.RO));
+            registers.Add("CFG_DIP_SWITCH", new Reg(1, 0x02, Module.RegisterSize.u16, RegisterType.RO));
             // 32-bit counters take two consecutive addresses, which is why the offsets step by 2
             // (0x03, 0x05, 0x07).
-            registers.Add(string.Format($"RECEIVED_FRAMES_COUNTER"), new Reg(1, 0x03, Module.RegisterSize.u32, RegisterType.RO));
-            registers.Add(string.Format($"ERROR_FRAMES_COUNTER"), new Reg(1, 0x05, Module.RegisterSize.u32, RegisterType.RO));
-            registers.Add(string.Format($"TRANSMITTED_FRAME_COUNTER"), new Reg(1, 0x07, Module.RegisterSize.u32, RegisterType.RO));
+            registers.Add("RECEIVED_FRAMES_COUNTER", new Reg(1, 0x03, Module.RegisterSize.u32, RegisterType.RO));
+            registers.Add("ERROR_FRAMES_COUNTER", new Reg(1, 0x05, Module.RegisterSize.u32, RegisterType.RO));
+            registers.Add("TRANSMITTED_FRAME_COUNTER", new Reg(1, 0x07, Module.RegisterSize.u32, RegisterType.RO));
             for (byte i = 0; i < noOfUI; i++)
             {
                 this.universalInputTemperatureUnits[i] = "°C";
@@ -139,29 +139,29 @@ namespace MixConfigurator.Modules
 
             }
             // Bit n gives the state of input n+1 and drives the input-state LED.
-            registers.Add(string.Format($"UNIVERSAL_INPUT_FLAG"), new Reg(0, 0x10, Module.RegisterSize.u16, RegisterType.RO));
+            registers.Add("UNIVERSAL_INPUT_FLAG", new Reg(0, 0x10, Module.RegisterSize.u16, RegisterType.RO));
 
-            registers.Add(string.Format($"USER_BAUDRATE"), new Reg(1, 0x87, Module.RegisterSize.u16, RegisterType.RW));
-            registers.Add(string.Format($"STOP_BITS"), new Reg(1, 0x88, Module.RegisterSize.u16, RegisterType.RW));
-            registers.Add(string.Format($"DATA_BITS"), new Reg(1, 0x89, Module.RegisterSize.u16, RegisterType.RW));
-            registers.Add(string.Format($"PARITY_BITS"), new Reg(1, 0x8A, Module.RegisterSize.u16, RegisterType.RW));
-            registers.Add(string.Format($"RESPONSE_DELAY"), new Reg(1, 0x8B, Module.RegisterSize.u16, RegisterType.RW));
+            registers.Add("USER_BAUDRATE", new Reg(1, 0x87, Module.RegisterSize.u16, RegisterType.RW));
+            registers.Add("STOP_BITS", new Reg(1, 0x88, Module.RegisterSize.u16, RegisterType.RW));
+            registers.Add("DATA_BITS", new Reg(1, 0x89, Module.RegisterSize.u16, RegisterType.RW));
+            registers.Add("PARITY_BITS", new Reg(1, 0x8A, Module.RegisterSize.u16, RegisterType.RW));
+            registers.Add("RESPONSE_DELAY", new Reg(1, 0x8B, Module.RegisterSize.u16, RegisterType.RW));
             // Bit n set means input n+1 uses 16-bit resolution. For example, 0x05 puts inputs 1
             // and 3 at 16 bit.
-            registers.Add(string.Format($"UNIVERSAL_INPUT_RESOLUTION_FLAG"), new Reg(0, 0xA6, Module.RegisterSize.u16, RegisterType.RW));
+            registers.Add("UNIVERSAL_INPUT_RESOLUTION_FLAG", new Reg(0, 0xA6, Module.RegisterSize.u16, RegisterType.RW));
             // Uptime in seconds, split into two 16-bit halves that are joined as HI<<16 | LO when
             // displayed.
-            registers.Add(string.Format($"LIVE_TIME_LO"), new Reg(1, 0x0B, Module.RegisterSize.u16, RegisterType.RO));
-            registers.Add(string.Format($"LIVE_TIME_HI"), new Reg(1, 0x0C, Module.RegisterSize.u16, RegisterType.RO));
+            registers.Add("LIVE_TIME_LO", new Reg(1, 0x0B, Module.RegisterSize.u16, RegisterType.RO));
+            registers.Add("LIVE_TIME_HI", new Reg(1, 0x0C, Module.RegisterSize.u16, RegisterType.RO));
 
             // These four registers live in space 2 on IP modules and space 1 otherwise.
             // ADDR_DIP_BACNET and ADDR_DIP_SWITCH use the same address in space 1.
-            registers.Add(string.Format($"ADDR_DIP_BACNET"), new Reg((isIpModule) ? 2 : 1, 0x01, Module.RegisterSize.u16, RegisterType.RO));
-            registers.Add(string.Format($"CFG_PROTOCOL_TYPE"), new Reg((isIpModule) ? 2 : 1, 0x02, Module.RegisterSize.u16, RegisterType.RO));
+            registers.Add("ADDR_DIP_BACNET", new Reg((isIpModule) ? 2 : 1, 0x01, Module.RegisterSize.u16, RegisterType.RO));
+            registers.Add("CFG_PROTOCOL_TYPE", new Reg((isIpModule) ? 2 : 1, 0x02, Module.RegisterSize.u16, RegisterType.RO));
             // The 32-bit BACnet device ID is split into LO/HI words. Both halves set to 0xFFFF is
             // read as "use the DIP-based default ID".
-            registers.Add(string.Format($"BACNET_DEVICE_ID_LO"), new Reg((isIpModule) ? 2 : 1, 0x85, Module.RegisterSize.u16, RegisterType.RW));
-            registers.Add(string.Format($"BACNET_DEVICE_ID_HI"), new Reg((isIpModule) ? 2 : 1, 0x86, Module.RegisterSize.u16, RegisterType.RW));
+            registers.Add("BACNET_DEVICE_ID_LO", new Reg((isIpModule) ? 2 : 1, 0x85, Module.RegisterSize.u16, RegisterType.RW));
+            registers.Add("BACNET_DEVICE_ID_HI", new Reg((isIpModule) ? 2 : 1, 0x86, Module.RegisterSize.u16, RegisterType.RW));
         }
 
         /// <summary>
@@ -173,36 +173,36 @@ namespace MixConfigurator.Modules
         {
             this.universalInputTemperatureUnits = new string[this.noOfUI];
             //uptime
-            registers.Add(string.Format($"UP-TIME"), new Reg(1, new BacnetObjectId(BacnetObjectTypes.OBJECT_ANALOG_VALUE, 0), BacnetPropertyIds.PROP_PRESENT_VALUE, Module.RegisterType.RO, Module.RegisterSize.u16));
+            registers.Add("UP-TIME", new Reg(1, new BacnetObjectId(BacnetObjectTypes.OBJECT_ANALOG_VALUE, 0), BacnetPropertyIds.PROP_PRESENT_VALUE, Module.RegisterType.RO, Module.RegisterSize.u16));
             //device registers
-            registers.Add(string.Format($"FIRMWARE-VERSION"), new Reg(1, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, this.bacnetId), BacnetPropertyIds.PROP_FIRMWARE_REVISION, Module.RegisterType.RO, Module.RegisterSize.u16));
+            registers.Add("FIRMWARE-VERSION", new Reg(1, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, this.bacnetId), BacnetPropertyIds.PROP_FIRMWARE_REVISION, Module.RegisterType.RO, Module.RegisterSize.u16));
             // Vendor-specific properties (MYPROP_*) on the device object carry settings that have
             // no standard BACnet property.
-            registers.Add(string.Format($"HARDWARE_VERSION"), new Reg(1, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, this.bacnetId), BacnetPropertyIds.MYPROP_HARDWARE_VERSION, Module.RegisterType.RO, Module.RegisterSize.u16));
-            registers.Add(string.Format($"BAUDRATE"), new Reg(1, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, this.bacnetId), BacnetPropertyIds.MYPROP_BAUDRATE, Module.RegisterType.RO, Module.RegisterSize.u32));
-            registers.Add(string.Format($"USER_BAUDRATE"), new Reg(1, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, this.bacnetId), BacnetPropertyIds.MYPROP_USER_BAUDRATE, Module.RegisterType.RW, Module.RegisterSize.u32));
+            registers.Add("HARDWARE_VERSION", new Reg(1, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, this.bacnetId), BacnetPropertyIds.MYPROP_HARDWARE_VERSION, Module.RegisterType.RO, Module.RegisterSize.u16));
+            registers.Add("BAUDRATE", new Reg(1, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, this.bacnetId), BacnetPropertyIds.MYPROP_BAUDRATE, Module.RegisterType.RO, Module.RegisterSize.u32));
+            registers.Add("USER_BAUDRATE", new Reg(1, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, this.bacnetId), BacnetPropertyIds.MYPROP_USER_BAUDRATE, Module.RegisterType.RW, Module.RegisterSize.u32));
 
             // Placeholder only: under BACnet, resolution is held per input in the multi-state
             // values, not in a bitmask.
-            registers.Add(string.Format($"UNIVERSAL_INPUT_RESOLUTION_FLAG"), new Reg(true));
+            registers.Add("UNIVERSAL_INPUT_RESOLUTION_FLAG", new Reg(true));
             // Serial modules expose frame counters, IP modules expose network settings. The update
             // methods read only the set that matches, because reading the other set would fail the
             // key lookup.
             if (!isIpModule)
             {
-                registers.Add(string.Format($"VALID_FRAMES"), new Reg(1, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, this.bacnetId), BacnetPropertyIds.MYPROP_VALID_FRAMES, Module.RegisterType.RO, Module.RegisterSize.u32));
-                registers.Add(string.Format($"VALID_FRAMES_NOT_FOR_US"), new Reg(1, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, this.bacnetId), BacnetPropertyIds.MYPROP_VALID_FRAMES_NOT_FOR_US, Module.RegisterType.RO, Module.RegisterSize.u32));
-                registers.Add(string.Format($"ERROR_FRAMES"), new Reg(1, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, this.bacnetId), BacnetPropertyIds.MYPROP_ERROR_FRAMES, Module.RegisterType.RO, Module.RegisterSize.u32));
-                registers.Add(string.Format($"TRANSMITTED_FRAMES"), new Reg(1, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, this.bacnetId), BacnetPropertyIds.MYPROP_TRANSMITTED_FRAMES, Module.RegisterType.RO, Module.RegisterSize.u32));
+                registers.Add("VALID_FRAMES", new Reg(1, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, this.bacnetId), BacnetPropertyIds.MYPROP_VALID_FRAMES, Module.RegisterType.RO, Module.RegisterSize.u32));
+                registers.Add("VALID_FRAMES_NOT_FOR_US", new Reg(1, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, this.bacnetId), BacnetPropertyIds.MYPROP_VALID_FRAMES_NOT_FOR_US, Module.RegisterType.RO, Module.RegisterSize.u32));
+                registers.Add("ERROR_FRAMES", new Reg(1, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, this.bacnetId), BacnetPropertyIds.MYPROP_ERROR_FRAMES, Module.RegisterType.RO, Module.RegisterSize.u32));
+                registers.Add("TRANSMITTED_FRAMES", new Reg(1, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, this.bacnetId), BacnetPropertyIds.MYPROP_TRANSMITTED_FRAMES, Module.RegisterType.RO, Module.RegisterSize.u32));
             }
             else
             {
-                registers.Add(string.Format($"IP"), new Reg(1, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, this.bacnetId), BacnetPropertyIds.MYPROP_IP, Module.RegisterType.RW, Module.RegisterSize.str));
-                registers.Add(string.Format($"MASK"), new Reg(1, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, this.bacnetId), BacnetPropertyIds.MYPROP_SUBNET, Module.RegisterType.RW, Module.RegisterSize.str));
-                registers.Add(string.Format($"GATEWAY"), new Reg(1, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, this.bacnetId), BacnetPropertyIds.MYPROP_GATEWAY, Module.RegisterType.RW, Module.RegisterSize.str));
-                registers.Add(string.Format($"HTTP_PORT"), new Reg(1, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, this.bacnetId), BacnetPropertyIds.MYPROP_HTTPPORT, Module.RegisterType.RW, Module.RegisterSize.u16));
-                registers.Add(string.Format($"UDP_PORT"), new Reg(1, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, this.bacnetId), BacnetPropertyIds.MYPROP_UDPPORT, Module.RegisterType.RW, Module.RegisterSize.u16));
-                registers.Add(string.Format($"RS485_BIASING"), new Reg(1, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, this.bacnetId), BacnetPropertyIds.MYPROP_RS485BIASING, Module.RegisterType.RW, Module.RegisterSize.u16));
+                registers.Add("IP", new Reg(1, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, this.bacnetId), BacnetPropertyIds.MYPROP_IP, Module.RegisterType.RW, Module.RegisterSize.str));
+                registers.Add("MASK", new Reg(1, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, this.bacnetId), BacnetPropertyIds.MYPROP_SUBNET, Module.RegisterType.RW, Module.RegisterSize.str));
+                registers.Add("GATEWAY", new Reg(1, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, this.bacnetId), BacnetPropertyIds.MYPROP_GATEWAY, Module.RegisterType.RW, Module.RegisterSize.str));
+                registers.Add("HTTP_PORT", new Reg(1, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, this.bacnetId), BacnetPropertyIds.MYPROP_HTTPPORT, Module.RegisterType.RW, Module.RegisterSize.u16));
+                registers.Add("UDP_PORT", new Reg(1, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, this.bacnetId), BacnetPropertyIds.MYPROP_UDPPORT, Module.RegisterType.RW, Module.RegisterSize.u16));
+                registers.Add("RS485_BIASING", new Reg(1, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, this.bacnetId), BacnetPropertyIds.MYPROP_RS485BIASING, Module.RegisterType.RW, Module.RegisterSize.u16));
             }
             // Object instance numbering per input i (1..8): analog input i-1, filter in analog
             // value i+13, dry contact in binary value i-1, sensor type in multi-state value i,
@@ -547,11 +547,11 @@ namespace MixConfigurator.Modules
                             }
                         }
 
-                        Reg r = registers[string.Format($"UNIVERSAL_INPUT_RESOLUTION_FLAG")];
+                        Reg r = registers["UNIVERSAL_INPUT_RESOLUTION_FLAG"];
                         r.value = value;
                         r.status = RegisterStatus.Changed;
 
-                        registers[string.Format($"UNIVERSAL_INPUT_RESOLUTION_FLAG")] = r;
+                        registers["UNIVERSAL_INPUT_RESOLUTION_FLAG"] = r;
                     }
                     else
                     {
@@ -676,7 +676,7 @@ namespace MixConfigurator.Modules
                 lbl = new Label();
                 lbl.AutoSize = true;
                 lbl.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                lbl.Text = string.Format($"Communication Configuration");
+                lbl.Text = "Communication Configuration";
                 lbl.TextAlign = ContentAlignment.MiddleCenter;
                 tlpCOMM.Controls.Add(lbl, 0, rc++);
                 tlpCOMM.SetColumnSpan(lbl, 2);
@@ -685,7 +685,7 @@ namespace MixConfigurator.Modules
                 lbl = new Label();
                 lbl.AutoSize = true;
                 lbl.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                lbl.Text = string.Format($"Actual baud rate");
+                lbl.Text = "Actual baud rate";
                 lbl.TextAlign = ContentAlignment.MiddleCenter;
                 tlpCOMM.Controls.Add(lbl, 0, rc);
 
@@ -912,7 +912,7 @@ namespace MixConfigurator.Modules
                 cbx.AutoSize = true;
                 cbx.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                 cbx.SelectedIndex = 0;
-                cbx.Name = string.Format("parity");
+                cbx.Name = "parity";
                 cbx.Enter += (s, e) =>
                 {
                     Reg r = registers["PARITY_BITS"];
@@ -965,7 +965,7 @@ namespace MixConfigurator.Modules
                     ccbx.AutoSize = true;
                     ccbx.Enabled = false;
                     ccbx.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                    ccbx.Name = string.Format("RS485_BIASING");
+                    ccbx.Name = "RS485_BIASING";
                     ccbx.CheckedChanged += (s, e) =>
                     {
                         if (silentUpdate)
@@ -1054,7 +1054,7 @@ namespace MixConfigurator.Modules
                     tbx = new TextBox();
                     tbx.AutoSize = true;
                     tbx.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                    tbx.Name = string.Format($"ModbusAddress");
+                    tbx.Name = "ModbusAddress";
                     tbx.Text = "0";
                     tbx.ReadOnly = true;
                     tlpCOMM.Controls.Add(tbx, 1, rc++);
@@ -1063,29 +1063,29 @@ namespace MixConfigurator.Modules
                     lbl = new Label();
                     lbl.AutoSize = true;
                     lbl.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                    lbl.Text = string.Format($"BACnet Id");
+                    lbl.Text = "BACnet Id";
                     lbl.TextAlign = ContentAlignment.MiddleCenter;
                     tlpCOMM.Controls.Add(lbl, 0, rc);
 
                     tbx = new Widgets.Components.BackColorChangingTextBox();
                     tbx.AutoSize = true;
                     tbx.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                    tbx.Name = string.Format("BacnetId");
+                    tbx.Name = "BacnetId";
                     tbx.Text = "0";
                     tbx.Enter += (s, e) =>
                     {
-                        Reg r = registers[string.Format("BACNET_DEVICE_ID_LO")];
+                        Reg r = registers["BACNET_DEVICE_ID_LO"];
                         r.status = RegisterStatus.Blocked;
-                        registers[string.Format("BACNET_DEVICE_ID_LO")] = r;
-                        r = registers[string.Format("BACNET_DEVICE_ID_HI")];
+                        registers["BACNET_DEVICE_ID_LO"] = r;
+                        r = registers["BACNET_DEVICE_ID_HI"];
                         r.status = RegisterStatus.Blocked;
-                        registers[string.Format("BACNET_DEVICE_ID_HI")] = r;
+                        registers["BACNET_DEVICE_ID_HI"] = r;
                     };
                     tbx.Leave += (s, e) =>
                     {
-                        Reg r = registers[string.Format("BACNET_DEVICE_ID_LO")];
+                        Reg r = registers["BACNET_DEVICE_ID_LO"];
                         r.status = RegisterStatus.Changed;
-                        Reg r2 = registers[string.Format("BACNET_DEVICE_ID_HI")];
+                        Reg r2 = registers["BACNET_DEVICE_ID_HI"];
                         r2.status = RegisterStatus.Changed;
                         uint newValue = 0;
                         bool result = uint.TryParse((s as TextBox).Text, out newValue);
@@ -1096,7 +1096,7 @@ namespace MixConfigurator.Modules
                             // deriving it. For example, DIP address 5 on a non-slave gives 826005,
                             // which is stored as the all-ones marker. Failed parsing and a missing
                             // DIP value give the same marker.
-                            if ((int)newValue == ((isBacNetSlave && !isIpModule) ? 826128 : 826000) + (ushort)registers[string.Format("ADDR_DIP_BACNET")].value || !result)
+                            if ((int)newValue == ((isBacNetSlave && !isIpModule) ? 826128 : 826000) + (ushort)registers["ADDR_DIP_BACNET"].value || !result)
                             {
                                 r.value = 0xffff;
                                 r2.value = 0xffff;
@@ -1114,8 +1114,8 @@ namespace MixConfigurator.Modules
                             r.value = (ushort)(0xffff);
                             r2.value = (ushort)(0xffff);
                         }
-                        registers[string.Format("BACNET_DEVICE_ID_LO")] = r;
-                        registers[string.Format("BACNET_DEVICE_ID_HI")] = r2;
+                        registers["BACNET_DEVICE_ID_LO"] = r;
+                        registers["BACNET_DEVICE_ID_HI"] = r2;
                     };
                     tlpCOMM.Controls.Add(tbx, 1, rc++);
 
@@ -1123,14 +1123,14 @@ namespace MixConfigurator.Modules
                     lbl = new Label();
                     lbl.AutoSize = true;
                     lbl.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                    lbl.Text = string.Format($"Protocol Type");
+                    lbl.Text = "Protocol Type";
                     lbl.TextAlign = ContentAlignment.MiddleCenter;
                     tlpCOMM.Controls.Add(lbl, 0, rc);
 
                     tbx = new TextBox();
                     tbx.AutoSize = true;
                     tbx.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                    tbx.Name = string.Format($"ProtocolType");
+                    tbx.Name = "ProtocolType";
                     tbx.Text = "Unknown";
                     tbx.ReadOnly = true;
                     tlpCOMM.Controls.Add(tbx, 1, rc++);
@@ -1153,7 +1153,7 @@ namespace MixConfigurator.Modules
                     lbl = new Label();
                     lbl.AutoSize = true;
                     lbl.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                    lbl.Text = string.Format($"Network Information");
+                    lbl.Text = "Network Information";
                     lbl.TextAlign = ContentAlignment.MiddleCenter;
                     tlpCOMM.SetColumnSpan(lbl, 2);
                     tlpCOMM.Controls.Add(lbl, 0, rc++);
@@ -1161,14 +1161,14 @@ namespace MixConfigurator.Modules
                     lbl = new Label();
                     lbl.AutoSize = true;
                     lbl.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                    lbl.Text = string.Format($"Ip Address");
+                    lbl.Text = "Ip Address";
                     lbl.TextAlign = ContentAlignment.MiddleCenter;
                     tlpCOMM.Controls.Add(lbl, 0, rc);
 
                     tbx = new Widgets.Components.BackColorChangingTextBox();
                     tbx.AutoSize = true;
                     tbx.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                    tbx.Name = string.Format($"IP");
+                    tbx.Name = "IP";
                     tbx.Text = "192.168.1.123";
                     tbx.MaxLength = 15;
                     tbx.Enter += textBoxEnter;
@@ -1186,7 +1186,7 @@ namespace MixConfigurator.Modules
                     tbx = new Widgets.Components.BackColorChangingTextBox();
                     tbx.AutoSize = true;
                     tbx.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                    tbx.Name = string.Format($"UDP_PORT");
+                    tbx.Name = "UDP_PORT";
                     tbx.Text = "Unknown";
                     tbx.Enter += textBoxEnter;
                     tbx.Leave += textBoxLeave;
@@ -1202,7 +1202,7 @@ namespace MixConfigurator.Modules
                     tbx = new Widgets.Components.BackColorChangingTextBox();
                     tbx.AutoSize = true;
                     tbx.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                    tbx.Name = string.Format($"MASK");
+                    tbx.Name = "MASK";
                     tbx.Text = "Unknown";
                     tbx.Enter += textBoxEnter;
                     tbx.Leave += textBoxLeave;
@@ -1218,7 +1218,7 @@ namespace MixConfigurator.Modules
                     tbx = new Widgets.Components.BackColorChangingTextBox();
                     tbx.AutoSize = true;
                     tbx.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                    tbx.Name = string.Format($"GATEWAY");
+                    tbx.Name = "GATEWAY";
                     tbx.Text = "Unknown";
                     tbx.Enter += textBoxEnter;
                     tbx.Leave += textBoxLeave;
@@ -1234,7 +1234,7 @@ namespace MixConfigurator.Modules
                     tbx = new Widgets.Components.BackColorChangingTextBox();
                     tbx.AutoSize = true;
                     tbx.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                    tbx.Name = string.Format($"HTTP_PORT");
+                    tbx.Name = "HTTP_PORT";
                     tbx.Text = "Unknown";
                     tbx.Enter += textBoxEnter;
                     tbx.Leave += textBoxLeave;
@@ -1244,14 +1244,14 @@ namespace MixConfigurator.Modules
                     lbl = new Label();
                     lbl.AutoSize = true;
                     lbl.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                    lbl.Text = string.Format($"Protocol Type");
+                    lbl.Text = "Protocol Type";
                     lbl.TextAlign = ContentAlignment.MiddleCenter;
                     tlpCOMM.Controls.Add(lbl, 0, rc);
 
                     tbx = new TextBox();
                     tbx.AutoSize = true;
                     tbx.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                    tbx.Name = string.Format($"ProtocolType");
+                    tbx.Name = "ProtocolType";
                     // The protocol text comes from the live BACnet transport, not from DIP bits.
                     tbx.Text = string.Format("BACnet {0}", this.bacnetClient.Transport.Type.ToString());
                     tbx.ReadOnly = true;
@@ -1268,7 +1268,7 @@ namespace MixConfigurator.Modules
                     ccbx.AutoSize = true;
                     ccbx.Enabled = false;
                     ccbx.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                    ccbx.Name = string.Format("RS485_BIASING");
+                    ccbx.Name = "RS485_BIASING";
                     // BACnet biasing is a separate boolean property, unlike the bit-8 flag used
                     // under Modbus.
                     ccbx.CheckedChanged += (s, e) =>
@@ -1306,7 +1306,7 @@ namespace MixConfigurator.Modules
                 lbl = new Label();
                 lbl.AutoSize = true;
                 lbl.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                lbl.Text = string.Format($"BACnet Information");
+                lbl.Text = "BACnet Information";
                 lbl.TextAlign = ContentAlignment.MiddleCenter;
                 tlpCOMM.SetColumnSpan(lbl, 2);
                 tlpCOMM.Controls.Add(lbl, 0, rc++);
@@ -1322,7 +1322,7 @@ namespace MixConfigurator.Modules
                 TextBox tb = new TextBox();
                 tb.AutoSize = true;
                 tb.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                tb.Name = string.Format($"BacnetId");
+                tb.Name = "BacnetId";
                 tb.ReadOnly = true;
                 // The BACnet ID comes from the discovered device. It is changed only through the
                 // dedicated button.
@@ -1332,7 +1332,7 @@ namespace MixConfigurator.Modules
                 Button btnBacnetID = new Button();
                 btnBacnetID.AutoSize = true;
                 btnBacnetID.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                btnBacnetID.Name = string.Format($"changeBacnetId");
+                btnBacnetID.Name = "changeBacnetId";
                 btnBacnetID.Text = "Change BACnet ID";
                 btnBacnetID.Click += (s, e) =>
                 {
@@ -1350,7 +1350,7 @@ namespace MixConfigurator.Modules
                 tb = new TextBox();
                 tb.AutoSize = true;
                 tb.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                tb.Name = string.Format($"baudrateBacnet");
+                tb.Name = "baudrateBacnet";
                 tb.ReadOnly = true;
                 tb.Text = "Unknown";
                 tlpCOMM.Controls.Add(tb, 1, rc++);
@@ -1365,7 +1365,7 @@ namespace MixConfigurator.Modules
                 tbx = new Widgets.Components.BackColorChangingTextBox();
                 tbx.AutoSize = true;
                 tbx.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                tbx.Name = string.Format("USER_BAUDRATE");
+                tbx.Name = "USER_BAUDRATE";
                 tbx.Text = "Unknown";
                 tbx.Enter += textBoxEnter;
                 tbx.Leave += textBoxLeave;
@@ -1382,7 +1382,7 @@ namespace MixConfigurator.Modules
                 tb = new TextBox();
                 tb.AutoSize = true;
                 tb.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                tb.Name = string.Format($"deviceVendorId");
+                tb.Name = "deviceVendorId";
                 tb.Text = "826";
                 tb.ReadOnly = true;
                 tlpCOMM.Controls.Add(tb, 1, rc++);
@@ -1398,7 +1398,7 @@ namespace MixConfigurator.Modules
                 tb = new TextBox();
                 tb.AutoSize = true;
                 tb.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                tb.Name = string.Format($"deviceVendorName");
+                tb.Name = "deviceVendorName";
                 tb.Text = "Example Controls";
                 tb.ReadOnly = true;
                 tlpCOMM.Controls.Add(tb, 1, rc++);
@@ -1418,7 +1418,7 @@ namespace MixConfigurator.Modules
                 lbl = new Label();
                 lbl.AutoSize = true;
                 lbl.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                lbl.Text = string.Format($"Statistics");
+                lbl.Text = "Statistics";
                 lbl.TextAlign = ContentAlignment.MiddleCenter;
                 tlpCOMM.Controls.Add(lbl, 0, rc++);
                 tlpCOMM.SetColumnSpan(lbl, 2);
@@ -1427,15 +1427,15 @@ namespace MixConfigurator.Modules
                 lbl = new Label();
                 lbl.AutoSize = true;
                 lbl.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                lbl.Text = string.Format($"Received Frames");
-                lbl.Name = string.Format($"ReceivedFrames");
+                lbl.Text = "Received Frames";
+                lbl.Name = "ReceivedFrames";
                 lbl.TextAlign = ContentAlignment.MiddleCenter;
                 tlpCOMM.Controls.Add(lbl, 0, rc);
 
                 TextBox tbx = new TextBox();
                 tbx.AutoSize = true;
                 tbx.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                tbx.Name = string.Format($"RECEIVED_FRAMES_COUNTER");
+                tbx.Name = "RECEIVED_FRAMES_COUNTER";
                 tbx.Text = "0";
                 tbx.ReadOnly = true;
                 tlpCOMM.Controls.Add(tbx, 1, rc++);
@@ -1447,15 +1447,15 @@ namespace MixConfigurator.Modules
                     lbl = new Label();
                     lbl.AutoSize = true;
                     lbl.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                    lbl.Text = string.Format($"Received Frames Not For Us");
-                    lbl.Name = string.Format($"receivedFramesNotForUs");
+                    lbl.Text = "Received Frames Not For Us";
+                    lbl.Name = "receivedFramesNotForUs";
                     lbl.TextAlign = ContentAlignment.MiddleCenter;
                     tlpCOMM.Controls.Add(lbl, 0, rc);
 
                     tbx = new TextBox();
                     tbx.AutoSize = true;
                     tbx.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                    tbx.Name = string.Format($"VALID_FRAMES_NOT_FOR_US");
+                    tbx.Name = "VALID_FRAMES_NOT_FOR_US";
                     tbx.Text = "0";
                     tbx.ReadOnly = true;
                     tlpCOMM.Controls.Add(tbx, 1, rc++);
@@ -1465,15 +1465,15 @@ namespace MixConfigurator.Modules
                 lbl = new Label();
                 lbl.AutoSize = true;
                 lbl.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                lbl.Text = string.Format($"Error Frames");
-                lbl.Name = string.Format($"ErrorFrames");
+                lbl.Text = "Error Frames";
+                lbl.Name = "ErrorFrames";
                 lbl.TextAlign = ContentAlignment.MiddleCenter;
                 tlpCOMM.Controls.Add(lbl, 0, rc);
 
                 tbx = new TextBox();
                 tbx.AutoSize = true;
                 tbx.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                tbx.Name = string.Format($"ERROR_FRAMES_COUNTER");
+                tbx.Name = "ERROR_FRAMES_COUNTER";
                 tbx.Text = "0";
                 tbx.ReadOnly = true;
                 tlpCOMM.Controls.Add(tbx, 1, rc++);
@@ -1482,15 +1482,15 @@ namespace MixConfigurator.Modules
                 lbl = new Label();
                 lbl.AutoSize = true;
                 lbl.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                lbl.Text = string.Format($"Transmitted Frames");
-                lbl.Name = string.Format($"TransmittedFrames");
+                lbl.Text = "Transmitted Frames";
+                lbl.Name = "TransmittedFrames";
                 lbl.TextAlign = ContentAlignment.MiddleCenter;
                 tlpCOMM.Controls.Add(lbl, 0, rc);
 
                 tbx = new TextBox();
                 tbx.AutoSize = true;
                 tbx.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                tbx.Name = string.Format($"TRANSMITTED_FRAME_COUNTER");
+                tbx.Name = "TRANSMITTED_FRAME_COUNTER";
                 tbx.Text = "0";
                 tbx.ReadOnly = true;
                 tlpCOMM.Controls.Add(tbx, 1, rc++);
@@ -1506,7 +1506,7 @@ namespace MixConfigurator.Modules
             lbl = new Label();
             lbl.AutoSize = true;
             lbl.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-            lbl.Text = string.Format($"Information");
+            lbl.Text = "Information";
             lbl.TextAlign = ContentAlignment.MiddleCenter;
             tlpCOMM.Controls.Add(lbl, 0, rc++);
             tlpCOMM.SetColumnSpan(lbl, 2);
@@ -1515,15 +1515,15 @@ namespace MixConfigurator.Modules
             lbl = new Label();
             lbl.AutoSize = true;
             lbl.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-            lbl.Text = string.Format($"Uptime");
-            lbl.Name = string.Format($"LiveTime");
+            lbl.Text = "Uptime";
+            lbl.Name = "LiveTime";
             lbl.TextAlign = ContentAlignment.MiddleCenter;
             tlpCOMM.Controls.Add(lbl, 0, rc);
 
             TextBox tbLiveTime = new TextBox();
             tbLiveTime.AutoSize = true;
             tbLiveTime.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-            tbLiveTime.Name = string.Format($"LIVE_TIME");
+            tbLiveTime.Name = "LIVE_TIME";
             tbLiveTime.Text = "0";
             tbLiveTime.ReadOnly = true;
             tlpCOMM.Controls.Add(tbLiveTime, 1, rc++);
@@ -1532,15 +1532,15 @@ namespace MixConfigurator.Modules
             lbl = new Label();
             lbl.AutoSize = true;
             lbl.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-            lbl.Text = string.Format($"Firmware Version");
+            lbl.Text = "Firmware Version";
             lbl.TextAlign = ContentAlignment.MiddleCenter;
             tlpCOMM.Controls.Add(lbl, 0, rc);
 
             lbl = new Label();
             lbl.AutoSize = true;
             lbl.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-            lbl.Text = string.Format($"?.?");
-            lbl.Name = string.Format($"FirmwareVersion");
+            lbl.Text = "?.?";
+            lbl.Name = "FirmwareVersion";
             lbl.TextAlign = ContentAlignment.MiddleCenter;
             tlpCOMM.Controls.Add(lbl, 1, rc++);
 
@@ -1608,7 +1608,7 @@ namespace MixConfigurator.Modules
                         (o as ComboBox).ForeColor = System.Drawing.Color.Black;
                     }
                 }
-                (s as Button).Text = string.Format($"Reload Settings");
+                (s as Button).Text = "Reload Settings";
                 (s as Button).ForeColor = System.Drawing.Color.Black;
                 (getControls().Controls.Find("reloadSettingsInfoLabel", true)[0] as Label).Text = string.Empty;
             };
@@ -1665,7 +1665,7 @@ namespace MixConfigurator.Modules
             {
                 // The firmware version is the high byte of MODULE_TYPE_VERSION, written as tens
                 // and units. For example, 0x3201 gives a high byte of 50, which is version 5.0.
-                int n = (ushort)(registers[string.Format($"MODULE_TYPE_VERSION")].value ?? (ushort)0) & ~0x00ff;
+                int n = (ushort)(registers["MODULE_TYPE_VERSION"].value ?? (ushort)0) & ~0x00ff;
                 n = (n >> 8);
                 Version firmwareVersion = new Version($"{n / 10}.{n % 10}");
                 for (byte b = 1; b <= noOfUI; b++)
@@ -1697,7 +1697,7 @@ namespace MixConfigurator.Modules
                         }
                         for (byte b = 0; b < noOfUI; b++)
                         {
-                            (cc.Find(string.Format($"UI{b}State"), true)[0] as SFAR.LED.LED).Active = Convert.ToBoolean((ushort)(registers[string.Format($"UNIVERSAL_INPUT_FLAG")].value ?? (ushort)0) & (1 << (b)));
+                            (cc.Find(string.Format($"UI{b}State"), true)[0] as SFAR.LED.LED).Active = Convert.ToBoolean((ushort)(registers["UNIVERSAL_INPUT_FLAG"].value ?? (ushort)0) & (1 << (b)));
                             (cc.Find(string.Format($"UI{b}Voltage"), true)[0] as Label).Text =
                                 string.Format($"{((ushort)(registers[string.Format($"UI{b}_VOLTAGE")].value ?? (ushort)0)).ToString()} mV");
                             // The low 7 bits are the sensor type. Bit 7 is the flag set from the
@@ -1711,7 +1711,7 @@ namespace MixConfigurator.Modules
                             // firmware and other sensors report whole ohms.
                             if (UIConfig.SensorTypes.SensorsWith16BitAccuracy.Contains(sensortypeIndex))
                             {
-                                int f = (ushort)(registers[string.Format($"MODULE_TYPE_VERSION")].value ?? (ushort)0) & ~0x00ff;
+                                int f = (ushort)(registers["MODULE_TYPE_VERSION"].value ?? (ushort)0) & ~0x00ff;
                                 f = (f >> 8);
                                 Version fw = new Version($"{f / 10}.{f % 10}");
                                 if (fw >= new Version("4.0"))
@@ -1732,7 +1732,7 @@ namespace MixConfigurator.Modules
                             }
                             (cc.Find(string.Format($"UI{b}Filter"), true)[0] as TextBox).Text =
                                 ((ushort)registers[string.Format($"UI{b + 1}_FILTER_CFG")].value).ToString();
-                            if (Convert.ToBoolean(((ushort)registers[string.Format($"UNIVERSAL_INPUT_RESOLUTION_FLAG")].value) & (1 << b)))
+                            if (Convert.ToBoolean(((ushort)registers["UNIVERSAL_INPUT_RESOLUTION_FLAG"].value) & (1 << b)))
                             {
                                 (cc.Find(string.Format($"UI{b}Resolution12"), true)[0] as RadioButton).Checked =
                                     false;
@@ -1751,44 +1751,44 @@ namespace MixConfigurator.Modules
                         break;
 
                     case 1:
-                        if (registers[string.Format($"CFG_DIP_SWITCH")].value != null)
+                        if (registers["CFG_DIP_SWITCH"].value != null)
                         {
-                            ushort cfgDIPSwitch = (ushort)registers[string.Format($"CFG_DIP_SWITCH")].value;
+                            ushort cfgDIPSwitch = (ushort)registers["CFG_DIP_SWITCH"].value;
                             // Low three DIP bits select a fixed baud rate. Code 0 falls through to
                             // the user baud rate, stored in tens (960 → 9600).
                             switch (cfgDIPSwitch & 0x7)
                             {
                                 case 0x01:
-                                    (cc.Find(string.Format($"actualBaudrate"), true)[0] as TextBox).Text =
+                                    (cc.Find("actualBaudrate", true)[0] as TextBox).Text =
                                         "19200 baud";
                                     break;
                                 case 0x02:
-                                    (cc.Find(string.Format($"actualBaudrate"), true)[0] as TextBox).Text =
+                                    (cc.Find("actualBaudrate", true)[0] as TextBox).Text =
                                         "4800 baud";
                                     break;
                                 case 0x03:
-                                    (cc.Find(string.Format($"actualBaudrate"), true)[0] as TextBox).Text =
+                                    (cc.Find("actualBaudrate", true)[0] as TextBox).Text =
                                         "57600 baud";
                                     break;
                                 case 0x04:
-                                    (cc.Find(string.Format($"actualBaudrate"), true)[0] as TextBox).Text =
+                                    (cc.Find("actualBaudrate", true)[0] as TextBox).Text =
                                     "76800 baud";
                                     break;
                                 case 0x05:
-                                    (cc.Find(string.Format($"actualBaudrate"), true)[0] as TextBox).Text =
+                                    (cc.Find("actualBaudrate", true)[0] as TextBox).Text =
                                         "38400 baud";
                                     break;
                                 case 0x06:
-                                    (cc.Find(string.Format($"actualBaudrate"), true)[0] as TextBox).Text =
+                                    (cc.Find("actualBaudrate", true)[0] as TextBox).Text =
                                         "9600 baud";
                                     break;
                                 case 0x07:
-                                    (cc.Find(string.Format($"actualBaudrate"), true)[0] as TextBox).Text =
+                                    (cc.Find("actualBaudrate", true)[0] as TextBox).Text =
                                         "115200 baud";
                                     break;
                                 default:
-                                    (cc.Find(string.Format($"actualBaudrate"), true)[0] as TextBox).Text =
-                                        ((ushort)registers[string.Format($"USER_BAUDRATE")].value * 10).ToString() +
+                                    (cc.Find("actualBaudrate", true)[0] as TextBox).Text =
+                                        ((ushort)registers["USER_BAUDRATE"].value * 10).ToString() +
                                         " baud";
                                     break;
                             }
@@ -1817,7 +1817,7 @@ namespace MixConfigurator.Modules
                                     cfgProtocolType = "Unknown";
                                     break;
                             }
-                            (cc.Find(string.Format($"ProtocolType"), true)[0] as TextBox).Text =
+                            (cc.Find("ProtocolType", true)[0] as TextBox).Text =
                                 cfgProtocolType;
                             if (isIpModule)
                             {
@@ -1839,69 +1839,69 @@ namespace MixConfigurator.Modules
                             // fields are locked and show fixed defaults.
                             if (cfgProtocolType.Contains("Modbus"))
                             {
-                                (cc.Find(string.Format($"stopbits"), true)[0] as ComboBox).Enabled = true;
-                                (cc.Find(string.Format($"databits"), true)[0] as ComboBox).Enabled = true;
-                                (cc.Find(string.Format($"parity"), true)[0] as ComboBox).Enabled = true;
-                                (cc.Find(string.Format($"response"), true)[0] as TextBox).Enabled = true;
+                                (cc.Find("stopbits", true)[0] as ComboBox).Enabled = true;
+                                (cc.Find("databits", true)[0] as ComboBox).Enabled = true;
+                                (cc.Find("parity", true)[0] as ComboBox).Enabled = true;
+                                (cc.Find("response", true)[0] as TextBox).Enabled = true;
 
                                 // STOP_BITS minus 1 gives 0/1 for plain values or 256/257 when the
                                 // biasing bit is set. Both map to combo index 0/1, and any other
                                 // value leaves the selection unchanged.
                                 switch ((ushort)registers["STOP_BITS"].value - 1)
                                 {
-                                    case 0: (cc.Find(string.Format($"stopbits"), true)[0] as ComboBox).SelectedIndex = (ushort)registers[string.Format($"STOP_BITS")].value - 1; break;
-                                    case 1: (cc.Find(string.Format($"stopbits"), true)[0] as ComboBox).SelectedIndex = (ushort)registers[string.Format($"STOP_BITS")].value - 1; break;
-                                    case 256: (cc.Find(string.Format($"stopbits"), true)[0] as ComboBox).SelectedIndex = 0; break;
-                                    case 257: (cc.Find(string.Format($"stopbits"), true)[0] as ComboBox).SelectedIndex = 1; break;
+                                    case 0: (cc.Find("stopbits", true)[0] as ComboBox).SelectedIndex = (ushort)registers["STOP_BITS"].value - 1; break;
+                                    case 1: (cc.Find("stopbits", true)[0] as ComboBox).SelectedIndex = (ushort)registers["STOP_BITS"].value - 1; break;
+                                    case 256: (cc.Find("stopbits", true)[0] as ComboBox).SelectedIndex = 0; break;
+                                    case 257: (cc.Find("stopbits", true)[0] as ComboBox).SelectedIndex = 1; break;
                                 }
-                                (cc.Find(string.Format($"databits"), true)[0] as ComboBox).SelectedIndex =
-                                    (ushort)registers[string.Format($"DATA_BITS")].value - 7;
-                                (cc.Find(string.Format($"parity"), true)[0] as ComboBox).SelectedIndex =
-                                    (ushort)registers[string.Format($"PARITY_BITS")].value;
-                                (cc.Find(string.Format($"response"), true)[0] as TextBox).Text = ((ushort)registers[string.Format($"RESPONSE_DELAY")].value).ToString();
+                                (cc.Find("databits", true)[0] as ComboBox).SelectedIndex =
+                                    (ushort)registers["DATA_BITS"].value - 7;
+                                (cc.Find("parity", true)[0] as ComboBox).SelectedIndex =
+                                    (ushort)registers["PARITY_BITS"].value;
+                                (cc.Find("response", true)[0] as TextBox).Text = ((ushort)registers["RESPONSE_DELAY"].value).ToString();
                             }
                             else
                             {
-                                (cc.Find(string.Format($"stopbits"), true)[0] as ComboBox).Enabled = false;
-                                (cc.Find(string.Format($"databits"), true)[0] as ComboBox).Enabled = false;
-                                (cc.Find(string.Format($"parity"), true)[0] as ComboBox).Enabled = false;
-                                (cc.Find(string.Format($"response"), true)[0] as TextBox).Enabled = false;
+                                (cc.Find("stopbits", true)[0] as ComboBox).Enabled = false;
+                                (cc.Find("databits", true)[0] as ComboBox).Enabled = false;
+                                (cc.Find("parity", true)[0] as ComboBox).Enabled = false;
+                                (cc.Find("response", true)[0] as TextBox).Enabled = false;
 
-                                (cc.Find(string.Format($"stopbits"), true)[0] as ComboBox).Text = string.Format($"1");
-                                (cc.Find(string.Format($"databits"), true)[0] as ComboBox).Text = string.Format($"8");
-                                (cc.Find(string.Format($"parity"), true)[0] as ComboBox).Text = string.Format($"None");
-                                (cc.Find(string.Format($"response"), true)[0] as TextBox).Text = string.Format($"0");
+                                (cc.Find("stopbits", true)[0] as ComboBox).Text = "1";
+                                (cc.Find("databits", true)[0] as ComboBox).Text = "8";
+                                (cc.Find("parity", true)[0] as ComboBox).Text = "None";
+                                (cc.Find("response", true)[0] as TextBox).Text = "0";
                             }
                         }
                         else
-                            (cc.Find(string.Format($"actualBaudrate"), true)[0] as TextBox).Text =
-                                        ((ushort)registers[string.Format($"USER_BAUDRATE")].value * 10).ToString() +
+                            (cc.Find("actualBaudrate", true)[0] as TextBox).Text =
+                                        ((ushort)registers["USER_BAUDRATE"].value * 10).ToString() +
                                         " baud";
 
                         // All-ones in both words means "no explicit ID". The shown default is then
                         // 826000 plus the DIP address, or 826128 plus it for a serial slave. For
                         // example, DIP 12 as a slave gives 826140.
-                        uint newValue = ((uint)(ushort)registers[string.Format($"BACNET_DEVICE_ID_HI")].value << 16) + (ushort)registers[string.Format($"BACNET_DEVICE_ID_LO")].value;
+                        uint newValue = ((uint)(ushort)registers["BACNET_DEVICE_ID_HI"].value << 16) + (ushort)registers["BACNET_DEVICE_ID_LO"].value;
                         if (newValue == 0xffffffff)
                         {
                             if (isBacNetSlave && !isIpModule)
-                                (cc.Find(string.Format($"BacnetId"), true)[0] as TextBox).Text = (826128 + (ushort)registers[string.Format($"ADDR_DIP_SWITCH")].value).ToString();
+                                (cc.Find("BacnetId", true)[0] as TextBox).Text = (826128 + (ushort)registers["ADDR_DIP_SWITCH"].value).ToString();
                             else
-                                (cc.Find(string.Format($"BacnetId"), true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + (ushort)registers[string.Format(isIpModule ? $"ADDR_DIP_BACNET" : $"ADDR_DIP_SWITCH")].value).ToString();
+                                (cc.Find("BacnetId", true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + (ushort)registers[string.Format(isIpModule ? $"ADDR_DIP_BACNET" : $"ADDR_DIP_SWITCH")].value).ToString();
                         }
                         else
-                            (cc.Find(string.Format($"BacnetId"), true)[0] as TextBox).Text =
+                            (cc.Find("BacnetId", true)[0] as TextBox).Text =
                                     newValue.ToString();
                         if (!isIpModule)
-                            (cc.Find(string.Format($"ModbusAddress"), true)[0] as TextBox).Text =
-                                    ((ushort)registers[string.Format($"ADDR_DIP_SWITCH")].value).ToString();
+                            (cc.Find("ModbusAddress", true)[0] as TextBox).Text =
+                                    ((ushort)registers["ADDR_DIP_SWITCH"].value).ToString();
 
-                        (cc.Find(string.Format($"baudrate"), true)[0] as TextBox).Text =
-                                    ((ushort)registers[string.Format($"USER_BAUDRATE")].value).ToString();
+                        (cc.Find("baudrate", true)[0] as TextBox).Text =
+                                    ((ushort)registers["USER_BAUDRATE"].value).ToString();
 
-                        int m = (ushort)(registers[string.Format($"MODULE_TYPE_VERSION")].value ?? 0) & ~0x00ff;
+                        int m = (ushort)(registers["MODULE_TYPE_VERSION"].value ?? 0) & ~0x00ff;
                         m = (m >> 8);
-                        (cc.Find(string.Format($"FirmwareVersion"), true)[0] as Label).Text =
+                        (cc.Find("FirmwareVersion", true)[0] as Label).Text =
                             string.Format($"{m / 10}.{m % 10}");
                         // The hardware version register exists from firmware 5.6. It is encoded
                         // like the firmware version, so 12 shows as 1.2.
@@ -1915,17 +1915,17 @@ namespace MixConfigurator.Modules
                             (cc.Find("HARDWARE_VERSION", true)[0] as Label).Text = "Not supported by this firmware";
                         }
 
-                        (cc.Find(string.Format($"RECEIVED_FRAMES_COUNTER"), true)[0] as TextBox).Text =
-                            ((uint)(registers[string.Format($"RECEIVED_FRAMES_COUNTER")].value ?? (uint)0)).ToString();
-                        (cc.Find(string.Format($"ERROR_FRAMES_COUNTER"), true)[0] as TextBox).Text =
-                            ((uint)(registers[string.Format($"ERROR_FRAMES_COUNTER")].value ?? (uint)0)).ToString();
-                        (cc.Find(string.Format($"TRANSMITTED_FRAME_COUNTER"), true)[0] as TextBox).Text =
-                            ((uint)(registers[string.Format($"TRANSMITTED_FRAME_COUNTER")].value ?? (uint)0)).ToString();
+                        (cc.Find("RECEIVED_FRAMES_COUNTER", true)[0] as TextBox).Text =
+                            ((uint)(registers["RECEIVED_FRAMES_COUNTER"].value ?? (uint)0)).ToString();
+                        (cc.Find("ERROR_FRAMES_COUNTER", true)[0] as TextBox).Text =
+                            ((uint)(registers["ERROR_FRAMES_COUNTER"].value ?? (uint)0)).ToString();
+                        (cc.Find("TRANSMITTED_FRAME_COUNTER", true)[0] as TextBox).Text =
+                            ((uint)(registers["TRANSMITTED_FRAME_COUNTER"].value ?? (uint)0)).ToString();
                         // Uptime joins two words: HI=1, LO=4464 gives 65536+4464 = 70000 s, shown
                         // as 19:26:40.
-                        uint liveTime = ((uint)(ushort)registers[string.Format($"LIVE_TIME_HI")].value << 16) + (ushort)registers[string.Format($"LIVE_TIME_LO")].value;
+                        uint liveTime = ((uint)(ushort)registers["LIVE_TIME_HI"].value << 16) + (ushort)registers["LIVE_TIME_LO"].value;
                         TimeSpan time = TimeSpan.FromSeconds(liveTime);
-                        (cc.Find(string.Format($"LIVE_TIME"), true)[0] as TextBox).Text = time.ToString();
+                        (cc.Find("LIVE_TIME", true)[0] as TextBox).Text = time.ToString();
                         break;
 
                     default:
@@ -1962,9 +1962,9 @@ namespace MixConfigurator.Modules
                                     (cc.Find(string.Format($"UI{b}Resistance"), true)[0] as Label).Text =
                                         string.Format($"{value}" + " Ω");
                                     (cc.Find(string.Format($"UI{b}Temperature"), true)[0] as Label).Text =
-                                        string.Format($"N/A");
+                                        "N/A";
                                     (cc.Find(string.Format($"UI{b}Voltage"), true)[0] as Label).Text =
-                                        string.Format($"N/A");
+                                        "N/A";
                                     break;
                                 case (ushort)62: // celsius
                                 case (ushort)64: // fahrenheit
@@ -1972,17 +1972,17 @@ namespace MixConfigurator.Modules
                                     (cc.Find(string.Format($"UI{b}Temperature"), true)[0] as Label).Text =
                                         string.Format($"{value} {unit}");
                                     (cc.Find(string.Format($"UI{b}Resistance"), true)[0] as Label).Text =
-                                        string.Format($"N/A");
+                                        "N/A";
                                     (cc.Find(string.Format($"UI{b}Voltage"), true)[0] as Label).Text =
-                                        string.Format($"N/A");
+                                        "N/A";
                                     break;
                                 case (ushort)124: // milivolts
                                     (cc.Find(string.Format($"UI{b}Voltage"), true)[0] as Label).Text =
                                         string.Format(value + " mV");
                                     (cc.Find(string.Format($"UI{b}Resistance"), true)[0] as Label).Text =
-                                        string.Format($"N/A");
+                                        "N/A";
                                     (cc.Find(string.Format($"UI{b}Temperature"), true)[0] as Label).Text =
-                                        string.Format($"N/A");
+                                        "N/A";
                                     break;
                             }
 
@@ -2090,8 +2090,8 @@ namespace MixConfigurator.Modules
                         }
                         // UP-TIME holds seconds, shown as a time span.
                         TimeSpan ts = TimeSpan.FromSeconds(Convert.ToDouble(registers["UP-TIME"].value));
-                        (cc.Find(string.Format($"LIVE_TIME"), true)[0] as TextBox).Text = ts.ToString();
-                        (cc.Find(string.Format($"FirmwareVersion"), true)[0] as Label).Text =
+                        (cc.Find("LIVE_TIME", true)[0] as TextBox).Text = ts.ToString();
+                        (cc.Find("FirmwareVersion", true)[0] as Label).Text =
                             registers["FIRMWARE-VERSION"].value.ToString();
                         break;
 
@@ -2113,7 +2113,7 @@ namespace MixConfigurator.Modules
             Control.ControlCollection cc = getControls().Controls;
             if (!isBacnetModule)
             {
-                int n = (ushort)(registers[string.Format($"MODULE_TYPE_VERSION")].value ?? (ushort)0) & ~0x00ff;
+                int n = (ushort)(registers["MODULE_TYPE_VERSION"].value ?? (ushort)0) & ~0x00ff;
                 n = (n >> 8);
                 Version firmwareVersion = new Version($"{n / 10}.{n % 10}");
                 switch (pageId)
@@ -2127,7 +2127,7 @@ namespace MixConfigurator.Modules
                             if (specialRegisters[string.Format($"UCI{b + 1}")].status == RegisterStatus.Unblocked && firmwareVersion >= new Version("5.0"))
                                 (cc.Find(string.Format($"UCI{b + 1}"), true)[0] as TextBox).Text = specialRegisters[string.Format($"UCI{b + 1}")].value.ToString();
                             (cc.Find(string.Format($"UI{b}State"), true)[0] as SFAR.LED.LED).Active =
-                                Convert.ToBoolean((ushort)(registers[string.Format($"UNIVERSAL_INPUT_FLAG")].value ?? (ushort)0) &
+                                Convert.ToBoolean((ushort)(registers["UNIVERSAL_INPUT_FLAG"].value ?? (ushort)0) &
                                                   (1 << (b)));
                             (cc.Find(string.Format($"UI{b}Voltage"), true)[0] as Label).Text =
                                 string.Format($"{((ushort)(registers[string.Format($"UI{b}_VOLTAGE")].value ?? (ushort)0)).ToString()} mV");
@@ -2140,7 +2140,7 @@ namespace MixConfigurator.Modules
 
                             if (UIConfig.SensorTypes.SensorsWith16BitAccuracy.Contains(sensortypeIndex))
                             {
-                                int f = (ushort)(registers[string.Format($"MODULE_TYPE_VERSION")].value ?? (ushort)0) & ~0x00ff;
+                                int f = (ushort)(registers["MODULE_TYPE_VERSION"].value ?? (ushort)0) & ~0x00ff;
                                 f = (f >> 8);
                                 Version fw = new Version($"{f / 10}.{f % 10}");
                                 if (fw >= new Version("4.0"))
@@ -2162,10 +2162,10 @@ namespace MixConfigurator.Modules
                             if (registers[string.Format($"UI{b + 1}_FILTER_CFG")].status == RegisterStatus.Unblocked)
                                 (cc.Find(string.Format($"UI{b}Filter"), true)[0] as TextBox).Text =
                                     ((ushort)registers[string.Format($"UI{b + 1}_FILTER_CFG")].value).ToString();
-                            if (registers[string.Format($"UNIVERSAL_INPUT_RESOLUTION_FLAG")].status ==
+                            if (registers["UNIVERSAL_INPUT_RESOLUTION_FLAG"].status ==
                                 RegisterStatus.Unblocked)
                             {
-                                if (Convert.ToBoolean(((ushort)registers[string.Format($"UNIVERSAL_INPUT_RESOLUTION_FLAG")].value) & (1 << (b))))
+                                if (Convert.ToBoolean(((ushort)registers["UNIVERSAL_INPUT_RESOLUTION_FLAG"].value) & (1 << (b))))
                                 {
                                     (cc.Find(string.Format($"UI{b}Resolution12"), true)[0] as RadioButton).Checked =
                                         false;
@@ -2184,42 +2184,42 @@ namespace MixConfigurator.Modules
                         break;
 
                     case 1:
-                        if (registers[string.Format($"CFG_DIP_SWITCH")].value != null)
+                        if (registers["CFG_DIP_SWITCH"].value != null)
                         {
-                            ushort cfgDIPSwitch = (ushort)registers[string.Format($"CFG_DIP_SWITCH")].value;
+                            ushort cfgDIPSwitch = (ushort)registers["CFG_DIP_SWITCH"].value;
                             switch (cfgDIPSwitch & 0x7)
                             {
                                 case 0x01:
-                                    (cc.Find(string.Format($"actualBaudrate"), true)[0] as TextBox).Text =
+                                    (cc.Find("actualBaudrate", true)[0] as TextBox).Text =
                                         "19200 baud";
                                     break;
                                 case 0x02:
-                                    (cc.Find(string.Format($"actualBaudrate"), true)[0] as TextBox).Text =
+                                    (cc.Find("actualBaudrate", true)[0] as TextBox).Text =
                                         "4800 baud";
                                     break;
                                 case 0x03:
-                                    (cc.Find(string.Format($"actualBaudrate"), true)[0] as TextBox).Text =
+                                    (cc.Find("actualBaudrate", true)[0] as TextBox).Text =
                                         "57600 baud";
                                     break;
                                 case 0x04:
-                                    (cc.Find(string.Format($"actualBaudrate"), true)[0] as TextBox).Text =
+                                    (cc.Find("actualBaudrate", true)[0] as TextBox).Text =
                                        "76800 baud";
                                     break;
                                 case 0x05:
-                                    (cc.Find(string.Format($"actualBaudrate"), true)[0] as TextBox).Text =
+                                    (cc.Find("actualBaudrate", true)[0] as TextBox).Text =
                                         "38400 baud";
                                     break;
                                 case 0x06:
-                                    (cc.Find(string.Format($"actualBaudrate"), true)[0] as TextBox).Text =
+                                    (cc.Find("actualBaudrate", true)[0] as TextBox).Text =
                                         "9600 baud";
                                     break;
                                 case 0x07:
-                                    (cc.Find(string.Format($"actualBaudrate"), true)[0] as TextBox).Text =
+                                    (cc.Find("actualBaudrate", true)[0] as TextBox).Text =
                                         "115200 baud";
                                     break;
                                 default:
-                                    (cc.Find(string.Format($"actualBaudrate"), true)[0] as TextBox).Text =
-                                        ((ushort)registers[string.Format($"USER_BAUDRATE")].value * 10).ToString() +
+                                    (cc.Find("actualBaudrate", true)[0] as TextBox).Text =
+                                        ((ushort)registers["USER_BAUDRATE"].value * 10).ToString() +
                                         " baud";
                                     break;
                             }
@@ -2247,7 +2247,7 @@ namespace MixConfigurator.Modules
                                     cfgProtocolType = "Unknown";
                                     break;
                             }
-                            (cc.Find(string.Format($"ProtocolType"), true)[0] as TextBox).Text =
+                            (cc.Find("ProtocolType", true)[0] as TextBox).Text =
                                 cfgProtocolType;
 
                             if (isIpModule)
@@ -2270,80 +2270,80 @@ namespace MixConfigurator.Modules
 
                             if (cfgProtocolType.Contains("Modbus"))
                             {
-                                (cc.Find(string.Format($"stopbits"), true)[0] as ComboBox).Enabled = true;
-                                (cc.Find(string.Format($"databits"), true)[0] as ComboBox).Enabled = true;
-                                (cc.Find(string.Format($"parity"), true)[0] as ComboBox).Enabled = true;
-                                (cc.Find(string.Format($"response"), true)[0] as TextBox).Enabled = true;
+                                (cc.Find("stopbits", true)[0] as ComboBox).Enabled = true;
+                                (cc.Find("databits", true)[0] as ComboBox).Enabled = true;
+                                (cc.Find("parity", true)[0] as ComboBox).Enabled = true;
+                                (cc.Find("response", true)[0] as TextBox).Enabled = true;
 
-                                if (registers[string.Format($"STOP_BITS")].status == RegisterStatus.Unblocked) {
+                                if (registers["STOP_BITS"].status == RegisterStatus.Unblocked) {
                                     switch ((ushort)registers["STOP_BITS"].value - 1)
                                     {
-                                        case 0: (cc.Find(string.Format($"stopbits"), true)[0] as ComboBox).SelectedIndex = (ushort)registers[string.Format($"STOP_BITS")].value - 1; break;
-                                        case 1: (cc.Find(string.Format($"stopbits"), true)[0] as ComboBox).SelectedIndex = (ushort)registers[string.Format($"STOP_BITS")].value - 1; break;
-                                        case 256: (cc.Find(string.Format($"stopbits"), true)[0] as ComboBox).SelectedIndex = 0; break;
-                                        case 257: (cc.Find(string.Format($"stopbits"), true)[0] as ComboBox).SelectedIndex = 1; break;
+                                        case 0: (cc.Find("stopbits", true)[0] as ComboBox).SelectedIndex = (ushort)registers["STOP_BITS"].value - 1; break;
+                                        case 1: (cc.Find("stopbits", true)[0] as ComboBox).SelectedIndex = (ushort)registers["STOP_BITS"].value - 1; break;
+                                        case 256: (cc.Find("stopbits", true)[0] as ComboBox).SelectedIndex = 0; break;
+                                        case 257: (cc.Find("stopbits", true)[0] as ComboBox).SelectedIndex = 1; break;
                                     }
                                 }
-                                if (registers[string.Format($"DATA_BITS")].status == RegisterStatus.Unblocked)
-                                    (cc.Find(string.Format($"databits"), true)[0] as ComboBox).SelectedIndex =
-                                        (ushort)registers[string.Format($"DATA_BITS")].value - 7;
-                                if (registers[string.Format($"PARITY_BITS")].status == RegisterStatus.Unblocked)
-                                    (cc.Find(string.Format($"parity"), true)[0] as ComboBox).SelectedIndex =
-                                        (ushort)registers[string.Format($"PARITY_BITS")].value;
-                                if (registers[string.Format($"RESPONSE_DELAY")].status == RegisterStatus.Unblocked)
-                                    (cc.Find(string.Format($"response"), true)[0] as TextBox).Text = ((ushort)registers[string.Format($"RESPONSE_DELAY")].value).ToString();
+                                if (registers["DATA_BITS"].status == RegisterStatus.Unblocked)
+                                    (cc.Find("databits", true)[0] as ComboBox).SelectedIndex =
+                                        (ushort)registers["DATA_BITS"].value - 7;
+                                if (registers["PARITY_BITS"].status == RegisterStatus.Unblocked)
+                                    (cc.Find("parity", true)[0] as ComboBox).SelectedIndex =
+                                        (ushort)registers["PARITY_BITS"].value;
+                                if (registers["RESPONSE_DELAY"].status == RegisterStatus.Unblocked)
+                                    (cc.Find("response", true)[0] as TextBox).Text = ((ushort)registers["RESPONSE_DELAY"].value).ToString();
                             }
                             else
                             {
-                                (cc.Find(string.Format($"stopbits"), true)[0] as ComboBox).Enabled = false;
-                                (cc.Find(string.Format($"databits"), true)[0] as ComboBox).Enabled = false;
-                                (cc.Find(string.Format($"parity"), true)[0] as ComboBox).Enabled = false;
-                                (cc.Find(string.Format($"response"), true)[0] as TextBox).Enabled = false;
+                                (cc.Find("stopbits", true)[0] as ComboBox).Enabled = false;
+                                (cc.Find("databits", true)[0] as ComboBox).Enabled = false;
+                                (cc.Find("parity", true)[0] as ComboBox).Enabled = false;
+                                (cc.Find("response", true)[0] as TextBox).Enabled = false;
 
-                                (cc.Find(string.Format($"stopbits"), true)[0] as ComboBox).Text = string.Format($"1");
-                                (cc.Find(string.Format($"databits"), true)[0] as ComboBox).Text = string.Format($"8");
-                                (cc.Find(string.Format($"parity"), true)[0] as ComboBox).Text = string.Format($"None");
-                                (cc.Find(string.Format($"response"), true)[0] as TextBox).Text = string.Format($"0");
+                                (cc.Find("stopbits", true)[0] as ComboBox).Text = "1";
+                                (cc.Find("databits", true)[0] as ComboBox).Text = "8";
+                                (cc.Find("parity", true)[0] as ComboBox).Text = "None";
+                                (cc.Find("response", true)[0] as TextBox).Text = "0";
                             }
                         }
                         else
-                            (cc.Find(string.Format($"actualBaudrate"), true)[0] as TextBox).Text =
-                                    ((ushort)registers[string.Format($"USER_BAUDRATE")].value * 10).ToString() +
+                            (cc.Find("actualBaudrate", true)[0] as TextBox).Text =
+                                    ((ushort)registers["USER_BAUDRATE"].value * 10).ToString() +
                                     " baud";
 
                         if (!isIpModule)
                         {
                             // The ID is refreshed only when neither half is being edited, so a
                             // half-finished edit is not mixed with device data.
-                            if (registers[string.Format($"BACNET_DEVICE_ID_LO")].status == RegisterStatus.Unblocked &&
-                                registers[string.Format($"BACNET_DEVICE_ID_HI")].status == RegisterStatus.Unblocked)
+                            if (registers["BACNET_DEVICE_ID_LO"].status == RegisterStatus.Unblocked &&
+                                registers["BACNET_DEVICE_ID_HI"].status == RegisterStatus.Unblocked)
                             {
-                                uint newValue = ((uint)(ushort)registers[string.Format($"BACNET_DEVICE_ID_HI")].value << 16) +
-                                            (ushort)registers[string.Format($"BACNET_DEVICE_ID_LO")].value;
+                                uint newValue = ((uint)(ushort)registers["BACNET_DEVICE_ID_HI"].value << 16) +
+                                            (ushort)registers["BACNET_DEVICE_ID_LO"].value;
                                 if (newValue == 0xffffffff)
                                 {
                                     // Unlike the page-by-page refresh, this ignores the IP flag,
                                     // but the block only runs for non-IP modules anyway.
                                     if (isBacNetSlave)
-                                        (cc.Find(string.Format($"BacnetId"), true)[0] as TextBox).Text = (826128 + (ushort)registers[string.Format($"ADDR_DIP_SWITCH")].value).ToString();
+                                        (cc.Find("BacnetId", true)[0] as TextBox).Text = (826128 + (ushort)registers["ADDR_DIP_SWITCH"].value).ToString();
                                     else
-                                        (cc.Find(string.Format($"BacnetId"), true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + (ushort)registers[string.Format(isIpModule ? $"ADDR_DIP_BACNET" : $"ADDR_DIP_SWITCH")].value).ToString();
+                                        (cc.Find("BacnetId", true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + (ushort)registers[string.Format(isIpModule ? $"ADDR_DIP_BACNET" : $"ADDR_DIP_SWITCH")].value).ToString();
                                 }
                                 else
-                                    (cc.Find(string.Format($"BacnetId"), true)[0] as TextBox).Text =
+                                    (cc.Find("BacnetId", true)[0] as TextBox).Text =
                                             newValue.ToString();
                             }
-                            (cc.Find(string.Format($"ModbusAddress"), true)[0] as TextBox).Text =
-                                ((ushort)registers[string.Format($"ADDR_DIP_SWITCH")].value).ToString();
+                            (cc.Find("ModbusAddress", true)[0] as TextBox).Text =
+                                ((ushort)registers["ADDR_DIP_SWITCH"].value).ToString();
                         }
 
                         if (registers["USER_BAUDRATE"].status == RegisterStatus.Unblocked)
-                            (cc.Find(string.Format($"baudrate"), true)[0] as TextBox).Text =
-                                ((ushort)registers[string.Format($"USER_BAUDRATE")].value).ToString();
+                            (cc.Find("baudrate", true)[0] as TextBox).Text =
+                                ((ushort)registers["USER_BAUDRATE"].value).ToString();
 
-                        int m = (ushort)(registers[string.Format($"MODULE_TYPE_VERSION")].value ?? (ushort)0) & ~0x00ff;
+                        int m = (ushort)(registers["MODULE_TYPE_VERSION"].value ?? (ushort)0) & ~0x00ff;
                         m = (m >> 8);
-                        (cc.Find(string.Format($"FirmwareVersion"), true)[0] as Label).Text =
+                        (cc.Find("FirmwareVersion", true)[0] as Label).Text =
                             string.Format($"{m / 10}.{m % 10}");
                         if (firmwareVersion >= new Version("5.6"))
                         {
@@ -2354,15 +2354,15 @@ namespace MixConfigurator.Modules
                         {
                             (cc.Find("HARDWARE_VERSION", true)[0] as Label).Text = "Not supported by this firmware";
                         }
-                        (cc.Find(string.Format($"RECEIVED_FRAMES_COUNTER"), true)[0] as TextBox).Text =
-                            ((uint)(registers[string.Format($"RECEIVED_FRAMES_COUNTER")].value ?? (uint)0)).ToString();
-                        (cc.Find(string.Format($"ERROR_FRAMES_COUNTER"), true)[0] as TextBox).Text =
-                            ((uint)(registers[string.Format($"ERROR_FRAMES_COUNTER")].value ?? (uint)0)).ToString();
-                        (cc.Find(string.Format($"TRANSMITTED_FRAME_COUNTER"), true)[0] as TextBox).Text =
-                            ((uint)(registers[string.Format($"TRANSMITTED_FRAME_COUNTER")].value ?? (uint)0)).ToString();
-                        uint liveTime = ((uint)(ushort)registers[string.Format($"LIVE_TIME_HI")].value << 16) + (ushort)registers[string.Format($"LIVE_TIME_LO")].value;
+                        (cc.Find("RECEIVED_FRAMES_COUNTER", true)[0] as TextBox).Text =
+                            ((uint)(registers["RECEIVED_FRAMES_COUNTER"].value ?? (uint)0)).ToString();
+                        (cc.Find("ERROR_FRAMES_COUNTER", true)[0] as TextBox).Text =
+                            ((uint)(registers["ERROR_FRAMES_COUNTER"].value ?? (uint)0)).ToString();
+                        (cc.Find("TRANSMITTED_FRAME_COUNTER", true)[0] as TextBox).Text =
+                            ((uint)(registers["TRANSMITTED_FRAME_COUNTER"].value ?? (uint)0)).ToString();
+                        uint liveTime = ((uint)(ushort)registers["LIVE_TIME_HI"].value << 16) + (ushort)registers["LIVE_TIME_LO"].value;
                         TimeSpan time = TimeSpan.FromSeconds(liveTime);
-                        (cc.Find(string.Format($"LIVE_TIME"), true)[0] as TextBox).Text = time.ToString();
+                        (cc.Find("LIVE_TIME", true)[0] as TextBox).Text = time.ToString();
                         break;
 
                     default:
@@ -2403,9 +2403,9 @@ namespace MixConfigurator.Modules
                                     (cc.Find(string.Format($"UI{b}Resistance"), true)[0] as Label).Text =
                                         string.Format($"{value}" + " Ω");
                                     (cc.Find(string.Format($"UI{b}Temperature"), true)[0] as Label).Text =
-                                        string.Format($"N/A");
+                                        "N/A";
                                     (cc.Find(string.Format($"UI{b}Voltage"), true)[0] as Label).Text =
-                                        string.Format($"N/A");
+                                        "N/A";
                                     break;
                                 case (ushort)62: // celsius
                                 case (ushort)64: // fahrenheit
@@ -2413,17 +2413,17 @@ namespace MixConfigurator.Modules
                                     (cc.Find(string.Format($"UI{b}Temperature"), true)[0] as Label).Text =
                                         string.Format($"{value} {unit}");
                                     (cc.Find(string.Format($"UI{b}Resistance"), true)[0] as Label).Text =
-                                        string.Format($"N/A");
+                                        "N/A";
                                     (cc.Find(string.Format($"UI{b}Voltage"), true)[0] as Label).Text =
-                                        string.Format($"N/A");
+                                        "N/A";
                                     break;
                                 case (ushort)124:
                                     (cc.Find(string.Format($"UI{b}Voltage"), true)[0] as Label).Text =
                                         string.Format(value + " mV");
                                     (cc.Find(string.Format($"UI{b}Resistance"), true)[0] as Label).Text =
-                                        string.Format($"N/A");
+                                        "N/A";
                                     (cc.Find(string.Format($"UI{b}Temperature"), true)[0] as Label).Text =
-                                        string.Format($"N/A");
+                                        "N/A";
                                     break;
                             }
 
@@ -2535,10 +2535,10 @@ namespace MixConfigurator.Modules
                             }
                         }
                         TimeSpan ts = TimeSpan.FromSeconds(Convert.ToDouble(registers["UP-TIME"].value));
-                        (cc.Find(string.Format($"LIVE_TIME"), true)[0] as TextBox).Text =
+                        (cc.Find("LIVE_TIME", true)[0] as TextBox).Text =
                             ts.ToString();
 
-                        (cc.Find(string.Format($"FirmwareVersion"), true)[0] as Label).Text =
+                        (cc.Find("FirmwareVersion", true)[0] as Label).Text =
                             registers["FIRMWARE-VERSION"].value.ToString();
                         break;
 
@@ -2573,32 +2573,32 @@ namespace MixConfigurator.Modules
                         uiSwitchRegValue |= (ushort)(1 << b);
                     }
                 }
-                r = registers[string.Format($"UNIVERSAL_INPUT_RESOLUTION_FLAG")];
+                r = registers["UNIVERSAL_INPUT_RESOLUTION_FLAG"];
                 r.value = uiSwitchRegValue;
-                registers[string.Format($"UNIVERSAL_INPUT_RESOLUTION_FLAG")] = r;
+                registers["UNIVERSAL_INPUT_RESOLUTION_FLAG"] = r;
 
-                r = registers[string.Format($"USER_BAUDRATE")];
+                r = registers["USER_BAUDRATE"];
                 ushort bdNewValue = 0;
-                ushort.TryParse((cc.Find(string.Format($"baudrate"), true)[0] as TextBox).Text, out bdNewValue);
+                ushort.TryParse((cc.Find("baudrate", true)[0] as TextBox).Text, out bdNewValue);
                 r.value = bdNewValue;
-                registers[string.Format($"USER_BAUDRATE")] = r;
+                registers["USER_BAUDRATE"] = r;
 
-                r = registers[string.Format($"STOP_BITS")];
+                r = registers["STOP_BITS"];
                 // Rebuilt from the combo index, keeping a biasing bit 8 held in STOP_BITS.
-                r.value = (ushort)(((cc.Find(string.Format($"stopbits"), true)[0] as ComboBox).SelectedIndex + 1) | (Convert.ToUInt16(r.value) & (1 << 8)));
-                registers[string.Format($"STOP_BITS")] = r;
-                r = registers[string.Format($"DATA_BITS")];
-                r.value = (ushort)((cc.Find(string.Format($"databits"), true)[0] as ComboBox).SelectedIndex + 7);
-                registers[string.Format($"DATA_BITS")] = r;
-                r = registers[string.Format($"PARITY_BITS")];
-                r.value = (ushort)(cc.Find(string.Format($"parity"), true)[0] as ComboBox).SelectedIndex;
-                registers[string.Format($"PARITY_BITS")] = r;
+                r.value = (ushort)(((cc.Find("stopbits", true)[0] as ComboBox).SelectedIndex + 1) | (Convert.ToUInt16(r.value) & (1 << 8)));
+                registers["STOP_BITS"] = r;
+                r = registers["DATA_BITS"];
+                r.value = (ushort)((cc.Find("databits", true)[0] as ComboBox).SelectedIndex + 7);
+                registers["DATA_BITS"] = r;
+                r = registers["PARITY_BITS"];
+                r.value = (ushort)(cc.Find("parity", true)[0] as ComboBox).SelectedIndex;
+                registers["PARITY_BITS"] = r;
 
-                r = registers[string.Format($"RESPONSE_DELAY")];
+                r = registers["RESPONSE_DELAY"];
                 ushort resValue = 0;
-                ushort.TryParse((cc.Find(string.Format($"response"), true)[0] as TextBox).Text, out resValue);
+                ushort.TryParse((cc.Find("response", true)[0] as TextBox).Text, out resValue);
                 r.value = resValue;
-                registers[string.Format($"RESPONSE_DELAY")] = r;
+                registers["RESPONSE_DELAY"] = r;
             }
         }
 
@@ -2629,10 +2629,10 @@ namespace MixConfigurator.Modules
                                     uiSwitchRegValue |= (ushort)(0x1 << (b - 1));
                                 }
                             }
-                            Reg r = registers[string.Format($"UNIVERSAL_INPUT_RESOLUTION_FLAG")];
+                            Reg r = registers["UNIVERSAL_INPUT_RESOLUTION_FLAG"];
                             r.value = uiSwitchRegValue;
                             r.status = RegisterStatus.Changed;
-                            registers[string.Format($"UNIVERSAL_INPUT_RESOLUTION_FLAG")] = r;
+                            registers["UNIVERSAL_INPUT_RESOLUTION_FLAG"] = r;
                         }
 
                         for (byte b = 0; b < noOfUI; b++)
@@ -2656,7 +2656,7 @@ namespace MixConfigurator.Modules
                             (cc.Find(string.Format($"UI{b}Temperature"), true)[0] as Label).Text = string.Format($"{((short)(registers[string.Format($"UI{b}_TEMP")].value ?? (short)0) / 10.0)} {this.universalInputTemperatureUnits[b]}");
                             (cc.Find(string.Format($"UI{b}Filter"), true)[0] as TextBox).Text =
                                     registers[string.Format($"UI{b + 1}_FILTER_CFG")].value.ToString();
-                            if (Convert.ToBoolean(Convert.ToUInt16(registers[string.Format($"UNIVERSAL_INPUT_RESOLUTION_FLAG")].value.ToString()) & (1 << b)))
+                            if (Convert.ToBoolean(Convert.ToUInt16(registers["UNIVERSAL_INPUT_RESOLUTION_FLAG"].value.ToString()) & (1 << b)))
                             {
                                 (cc.Find(string.Format($"UI{b}Resolution12"), true)[0] as RadioButton).Checked =
                                     false;
@@ -2691,56 +2691,56 @@ namespace MixConfigurator.Modules
                         // defaults and the ID shows the base default.
                         if (fileLoadedFromModbusDevice)
                         {
-                            (cc.Find(string.Format($"stopbits"), true)[0] as ComboBox).Enabled = true;
-                            (cc.Find(string.Format($"databits"), true)[0] as ComboBox).Enabled = true;
-                            (cc.Find(string.Format($"parity"), true)[0] as ComboBox).Enabled = true;
-                            (cc.Find(string.Format($"response"), true)[0] as TextBox).Enabled = true;
-                            (cc.Find(string.Format($"stopbits"), true)[0] as ComboBox).SelectedIndex =
-                                (Convert.ToUInt16(registers[string.Format($"STOP_BITS")].value.ToString()) & 0xff) - 1;
-                            (cc.Find(string.Format($"databits"), true)[0] as ComboBox).SelectedIndex =
-                                Convert.ToUInt16(registers[string.Format($"DATA_BITS")].value.ToString()) - 7;
-                            (cc.Find(string.Format($"parity"), true)[0] as ComboBox).SelectedIndex =
-                                Convert.ToUInt16(registers[string.Format($"PARITY_BITS")].value.ToString());
-                            (cc.Find(string.Format($"response"), true)[0] as TextBox).Text =
-                                registers[string.Format($"RESPONSE_DELAY")].value.ToString();
-                            uint newValue = ((uint)Convert.ToUInt16(registers[string.Format($"BACNET_DEVICE_ID_HI")].value) << 16) + Convert.ToUInt16(registers[string.Format($"BACNET_DEVICE_ID_LO")].value);
+                            (cc.Find("stopbits", true)[0] as ComboBox).Enabled = true;
+                            (cc.Find("databits", true)[0] as ComboBox).Enabled = true;
+                            (cc.Find("parity", true)[0] as ComboBox).Enabled = true;
+                            (cc.Find("response", true)[0] as TextBox).Enabled = true;
+                            (cc.Find("stopbits", true)[0] as ComboBox).SelectedIndex =
+                                (Convert.ToUInt16(registers["STOP_BITS"].value.ToString()) & 0xff) - 1;
+                            (cc.Find("databits", true)[0] as ComboBox).SelectedIndex =
+                                Convert.ToUInt16(registers["DATA_BITS"].value.ToString()) - 7;
+                            (cc.Find("parity", true)[0] as ComboBox).SelectedIndex =
+                                Convert.ToUInt16(registers["PARITY_BITS"].value.ToString());
+                            (cc.Find("response", true)[0] as TextBox).Text =
+                                registers["RESPONSE_DELAY"].value.ToString();
+                            uint newValue = ((uint)Convert.ToUInt16(registers["BACNET_DEVICE_ID_HI"].value) << 16) + Convert.ToUInt16(registers["BACNET_DEVICE_ID_LO"].value);
                             if (newValue == 0xffffffff)
                             {
                                 if (isBacNetSlave && !isIpModule)
-                                    (cc.Find(string.Format($"BacnetId"), true)[0] as TextBox).Text = (826128 + (ushort)Convert.ToUInt16(registers[string.Format($"ADDR_DIP_SWITCH")].value.ToString())).ToString();
+                                    (cc.Find("BacnetId", true)[0] as TextBox).Text = (826128 + (ushort)Convert.ToUInt16(registers["ADDR_DIP_SWITCH"].value.ToString())).ToString();
                                 else
-                                    (cc.Find(string.Format($"BacnetId"), true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + Convert.ToUInt16(registers[string.Format(isIpModule ? $"ADDR_DIP_BACNET" : $"ADDR_DIP_SWITCH")].value.ToString())).ToString();
+                                    (cc.Find("BacnetId", true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + Convert.ToUInt16(registers[string.Format(isIpModule ? $"ADDR_DIP_BACNET" : $"ADDR_DIP_SWITCH")].value.ToString())).ToString();
                             }
                             else
-                                (cc.Find(string.Format($"BacnetId"), true)[0] as TextBox).Text =
+                                (cc.Find("BacnetId", true)[0] as TextBox).Text =
                                         newValue.ToString();
                         }
                         else
                         {
-                            (cc.Find(string.Format($"stopbits"), true)[0] as ComboBox).Enabled = false;
-                            (cc.Find(string.Format($"databits"), true)[0] as ComboBox).Enabled = false;
-                            (cc.Find(string.Format($"parity"), true)[0] as ComboBox).Enabled = false;
-                            (cc.Find(string.Format($"response"), true)[0] as TextBox).Enabled = false;
+                            (cc.Find("stopbits", true)[0] as ComboBox).Enabled = false;
+                            (cc.Find("databits", true)[0] as ComboBox).Enabled = false;
+                            (cc.Find("parity", true)[0] as ComboBox).Enabled = false;
+                            (cc.Find("response", true)[0] as TextBox).Enabled = false;
 
-                            (cc.Find(string.Format($"stopbits"), true)[0] as ComboBox).Text = string.Format($"1");
-                            (cc.Find(string.Format($"databits"), true)[0] as ComboBox).Text = string.Format($"8");
-                            (cc.Find(string.Format($"parity"), true)[0] as ComboBox).Text = string.Format($"None");
-                            (cc.Find(string.Format($"response"), true)[0] as TextBox).Text = string.Format($"0");
-                            (cc.Find(string.Format($"BacnetId"), true)[0] as TextBox).Text = "826000";
+                            (cc.Find("stopbits", true)[0] as ComboBox).Text = "1";
+                            (cc.Find("databits", true)[0] as ComboBox).Text = "8";
+                            (cc.Find("parity", true)[0] as ComboBox).Text = "None";
+                            (cc.Find("response", true)[0] as TextBox).Text = "0";
+                            (cc.Find("BacnetId", true)[0] as TextBox).Text = "826000";
                         }
                         // BACnet files store the real baud rate, while Modbus stores it divided by
                         // 10. For example, 19200 from a BACnet file becomes 1920.
-                        int value = Convert.ToInt32(registers[string.Format($"USER_BAUDRATE")].value.ToString());
+                        int value = Convert.ToInt32(registers["USER_BAUDRATE"].value.ToString());
                         if (!fileLoadedFromModbusDevice)
                         {
                             value = value / 10;
-                            Reg r = registers[string.Format($"USER_BAUDRATE")];
+                            Reg r = registers["USER_BAUDRATE"];
                             r.value = value;
                             r.status = RegisterStatus.Changed;
-                            registers[string.Format($"USER_BAUDRATE")] = r;
+                            registers["USER_BAUDRATE"] = r;
                         }
-                        (cc.Find(string.Format($"baudrate"), true)[0] as TextBox).Text =
-                            registers[string.Format($"USER_BAUDRATE")].value.ToString();
+                        (cc.Find("baudrate", true)[0] as TextBox).Text =
+                            registers["USER_BAUDRATE"].value.ToString();
                         return;
                     case 2:
                         if (isIpModule)
@@ -2860,16 +2860,16 @@ namespace MixConfigurator.Modules
                         }
                         return;
                     case 1:
-                        int userBaudrate = Convert.ToInt32(registers[string.Format($"USER_BAUDRATE")].value.ToString());
+                        int userBaudrate = Convert.ToInt32(registers["USER_BAUDRATE"].value.ToString());
                         if (fileLoadedFromModbusDevice)
                         {
                             // Modbus files store the baud rate in tens, so 960 becomes 9600 for
                             // BACnet.
                             userBaudrate = userBaudrate * 10;
-                            Reg r = registers[string.Format($"USER_BAUDRATE")];
+                            Reg r = registers["USER_BAUDRATE"];
                             r.value = userBaudrate;
                             r.status = RegisterStatus.Changed;
-                            registers[string.Format($"USER_BAUDRATE")] = r;
+                            registers["USER_BAUDRATE"] = r;
                         }
                         (cc.Find("USER_BAUDRATE", true)[0] as TextBox).Text =
                             userBaudrate.ToString();

@@ -355,17 +355,17 @@ namespace MixConfigurator.Modules {
                 // Both halves are blocked while the id is edited, so a refresh does not replace
                 // the text.
                 BACNETID.Enter += (s, e) => {
-                    Reg regLowBacnetId = this.registers[string.Format("BACNET_DEVICE_ID_LO")];
+                    Reg regLowBacnetId = this.registers["BACNET_DEVICE_ID_LO"];
                     regLowBacnetId.status = RegisterStatus.Blocked;
-                    this.registers[string.Format("BACNET_DEVICE_ID_LO")] = regLowBacnetId;
-                    regLowBacnetId = this.registers[string.Format("BACNET_DEVICE_ID_HI")];
+                    this.registers["BACNET_DEVICE_ID_LO"] = regLowBacnetId;
+                    regLowBacnetId = this.registers["BACNET_DEVICE_ID_HI"];
                     regLowBacnetId.status = RegisterStatus.Blocked;
-                    this.registers[string.Format("BACNET_DEVICE_ID_HI")] = regLowBacnetId;
+                    this.registers["BACNET_DEVICE_ID_HI"] = regLowBacnetId;
                 };
                 BACNETID.Leave += (s, e) => {
-                    Reg regLowBacnetId = this.registers[string.Format("BACNET_DEVICE_ID_LO")];
+                    Reg regLowBacnetId = this.registers["BACNET_DEVICE_ID_LO"];
                     regLowBacnetId.status = RegisterStatus.Changed;
-                    Reg regHighBacnetId = this.registers[string.Format("BACNET_DEVICE_ID_HI")];
+                    Reg regHighBacnetId = this.registers["BACNET_DEVICE_ID_HI"];
                     regHighBacnetId.status = RegisterStatus.Changed;
                     uint bacNetId = 0;
                     bool isNumeric = uint.TryParse((s as TextBox).Text, out bacNetId);
@@ -387,8 +387,8 @@ namespace MixConfigurator.Modules {
                         regLowBacnetId.value = (ushort)(bacNetId & 0xFFFF);
                         regHighBacnetId.value = (ushort)((bacNetId >> 16) & 0xFFFF);
                     }
-                    this.registers[string.Format("BACNET_DEVICE_ID_LO")] = regLowBacnetId;
-                    this.registers[string.Format("BACNET_DEVICE_ID_HI")] = regHighBacnetId;
+                    this.registers["BACNET_DEVICE_ID_LO"] = regLowBacnetId;
+                    this.registers["BACNET_DEVICE_ID_HI"] = regHighBacnetId;
                 };
                 tlpNETCONFIG.Controls.Add(BACNETID, 1, rowCount++);
                 // BACNET PORT
@@ -559,7 +559,7 @@ namespace MixConfigurator.Modules {
                         }
                     }
                 }
-                (controls.Find(String.Format("deviceModbusAddress"), true)[0] as TextBox).Text = this.registers["MODBUS_DEVICE_ADDRESS"].value.ToString();
+                (controls.Find("deviceModbusAddress", true)[0] as TextBox).Text = this.registers["MODBUS_DEVICE_ADDRESS"].value.ToString();
             }
             this.silentUpdate = false;
         }
@@ -614,9 +614,9 @@ namespace MixConfigurator.Modules {
                                     }
                                 }
                             }
-                            (controls.Find(String.Format("deviceModbusAddress"), true)[0] as TextBox).Text = this.registers["MODBUS_DEVICE_ADDRESS"].value.ToString();
-                            if (this.registers[string.Format("CFG_PROTOCOL_TYPE")].value != null) {
-                                ushort protocolType = (ushort)this.registers[string.Format("CFG_PROTOCOL_TYPE")].value;
+                            (controls.Find("deviceModbusAddress", true)[0] as TextBox).Text = this.registers["MODBUS_DEVICE_ADDRESS"].value.ToString();
+                            if (this.registers["CFG_PROTOCOL_TYPE"].value != null) {
+                                ushort protocolType = (ushort)this.registers["CFG_PROTOCOL_TYPE"].value;
                                 // isBacNetSlave is cleared first and set only in case 3. The
                                 // BacnetId Leave handler reads it to choose the 826126 or 826000
                                 // base.
@@ -643,21 +643,21 @@ namespace MixConfigurator.Modules {
                                         protocolTypeValue = "Unknown";
                                         break;
                                 }
-                                (controls.Find(string.Format("ProtocolType"), true)[0] as TextBox).Text = protocolTypeValue;
+                                (controls.Find("ProtocolType", true)[0] as TextBox).Text = protocolTypeValue;
                             }
                             // The BACnet id is shown only when neither half is blocked by the
                             // BacnetId Enter handler.
-                            if (this.registers[string.Format("BACNET_DEVICE_ID_LO")].status == RegisterStatus.Unblocked
-                                && this.registers[string.Format("BACNET_DEVICE_ID_HI")].status == RegisterStatus.Unblocked) {
+                            if (this.registers["BACNET_DEVICE_ID_LO"].status == RegisterStatus.Unblocked
+                                && this.registers["BACNET_DEVICE_ID_HI"].status == RegisterStatus.Unblocked) {
                                 // HI and LO are joined back into one 32-bit id. Both at 0xFFFF
                                 // gives uint.MaxValue, which the next lines show as the default
                                 // id (826126 for a BACnet slave, else 826000) plus the DIP address.
-                                uint bacNetId = ((uint)(ushort)this.registers[string.Format("BACNET_DEVICE_ID_HI")].value << 16) + (ushort)this.registers[string.Format("BACNET_DEVICE_ID_LO")].value;
+                                uint bacNetId = ((uint)(ushort)this.registers["BACNET_DEVICE_ID_HI"].value << 16) + (ushort)this.registers["BACNET_DEVICE_ID_LO"].value;
                                 if (bacNetId == uint.MaxValue) {
-                                    (controls.Find(string.Format("BacnetId"), true)[0] as TextBox).Text = (((this.isBacNetSlave) ? 826126u : 826000u) + (ushort)this.registers[string.Format("ADDR_DIP_BACNET")].value).ToString();
+                                    (controls.Find("BacnetId", true)[0] as TextBox).Text = (((this.isBacNetSlave) ? 826126u : 826000u) + (ushort)this.registers["ADDR_DIP_BACNET"].value).ToString();
                                 }
                                 else
-                                    (controls.Find(string.Format("BacnetId"), true)[0] as TextBox).Text = bacNetId.ToString();
+                                    (controls.Find("BacnetId", true)[0] as TextBox).Text = bacNetId.ToString();
                             }
                             break;
                         };

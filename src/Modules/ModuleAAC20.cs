@@ -338,10 +338,10 @@ namespace MixConfigurator.Modules {
                             }
                         }
 
-                        Reg r = registers[string.Format("COUNTER_RESET_FLAG")];
+                        Reg r = registers["COUNTER_RESET_FLAG"];
                         r.value = v;
                         r.status = RegisterStatus.Changed;
-                        this.registers[string.Format("COUNTER_RESET_FLAG")] = r;
+                        this.registers["COUNTER_RESET_FLAG"] = r;
                     };
                     tlpDIpage.Controls.Add(reset, 3, i + 1);
                 }
@@ -431,10 +431,10 @@ namespace MixConfigurator.Modules {
                             }
                         }
 
-                        Reg r = registers[string.Format("DIGITAL_OUTPUT")];
+                        Reg r = registers["DIGITAL_OUTPUT"];
                         r.value = v;
                         r.status = RegisterStatus.Changed;
-                        this.registers[string.Format("DIGITAL_OUTPUT")] = r; 
+                        this.registers["DIGITAL_OUTPUT"] = r; 
                     };
                     tlpDOpage.Controls.Add(state, 1, i + 1);
 
@@ -459,10 +459,10 @@ namespace MixConfigurator.Modules {
                             }
                         }
 
-                        Reg r = registers[string.Format("DIGITAL_OUTPUT_STATEONPOWERUP")];
+                        Reg r = registers["DIGITAL_OUTPUT_STATEONPOWERUP"];
                         r.value = v;
                         r.status = RegisterStatus.Changed;
-                        this.registers[string.Format("DIGITAL_OUTPUT_STATEONPOWERUP")] = r;
+                        this.registers["DIGITAL_OUTPUT_STATEONPOWERUP"] = r;
                     };
                     tlpDOpage.Controls.Add(state, 2, i + 1);
                 }
@@ -470,29 +470,29 @@ namespace MixConfigurator.Modules {
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("Watchdog time [s]");
+                label.Text = "Watchdog time [s]";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpDOpage.Controls.Add(label, 0, noOfDO + 1);
 
                 TextBox watchdog = new Widgets.Components.BackColorChangingTextBox();
                 watchdog.AutoSize = true;
                 watchdog.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                watchdog.Name = string.Format("watchdog_do");
+                watchdog.Name = "watchdog_do";
                 watchdog.Text = "10000";
                 // Blocked while editing, so polling does not replace the typed watchdog time.
                 watchdog.Enter += (object s, EventArgs e) => {
-                    Reg r = registers[string.Format("WATCHDOG_TIME_CFG_DO")];
+                    Reg r = registers["WATCHDOG_TIME_CFG_DO"];
                     r.status = RegisterStatus.Blocked;
-                    registers[string.Format("WATCHDOG_TIME_CFG_DO")] = r;
+                    registers["WATCHDOG_TIME_CFG_DO"] = r;
                 };
                 watchdog.Leave += (object s, EventArgs e) => {
-                    Reg r = registers[string.Format("WATCHDOG_TIME_CFG_DO")];
+                    Reg r = registers["WATCHDOG_TIME_CFG_DO"];
                     r.status = RegisterStatus.Changed;
                     ushort val = 0;
                     // A value outside 0..65535, or text that is not a number, is stored as 0.
                     ushort.TryParse((s as TextBox).Text, out val);
                     r.value = val;
-                    registers[string.Format("WATCHDOG_TIME_CFG_DO")] = r;
+                    registers["WATCHDOG_TIME_CFG_DO"] = r;
                 };
                 tlpDOpage.Controls.Add(watchdog, 1, noOfDO + 1);
 
@@ -740,10 +740,10 @@ namespace MixConfigurator.Modules {
                             }
                         }
 
-                        Reg r = registers[string.Format("UNIVERSAL_INPUT_RESOLUTION_FLAG")];
+                        Reg r = registers["UNIVERSAL_INPUT_RESOLUTION_FLAG"];
                         r.value = v;
                         r.status = RegisterStatus.Changed;
-                        this.registers[string.Format("UNIVERSAL_INPUT_RESOLUTION_FLAG")] = r;
+                        this.registers["UNIVERSAL_INPUT_RESOLUTION_FLAG"] = r;
                     };
                     tlp.Controls.Add(radio, 0, 0);
 
@@ -869,10 +869,10 @@ namespace MixConfigurator.Modules {
                             }
                         }
 
-                        Reg r = registers[string.Format("ANALOG_OUTPUT_FLAG")];
+                        Reg r = registers["ANALOG_OUTPUT_FLAG"];
                         r.value = v;
                         r.status = RegisterStatus.Changed;
-                        this.registers[string.Format("ANALOG_OUTPUT_FLAG")] = r;
+                        this.registers["ANALOG_OUTPUT_FLAG"] = r;
                     };
                     tlpAOpage.Controls.Add(state, 1, i + 1);
 
@@ -921,10 +921,10 @@ namespace MixConfigurator.Modules {
                             }
                         }
 
-                        Reg r = registers[string.Format("ANALOG_OUTPUT_FLAG_STATEONPOWERUP")];
+                        Reg r = registers["ANALOG_OUTPUT_FLAG_STATEONPOWERUP"];
                         r.value = v;
                         r.status = RegisterStatus.Changed;
-                        this.registers[string.Format("ANALOG_OUTPUT_FLAG_STATEONPOWERUP")] = r;
+                        this.registers["ANALOG_OUTPUT_FLAG_STATEONPOWERUP"] = r;
                     };
                     tlpAOpage.Controls.Add(state, 3, i + 1);
 
@@ -955,7 +955,7 @@ namespace MixConfigurator.Modules {
                     label.AutoSize = true;
                     label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                     label.Name = string.Format("AO{0}CfgLbl", i);
-                    label.Text = string.Format("0-10V");
+                    label.Text = "0-10V";
                     label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                     tlpAOpage.Controls.Add(label, 5, i + 1);
 
@@ -995,27 +995,27 @@ namespace MixConfigurator.Modules {
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("Watchdog time [s]");
+                label.Text = "Watchdog time [s]";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpAOpage.Controls.Add(label, 0, noOfAO + 1);
 
                 watchdog = new Widgets.Components.BackColorChangingTextBox();
                 watchdog.AutoSize = true;
                 watchdog.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                watchdog.Name = string.Format("watchdog_ao");
+                watchdog.Name = "watchdog_ao";
                 watchdog.Text = "10000";
                 watchdog.Enter += (object s, EventArgs e) => {
-                    Reg r = registers[string.Format("WATCHDOG_TIME_CFG_AO")];
+                    Reg r = registers["WATCHDOG_TIME_CFG_AO"];
                     r.status = RegisterStatus.Blocked;
-                    registers[string.Format("WATCHDOG_TIME_CFG_AO")] = r;
+                    registers["WATCHDOG_TIME_CFG_AO"] = r;
                 };
                 watchdog.Leave += (object s, EventArgs e) => {
-                    Reg r = registers[string.Format("WATCHDOG_TIME_CFG_AO")];
+                    Reg r = registers["WATCHDOG_TIME_CFG_AO"];
                     r.status = RegisterStatus.Changed;
                     ushort val = 0;
                     ushort.TryParse((s as TextBox).Text, out val);
                     r.value = val;
-                    registers[string.Format("WATCHDOG_TIME_CFG_AO")] = r;
+                    registers["WATCHDOG_TIME_CFG_AO"] = r;
                 };
                 tlpAOpage.Controls.Add(watchdog, 1, noOfAO + 1);
 
@@ -1054,14 +1054,14 @@ namespace MixConfigurator.Modules {
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("User Baudrate");
+                label.Text = "User Baudrate";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMMpage.Controls.Add(label, 0, 1);
 
                 TextBox baudrate = new Widgets.Components.BackColorChangingTextBox();
                 baudrate.AutoSize = true;
                 baudrate.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                baudrate.Name = string.Format("baudrate");
+                baudrate.Name = "baudrate";
                 baudrate.Text = "0";
                 // The register holds the baud rate divided by 10. Example: 960 shows "9600 baud".
                 // Text that is not a number throws inside try and leaves the label as it was.
@@ -1072,19 +1072,19 @@ namespace MixConfigurator.Modules {
                     } catch { }
                 };
                 baudrate.Enter += (object s, EventArgs e) => {
-                    Reg r = registers[string.Format("BOUD_RATE")];
+                    Reg r = registers["BOUD_RATE"];
                     r.status = RegisterStatus.Blocked;
-                    registers[string.Format("BOUD_RATE")] = r;
+                    registers["BOUD_RATE"] = r;
                 };
                 // The raw entered number is stored, not the ×10 value. It must fit in a ushort, so
                 // 65535 is the most it can hold (655350 baud).
                 baudrate.Leave += (object s, EventArgs e) => {
-                    Reg r = registers[string.Format("BOUD_RATE")];
+                    Reg r = registers["BOUD_RATE"];
                     r.status = RegisterStatus.Changed;
                     ushort val = 0;
                     ushort.TryParse((s as TextBox).Text, out val);
                     r.value = val;
-                    registers[string.Format("BOUD_RATE")] = r;
+                    registers["BOUD_RATE"] = r;
                 }; ;
                 tlpCOMMpage.Controls.Add(baudrate, 1, 1);
 
@@ -1092,7 +1092,7 @@ namespace MixConfigurator.Modules {
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                 label.Name = "baudrateLbl";
-                label.Text = string.Format("0 baud");
+                label.Text = "0 baud";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMMpage.Controls.Add(label, 2, 1);
 
@@ -1100,7 +1100,7 @@ namespace MixConfigurator.Modules {
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("Stop bits");
+                label.Text = "Stop bits";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMMpage.Controls.Add(label, 0, 2);
 
@@ -1113,27 +1113,27 @@ namespace MixConfigurator.Modules {
                 // change. The handler runs outside silentUpdate, so this initial selection is
                 // handled the same way as a user choice.
                 stopBits.SelectedIndex = 0;
-                stopBits.Name = string.Format("stopbits");
+                stopBits.Name = "stopbits";
                 stopBits.Enter += (object s, EventArgs e) => {
-                    Reg r = registers[string.Format("STOP_BITS")];
+                    Reg r = registers["STOP_BITS"];
                     r.status = RegisterStatus.Blocked;
-                    registers[string.Format("STOP_BITS")] = r;
+                    registers["STOP_BITS"] = r;
                 };
                 // Index 0..1 maps to 1..2 stop bits. The update routines subtract 1 to map back.
                 stopBits.SelectedIndexChanged += (object s, EventArgs e) => {
                     if (this.silentUpdate) return;
-                    Reg r = registers[string.Format("STOP_BITS")];
+                    Reg r = registers["STOP_BITS"];
                     r.status = RegisterStatus.Changed;
                     ushort val = (ushort)((s as ComboBox).SelectedIndex + 1);
                     r.value = val;
-                    registers[string.Format("STOP_BITS")] = r;
+                    registers["STOP_BITS"] = r;
                 };
                 tlpCOMMpage.Controls.Add(stopBits, 1, 2);
 
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("Data bits");
+                label.Text = "Data bits";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMMpage.Controls.Add(label, 0, 3);
 
@@ -1143,28 +1143,28 @@ namespace MixConfigurator.Modules {
                 dataBits.AutoSize = true;
                 dataBits.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                 dataBits.SelectedIndex = 1;
-                dataBits.Name = string.Format("databits");
+                dataBits.Name = "databits";
                 dataBits.Enter += (object s, EventArgs e) => {
-                    Reg r = registers[string.Format("DATA_BITS")];
+                    Reg r = registers["DATA_BITS"];
                     r.status = RegisterStatus.Blocked;
-                    registers[string.Format("DATA_BITS")] = r;
+                    registers["DATA_BITS"] = r;
                 };
                 dataBits.SelectedIndexChanged += (object s, EventArgs e) => {
                     if (this.silentUpdate) return;
-                    Reg r = registers[string.Format("DATA_BITS")];
+                    Reg r = registers["DATA_BITS"];
                     r.status = RegisterStatus.Changed;
                     // Index 0..1 maps to 7..8 data bits. The update routines subtract 7 to map
                     // back.
                     ushort val = (ushort)((s as ComboBox).SelectedIndex + 7);
                     r.value = val;
-                    registers[string.Format("DATA_BITS")] = r;
+                    registers["DATA_BITS"] = r;
                 };
                 tlpCOMMpage.Controls.Add(dataBits, 1, 3);
 
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("Parity bits");
+                label.Text = "Parity bits";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMMpage.Controls.Add(label, 0, 4);
 
@@ -1177,28 +1177,28 @@ namespace MixConfigurator.Modules {
                 parityBits.AutoSize = true;
                 parityBits.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                 parityBits.SelectedIndex = 0;
-                parityBits.Name = string.Format("parity");
+                parityBits.Name = "parity";
                 parityBits.Enter += (object s, EventArgs e) => {
-                    Reg r = registers[string.Format("PARITY_BITS")];
+                    Reg r = registers["PARITY_BITS"];
                     r.status = RegisterStatus.Blocked;
-                    registers[string.Format("PARITY_BITS")] = r;
+                    registers["PARITY_BITS"] = r;
                 };
                 parityBits.SelectedIndexChanged += (object s, EventArgs e) => {
                     if (this.silentUpdate) return;
-                    Reg r = registers[string.Format("PARITY_BITS")];
+                    Reg r = registers["PARITY_BITS"];
                     r.status = RegisterStatus.Changed;
                     // The parity code equals the list index: 0 None, 1 Odd, 2 Even, 3 always 1, 4
                     // always 0.
                     ushort val = (ushort)(s as ComboBox).SelectedIndex;
                     r.value = val;
-                    registers[string.Format("PARITY_BITS")] = r;
+                    registers["PARITY_BITS"] = r;
                 };
                 tlpCOMMpage.Controls.Add(parityBits, 1, 4);
 
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("Modbus type");
+                label.Text = "Modbus type";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMMpage.Controls.Add(label, 0, 5);
 
@@ -1208,20 +1208,20 @@ namespace MixConfigurator.Modules {
                 modbusType.AutoSize = true;
                 modbusType.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                 modbusType.SelectedIndex = 0;
-                modbusType.Name = string.Format("MODBUS_TYPE");
+                modbusType.Name = "MODBUS_TYPE";
                 modbusType.Enter += (object s, EventArgs e) => {
-                    Reg r = registers[string.Format("MODBUS_TYPE")];
+                    Reg r = registers["MODBUS_TYPE"];
                     r.status = RegisterStatus.Blocked;
-                    registers[string.Format("MODBUS_TYPE")] = r;
+                    registers["MODBUS_TYPE"] = r;
                 };
                 modbusType.SelectedIndexChanged += (object s, EventArgs e) => {
                     if (this.silentUpdate) return;
-                    Reg r = registers[string.Format("MODBUS_TYPE")];
+                    Reg r = registers["MODBUS_TYPE"];
                     r.status = RegisterStatus.Changed;
                     // The code equals the list index: 0 RTU, 1 ASCII.
                     ushort val = (ushort)(s as ComboBox).SelectedIndex;
                     r.value = val;
-                    registers[string.Format("MODBUS_TYPE")] = r;
+                    registers["MODBUS_TYPE"] = r;
                 }; ;
                 tlpCOMMpage.Controls.Add(modbusType, 1, 5);
 
@@ -1230,27 +1230,27 @@ namespace MixConfigurator.Modules {
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("Response delay [ms]");
+                label.Text = "Response delay [ms]";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMMpage.Controls.Add(label, 0, 6);
 
                 TextBox response = new Widgets.Components.BackColorChangingTextBox();
                 response.AutoSize = true;
                 response.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                response.Name = string.Format("response");
+                response.Name = "response";
                 response.Text = "0";
                 response.Enter += (object s, EventArgs e) => {
-                    Reg r = registers[string.Format("RESPONSE_DELAY")];
+                    Reg r = registers["RESPONSE_DELAY"];
                     r.status = RegisterStatus.Blocked;
-                    registers[string.Format("RESPONSE_DELAY")] = r;
+                    registers["RESPONSE_DELAY"] = r;
                 };
                 response.Leave += (object s, EventArgs e) => {
-                    Reg r = registers[string.Format("RESPONSE_DELAY")];
+                    Reg r = registers["RESPONSE_DELAY"];
                     r.status = RegisterStatus.Changed;
                     ushort val = 0;
                     ushort.TryParse((s as TextBox).Text, out val);
                     r.value = val;
-                    registers[string.Format("RESPONSE_DELAY")] = r;
+                    registers["RESPONSE_DELAY"] = r;
                 };
                 tlpCOMMpage.Controls.Add(response, 1, 6);
 
@@ -1288,14 +1288,14 @@ namespace MixConfigurator.Modules {
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("User Baudrate");
+                label.Text = "User Baudrate";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMM2page.Controls.Add(label, 0, 1);
 
                 TextBox baudrate2 = new Widgets.Components.BackColorChangingTextBox();
                 baudrate2.AutoSize = true;
                 baudrate2.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                baudrate2.Name = string.Format("baudrate2");
+                baudrate2.Name = "baudrate2";
                 baudrate2.Text = "0";
                 // Same ×10 display as COM1. Example: 1152 shows "11520 baud".
                 baudrate2.TextChanged += (object s, EventArgs e) => {
@@ -1305,17 +1305,17 @@ namespace MixConfigurator.Modules {
                     } catch { }
                 };
                 baudrate2.Enter += (object s, EventArgs e) => {
-                    Reg r = registers[string.Format("BOUD_RATE2")];
+                    Reg r = registers["BOUD_RATE2"];
                     r.status = RegisterStatus.Blocked;
-                    registers[string.Format("BOUD_RATE2")] = r;
+                    registers["BOUD_RATE2"] = r;
                 };
                 baudrate2.Leave += (object s, EventArgs e) => {
-                    Reg r = registers[string.Format("BOUD_RATE2")];
+                    Reg r = registers["BOUD_RATE2"];
                     r.status = RegisterStatus.Changed;
                     ushort val = 0;
                     ushort.TryParse((s as TextBox).Text, out val);
                     r.value = val;
-                    registers[string.Format("BOUD_RATE2")] = r;
+                    registers["BOUD_RATE2"] = r;
                 };
                 tlpCOMM2page.Controls.Add(baudrate2, 1, 1);
 
@@ -1323,7 +1323,7 @@ namespace MixConfigurator.Modules {
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                 label.Name = "baudrateLbl2";
-                label.Text = string.Format("0 baud");
+                label.Text = "0 baud";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMM2page.Controls.Add(label, 2, 1);
 
@@ -1331,7 +1331,7 @@ namespace MixConfigurator.Modules {
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("Stop bits");
+                label.Text = "Stop bits";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMM2page.Controls.Add(label, 0, 2);
 
@@ -1341,27 +1341,27 @@ namespace MixConfigurator.Modules {
                 stopBits2.AutoSize = true;
                 stopBits2.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                 stopBits2.SelectedIndex = 0;
-                stopBits2.Name = string.Format("stopbits2");
+                stopBits2.Name = "stopbits2";
                 stopBits2.Enter += (object s, EventArgs e) => {
-                    Reg r = registers[string.Format("STOP_BITS2")];
+                    Reg r = registers["STOP_BITS2"];
                     r.status = RegisterStatus.Blocked;
-                    registers[string.Format("STOP_BITS2")] = r;
+                    registers["STOP_BITS2"] = r;
                 };
                 stopBits2.SelectedIndexChanged += (object s, EventArgs e) => {
                     if (this.silentUpdate) return;
-                    Reg r = registers[string.Format("STOP_BITS2")];
+                    Reg r = registers["STOP_BITS2"];
                     r.status = RegisterStatus.Changed;
                     // Same 1..2 mapping as COM1.
                     ushort val = (ushort)((s as ComboBox).SelectedIndex + 1);
                     r.value = val;
-                    registers[string.Format("STOP_BITS2")] = r;
+                    registers["STOP_BITS2"] = r;
                 };
                 tlpCOMM2page.Controls.Add(stopBits2, 1, 2);
 
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("Data bits");
+                label.Text = "Data bits";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMM2page.Controls.Add(label, 0, 3);
 
@@ -1371,27 +1371,27 @@ namespace MixConfigurator.Modules {
                 dataBits2.AutoSize = true;
                 dataBits2.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                 dataBits2.SelectedIndex = 1;
-                dataBits2.Name = string.Format("databits2");
+                dataBits2.Name = "databits2";
                 dataBits2.Enter += (object s, EventArgs e) => {
-                    Reg r = registers[string.Format("DATA_BITS2")];
+                    Reg r = registers["DATA_BITS2"];
                     r.status = RegisterStatus.Blocked;
-                    registers[string.Format("DATA_BITS2")] = r;
+                    registers["DATA_BITS2"] = r;
                 };
                 dataBits2.SelectedIndexChanged += (object s, EventArgs e) => {
                     if (this.silentUpdate) return;
-                    Reg r = registers[string.Format("DATA_BITS2")];
+                    Reg r = registers["DATA_BITS2"];
                     r.status = RegisterStatus.Changed;
                     // Same 7..8 mapping as COM1.
                     ushort val = (ushort)((s as ComboBox).SelectedIndex + 7);
                     r.value = val;
-                    registers[string.Format("DATA_BITS2")] = r;
+                    registers["DATA_BITS2"] = r;
                 };
                 tlpCOMM2page.Controls.Add(dataBits2, 1, 3);
 
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("Parity bits");
+                label.Text = "Parity bits";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMM2page.Controls.Add(label, 0, 4);
 
@@ -1404,26 +1404,26 @@ namespace MixConfigurator.Modules {
                 parityBits2.AutoSize = true;
                 parityBits2.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                 parityBits2.SelectedIndex = 0;
-                parityBits2.Name = string.Format("parity2");
+                parityBits2.Name = "parity2";
                 parityBits2.Enter += (object s, EventArgs e) => {
-                    Reg r = registers[string.Format("PARITY_BITS2")];
+                    Reg r = registers["PARITY_BITS2"];
                     r.status = RegisterStatus.Blocked;
-                    registers[string.Format("PARITY_BITS2")] = r;
+                    registers["PARITY_BITS2"] = r;
                 };
                 parityBits2.SelectedIndexChanged += (object s, EventArgs e) => {
                     if (this.silentUpdate) return;
-                    Reg r = registers[string.Format("PARITY_BITS2")];
+                    Reg r = registers["PARITY_BITS2"];
                     r.status = RegisterStatus.Changed;
                     ushort val = (ushort)(s as ComboBox).SelectedIndex;
                     r.value = val;
-                    registers[string.Format("PARITY_BITS2")] = r;
+                    registers["PARITY_BITS2"] = r;
                 };
                 tlpCOMM2page.Controls.Add(parityBits2, 1, 4);
 
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("Modbus type");
+                label.Text = "Modbus type";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMM2page.Controls.Add(label, 0, 5);
 
@@ -1433,19 +1433,19 @@ namespace MixConfigurator.Modules {
                 modbusType2.AutoSize = true;
                 modbusType2.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                 modbusType2.SelectedIndex = 0;
-                modbusType2.Name = string.Format("MODBUS_TYPE2");
+                modbusType2.Name = "MODBUS_TYPE2";
                 modbusType2.Enter += (object s, EventArgs e) => {
-                    Reg r = registers[string.Format("MODBUS_TYPE2")];
+                    Reg r = registers["MODBUS_TYPE2"];
                     r.status = RegisterStatus.Blocked;
-                    registers[string.Format("MODBUS_TYPE2")] = r;
+                    registers["MODBUS_TYPE2"] = r;
                 };
                 modbusType2.SelectedIndexChanged += (object s, EventArgs e) => {
                     if (this.silentUpdate) return;
-                    Reg r = registers[string.Format("MODBUS_TYPE2")];
+                    Reg r = registers["MODBUS_TYPE2"];
                     r.status = RegisterStatus.Changed;
                     ushort val = (ushort)(s as ComboBox).SelectedIndex;
                     r.value = val;
-                    registers[string.Format("MODBUS_TYPE2")] = r;
+                    registers["MODBUS_TYPE2"] = r;
                 }; ;
                 tlpCOMM2page.Controls.Add(modbusType2, 1, 5);
 
@@ -1454,27 +1454,27 @@ namespace MixConfigurator.Modules {
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("Response delay [ms]");
+                label.Text = "Response delay [ms]";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMM2page.Controls.Add(label, 0, 6);
 
                 TextBox response2 = new Widgets.Components.BackColorChangingTextBox();
                 response2.AutoSize = true;
                 response2.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                response2.Name = string.Format("response2");
+                response2.Name = "response2";
                 response2.Text = "0";
                 response2.Enter += (object s, EventArgs e) => {
-                    Reg r = registers[string.Format("RESPONSE_DELAY2")];
+                    Reg r = registers["RESPONSE_DELAY2"];
                     r.status = RegisterStatus.Blocked;
-                    registers[string.Format("RESPONSE_DELAY2")] = r;
+                    registers["RESPONSE_DELAY2"] = r;
                 };
                 response2.Leave += (object s, EventArgs e) => {
-                    Reg r = registers[string.Format("RESPONSE_DELAY2")];
+                    Reg r = registers["RESPONSE_DELAY2"];
                     r.status = RegisterStatus.Changed;
                     ushort val = 0;
                     ushort.TryParse((s as TextBox).Text, out val);
                     r.value = val;
-                    registers[string.Format("RESPONSE_DELAY2")] = r;
+                    registers["RESPONSE_DELAY2"] = r;
                 };
                 tlpCOMM2page.Controls.Add(response2, 1, 6);
 
@@ -1512,7 +1512,7 @@ namespace MixConfigurator.Modules {
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("Uptime");
+                label.Text = "Uptime";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpInfo.Controls.Add(label, 0, 1);
 
@@ -1520,7 +1520,7 @@ namespace MixConfigurator.Modules {
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                 // Placeholder until page 6 is updated from UPTIME.
-                label.Text = string.Format("0d, 00:00:00");
+                label.Text = "0d, 00:00:00";
                 label.Name = "Uptime";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpInfo.Controls.Add(label, 1, 1);
@@ -1528,14 +1528,14 @@ namespace MixConfigurator.Modules {
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("Firmware Version");
+                label.Text = "Firmware Version";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpInfo.Controls.Add(label, 0, 2);
 
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("?.?");
+                label.Text = "?.?";
                 label.Name = "FirmwareVersion";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpInfo.Controls.Add(label, 1, 2);
@@ -1543,14 +1543,14 @@ namespace MixConfigurator.Modules {
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("Hardware Version");
+                label.Text = "Hardware Version";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpInfo.Controls.Add(label, 0, 3);
 
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("?.?");
+                label.Text = "?.?";
                 label.Name = "HardwareVersion";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpInfo.Controls.Add(label, 1, 3);
@@ -1593,7 +1593,7 @@ namespace MixConfigurator.Modules {
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("Network Information");
+                label.Text = "Network Information";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMMpage.SetColumnSpan(label, 2);
                 tlpCOMMpage.Controls.Add(label, 0, idx++);
@@ -1601,7 +1601,7 @@ namespace MixConfigurator.Modules {
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("Ip Address");
+                label.Text = "Ip Address";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMMpage.Controls.Add(label, 0, idx);
 
@@ -1609,7 +1609,7 @@ namespace MixConfigurator.Modules {
                 ipAddress.AutoSize = true;
                 ipAddress.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                 ipAddress.ReadOnly = true;
-                ipAddress.Name = string.Format("IP");
+                ipAddress.Name = "IP";
                 ipAddress.Text = "192.168.1.123";
                 ipAddress.MaxLength = 15;
 
@@ -1629,14 +1629,14 @@ namespace MixConfigurator.Modules {
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("Protocol Type");
+                label.Text = "Protocol Type";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMMpage.Controls.Add(label, 0, idx);
 
                 TextBox modbusType = new TextBox();
                 modbusType.AutoSize = true;
                 modbusType.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                modbusType.Name = string.Format("ProtocolType");
+                modbusType.Name = "ProtocolType";
                 // The text comes from the BACnet client's transport type.
                 modbusType.Text = string.Format("BACnet {0}", this.bacnetClient.Transport.Type.ToString());
                 modbusType.ReadOnly = true;
@@ -1652,7 +1652,7 @@ namespace MixConfigurator.Modules {
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("BACnet Information");
+                label.Text = "BACnet Information";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMMpage.SetColumnSpan(label, 2);
                 tlpCOMMpage.Controls.Add(label, 0, idx++);
@@ -1660,14 +1660,14 @@ namespace MixConfigurator.Modules {
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("BACnet Id");
+                label.Text = "BACnet Id";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMMpage.Controls.Add(label, 0, idx);
 
                 TextBox bacnetId = new TextBox();
                 bacnetId.AutoSize = true;
                 bacnetId.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                bacnetId.Name = string.Format("BacnetId");
+                bacnetId.Name = "BacnetId";
                 bacnetId.ReadOnly = true;
                 bacnetId.Text = this.bacDevice.device_id.ToString();
                 tlpCOMMpage.Controls.Add(bacnetId, 1, idx++);
@@ -1675,29 +1675,29 @@ namespace MixConfigurator.Modules {
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("Baudrate");
+                label.Text = "Baudrate";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMMpage.Controls.Add(label, 0, idx);
 
                 TextBox baudrate = new TextBox();
                 baudrate.AutoSize = true;
                 baudrate.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                baudrate.Name = string.Format("baudrateBacnet");
+                baudrate.Name = "baudrateBacnet";
                 baudrate.ReadOnly = true;
-                baudrate.Text = string.Format("Unknown");
+                baudrate.Text = "Unknown";
                 tlpCOMMpage.Controls.Add(baudrate, 1, idx++);
 
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("BACnet UDP Port");
+                label.Text = "BACnet UDP Port";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMMpage.Controls.Add(label, 0, idx);
 
                 TextBox bacnetPort = new TextBox();
                 bacnetPort.AutoSize = true;
                 bacnetPort.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                bacnetPort.Name = string.Format("BP");
+                bacnetPort.Name = "BP";
                 bacnetPort.ReadOnly = true;
                 bacnetPort.Text = "47808";
                 bacnetPort.MaxLength = 10;
@@ -1717,7 +1717,7 @@ namespace MixConfigurator.Modules {
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("Vendor ID");
+                label.Text = "Vendor ID";
                 label.Name = "vendorId";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMMpage.Controls.Add(label, 0, idx);
@@ -1725,7 +1725,7 @@ namespace MixConfigurator.Modules {
                 TextBox vendorId = new TextBox();
                 vendorId.AutoSize = true;
                 vendorId.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                vendorId.Name = string.Format("deviceVendorId");
+                vendorId.Name = "deviceVendorId";
                 vendorId.Text = "826";
                 vendorId.ReadOnly = true;
                 tlpCOMMpage.Controls.Add(vendorId, 1, idx++);
@@ -1734,7 +1734,7 @@ namespace MixConfigurator.Modules {
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("Vendor Name");
+                label.Text = "Vendor Name";
                 label.Name = "vendorName";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMMpage.Controls.Add(label, 0, idx);
@@ -1742,7 +1742,7 @@ namespace MixConfigurator.Modules {
                 TextBox vendorName = new TextBox();
                 vendorName.AutoSize = true;
                 vendorName.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                vendorName.Name = string.Format("deviceVendorName");
+                vendorName.Name = "deviceVendorName";
                 vendorName.Text = "Example Vendor";
                 vendorName.ReadOnly = true;
                 tlpCOMMpage.Controls.Add(vendorName, 1, idx++);
@@ -1758,7 +1758,7 @@ namespace MixConfigurator.Modules {
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("Information");
+                label.Text = "Information";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMMpage.Controls.Add(label, 0, idx++);
                 tlpCOMMpage.SetColumnSpan(label, 2);
@@ -1766,14 +1766,14 @@ namespace MixConfigurator.Modules {
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("Firmware Version");
+                label.Text = "Firmware Version";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMMpage.Controls.Add(label, 0, idx);
 
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("?.?");
+                label.Text = "?.?";
                 // The same name as the Modbus firmware label, so both update routines find it with
                 // a single lookup.
                 label.Name = "FirmwareVersion";
@@ -1813,7 +1813,7 @@ namespace MixConfigurator.Modules {
                             (controls.Find(string.Format("DO{0}DefState", i), true)[0] as CheckBox).Checked = Convert.ToBoolean((ushort)registers["DIGITAL_OUTPUT_STATEONPOWERUP"].value & (1 << i));
                         }
 
-                        (controls.Find(string.Format("watchdog_do"), true)[0] as TextBox).Text = ((ushort)registers[string.Format("WATCHDOG_TIME_CFG_DO")].value).ToString();
+                        (controls.Find("watchdog_do", true)[0] as TextBox).Text = ((ushort)registers["WATCHDOG_TIME_CFG_DO"].value).ToString();
                         break;
                     case 2:
                         // Sensor texts indexed by the config code with bit 7 masked off. Example:
@@ -1867,36 +1867,36 @@ namespace MixConfigurator.Modules {
                             (controls.Find(string.Format("AO{0}DefValue", i), true)[0] as TextBox).Text = ((ushort)registers[string.Format("AO{0}_VALUE_ONPOWERUP", i)].value).ToString();
                             (controls.Find(string.Format("AO{0}CfgLbl", i), true)[0] as Label).Text = temp2[(ushort)registers[string.Format("AO{0}_CFG", i)].value & 0x7];
                         }
-                        (controls.Find(string.Format("watchdog_ao"), true)[0] as TextBox).Text = ((ushort)registers[string.Format("WATCHDOG_TIME_CFG_AO")].value).ToString();
+                        (controls.Find("watchdog_ao", true)[0] as TextBox).Text = ((ushort)registers["WATCHDOG_TIME_CFG_AO"].value).ToString();
                         break;
                     case 4:
-                        (controls.Find(string.Format("baudrate"), true)[0] as TextBox).Text = ((ushort)registers[string.Format("BOUD_RATE")].value).ToString();
-                        (controls.Find(string.Format("stopbits"), true)[0] as ComboBox).SelectedIndex = ((ushort)registers[string.Format("STOP_BITS")].value - 1);
-                        (controls.Find(string.Format("databits"), true)[0] as ComboBox).SelectedIndex = ((ushort)registers[string.Format("DATA_BITS")].value - 7);
-                        (controls.Find(string.Format("parity"), true)[0] as ComboBox).SelectedIndex = (ushort)registers[string.Format("PARITY_BITS")].value;
-                        (controls.Find(string.Format("response"), true)[0] as TextBox).Text = ((ushort)registers[string.Format("RESPONSE_DELAY")].value).ToString();
+                        (controls.Find("baudrate", true)[0] as TextBox).Text = ((ushort)registers["BOUD_RATE"].value).ToString();
+                        (controls.Find("stopbits", true)[0] as ComboBox).SelectedIndex = ((ushort)registers["STOP_BITS"].value - 1);
+                        (controls.Find("databits", true)[0] as ComboBox).SelectedIndex = ((ushort)registers["DATA_BITS"].value - 7);
+                        (controls.Find("parity", true)[0] as ComboBox).SelectedIndex = (ushort)registers["PARITY_BITS"].value;
+                        (controls.Find("response", true)[0] as TextBox).Text = ((ushort)registers["RESPONSE_DELAY"].value).ToString();
                         break;
                     case 5:
-                        (controls.Find(string.Format("baudrate2"), true)[0] as TextBox).Text = ((ushort)registers[string.Format("BOUD_RATE2")].value).ToString();
-                        (controls.Find(string.Format("stopbits2"), true)[0] as ComboBox).SelectedIndex = ((ushort)registers[string.Format("STOP_BITS2")].value - 1);
-                        (controls.Find(string.Format("databits2"), true)[0] as ComboBox).SelectedIndex = ((ushort)registers[string.Format("DATA_BITS2")].value - 7);
-                        (controls.Find(string.Format("parity2"), true)[0] as ComboBox).SelectedIndex = (ushort)registers[string.Format("PARITY_BITS2")].value;
-                        (controls.Find(string.Format("response2"), true)[0] as TextBox).Text = ((ushort)registers[string.Format("RESPONSE_DELAY2")].value).ToString();
+                        (controls.Find("baudrate2", true)[0] as TextBox).Text = ((ushort)registers["BOUD_RATE2"].value).ToString();
+                        (controls.Find("stopbits2", true)[0] as ComboBox).SelectedIndex = ((ushort)registers["STOP_BITS2"].value - 1);
+                        (controls.Find("databits2", true)[0] as ComboBox).SelectedIndex = ((ushort)registers["DATA_BITS2"].value - 7);
+                        (controls.Find("parity2", true)[0] as ComboBox).SelectedIndex = (ushort)registers["PARITY_BITS2"].value;
+                        (controls.Find("response2", true)[0] as TextBox).Text = ((ushort)registers["RESPONSE_DELAY2"].value).ToString();
 
                         break;
                     case 6:
                         // UPTIME counts seconds. Example: 90061 shows "1d, 01h:01m:01s".
                         uint uptime = Convert.ToUInt32(registers["UPTIME"].value);
                         System.TimeSpan ts = System.TimeSpan.FromSeconds(uptime);
-                        (controls.Find(string.Format("Uptime"), true)[0] as Label).Text = string.Format("{0}d, {1:D2}h:{2:D2}m:{3:D2}s", ts.Days, ts.Hours, ts.Minutes, ts.Seconds);
+                        (controls.Find("Uptime", true)[0] as Label).Text = string.Format("{0}d, {1:D2}h:{2:D2}m:{3:D2}s", ts.Days, ts.Hours, ts.Minutes, ts.Seconds);
                         // The firmware number is the high byte, shown with one decimal digit.
                         // Example: 0x1F00 gives 31, shown as "3.1".
-                        int fw = ((ushort)registers[string.Format("MODULE_TYPE_VERSION")].value & 0xFF00) >> 8;
-                        (controls.Find(string.Format("FirmwareVersion"), true)[0] as Label).Text = string.Format("{0}.{1}", (fw / 10), (fw % 10));
+                        int fw = ((ushort)registers["MODULE_TYPE_VERSION"].value & 0xFF00) >> 8;
+                        (controls.Find("FirmwareVersion", true)[0] as Label).Text = string.Format("{0}.{1}", (fw / 10), (fw % 10));
 
                         // Hardware version 12 shows as "1.2".
-                        int hw = (ushort)registers[string.Format("HARDWARE_VERSION")].value;
-                        (controls.Find(string.Format("HardwareVersion"), true)[0] as Label).Text = string.Format("{0}.{1}", (hw / 10), (hw % 10));
+                        int hw = (ushort)registers["HARDWARE_VERSION"].value;
+                        (controls.Find("HardwareVersion", true)[0] as Label).Text = string.Format("{0}.{1}", (hw / 10), (hw % 10));
                         break;
                 }
             }
@@ -1932,7 +1932,7 @@ namespace MixConfigurator.Modules {
                             if (this.registers[string.Format("DI{0}_COUNTER", i)].status == RegisterStatus.Unblocked) (controls.Find(string.Format("DI{0}Counter", i), true)[0] as TextBox).Text = ((uint)this.registers[string.Format("DI{0}_COUNTER", i)].value).ToString();
                             // The reset flag is one register for all inputs, so a pending reset
                             // change holds back all four checkboxes.
-                            if (registers[string.Format("COUNTER_RESET_FLAG")].status == RegisterStatus.Unblocked)
+                            if (registers["COUNTER_RESET_FLAG"].status == RegisterStatus.Unblocked)
                                 (controls.Find(string.Format("DI{0}Reset", i), true)[0] as CheckBox).Checked = Convert.ToBoolean((ushort)registers["COUNTER_RESET_FLAG"].value & (1 << i));
                         }
                         break;
@@ -1946,8 +1946,8 @@ namespace MixConfigurator.Modules {
                                 (controls.Find(string.Format("DO{0}DefState", i), true)[0] as CheckBox).Checked = Convert.ToBoolean((ushort)registers["DIGITAL_OUTPUT_STATEONPOWERUP"].value & (1 << i));
                         }
 
-                        if (registers[string.Format("WATCHDOG_TIME_CFG_DO")].status == RegisterStatus.Unblocked)
-                            (controls.Find(string.Format("watchdog_do"), true)[0] as TextBox).Text = ((ushort)registers[string.Format("WATCHDOG_TIME_CFG_DO")].value).ToString();
+                        if (registers["WATCHDOG_TIME_CFG_DO"].status == RegisterStatus.Unblocked)
+                            (controls.Find("watchdog_do", true)[0] as TextBox).Text = ((ushort)registers["WATCHDOG_TIME_CFG_DO"].value).ToString();
                         break;
                     case 2:
                         string[] temp = new string[128];
@@ -2006,42 +2006,42 @@ namespace MixConfigurator.Modules {
                             (controls.Find(string.Format("AO{0}CfgLbl", i), true)[0] as Label).Text = temp2[(ushort)registers[string.Format("AO{0}_CFG", i)].value & 0x7];
                         }
 
-                        if (registers[string.Format("WATCHDOG_TIME_CFG_AO")].status == RegisterStatus.Unblocked)
-                            (controls.Find(string.Format("watchdog_ao"), true)[0] as TextBox).Text = ((ushort)registers[string.Format("WATCHDOG_TIME_CFG_AO")].value).ToString();
+                        if (registers["WATCHDOG_TIME_CFG_AO"].status == RegisterStatus.Unblocked)
+                            (controls.Find("watchdog_ao", true)[0] as TextBox).Text = ((ushort)registers["WATCHDOG_TIME_CFG_AO"].value).ToString();
                         break;
                     case 4:
-                        if (registers[string.Format("BOUD_RATE")].status == RegisterStatus.Unblocked)
-                            (controls.Find(string.Format("baudrate"), true)[0] as TextBox).Text = ((ushort)registers[string.Format("BOUD_RATE")].value).ToString();
-                        if (registers[string.Format("STOP_BITS")].status == RegisterStatus.Unblocked)
-                            (controls.Find(string.Format("stopbits"), true)[0] as ComboBox).SelectedIndex = ((ushort)registers[string.Format("STOP_BITS")].value - 1);
-                        if (registers[string.Format("DATA_BITS")].status == RegisterStatus.Unblocked)
-                            (controls.Find(string.Format("databits"), true)[0] as ComboBox).SelectedIndex = ((ushort)registers[string.Format("DATA_BITS")].value - 7);
-                        if (registers[string.Format("PARITY_BITS")].status == RegisterStatus.Unblocked)
-                            (controls.Find(string.Format("parity"), true)[0] as ComboBox).SelectedIndex = (ushort)registers[string.Format("PARITY_BITS")].value;
-                        if (registers[string.Format("RESPONSE_DELAY")].status == RegisterStatus.Unblocked)
-                            (controls.Find(string.Format("response"), true)[0] as TextBox).Text = ((ushort)registers[string.Format("RESPONSE_DELAY")].value).ToString();
+                        if (registers["BOUD_RATE"].status == RegisterStatus.Unblocked)
+                            (controls.Find("baudrate", true)[0] as TextBox).Text = ((ushort)registers["BOUD_RATE"].value).ToString();
+                        if (registers["STOP_BITS"].status == RegisterStatus.Unblocked)
+                            (controls.Find("stopbits", true)[0] as ComboBox).SelectedIndex = ((ushort)registers["STOP_BITS"].value - 1);
+                        if (registers["DATA_BITS"].status == RegisterStatus.Unblocked)
+                            (controls.Find("databits", true)[0] as ComboBox).SelectedIndex = ((ushort)registers["DATA_BITS"].value - 7);
+                        if (registers["PARITY_BITS"].status == RegisterStatus.Unblocked)
+                            (controls.Find("parity", true)[0] as ComboBox).SelectedIndex = (ushort)registers["PARITY_BITS"].value;
+                        if (registers["RESPONSE_DELAY"].status == RegisterStatus.Unblocked)
+                            (controls.Find("response", true)[0] as TextBox).Text = ((ushort)registers["RESPONSE_DELAY"].value).ToString();
                         break;
                     case 5:
-                        if (registers[string.Format("BOUD_RATE2")].status == RegisterStatus.Unblocked)
-                            (controls.Find(string.Format("baudrate2"), true)[0] as TextBox).Text = ((ushort)registers[string.Format("BOUD_RATE2")].value).ToString();
-                        if (registers[string.Format("STOP_BITS2")].status == RegisterStatus.Unblocked)
-                            (controls.Find(string.Format("stopbits2"), true)[0] as ComboBox).SelectedIndex = ((ushort)registers[string.Format("STOP_BITS2")].value - 1);
-                        if (registers[string.Format("DATA_BITS2")].status == RegisterStatus.Unblocked)
-                            (controls.Find(string.Format("databits2"), true)[0] as ComboBox).SelectedIndex = ((ushort)registers[string.Format("DATA_BITS2")].value - 7);
-                        if (registers[string.Format("PARITY_BITS2")].status == RegisterStatus.Unblocked)
-                            (controls.Find(string.Format("parity2"), true)[0] as ComboBox).SelectedIndex = (ushort)registers[string.Format("PARITY_BITS2")].value;
-                        if (registers[string.Format("RESPONSE_DELAY2")].status == RegisterStatus.Unblocked)
-                            (controls.Find(string.Format("response2"), true)[0] as TextBox).Text = ((ushort)registers[string.Format("RESPONSE_DELAY2")].value).ToString();
+                        if (registers["BOUD_RATE2"].status == RegisterStatus.Unblocked)
+                            (controls.Find("baudrate2", true)[0] as TextBox).Text = ((ushort)registers["BOUD_RATE2"].value).ToString();
+                        if (registers["STOP_BITS2"].status == RegisterStatus.Unblocked)
+                            (controls.Find("stopbits2", true)[0] as ComboBox).SelectedIndex = ((ushort)registers["STOP_BITS2"].value - 1);
+                        if (registers["DATA_BITS2"].status == RegisterStatus.Unblocked)
+                            (controls.Find("databits2", true)[0] as ComboBox).SelectedIndex = ((ushort)registers["DATA_BITS2"].value - 7);
+                        if (registers["PARITY_BITS2"].status == RegisterStatus.Unblocked)
+                            (controls.Find("parity2", true)[0] as ComboBox).SelectedIndex = (ushort)registers["PARITY_BITS2"].value;
+                        if (registers["RESPONSE_DELAY2"].status == RegisterStatus.Unblocked)
+                            (controls.Find("response2", true)[0] as TextBox).Text = ((ushort)registers["RESPONSE_DELAY2"].value).ToString();
                         break;
                     case 6:
                         uint uptime = Convert.ToUInt32(registers["UPTIME"].value);
                         System.TimeSpan ts = System.TimeSpan.FromSeconds(uptime);
-                        (controls.Find(string.Format("Uptime"), true)[0] as Label).Text = string.Format("{0}d, {1:D2}h:{2:D2}m:{3:D2}s", ts.Days, ts.Hours, ts.Minutes, ts.Seconds);
-                        int fw = ((ushort)registers[string.Format("MODULE_TYPE_VERSION")].value & 0xFF00) >> 8;
-                        (controls.Find(string.Format("FirmwareVersion"), true)[0] as Label).Text = string.Format("{0}.{1}", (fw / 10), (fw % 10));
+                        (controls.Find("Uptime", true)[0] as Label).Text = string.Format("{0}d, {1:D2}h:{2:D2}m:{3:D2}s", ts.Days, ts.Hours, ts.Minutes, ts.Seconds);
+                        int fw = ((ushort)registers["MODULE_TYPE_VERSION"].value & 0xFF00) >> 8;
+                        (controls.Find("FirmwareVersion", true)[0] as Label).Text = string.Format("{0}.{1}", (fw / 10), (fw % 10));
 
-                        int hw = (ushort)registers[string.Format("HARDWARE_VERSION")].value;
-                        (controls.Find(string.Format("HardwareVersion"), true)[0] as Label).Text = string.Format("{0}.{1}", (hw / 10), (hw % 10));
+                        int hw = (ushort)registers["HARDWARE_VERSION"].value;
+                        (controls.Find("HardwareVersion", true)[0] as Label).Text = string.Format("{0}.{1}", (hw / 10), (hw % 10));
                         break;
                 }
             }
@@ -2083,9 +2083,9 @@ namespace MixConfigurator.Modules {
                     }
                 }
 
-                r = registers[string.Format("COUNTER_RESET_FLAG")];
+                r = registers["COUNTER_RESET_FLAG"];
                 r.value = resetFlag;
-                registers[string.Format("COUNTER_RESET_FLAG")] = r;
+                registers["COUNTER_RESET_FLAG"] = r;
 
 
                 ushort setFlag = 0;
@@ -2100,12 +2100,12 @@ namespace MixConfigurator.Modules {
                     }
                 }
 
-                r = registers[string.Format("DIGITAL_OUTPUT")];
+                r = registers["DIGITAL_OUTPUT"];
                 r.value = setFlag;
-                registers[string.Format("DIGITAL_OUTPUT")] = r;
-                r = registers[string.Format("DIGITAL_OUTPUT_STATEONPOWERUP")];
+                registers["DIGITAL_OUTPUT"] = r;
+                r = registers["DIGITAL_OUTPUT_STATEONPOWERUP"];
                 r.value = defFlag;
-                registers[string.Format("DIGITAL_OUTPUT_STATEONPOWERUP")] = r;
+                registers["DIGITAL_OUTPUT_STATEONPOWERUP"] = r;
 
 
                 ushort resolution = 0;
@@ -2121,9 +2121,9 @@ namespace MixConfigurator.Modules {
                     }
                 }
 
-                r = registers[string.Format("UNIVERSAL_INPUT_RESOLUTION_FLAG")];
+                r = registers["UNIVERSAL_INPUT_RESOLUTION_FLAG"];
                 r.value = resolution;
-                registers[string.Format("UNIVERSAL_INPUT_RESOLUTION_FLAG")] = r;
+                registers["UNIVERSAL_INPUT_RESOLUTION_FLAG"] = r;
 
 
                 setFlag = 0;
@@ -2151,66 +2151,66 @@ namespace MixConfigurator.Modules {
                     registers[string.Format("AO{0}_VALUE_ONPOWERUP", i)] = r;
                 }
 
-                r = registers[string.Format("ANALOG_OUTPUT_FLAG")];
+                r = registers["ANALOG_OUTPUT_FLAG"];
                 r.value = setFlag;
-                registers[string.Format("ANALOG_OUTPUT_FLAG")] = r;
-                r = registers[string.Format("ANALOG_OUTPUT_FLAG_STATEONPOWERUP")];
+                registers["ANALOG_OUTPUT_FLAG"] = r;
+                r = registers["ANALOG_OUTPUT_FLAG_STATEONPOWERUP"];
                 r.value = defFlag;
-                registers[string.Format("ANALOG_OUTPUT_FLAG_STATEONPOWERUP")] = r;
+                registers["ANALOG_OUTPUT_FLAG_STATEONPOWERUP"] = r;
 
 
-                r = registers[string.Format("BOUD_RATE")];
+                r = registers["BOUD_RATE"];
                 ushort val2 = 0;
-                ushort.TryParse((controls.Find(string.Format("baudrate"), true)[0] as TextBox).Text, out val2);
+                ushort.TryParse((controls.Find("baudrate", true)[0] as TextBox).Text, out val2);
                 r.value = val2;
-                registers[string.Format("BOUD_RATE")] = r;
-                r = registers[string.Format("STOP_BITS")];
+                registers["BOUD_RATE"] = r;
+                r = registers["STOP_BITS"];
                 // List index to register, matching the handlers: +1 for stop bits, +7 for data
                 // bits, and parity unchanged.
-                r.value = (controls.Find(string.Format("stopbits"), true)[0] as ComboBox).SelectedIndex + 1;
-                registers[string.Format("STOP_BITS")] = r;
-                r = registers[string.Format("DATA_BITS")];
-                r.value = (controls.Find(string.Format("databits"), true)[0] as ComboBox).SelectedIndex + 7;
-                registers[string.Format("DATA_BITS")] = r;
-                r = registers[string.Format("PARITY_BITS")];
-                r.value = (controls.Find(string.Format("parity"), true)[0] as ComboBox).SelectedIndex;
-                registers[string.Format("PARITY_BITS")] = r;
-                r = registers[string.Format("RESPONSE_DELAY")];
+                r.value = (controls.Find("stopbits", true)[0] as ComboBox).SelectedIndex + 1;
+                registers["STOP_BITS"] = r;
+                r = registers["DATA_BITS"];
+                r.value = (controls.Find("databits", true)[0] as ComboBox).SelectedIndex + 7;
+                registers["DATA_BITS"] = r;
+                r = registers["PARITY_BITS"];
+                r.value = (controls.Find("parity", true)[0] as ComboBox).SelectedIndex;
+                registers["PARITY_BITS"] = r;
+                r = registers["RESPONSE_DELAY"];
                 val2 = 0;
-                ushort.TryParse((controls.Find(string.Format("response"), true)[0] as TextBox).Text, out val2);
+                ushort.TryParse((controls.Find("response", true)[0] as TextBox).Text, out val2);
                 r.value = val2;
-                registers[string.Format("RESPONSE_DELAY")] = r;
+                registers["RESPONSE_DELAY"] = r;
 
-                r = registers[string.Format("WATCHDOG_TIME_CFG_DO")];
+                r = registers["WATCHDOG_TIME_CFG_DO"];
                 val2 = 0;
-                ushort.TryParse((controls.Find(string.Format("watchdog_do"), true)[0] as TextBox).Text, out val2);
+                ushort.TryParse((controls.Find("watchdog_do", true)[0] as TextBox).Text, out val2);
                 r.value = val2;
-                registers[string.Format("WATCHDOG_TIME_CFG_DO")] = r;
-                r = registers[string.Format("WATCHDOG_TIME_CFG_AO")];
+                registers["WATCHDOG_TIME_CFG_DO"] = r;
+                r = registers["WATCHDOG_TIME_CFG_AO"];
                 val2 = 0;
-                ushort.TryParse((controls.Find(string.Format("watchdog_ao"), true)[0] as TextBox).Text, out val2);
+                ushort.TryParse((controls.Find("watchdog_ao", true)[0] as TextBox).Text, out val2);
                 r.value = val2;
-                registers[string.Format("WATCHDOG_TIME_CFG_AO")] = r;
+                registers["WATCHDOG_TIME_CFG_AO"] = r;
 
-                r = registers[string.Format("BOUD_RATE2")];
+                r = registers["BOUD_RATE2"];
                 val2 = 0;
-                ushort.TryParse((controls.Find(string.Format("baudrate2"), true)[0] as TextBox).Text, out val2);
+                ushort.TryParse((controls.Find("baudrate2", true)[0] as TextBox).Text, out val2);
                 r.value = val2;
-                registers[string.Format("BOUD_RATE2")] = r;
-                r = registers[string.Format("STOP_BITS2")];
-                r.value = (controls.Find(string.Format("stopbits2"), true)[0] as ComboBox).SelectedIndex + 1;
-                registers[string.Format("STOP_BITS2")] = r;
-                r = registers[string.Format("DATA_BITS2")];
-                r.value = (controls.Find(string.Format("databits2"), true)[0] as ComboBox).SelectedIndex + 7;
-                registers[string.Format("DATA_BITS2")] = r;
-                r = registers[string.Format("PARITY_BITS2")];
-                r.value = (controls.Find(string.Format("parity2"), true)[0] as ComboBox).SelectedIndex;
-                registers[string.Format("PARITY_BITS2")] = r;
-                r = registers[string.Format("RESPONSE_DELAY2")];
+                registers["BOUD_RATE2"] = r;
+                r = registers["STOP_BITS2"];
+                r.value = (controls.Find("stopbits2", true)[0] as ComboBox).SelectedIndex + 1;
+                registers["STOP_BITS2"] = r;
+                r = registers["DATA_BITS2"];
+                r.value = (controls.Find("databits2", true)[0] as ComboBox).SelectedIndex + 7;
+                registers["DATA_BITS2"] = r;
+                r = registers["PARITY_BITS2"];
+                r.value = (controls.Find("parity2", true)[0] as ComboBox).SelectedIndex;
+                registers["PARITY_BITS2"] = r;
+                r = registers["RESPONSE_DELAY2"];
                 val2 = 0;
-                ushort.TryParse((controls.Find(string.Format("response2"), true)[0] as TextBox).Text, out val2);
+                ushort.TryParse((controls.Find("response2", true)[0] as TextBox).Text, out val2);
                 r.value = val2;
-                registers[string.Format("RESPONSE_DELAY2")] = r;
+                registers["RESPONSE_DELAY2"] = r;
             }
         }
     }

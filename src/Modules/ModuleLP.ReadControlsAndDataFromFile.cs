@@ -334,12 +334,12 @@ namespace MixConfigurator.Modules
                                 // every other module uses base 826000. DIP address 5 shows 826133
                                 // or 826005.
                                 if (isBacNetSlave && !isIpModule)
-                                    (controlsInTab.Find("BacnetId", true)[0] as TextBox).Text = (826128 + Convert.ToUInt16(registers[String.Format("ADDR_DIP_SWITCH")].value.ToString())).ToString();
+                                    (controlsInTab.Find("BacnetId", true)[0] as TextBox).Text = (826128 + Convert.ToUInt16(registers["ADDR_DIP_SWITCH"].value.ToString())).ToString();
                                 else
-                                    (controlsInTab.Find("BacnetId", true)[0] as TextBox).Text = (826000 + Convert.ToUInt16(registers[String.Format("ADDR_DIP_SWITCH")].value.ToString())).ToString();
+                                    (controlsInTab.Find("BacnetId", true)[0] as TextBox).Text = (826000 + Convert.ToUInt16(registers["ADDR_DIP_SWITCH"].value.ToString())).ToString();
                             }
                             else
-                                (controlsInTab.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = value.ToString();
+                                (controlsInTab.Find("BacnetId", true)[0] as TextBox).Text = value.ToString();
 
 
 

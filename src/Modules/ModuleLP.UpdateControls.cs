@@ -448,7 +448,7 @@ namespace MixConfigurator.Modules
                                     indexCombo = 0;
                                     break;
                             }
-                            (Controls.Find(String.Format("ProtocolType"), true)[0] as ComboBox).SelectedIndex = indexCombo;
+                            (Controls.Find("ProtocolType", true)[0] as ComboBox).SelectedIndex = indexCombo;
                         }
 
                         // Update device ID if register is not blocked.

@@ -452,7 +452,7 @@ namespace MixConfigurator.Modules
                                     index = 0;
                                     break;
                             }
-                            ((ComboBox)controlsCollection.Find(string.Format("ProtocolType"), true)[0]).SelectedIndex = index;
+                            ((ComboBox)controlsCollection.Find("ProtocolType", true)[0]).SelectedIndex = index;
                             // The BACnet device ID is built from two 16-bit registers, high word
                             // shifted left by 16. For example, HI = 0x0001 and LO = 0x0002 give
                             // 65538. The value 0xFFFFFFFF (both halves all ones) is treated as "no
@@ -471,7 +471,7 @@ namespace MixConfigurator.Modules
                                     ((TextBox)controlsCollection.Find("BacnetId", true)[0]).Text = (826000 + (ushort)registers["MODBUS_ADDRESS"].value).ToString();
                             }
                             else
-                                ((TextBox)controlsCollection.Find(string.Format("BacnetId"), true)[0]).Text = bacID.ToString();
+                                ((TextBox)controlsCollection.Find("BacnetId", true)[0]).Text = bacID.ToString();
 
                             ((TextBox)controlsCollection.Find("MODBUS_ADDRESS", true)[0]).Text = registers["MODBUS_ADDRESS"].value.ToString();
                             ((TextBox)controlsCollection.Find("baudrate", true)[0]).Text = ((ushort)registers["BOUD_RATE"].value).ToString();

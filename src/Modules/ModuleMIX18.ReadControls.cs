@@ -38,9 +38,9 @@ namespace MixConfigurator.Modules
                     }
                 }
 
-                Reg r = registers[string.Format("COUNTER_RESET_FLAG")];
+                Reg r = registers["COUNTER_RESET_FLAG"];
                 r.value = (ushort)counterReset;
-                registers[string.Format("COUNTER_RESET_FLAG")] = r;
+                registers["COUNTER_RESET_FLAG"] = r;
 
                 ushort digitalOutput = 0;
                 ushort digitalOutputOnPowerUp = 0;
@@ -58,13 +58,13 @@ namespace MixConfigurator.Modules
                     }
                 }
 
-                r = registers[string.Format("DIGITAL_OUTPUT")];
+                r = registers["DIGITAL_OUTPUT"];
                 r.value = (ushort)digitalOutput;
-                registers[string.Format("DIGITAL_OUTPUT")] = r;
+                registers["DIGITAL_OUTPUT"] = r;
 
-                r = registers[string.Format("DIGITAL_OUTPUT_STATEONPOWERUP")];
+                r = registers["DIGITAL_OUTPUT_STATEONPOWERUP"];
                 r.value = (ushort)digitalOutputOnPowerUp;
-                registers[string.Format("DIGITAL_OUTPUT_STATEONPOWERUP")] = r;
+                registers["DIGITAL_OUTPUT_STATEONPOWERUP"] = r;
 
                 ushort resolution = 0;
 
@@ -86,9 +86,9 @@ namespace MixConfigurator.Modules
                     }
                 }
 
-                r = registers[string.Format("UNIVERSAL_INPUT_RESOLUTION_FLAG")];
+                r = registers["UNIVERSAL_INPUT_RESOLUTION_FLAG"];
                 r.value = (ushort)resolution;
-                registers[string.Format("UNIVERSAL_INPUT_RESOLUTION_FLAG")] = r;
+                registers["UNIVERSAL_INPUT_RESOLUTION_FLAG"] = r;
 
                 ushort analogOutput = 0;
                 ushort analogOutputOnPowerUp = 0;
@@ -118,54 +118,54 @@ namespace MixConfigurator.Modules
                     registers[string.Format("AO{0}_VALUE_ONPOWERUP", i + 1)] = r;
                 }
 
-                r = registers[string.Format("ANALOG_OUTPUT_FLAG")];
+                r = registers["ANALOG_OUTPUT_FLAG"];
                 r.value = (ushort)analogOutput;
-                registers[string.Format("ANALOG_OUTPUT_FLAG")] = r;
+                registers["ANALOG_OUTPUT_FLAG"] = r;
 
-                r = registers[string.Format("ANALOG_OUTPUT_FLAG_STATEONPOWERUP")];
+                r = registers["ANALOG_OUTPUT_FLAG_STATEONPOWERUP"];
                 r.value = (ushort)analogOutputOnPowerUp;
-                registers[string.Format("ANALOG_OUTPUT_FLAG_STATEONPOWERUP")] = r;
+                registers["ANALOG_OUTPUT_FLAG_STATEONPOWERUP"] = r;
 
                 r = registers["USER_BAUDRATE"];
                 ushort ushortVal = 0;
                 // Only baud values up to 65535 parse here; anything larger is stored as 0.
-                ushort.TryParse(((TextBox)c.Find(string.Format("baudrate"), true)[0]).Text, out ushortVal);
+                ushort.TryParse(((TextBox)c.Find("baudrate", true)[0]).Text, out ushortVal);
                 r.value = (ushort)ushortVal;
                 registers["USER_BAUDRATE"] = r;
 
-                r = registers[string.Format("STOP_BITS")];
+                r = registers["STOP_BITS"];
                 // A combo index of 0 becomes 1 stop bit. With nothing selected the index is -1, so
                 // 0 is stored.
-                r.value = (ushort)(((ComboBox)c.Find(string.Format("stopbits"), true)[0]).SelectedIndex + 1);
-                registers[string.Format("STOP_BITS")] = r;
+                r.value = (ushort)(((ComboBox)c.Find("stopbits", true)[0]).SelectedIndex + 1);
+                registers["STOP_BITS"] = r;
 
-                r = registers[string.Format("DATA_BITS")];
+                r = registers["DATA_BITS"];
                 // Index 0 becomes 7 data bits and index 1 becomes 8, so the list order must start
                 // at 7.
-                r.value = (ushort)(((ComboBox)c.Find(string.Format("databits"), true)[0]).SelectedIndex + 7);
-                registers[string.Format("DATA_BITS")] = r;
+                r.value = (ushort)(((ComboBox)c.Find("databits", true)[0]).SelectedIndex + 7);
+                registers["DATA_BITS"] = r;
 
-                r = registers[string.Format("PARITY_BITS")];
+                r = registers["PARITY_BITS"];
                 // The parity code is the raw list index, so the items must stay in the device's
                 // code order.
-                r.value = (ushort)((ComboBox)c.Find(string.Format("parity"), true)[0]).SelectedIndex;
-                registers[string.Format("PARITY_BITS")] = r;
+                r.value = (ushort)((ComboBox)c.Find("parity", true)[0]).SelectedIndex;
+                registers["PARITY_BITS"] = r;
 
-                r = registers[string.Format("RESPONSE_DELAY")];
+                r = registers["RESPONSE_DELAY"];
                 ushortVal = 0;
-                ushort.TryParse(((TextBox)c.Find(string.Format("response"), true)[0]).Text, out ushortVal);
+                ushort.TryParse(((TextBox)c.Find("response", true)[0]).Text, out ushortVal);
                 r.value = (ushort)ushortVal;
-                registers[string.Format("RESPONSE_DELAY")] = r;
+                registers["RESPONSE_DELAY"] = r;
 
                 r = registers["WATCHDOG-DO"];
                 ushortVal = 0;
-                ushort.TryParse(((TextBox)c.Find(string.Format("watchdog_do"), true)[0]).Text, out ushortVal);
+                ushort.TryParse(((TextBox)c.Find("watchdog_do", true)[0]).Text, out ushortVal);
                 r.value = (ushort)ushortVal;
                 registers["WATCHDOG-DO"] = r;
 
                 r = registers["WATCHDOG-AO"];
                 ushortVal = 0;
-                ushort.TryParse(((TextBox)c.Find(string.Format("watchdog_ao"), true)[0]).Text, out ushortVal);
+                ushort.TryParse(((TextBox)c.Find("watchdog_ao", true)[0]).Text, out ushortVal);
                 r.value = (ushort)ushortVal;
                 registers["WATCHDOG-AO"] = r;
             }

@@ -72,7 +72,7 @@ namespace MixConfigurator.Modules
                         // The watchdog value is shown as the raw register number, with no unit
                         // conversion.
                         if (registers["WATCHDOG-DO"].status == RegisterStatus.Unblocked)
-                            (cc.Find(string.Format("watchdog_do"), true)[0] as TextBox).Text = ((ushort)registers["WATCHDOG-DO"].value).ToString();
+                            (cc.Find("watchdog_do", true)[0] as TextBox).Text = ((ushort)registers["WATCHDOG-DO"].value).ToString();
 
                         break;
                     // For the universal channels, the UCI boxes can be edited only from firmware
@@ -197,7 +197,7 @@ namespace MixConfigurator.Modules
 
                         // The analog watchdog value is shown raw, like the digital one.
                         if (registers["WATCHDOG-AO"].status == RegisterStatus.Unblocked)
-                            (cc.Find(string.Format("watchdog_ao"), true)[0] as TextBox).Text = ((ushort)registers["WATCHDOG-AO"].value).ToString();
+                            (cc.Find("watchdog_ao", true)[0] as TextBox).Text = ((ushort)registers["WATCHDOG-AO"].value).ToString();
 
                         break;
                     // On the settings page, the low 3 bits of the DIP switch word pick a preset
@@ -215,29 +215,29 @@ namespace MixConfigurator.Modules
                             switch (tmp & 0x07)
                             {
                                 case 0x01:
-                                    (cc.Find(string.Format("actualBaudrate"), true)[0] as TextBox).Text = "19200 baud";
+                                    (cc.Find("actualBaudrate", true)[0] as TextBox).Text = "19200 baud";
                                     break;
                                 case 0x02:
-                                    (cc.Find(string.Format("actualBaudrate"), true)[0] as TextBox).Text = "4800 baud";
+                                    (cc.Find("actualBaudrate", true)[0] as TextBox).Text = "4800 baud";
                                     break;
                                 case 0x03:
-                                    (cc.Find(string.Format("actualBaudrate"), true)[0] as TextBox).Text = "57600 baud";
+                                    (cc.Find("actualBaudrate", true)[0] as TextBox).Text = "57600 baud";
                                     break;
                                 case 0x04:
-                                    (cc.Find(string.Format("actualBaudrate"), true)[0] as TextBox).Text = "76800 baud";
+                                    (cc.Find("actualBaudrate", true)[0] as TextBox).Text = "76800 baud";
                                     break;
                                 case 0x05:
-                                    (cc.Find(string.Format("actualBaudrate"), true)[0] as TextBox).Text = "38400 baud";
+                                    (cc.Find("actualBaudrate", true)[0] as TextBox).Text = "38400 baud";
                                     break;
                                 case 0x06:
-                                    (cc.Find(string.Format("actualBaudrate"), true)[0] as TextBox).Text = "9600 baud";
+                                    (cc.Find("actualBaudrate", true)[0] as TextBox).Text = "9600 baud";
                                     break;
                                 case 0x07:
-                                    (cc.Find(string.Format("actualBaudrate"), true)[0] as TextBox).Text = "115200 baud";
+                                    (cc.Find("actualBaudrate", true)[0] as TextBox).Text = "115200 baud";
                                     break;
                                 // Code 0 falls here; a USER_BAUDRATE of 960 shows as 9600 baud.
                                 default:
-                                    (cc.Find(string.Format("actualBaudrate"), true)[0] as TextBox).Text = ((ushort)registers["USER_BAUDRATE"].value * 10).ToString() + " baud";
+                                    (cc.Find("actualBaudrate", true)[0] as TextBox).Text = ((ushort)registers["USER_BAUDRATE"].value * 10).ToString() + " baud";
                                     break;
                             }
 
@@ -273,52 +273,52 @@ namespace MixConfigurator.Modules
                                         buf = "Unknown";
                                         break;
                                 }
-                                (cc.Find(string.Format("ProtocolType"), true)[0] as TextBox).Text = buf;
+                                (cc.Find("ProtocolType", true)[0] as TextBox).Text = buf;
 
 
                                 // Serial framing applies only to the Modbus modes; for BACnet the
                                 // fields are disabled and show fixed 8N1 with no response delay.
                                 if (buf.Contains("Modbus"))
                                 {
-                                    (cc.Find(string.Format("stopbits"), true)[0] as ComboBox).Enabled = true;
-                                    (cc.Find(string.Format("databits"), true)[0] as ComboBox).Enabled = true;
-                                    (cc.Find(string.Format("parity"), true)[0] as ComboBox).Enabled = true;
-                                    (cc.Find(string.Format("response"), true)[0] as TextBox).Enabled = true;
+                                    (cc.Find("stopbits", true)[0] as ComboBox).Enabled = true;
+                                    (cc.Find("databits", true)[0] as ComboBox).Enabled = true;
+                                    (cc.Find("parity", true)[0] as ComboBox).Enabled = true;
+                                    (cc.Find("response", true)[0] as TextBox).Enabled = true;
 
                                     // The stop bit list starts at 1, so a value of 1 maps to index
                                     // 0.
                                     if (registers["STOP_BITS"].status == RegisterStatus.Unblocked)
-                                        (cc.Find(string.Format("stopbits"), true)[0] as ComboBox).SelectedIndex = (ushort)registers["STOP_BITS"].value - 1;
+                                        (cc.Find("stopbits", true)[0] as ComboBox).SelectedIndex = (ushort)registers["STOP_BITS"].value - 1;
 
                                     // The data bit list starts at 7, so a value of 8 maps to index
                                     // 1.
                                     if (registers["DATA_BITS"].status == RegisterStatus.Unblocked)
-                                        (cc.Find(string.Format("databits"), true)[0] as ComboBox).SelectedIndex = (ushort)registers["DATA_BITS"].value - 7;
+                                        (cc.Find("databits", true)[0] as ComboBox).SelectedIndex = (ushort)registers["DATA_BITS"].value - 7;
 
                                     // The parity register value is used directly as the list
                                     // index.
                                     if (registers["PARITY_BITS"].status == RegisterStatus.Unblocked)
-                                        (cc.Find(string.Format("parity"), true)[0] as ComboBox).SelectedIndex = (ushort)registers["PARITY_BITS"].value;
+                                        (cc.Find("parity", true)[0] as ComboBox).SelectedIndex = (ushort)registers["PARITY_BITS"].value;
 
                                     if (registers["RESPONSE_DELAY"].status == RegisterStatus.Unblocked)
-                                        (cc.Find(string.Format("response"), true)[0] as TextBox).Text = ((ushort)registers["RESPONSE_DELAY"].value).ToString();
+                                        (cc.Find("response", true)[0] as TextBox).Text = ((ushort)registers["RESPONSE_DELAY"].value).ToString();
                                 }
                                 else
                                 {
-                                    (cc.Find(string.Format("stopbits"), true)[0] as ComboBox).Enabled = false;
-                                    (cc.Find(string.Format("databits"), true)[0] as ComboBox).Enabled = false;
-                                    (cc.Find(string.Format("parity"), true)[0] as ComboBox).Enabled = false;
-                                    (cc.Find(string.Format("response"), true)[0] as TextBox).Enabled = false;
+                                    (cc.Find("stopbits", true)[0] as ComboBox).Enabled = false;
+                                    (cc.Find("databits", true)[0] as ComboBox).Enabled = false;
+                                    (cc.Find("parity", true)[0] as ComboBox).Enabled = false;
+                                    (cc.Find("response", true)[0] as TextBox).Enabled = false;
 
-                                    (cc.Find(string.Format("stopbits"), true)[0] as ComboBox).Text = "1";
-                                    (cc.Find(string.Format("databits"), true)[0] as ComboBox).Text = "8";
-                                    (cc.Find(string.Format("parity"), true)[0] as ComboBox).Text = "None";
-                                    (cc.Find(string.Format("response"), true)[0] as TextBox).Text = "0";
+                                    (cc.Find("stopbits", true)[0] as ComboBox).Text = "1";
+                                    (cc.Find("databits", true)[0] as ComboBox).Text = "8";
+                                    (cc.Find("parity", true)[0] as ComboBox).Text = "None";
+                                    (cc.Find("response", true)[0] as TextBox).Text = "0";
                                 }
                             }
                         }
                         else
-                            (cc.Find(string.Format("actualBaudrate"), true)[0] as TextBox).Text = ((ushort)registers["USER_BAUDRATE"].value * 10).ToString() + " baud";
+                            (cc.Find("actualBaudrate", true)[0] as TextBox).Text = ((ushort)registers["USER_BAUDRATE"].value * 10).ToString() + " baud";
 
                         // The BACnet ID and the address are not shown for IP modules.
                         if (!isIpModule)
@@ -339,26 +339,26 @@ namespace MixConfigurator.Modules
                                 if (tmp == UInt32.MaxValue)
                                 {
                                     if (isBacNetSlave)
-                                        (cc.Find(string.Format("BacnetId"), true)[0] as TextBox).Text = (826128 + (ushort)registers["ADDR_DIP_SWITCH"].value).ToString();
+                                        (cc.Find("BacnetId", true)[0] as TextBox).Text = (826128 + (ushort)registers["ADDR_DIP_SWITCH"].value).ToString();
                                     else
-                                        (cc.Find(string.Format("BacnetId"), true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + (ushort)registers[isIpModule ? "ADDR_DIP_BACNET" : "ADDR_DIP_SWITCH"].value).ToString();
+                                        (cc.Find("BacnetId", true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + (ushort)registers[isIpModule ? "ADDR_DIP_BACNET" : "ADDR_DIP_SWITCH"].value).ToString();
                                 }
                                 else
-                                    (cc.Find(string.Format("BacnetId"), true)[0] as TextBox).Text = tmp.ToString();
+                                    (cc.Find("BacnetId", true)[0] as TextBox).Text = tmp.ToString();
                             }
 
-                            (cc.Find(string.Format("ModbusAddress"), true)[0] as TextBox).Text = ((ushort)registers["ADDR_DIP_SWITCH"].value).ToString();
+                            (cc.Find("ModbusAddress", true)[0] as TextBox).Text = ((ushort)registers["ADDR_DIP_SWITCH"].value).ToString();
                         }
 
                         // This shows the raw stored value, while actualBaudrate shows it
                         // multiplied by 10.
                         if (registers["USER_BAUDRATE"].status == RegisterStatus.Unblocked)
-                            (cc.Find(string.Format("baudrate"), true)[0] as TextBox).Text = ((ushort)registers["USER_BAUDRATE"].value).ToString();
+                            (cc.Find("baudrate", true)[0] as TextBox).Text = ((ushort)registers["USER_BAUDRATE"].value).ToString();
 
                         // This recomputes the value firmVer was built from, so the label and the
                         // version tests stay in agreement.
                         verInt = (((ushort)registers["MODULE_TYPE_VERSION"].value) & 0xFF00) >> 8;
-                        (cc.Find(string.Format("FirmwareVersion"), true)[0] as Label).Text = string.Format("{0}.{1}", (verInt / 10), (verInt % 10));
+                        (cc.Find("FirmwareVersion", true)[0] as Label).Text = string.Format("{0}.{1}", (verInt / 10), (verInt % 10));
 
                         // Hardware version registers exist only from firmware 5.6, and they use
                         // the same tens.units encoding, so 12 shows as 1.2.
@@ -372,15 +372,15 @@ namespace MixConfigurator.Modules
                             (cc.Find("HARDWARE_VERSION", true)[0] as Label).Text = "Not supported by this firmware";
                         }
 
-                        (cc.Find(string.Format("RECEIVED_FRAMES_COUNTER"), true)[0] as TextBox).Text = ((uint)registers[string.Format("RECEIVED_FRAMES_COUNTER")].value).ToString();
-                        (cc.Find(string.Format("ERROR_FRAMES_COUNTER"), true)[0] as TextBox).Text = ((uint)registers[string.Format("ERROR_FRAMES_COUNTER")].value).ToString();
-                        (cc.Find(string.Format("TRANSMITTED_FRAME_COUNTER"), true)[0] as TextBox).Text = ((uint)registers[string.Format("TRANSMITTED_FRAME_COUNTER")].value).ToString();
+                        (cc.Find("RECEIVED_FRAMES_COUNTER", true)[0] as TextBox).Text = ((uint)registers["RECEIVED_FRAMES_COUNTER"].value).ToString();
+                        (cc.Find("ERROR_FRAMES_COUNTER", true)[0] as TextBox).Text = ((uint)registers["ERROR_FRAMES_COUNTER"].value).ToString();
+                        (cc.Find("TRANSMITTED_FRAME_COUNTER", true)[0] as TextBox).Text = ((uint)registers["TRANSMITTED_FRAME_COUNTER"].value).ToString();
 
                         // Uptime is in seconds, split over HI and LO registers; for example HI = 1
                         // and LO = 0 give 65536 s, which shows as 18:12:16.
-                        uint time = (uint)(((ushort)registers[string.Format("LIVE_TIME_HI")].value) << 16) + (ushort)registers[string.Format("LIVE_TIME_LO")].value; //s
+                        uint time = (uint)(((ushort)registers["LIVE_TIME_HI"].value) << 16) + (ushort)registers["LIVE_TIME_LO"].value; //s
                         TimeSpan span = TimeSpan.FromSeconds(time);
-                        (cc.Find(string.Format("LIVE_TIME"), true)[0] as TextBox).Text = span.ToString();
+                        (cc.Find("LIVE_TIME", true)[0] as TextBox).Text = span.ToString();
 
                         break;
                 }
@@ -416,7 +416,7 @@ namespace MixConfigurator.Modules
                         }
 
                         if (registers["WATCHDOG-DO"].status == RegisterStatus.Unblocked)
-                            (cc.Find(string.Format("watchdog_do"), true)[0] as TextBox).Text = registers["WATCHDOG-DO"].value.ToString();
+                            (cc.Find("watchdog_do", true)[0] as TextBox).Text = registers["WATCHDOG-DO"].value.ToString();
 
                         break;
                     // The UCI boxes follow the same 5.1 rule here; the values are shown with one
@@ -525,7 +525,7 @@ namespace MixConfigurator.Modules
                         }
 
                         if (registers["WATCHDOG-AO"].status == RegisterStatus.Unblocked)
-                            (cc.Find(string.Format("watchdog_ao"), true)[0] as TextBox).Text = registers["WATCHDOG-AO"].value.ToString();
+                            (cc.Find("watchdog_ao", true)[0] as TextBox).Text = registers["WATCHDOG-AO"].value.ToString();
 
                         break;
                     // The communication objects are there only from firmware 5.6 on; below that
@@ -535,106 +535,106 @@ namespace MixConfigurator.Modules
 
                         if (ver >= new Version("5.6"))
                         {
-                            (cc.Find(string.Format("USER_BAUDRATE"), true)[0] as TextBox).ReadOnly = false;
-                            (cc.Find(string.Format("baudrateBacnet"), true)[0] as TextBox).Text = registers["BAUDRATE"].value.ToString();
+                            (cc.Find("USER_BAUDRATE", true)[0] as TextBox).ReadOnly = false;
+                            (cc.Find("baudrateBacnet", true)[0] as TextBox).Text = registers["BAUDRATE"].value.ToString();
 
-                            if (registers[string.Format("USER_BAUDRATE")].status == RegisterStatus.Unblocked)
-                                (cc.Find(string.Format("USER_BAUDRATE"), true)[0] as TextBox).Text = registers["USER_BAUDRATE"].value.ToString();
+                            if (registers["USER_BAUDRATE"].status == RegisterStatus.Unblocked)
+                                (cc.Find("USER_BAUDRATE", true)[0] as TextBox).Text = registers["USER_BAUDRATE"].value.ToString();
 
 
-                            (cc.Find(string.Format("HARDWARE_VERSION"), true)[0] as Label).Text = Convert.ToDouble(registers[string.Format("HARDWARE_VERSION")].value).ToString("0.0").Replace(',', '.');
+                            (cc.Find("HARDWARE_VERSION", true)[0] as Label).Text = Convert.ToDouble(registers["HARDWARE_VERSION"].value).ToString("0.0").Replace(',', '.');
                             if (!isIpModule)
                             {
-                                (cc.Find(string.Format("RECEIVED_FRAMES_COUNTER"), true)[0] as TextBox).Text = registers[string.Format("VALID_FRAMES")].value.ToString();
-                                (cc.Find(string.Format("VALID_FRAMES_NOT_FOR_US"), true)[0] as TextBox).Text = registers[string.Format("VALID_FRAMES_NOT_FOR_US")].value.ToString();
-                                (cc.Find(string.Format("ERROR_FRAMES_COUNTER"), true)[0] as TextBox).Text = registers[string.Format("ERROR_FRAMES")].value.ToString();
-                                (cc.Find(string.Format("TRANSMITTED_FRAME_COUNTER"), true)[0] as TextBox).Text = registers[string.Format("TRANSMITTED_FRAMES")].value.ToString();
+                                (cc.Find("RECEIVED_FRAMES_COUNTER", true)[0] as TextBox).Text = registers["VALID_FRAMES"].value.ToString();
+                                (cc.Find("VALID_FRAMES_NOT_FOR_US", true)[0] as TextBox).Text = registers["VALID_FRAMES_NOT_FOR_US"].value.ToString();
+                                (cc.Find("ERROR_FRAMES_COUNTER", true)[0] as TextBox).Text = registers["ERROR_FRAMES"].value.ToString();
+                                (cc.Find("TRANSMITTED_FRAME_COUNTER", true)[0] as TextBox).Text = registers["TRANSMITTED_FRAMES"].value.ToString();
                             }
                             else
                             {
-                                (cc.Find(string.Format("IP"), true)[0] as TextBox).ReadOnly = false;
-                                (cc.Find(string.Format("MASK"), true)[0] as TextBox).ReadOnly = false;
-                                (cc.Find(string.Format("GATEWAY"), true)[0] as TextBox).ReadOnly = false;
-                                (cc.Find(string.Format("HTTP_PORT"), true)[0] as TextBox).ReadOnly = false;
-                                (cc.Find(string.Format("UDP_PORT"), true)[0] as TextBox).ReadOnly = false;
+                                (cc.Find("IP", true)[0] as TextBox).ReadOnly = false;
+                                (cc.Find("MASK", true)[0] as TextBox).ReadOnly = false;
+                                (cc.Find("GATEWAY", true)[0] as TextBox).ReadOnly = false;
+                                (cc.Find("HTTP_PORT", true)[0] as TextBox).ReadOnly = false;
+                                (cc.Find("UDP_PORT", true)[0] as TextBox).ReadOnly = false;
 
-                                if (registers[string.Format("IP")].status == RegisterStatus.Unblocked)
-                                    (cc.Find(string.Format("IP"), true)[0] as TextBox).Text = registers[string.Format("IP")].value.ToString();
-                                if (registers[string.Format("MASK")].status == RegisterStatus.Unblocked)
-                                    (cc.Find(string.Format("MASK"), true)[0] as TextBox).Text = registers[string.Format("MASK")].value.ToString();
-                                if (registers[string.Format("GATEWAY")].status == RegisterStatus.Unblocked)
-                                    (cc.Find(string.Format("GATEWAY"), true)[0] as TextBox).Text = registers[string.Format("GATEWAY")].value.ToString();
-                                if (registers[string.Format("HTTP_PORT")].status == RegisterStatus.Unblocked)
-                                    (cc.Find(string.Format("HTTP_PORT"), true)[0] as TextBox).Text = registers[string.Format("HTTP_PORT")].value.ToString();
-                                if (registers[string.Format("UDP_PORT")].status == RegisterStatus.Unblocked)
-                                    (cc.Find(string.Format("UDP_PORT"), true)[0] as TextBox).Text = registers[string.Format("UDP_PORT")].value.ToString();
+                                if (registers["IP"].status == RegisterStatus.Unblocked)
+                                    (cc.Find("IP", true)[0] as TextBox).Text = registers["IP"].value.ToString();
+                                if (registers["MASK"].status == RegisterStatus.Unblocked)
+                                    (cc.Find("MASK", true)[0] as TextBox).Text = registers["MASK"].value.ToString();
+                                if (registers["GATEWAY"].status == RegisterStatus.Unblocked)
+                                    (cc.Find("GATEWAY", true)[0] as TextBox).Text = registers["GATEWAY"].value.ToString();
+                                if (registers["HTTP_PORT"].status == RegisterStatus.Unblocked)
+                                    (cc.Find("HTTP_PORT", true)[0] as TextBox).Text = registers["HTTP_PORT"].value.ToString();
+                                if (registers["UDP_PORT"].status == RegisterStatus.Unblocked)
+                                    (cc.Find("UDP_PORT", true)[0] as TextBox).Text = registers["UDP_PORT"].value.ToString();
 
                                 // The IP settings just shown are copied into
                                 // bacnetSpecialRegisters; each entry is read, changed and stored
                                 // back, which implies a value-type entry.
                                 var tmp = bacnetSpecialRegisters["IP"];
-                                tmp.value = (cc.Find(string.Format("IP"), true)[0] as TextBox).Text;
+                                tmp.value = (cc.Find("IP", true)[0] as TextBox).Text;
                                 bacnetSpecialRegisters["IP"] = tmp;
 
                                 tmp = bacnetSpecialRegisters["SN"];
-                                tmp.value = (cc.Find(string.Format("MASK"), true)[0] as TextBox).Text;
+                                tmp.value = (cc.Find("MASK", true)[0] as TextBox).Text;
                                 bacnetSpecialRegisters["SN"] = tmp;
 
                                 tmp = bacnetSpecialRegisters["GW"];
-                                tmp.value = (cc.Find(string.Format("GATEWAY"), true)[0] as TextBox).Text;
+                                tmp.value = (cc.Find("GATEWAY", true)[0] as TextBox).Text;
                                 bacnetSpecialRegisters["GW"] = tmp;
 
                                 tmp = bacnetSpecialRegisters["HP"];
-                                tmp.value = (cc.Find(string.Format("HTTP_PORT"), true)[0] as TextBox).Text;
+                                tmp.value = (cc.Find("HTTP_PORT", true)[0] as TextBox).Text;
                                 bacnetSpecialRegisters["HP"] = tmp;
 
                                 tmp = bacnetSpecialRegisters["BP"];
-                                tmp.value = (cc.Find(string.Format("UDP_PORT"), true)[0] as TextBox).Text;
+                                tmp.value = (cc.Find("UDP_PORT", true)[0] as TextBox).Text;
                                 bacnetSpecialRegisters["BP"] = tmp;
 
                                 // IP is written a second time with the same text, so the result is
                                 // the same as the first write.
                                 tmp = bacnetSpecialRegisters["IP"];
-                                tmp.value = (cc.Find(string.Format("IP"), true)[0] as TextBox).Text;
+                                tmp.value = (cc.Find("IP", true)[0] as TextBox).Text;
                                 bacnetSpecialRegisters["IP"] = tmp;
                             }
                         }
 
                         else
                         {
-                            (cc.Find(string.Format("USER_BAUDRATE"), true)[0] as TextBox).ReadOnly = true;
-                            (cc.Find(string.Format("baudrateBacnet"), true)[0] as TextBox).Text = "Not supported by this firmware";
+                            (cc.Find("USER_BAUDRATE", true)[0] as TextBox).ReadOnly = true;
+                            (cc.Find("baudrateBacnet", true)[0] as TextBox).Text = "Not supported by this firmware";
 
-                            (cc.Find(string.Format("USER_BAUDRATE"), true)[0] as TextBox).Text = "Not supported by this firmware";
-                            (cc.Find(string.Format("HARDWARE_VERSION"), true)[0] as Label).Text = "Not supported by this firmware";
+                            (cc.Find("USER_BAUDRATE", true)[0] as TextBox).Text = "Not supported by this firmware";
+                            (cc.Find("HARDWARE_VERSION", true)[0] as Label).Text = "Not supported by this firmware";
                             if (!isIpModule)
                             {
-                                (cc.Find(string.Format("RECEIVED_FRAMES_COUNTER"), true)[0] as TextBox).Text = "Not supported by this firmware";
-                                (cc.Find(string.Format("VALID_FRAMES_NOT_FOR_US"), true)[0] as TextBox).Text = "Not supported by this firmware";
-                                (cc.Find(string.Format("ERROR_FRAMES_COUNTER"), true)[0] as TextBox).Text = "Not supported by this firmware";
-                                (cc.Find(string.Format("TRANSMITTED_FRAME_COUNTER"), true)[0] as TextBox).Text = "Not supported by this firmware";
+                                (cc.Find("RECEIVED_FRAMES_COUNTER", true)[0] as TextBox).Text = "Not supported by this firmware";
+                                (cc.Find("VALID_FRAMES_NOT_FOR_US", true)[0] as TextBox).Text = "Not supported by this firmware";
+                                (cc.Find("ERROR_FRAMES_COUNTER", true)[0] as TextBox).Text = "Not supported by this firmware";
+                                (cc.Find("TRANSMITTED_FRAME_COUNTER", true)[0] as TextBox).Text = "Not supported by this firmware";
                             }
                             else
                             {
-                                (cc.Find(string.Format("IP"), true)[0] as TextBox).ReadOnly = true;
-                                (cc.Find(string.Format("MASK"), true)[0] as TextBox).ReadOnly = true;
-                                (cc.Find(string.Format("GATEWAY"), true)[0] as TextBox).ReadOnly = true;
-                                (cc.Find(string.Format("HTTP_PORT"), true)[0] as TextBox).ReadOnly = true;
-                                (cc.Find(string.Format("UDP_PORT"), true)[0] as TextBox).ReadOnly = true;
+                                (cc.Find("IP", true)[0] as TextBox).ReadOnly = true;
+                                (cc.Find("MASK", true)[0] as TextBox).ReadOnly = true;
+                                (cc.Find("GATEWAY", true)[0] as TextBox).ReadOnly = true;
+                                (cc.Find("HTTP_PORT", true)[0] as TextBox).ReadOnly = true;
+                                (cc.Find("UDP_PORT", true)[0] as TextBox).ReadOnly = true;
 
-                                (cc.Find(string.Format("IP"), true)[0] as TextBox).Text = "Not supported by this firmware";
-                                (cc.Find(string.Format("MASK"), true)[0] as TextBox).Text = "Not supported by this firmware";
-                                (cc.Find(string.Format("GATEWAY"), true)[0] as TextBox).Text = "Not supported by this firmware";
-                                (cc.Find(string.Format("HTTP_PORT"), true)[0] as TextBox).Text = "Not supported by this firmware";
-                                (cc.Find(string.Format("UDP_PORT"), true)[0] as TextBox).Text = "Not supported by this firmware";
+                                (cc.Find("IP", true)[0] as TextBox).Text = "Not supported by this firmware";
+                                (cc.Find("MASK", true)[0] as TextBox).Text = "Not supported by this firmware";
+                                (cc.Find("GATEWAY", true)[0] as TextBox).Text = "Not supported by this firmware";
+                                (cc.Find("HTTP_PORT", true)[0] as TextBox).Text = "Not supported by this firmware";
+                                (cc.Find("UDP_PORT", true)[0] as TextBox).Text = "Not supported by this firmware";
                             }
                         }
 
                         // UP-TIME is a single value in seconds, unlike the HI/LO pair in Modbus.
                         TimeSpan timeOfLiveSec = TimeSpan.FromSeconds(Convert.ToDouble(registers["UP-TIME"].value));
-                        (cc.Find(string.Format("LIVE_TIME"), true)[0] as TextBox).Text = timeOfLiveSec.ToString();
+                        (cc.Find("LIVE_TIME", true)[0] as TextBox).Text = timeOfLiveSec.ToString();
 
-                        (cc.Find(string.Format("FirmwareVersion"), true)[0] as Label).Text = registers["FIRMWARE-VERSION"].value.ToString();
+                        (cc.Find("FirmwareVersion", true)[0] as Label).Text = registers["FIRMWARE-VERSION"].value.ToString();
 
                         break;
                 }

@@ -35,25 +35,25 @@ namespace MixConfigurator.Modules
                     case 0: //digital inputs
                         for (byte i = 0; i < noOfDI; i++)
                         {
-                            (controls.Find(String.Format("DI{0}State", i), true)[0] as LED).Active = Convert.ToBoolean(((ushort?)registers[String.Format("DIGITAL_INPUT")].value ?? 0) & (1 << i));
+                            (controls.Find(String.Format("DI{0}State", i), true)[0] as LED).Active = Convert.ToBoolean(((ushort?)registers["DIGITAL_INPUT"].value ?? 0) & (1 << i));
                             (controls.Find(String.Format("DI{0}Counter", i), true)[0] as TextBox).Text = ((uint)registers[String.Format("DI{0}_COUNTER", i + 1)].value).ToString();
-                            (controls.Find(String.Format("DI{0}Reset", i), true)[0] as CheckBox).Checked = Convert.ToBoolean(((ushort)registers[String.Format("COUNTER_RESET_FLAG")].value & (1 << i)));
+                            (controls.Find(String.Format("DI{0}Reset", i), true)[0] as CheckBox).Checked = Convert.ToBoolean(((ushort)registers["COUNTER_RESET_FLAG"].value & (1 << i)));
                         }
                         break;
 
                     case 1: //digital outputs
                         for (byte i = 0; i < noOfDO; i++)
                         {
-                            (controls.Find(String.Format("DO{0}State", i), true)[0] as CheckBox).Checked = Convert.ToBoolean(((ushort)registers[String.Format("DIGITAL_OUTPUT")].value & (1 << i)));
-                            (controls.Find(String.Format("DO{0}DefState", i), true)[0] as CheckBox).Checked = Convert.ToBoolean(((ushort)registers[String.Format("DIGITAL_OUTPUT_STATEONPOWERUP")].value & (1 << i)));
+                            (controls.Find(String.Format("DO{0}State", i), true)[0] as CheckBox).Checked = Convert.ToBoolean(((ushort)registers["DIGITAL_OUTPUT"].value & (1 << i)));
+                            (controls.Find(String.Format("DO{0}DefState", i), true)[0] as CheckBox).Checked = Convert.ToBoolean(((ushort)registers["DIGITAL_OUTPUT_STATEONPOWERUP"].value & (1 << i)));
                         }
-                        (controls.Find(String.Format("watchdog_do"), true)[0] as TextBox).Text = ((ushort)registers["WATCHDOG-DO"].value).ToString();
+                        (controls.Find("watchdog_do", true)[0] as TextBox).Text = ((ushort)registers["WATCHDOG-DO"].value).ToString();
                         break;
 
                     case 2: //universal inputs
                         for (byte i = 0; i < noOfUI; i++)
                         {
-                            (controls.Find(String.Format("UI{0}State", i), true)[0] as LED).Active = Convert.ToBoolean(((ushort?)registers[String.Format("UNIVERSAL_INPUT_FLAG")].value ?? 0) & (1 << i));
+                            (controls.Find(String.Format("UI{0}State", i), true)[0] as LED).Active = Convert.ToBoolean(((ushort?)registers["UNIVERSAL_INPUT_FLAG"].value ?? 0) & (1 << i));
                             (controls.Find(String.Format("UI{0}Voltage", i), true)[0] as Label).Text = String.Format("{0} mV", ((ushort)(registers[String.Format("UI{0}_VOLTAGE", i)].value ?? (ushort)0)).ToString());
                             // The low 7 bits select the sensor type. Any value not in the name
                             // table is shown as unknown.
@@ -76,7 +76,7 @@ namespace MixConfigurator.Modules
                             (controls.Find(String.Format("UI{0}Filter", i), true)[0] as TextBox).Text = ((ushort)registers[String.Format("UI{0}_FILTER_CFG", i + 1)].value).ToString();
                             // In the Modbus flag, a set bit means 16-bit resolution. The BACnet
                             // branch uses the opposite sense, where 1 means 12-bit.
-                            if (Convert.ToBoolean((ushort)registers[String.Format("UNIVERSAL_INPUT_RESOLUTION_FLAG")].value & (1 << i)))
+                            if (Convert.ToBoolean((ushort)registers["UNIVERSAL_INPUT_RESOLUTION_FLAG"].value & (1 << i)))
                             {
                                 (controls.Find(String.Format("UI{0}Resolution12", i), true)[0] as RadioButton).Checked = false;
                                 (controls.Find(String.Format("UI{0}Resolution16", i), true)[0] as RadioButton).Checked = true;
@@ -113,14 +113,14 @@ namespace MixConfigurator.Modules
 
                         for (byte i = 0; i < noOfAO; i++)
                         {
-                            (controls.Find(String.Format("AO{0}State", i), true)[0] as CheckBox).Checked = Convert.ToBoolean(((ushort)registers[String.Format("ANALOG_OUTPUT_FLAG")].value & (1 << i)));
+                            (controls.Find(String.Format("AO{0}State", i), true)[0] as CheckBox).Checked = Convert.ToBoolean(((ushort)registers["ANALOG_OUTPUT_FLAG"].value & (1 << i)));
                             (controls.Find(String.Format("AO{0}Value", i), true)[0] as TextBox).Text = ((ushort)registers[String.Format("AO{0}_VALUE", i + 1)].value).ToString();
-                            (controls.Find(String.Format("AO{0}DefState", i), true)[0] as CheckBox).Checked = Convert.ToBoolean(((ushort)registers[String.Format("ANALOG_OUTPUT_FLAG_STATEONPOWERUP")].value & (1 << i)));
+                            (controls.Find(String.Format("AO{0}DefState", i), true)[0] as CheckBox).Checked = Convert.ToBoolean(((ushort)registers["ANALOG_OUTPUT_FLAG_STATEONPOWERUP"].value & (1 << i)));
                             (controls.Find(String.Format("AO{0}DefValue", i), true)[0] as TextBox).Text = ((ushort)registers[String.Format("AO{0}_VALUE_ONPOWERUP", i + 1)].value).ToString();
                             (controls.Find(String.Format("AO{0}CfgLbl", i), true)[0] as Label).Text = outputType[((ushort)registers[String.Format("AO{0}_CFG", i + 1)].value & 7)];
                         }
                         
-                        (controls.Find(String.Format("watchdog_ao"), true)[0] as TextBox).Text = ((ushort)registers["WATCHDOG-AO"].value).ToString();
+                        (controls.Find("watchdog_ao", true)[0] as TextBox).Text = ((ushort)registers["WATCHDOG-AO"].value).ToString();
 
 
                         // Same rule as the UCI fields: 1-based names, writable from firmware 5.1.
@@ -141,44 +141,44 @@ namespace MixConfigurator.Modules
                     case 4: //settings
                         // Without a DIP switch reading, only the baud rate is shown. Protocol and
                         // framing fields keep their previous contents.
-                        if (registers[String.Format("CFG_DIP_SWITCH")].value != null)
+                        if (registers["CFG_DIP_SWITCH"].value != null)
                         {
-                            ushort tmp = (ushort)registers[String.Format("CFG_DIP_SWITCH")].value;
+                            ushort tmp = (ushort)registers["CFG_DIP_SWITCH"].value;
 
                             switch (tmp & 0x07)
                             {
                                 case 1: //19200 F
-                                    (controls.Find(String.Format("actualBaudrate"), true)[0] as TextBox).Text = "19200 baud";
+                                    (controls.Find("actualBaudrate", true)[0] as TextBox).Text = "19200 baud";
                                     break;
 
                                 case 2: //4800 F
-                                    (controls.Find(String.Format("actualBaudrate"), true)[0] as TextBox).Text = "4800 baud";
+                                    (controls.Find("actualBaudrate", true)[0] as TextBox).Text = "4800 baud";
                                     break;
 
                                 case 3: //57600 F
-                                    (controls.Find(String.Format("actualBaudrate"), true)[0] as TextBox).Text = "57600 baud";
+                                    (controls.Find("actualBaudrate", true)[0] as TextBox).Text = "57600 baud";
                                     break;
 
                                 case 4: //76800 F
-                                    (controls.Find(String.Format("actualBaudrate"), true)[0] as TextBox).Text = "76800 baud";
+                                    (controls.Find("actualBaudrate", true)[0] as TextBox).Text = "76800 baud";
                                     break;
 
                                 case 5: //38400 F
-                                    (controls.Find(String.Format("actualBaudrate"), true)[0] as TextBox).Text = "38400 baud";
+                                    (controls.Find("actualBaudrate", true)[0] as TextBox).Text = "38400 baud";
                                     break;
 
                                 case 6: //9600 F
-                                    (controls.Find(String.Format("actualBaudrate"), true)[0] as TextBox).Text = "9600 baud";
+                                    (controls.Find("actualBaudrate", true)[0] as TextBox).Text = "9600 baud";
                                     break;
 
                                 case 7: //115200 F
-                                    (controls.Find(String.Format("actualBaudrate"), true)[0] as TextBox).Text = "115200 baud";
+                                    (controls.Find("actualBaudrate", true)[0] as TextBox).Text = "115200 baud";
                                     break;
 
                                 // Code 0 means the user baud rate applies. That register is stored
                                 // divided by ten, so 960 shows as "9600 baud".
                                 default:
-                                    (controls.Find(String.Format("actualBaudrate"), true)[0] as TextBox).Text = ((ushort)registers["USER_BAUDRATE"].value * 10).ToString() + " baud";
+                                    (controls.Find("actualBaudrate", true)[0] as TextBox).Text = ((ushort)registers["USER_BAUDRATE"].value * 10).ToString() + " baud";
                                     break;
                             }
 
@@ -213,39 +213,39 @@ namespace MixConfigurator.Modules
                                     break;
                             }
 
-                            (controls.Find(String.Format("ProtocolType"), true)[0] as TextBox).Text = protocol;
+                            (controls.Find("ProtocolType", true)[0] as TextBox).Text = protocol;
 
                             // This matches both "Modbus RTU" and "Modbus ASCII". BACnet modes
                             // disable the serial framing fields and show fixed 8N1 with no delay.
                             if (protocol.Contains("Modbus"))
                             {
-                                (controls.Find(String.Format("stopbits"), true)[0] as ComboBox).Enabled = true;
-                                (controls.Find(String.Format("databits"), true)[0] as ComboBox).Enabled = true;
-                                (controls.Find(String.Format("parity"), true)[0] as ComboBox).Enabled = true;
-                                (controls.Find(String.Format("response"), true)[0] as TextBox).Enabled = true;
-                                (controls.Find(String.Format("stopbits"), true)[0] as ComboBox).SelectedIndex = (ushort)registers[String.Format("STOP_BITS")].value - 1;
-                                (controls.Find(String.Format("databits"), true)[0] as ComboBox).SelectedIndex = (ushort)registers[String.Format("DATA_BITS")].value - 7;
-                                (controls.Find(String.Format("parity"), true)[0] as ComboBox).SelectedIndex = (ushort)registers[String.Format("PARITY_BITS")].value;
-                                (controls.Find(String.Format("response"), true)[0] as TextBox).Text = ((ushort)registers[String.Format("RESPONSE_DELAY")].value).ToString();
+                                (controls.Find("stopbits", true)[0] as ComboBox).Enabled = true;
+                                (controls.Find("databits", true)[0] as ComboBox).Enabled = true;
+                                (controls.Find("parity", true)[0] as ComboBox).Enabled = true;
+                                (controls.Find("response", true)[0] as TextBox).Enabled = true;
+                                (controls.Find("stopbits", true)[0] as ComboBox).SelectedIndex = (ushort)registers["STOP_BITS"].value - 1;
+                                (controls.Find("databits", true)[0] as ComboBox).SelectedIndex = (ushort)registers["DATA_BITS"].value - 7;
+                                (controls.Find("parity", true)[0] as ComboBox).SelectedIndex = (ushort)registers["PARITY_BITS"].value;
+                                (controls.Find("response", true)[0] as TextBox).Text = ((ushort)registers["RESPONSE_DELAY"].value).ToString();
                             }
                             else
                             {
-                                (controls.Find(String.Format("stopbits"), true)[0] as ComboBox).Enabled = false;
-                                (controls.Find(String.Format("databits"), true)[0] as ComboBox).Enabled = false;
-                                (controls.Find(String.Format("parity"), true)[0] as ComboBox).Enabled = false;
-                                (controls.Find(String.Format("response"), true)[0] as TextBox).Enabled = false;
-                                (controls.Find(String.Format("stopbits"), true)[0] as ComboBox).Text = "1";
-                                (controls.Find(String.Format("databits"), true)[0] as ComboBox).Text = "8";
-                                (controls.Find(String.Format("parity"), true)[0] as ComboBox).Text = "None";
-                                (controls.Find(String.Format("response"), true)[0] as TextBox).Text = "0";
+                                (controls.Find("stopbits", true)[0] as ComboBox).Enabled = false;
+                                (controls.Find("databits", true)[0] as ComboBox).Enabled = false;
+                                (controls.Find("parity", true)[0] as ComboBox).Enabled = false;
+                                (controls.Find("response", true)[0] as TextBox).Enabled = false;
+                                (controls.Find("stopbits", true)[0] as ComboBox).Text = "1";
+                                (controls.Find("databits", true)[0] as ComboBox).Text = "8";
+                                (controls.Find("parity", true)[0] as ComboBox).Text = "None";
+                                (controls.Find("response", true)[0] as TextBox).Text = "0";
                             }
                         }
                         else
-                            (controls.Find(String.Format("actualBaudrate"), true)[0] as TextBox).Text = ((ushort)registers["USER_BAUDRATE"].value * 10).ToString() + " baud";
+                            (controls.Find("actualBaudrate", true)[0] as TextBox).Text = ((ushort)registers["USER_BAUDRATE"].value * 10).ToString() + " baud";
                         // The device ID is built from two 16-bit halves. The high half is widened
                         // to uint before the shift so values of 0x8000 and above stay unsigned.
                         // For example, HI=0x0001 and LO=0x0002 give 65538.
-                        uint id = ((uint)(ushort)registers[String.Format("BACNET_DEVICE_ID_HI")].value << 16) + (ushort)registers[String.Format("BACNET_DEVICE_ID_LO")].value;
+                        uint id = ((uint)(ushort)registers["BACNET_DEVICE_ID_HI"].value << 16) + (ushort)registers["BACNET_DEVICE_ID_LO"].value;
 
                         // An ID with both halves at 0xFFFF means none is stored, so a default is
                         // derived from the address DIP switch.
@@ -256,22 +256,22 @@ namespace MixConfigurator.Modules
                             // earlier refresh. For example, DIP address 5 shows 826133 for a
                             // serial slave and 826005 otherwise.
                             if (isBacNetSlave && !isIpModule)
-                                (controls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = (826128 + (ushort)registers[String.Format("ADDR_DIP_SWITCH")].value).ToString();
+                                (controls.Find("BacnetId", true)[0] as TextBox).Text = (826128 + (ushort)registers["ADDR_DIP_SWITCH"].value).ToString();
                             else
-                                (controls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + (ushort)registers[String.Format(isIpModule ? "ADDR_DIP_BACNET" : "ADDR_DIP_SWITCH")].value).ToString();
+                                (controls.Find("BacnetId", true)[0] as TextBox).Text = (((isBacNetSlave && isIpModule) ? 826126 : 826000) + (ushort)registers[String.Format(isIpModule ? "ADDR_DIP_BACNET" : "ADDR_DIP_SWITCH")].value).ToString();
                         }
                         else
-                            (controls.Find(String.Format("BacnetId"), true)[0] as TextBox).Text = id.ToString();
+                            (controls.Find("BacnetId", true)[0] as TextBox).Text = id.ToString();
 
                         // IP modules have no Modbus DIP address field.
                         if (!isIpModule)
-                            (controls.Find(String.Format("ModbusAddress"), true)[0] as TextBox).Text = ((ushort)registers[String.Format("ADDR_DIP_SWITCH")].value).ToString();
+                            (controls.Find("ModbusAddress", true)[0] as TextBox).Text = ((ushort)registers["ADDR_DIP_SWITCH"].value).ToString();
                            
-                        (controls.Find(String.Format("baudrate"), true)[0] as TextBox).Text = ((ushort)registers["USER_BAUDRATE"].value).ToString();
+                        (controls.Find("baudrate", true)[0] as TextBox).Text = ((ushort)registers["USER_BAUDRATE"].value).ToString();
                         // This re-reads the same register used for builtInVersion, so the label
                         // matches the version that gates features on this page.
-                        modVersion = (((ushort)registers[String.Format("MODULE_TYPE_VERSION")].value & 0xFF00) >> 8);
-                        (controls.Find(String.Format("FirmwareVersion"), true)[0] as Label).Text = String.Format("{0}.{1}", modVersion / 10, modVersion % 10);
+                        modVersion = (((ushort)registers["MODULE_TYPE_VERSION"].value & 0xFF00) >> 8);
+                        (controls.Find("FirmwareVersion", true)[0] as Label).Text = String.Format("{0}.{1}", modVersion / 10, modVersion % 10);
                         // The hardware version register exists from firmware 5.6 onward and is
                         // read as two decimal digits, so 12 shows as "1.2".
                         if (builtInVersion >= new Version("5.6")) {
@@ -282,15 +282,15 @@ namespace MixConfigurator.Modules
                             (controls.Find("HARDWARE_VERSION", true)[0] as Label).Text = "Not supported by this firmware";
                         }
 
-                        (controls.Find(String.Format("RECEIVED_FRAMES_COUNTER"), true)[0] as TextBox).Text = ((uint)registers[String.Format("RECEIVED_FRAMES_COUNTER")].value).ToString();
-                        (controls.Find(String.Format("ERROR_FRAMES_COUNTER"), true)[0] as TextBox).Text = ((uint)registers[String.Format("ERROR_FRAMES_COUNTER")].value).ToString();
-                        (controls.Find(String.Format("TRANSMITTED_FRAME_COUNTER"), true)[0] as TextBox).Text = ((uint)registers[String.Format("TRANSMITTED_FRAME_COUNTER")].value).ToString();
+                        (controls.Find("RECEIVED_FRAMES_COUNTER", true)[0] as TextBox).Text = ((uint)registers["RECEIVED_FRAMES_COUNTER"].value).ToString();
+                        (controls.Find("ERROR_FRAMES_COUNTER", true)[0] as TextBox).Text = ((uint)registers["ERROR_FRAMES_COUNTER"].value).ToString();
+                        (controls.Find("TRANSMITTED_FRAME_COUNTER", true)[0] as TextBox).Text = ((uint)registers["TRANSMITTED_FRAME_COUNTER"].value).ToString();
 
                         // The uptime is two 16-bit halves counting seconds. For example, HI=0x0001
                         // and LO=0x5180 give 86400, which displays as "1.00:00:00".
-                        uint time = ((uint)(ushort)registers[String.Format("LIVE_TIME_HI")].value << 16) + (ushort)registers[String.Format("LIVE_TIME_LO")].value;
+                        uint time = ((uint)(ushort)registers["LIVE_TIME_HI"].value << 16) + (ushort)registers["LIVE_TIME_LO"].value;
                         TimeSpan t = TimeSpan.FromSeconds((uint)time);
-                        (controls.Find(String.Format("LIVE_TIME"), true)[0] as TextBox).Text = t.ToString();
+                        (controls.Find("LIVE_TIME", true)[0] as TextBox).Text = t.ToString();
                         break;
 
                     default:
@@ -319,7 +319,7 @@ namespace MixConfigurator.Modules
                             (controls.Find(String.Format("DO{0}State", i), true)[0] as CheckBox).Checked = (registers[String.Format("DO{0}", i + 1)].value.ToString() == "0" ? false : true);
                             (controls.Find(String.Format("DO{0}DefState", i), true)[0] as CheckBox).Checked = (registers[String.Format("DO{0}_DEFAULT", i + 1)].value.ToString() == "0" ? false : true);
                         }
-                        (controls.Find(String.Format("watchdog_do"), true)[0] as TextBox).Text = registers[String.Format("WATCHDOG-DO")].value.ToString();
+                        (controls.Find("watchdog_do", true)[0] as TextBox).Text = registers["WATCHDOG-DO"].value.ToString();
                         break;
 
                     case 2: //universal inputs
@@ -408,7 +408,7 @@ namespace MixConfigurator.Modules
                             }
                         }
 
-                        (controls.Find(String.Format("watchdog_ao"), true)[0] as TextBox).Text = registers["WATCHDOG-AO"].value.ToString();
+                        (controls.Find("watchdog_ao", true)[0] as TextBox).Text = registers["WATCHDOG-AO"].value.ToString();
 
                         break;
 

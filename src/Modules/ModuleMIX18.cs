@@ -184,10 +184,10 @@ namespace MixConfigurator.Modules
                             }
                         }
 
-                        Module.Reg reg = registers[string.Format("COUNTER_RESET_FLAG")];
+                        Module.Reg reg = registers["COUNTER_RESET_FLAG"];
                         reg.value = value;
                         reg.status = RegisterStatus.Changed;
-                        registers[string.Format("COUNTER_RESET_FLAG")] = reg;
+                        registers["COUNTER_RESET_FLAG"] = reg;
                     }
                     else
                     {
@@ -303,10 +303,10 @@ namespace MixConfigurator.Modules
                             }
                         }
 
-                        Module.Reg reg = registers[string.Format("DIGITAL_OUTPUT")];
+                        Module.Reg reg = registers["DIGITAL_OUTPUT"];
                         reg.value = value;
                         reg.status = RegisterStatus.Changed;
-                        registers[string.Format("DIGITAL_OUTPUT")] = reg;
+                        registers["DIGITAL_OUTPUT"] = reg;
                     }
                     else
                     {
@@ -359,10 +359,10 @@ namespace MixConfigurator.Modules
                             }
                         }
 
-                        Module.Reg reg = registers[string.Format("DIGITAL_OUTPUT_STATEONPOWERUP")];
+                        Module.Reg reg = registers["DIGITAL_OUTPUT_STATEONPOWERUP"];
                         reg.value = value;
                         reg.status = RegisterStatus.Changed;
-                        registers[string.Format("DIGITAL_OUTPUT_STATEONPOWERUP")] = reg;
+                        registers["DIGITAL_OUTPUT_STATEONPOWERUP"] = reg;
                     }
                     else
                     {
@@ -381,14 +381,14 @@ namespace MixConfigurator.Modules
             label = new Label();
             label.AutoSize = true;
             label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-            label.Text = string.Format("Watchdog time [s]");
+            label.Text = "Watchdog time [s]";
             label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             tlpDO.Controls.Add(label, 0, noOfDO + 1);
 
             TextBox wd = new BackColorChangingTextBox();
             wd.AutoSize = true;
             wd.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-            wd.Name = string.Format("watchdog_do");
+            wd.Name = "watchdog_do";
             wd.Text = "10000";
             wd.Enter += delegate (object s, EventArgs e)
             {
@@ -399,7 +399,7 @@ namespace MixConfigurator.Modules
             wd.Leave += delegate (object s, EventArgs e)
             {
                 Control.ControlCollection cc = this.getControls().Controls;
-                ((cc.Find(string.Format("watchdog_ao"), true)[0]) as TextBox).Text = (s as TextBox).Text;
+                ((cc.Find("watchdog_ao", true)[0]) as TextBox).Text = (s as TextBox).Text;
                 Module.Reg reg = registers["WATCHDOG-DO"];
                 reg.status = RegisterStatus.Changed;
                 ushort val = 0;
@@ -674,10 +674,10 @@ namespace MixConfigurator.Modules
                             }
                         }
 
-                        Module.Reg reg = registers[string.Format("UNIVERSAL_INPUT_RESOLUTION_FLAG")];
+                        Module.Reg reg = registers["UNIVERSAL_INPUT_RESOLUTION_FLAG"];
                         reg.value = value;
                         reg.status = RegisterStatus.Changed;
-                        registers[string.Format("UNIVERSAL_INPUT_RESOLUTION_FLAG")] = reg;
+                        registers["UNIVERSAL_INPUT_RESOLUTION_FLAG"] = reg;
                     }
                     else
                     {
@@ -893,10 +893,10 @@ namespace MixConfigurator.Modules
                             }
                         }
 
-                        Module.Reg reg = registers[string.Format("ANALOG_OUTPUT_FLAG")];
+                        Module.Reg reg = registers["ANALOG_OUTPUT_FLAG"];
                         reg.value = value;
                         reg.status = RegisterStatus.Changed;
-                        registers[string.Format("ANALOG_OUTPUT_FLAG")] = reg;
+                        registers["ANALOG_OUTPUT_FLAG"] = reg;
                     }
                     else
                     {
@@ -977,10 +977,10 @@ namespace MixConfigurator.Modules
                             }
                         }
 
-                        Module.Reg reg = registers[string.Format("ANALOG_OUTPUT_FLAG_STATEONPOWERUP")];
+                        Module.Reg reg = registers["ANALOG_OUTPUT_FLAG_STATEONPOWERUP"];
                         reg.value = value;
                         reg.status = RegisterStatus.Changed;
-                        registers[string.Format("ANALOG_OUTPUT_FLAG_STATEONPOWERUP")] = reg;
+                        registers["ANALOG_OUTPUT_FLAG_STATEONPOWERUP"] = reg;
                     }
                     else
                     {
@@ -1034,7 +1034,7 @@ namespace MixConfigurator.Modules
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                 label.Name = string.Format("AO{0}CfgLbl", i);
-                label.Text = string.Format("0-10V");
+                label.Text = "0-10V";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 // The two unit labels in this row follow the configuration text: "%" when it
                 // contains "PWM", otherwise "mV". Name[2] is the single-digit row index.
@@ -1128,14 +1128,14 @@ namespace MixConfigurator.Modules
             label = new Label();
             label.AutoSize = true;
             label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-            label.Text = string.Format("Watchdog time [s]");
+            label.Text = "Watchdog time [s]";
             label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             tlpAO.Controls.Add(label, 0, noOfAO + 1);
 
             wd = new BackColorChangingTextBox();
             wd.AutoSize = true;
             wd.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-            wd.Name = string.Format("watchdog_ao");
+            wd.Name = "watchdog_ao";
             wd.Text = "10000";
             wd.Enter += delegate (object s, EventArgs e)
             {
@@ -1146,7 +1146,7 @@ namespace MixConfigurator.Modules
             wd.Leave += delegate (object s, EventArgs e)
             {
                 Control.ControlCollection cc = this.getControls().Controls;
-                ((cc.Find(string.Format("watchdog_ao"), true)[0]) as TextBox).Text = (s as TextBox).Text;
+                ((cc.Find("watchdog_ao", true)[0]) as TextBox).Text = (s as TextBox).Text;
                 Module.Reg reg = registers["WATCHDOG-AO"];
                 reg.status = RegisterStatus.Changed;
                 ushort val = 0;
@@ -1194,7 +1194,7 @@ namespace MixConfigurator.Modules
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("Communication Configuration");
+                label.Text = "Communication Configuration";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMM.Controls.Add(label, 0, x++);
                 tlpCOMM.SetColumnSpan(label, 2);
@@ -1202,7 +1202,7 @@ namespace MixConfigurator.Modules
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("Actual baud rate");
+                label.Text = "Actual baud rate";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMM.Controls.Add(label, 0, x);
                 TextBox tb = new TextBox();
@@ -1287,7 +1287,7 @@ namespace MixConfigurator.Modules
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("Stop bits");
+                label.Text = "Stop bits";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMM.Controls.Add(label, 0, x);
                 ComboBox cb = new ComboBox();
@@ -1405,7 +1405,7 @@ namespace MixConfigurator.Modules
                 cb.AutoSize = true;
                 cb.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
                 cb.SelectedIndex = 0;
-                cb.Name = string.Format("parity");
+                cb.Name = "parity";
                 cb.Enter += delegate (object s, EventArgs e)
                 {
                     Module.Reg reg = registers["PARITY_BITS"];
@@ -1448,22 +1448,22 @@ namespace MixConfigurator.Modules
                 TextBox textbox = new BackColorChangingTextBox();
                 textbox.AutoSize = true;
                 textbox.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                textbox.Name = string.Format("response");
+                textbox.Name = "response";
                 textbox.Text = "0";
                 textbox.Enter += delegate (object s, EventArgs e)
                 {
-                    Module.Reg reg = registers[string.Format("RESPONSE_DELAY")];
+                    Module.Reg reg = registers["RESPONSE_DELAY"];
                     reg.status = RegisterStatus.Blocked;
-                    registers[string.Format("RESPONSE_DELAY")] = reg;
+                    registers["RESPONSE_DELAY"] = reg;
                 };
                 textbox.Leave += delegate (object s, EventArgs e)
                 {
-                    Module.Reg reg = registers[string.Format("RESPONSE_DELAY")];
+                    Module.Reg reg = registers["RESPONSE_DELAY"];
                     reg.status = RegisterStatus.Changed;
                     ushort val = 0;
                     UInt16.TryParse((s as TextBox).Text, out val);
                     reg.value = val;
-                    registers[string.Format("RESPONSE_DELAY")] = reg;
+                    registers["RESPONSE_DELAY"] = reg;
                 };
                 tlpCOMM.Controls.Add(textbox, 1, x++);
 
@@ -1479,7 +1479,7 @@ namespace MixConfigurator.Modules
                     label = new Label();
                     label.AutoSize = true;
                     label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                    label.Text = string.Format("Device Configuration");
+                    label.Text = "Device Configuration";
                     label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                     tlpCOMM.Controls.Add(label, 0, x++);
                     tlpCOMM.SetColumnSpan(label, 2);
@@ -1487,13 +1487,13 @@ namespace MixConfigurator.Modules
                     label = new Label();
                     label.AutoSize = true;
                     label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                    label.Text = string.Format("MAC Address");
+                    label.Text = "MAC Address";
                     label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                     tlpCOMM.Controls.Add(label, 0, x);
                     tb = new TextBox();
                     tb.AutoSize = true;
                     tb.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                    tb.Name = string.Format("ModbusAddress");
+                    tb.Name = "ModbusAddress";
                     tb.Text = "0";
                     tb.ReadOnly = true;
                     tlpCOMM.Controls.Add(tb, 1, x++);
@@ -1501,7 +1501,7 @@ namespace MixConfigurator.Modules
                     label = new Label();
                     label.AutoSize = true;
                     label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                    label.Text = string.Format("BACnet Id");
+                    label.Text = "BACnet Id";
                     label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                     tlpCOMM.Controls.Add(label, 0, x);
                     tb = new BackColorChangingTextBox();
@@ -1513,21 +1513,21 @@ namespace MixConfigurator.Modules
                     {
                         // Both ID registers are blocked while the box has focus, so neither half
                         // is overwritten during editing.
-                        Module.Reg reg = registers[string.Format("BACNET_DEVICE_ID_LO")];
+                        Module.Reg reg = registers["BACNET_DEVICE_ID_LO"];
                         reg.status = RegisterStatus.Blocked;
-                        registers[string.Format("BACNET_DEVICE_ID_LO")] = reg;
+                        registers["BACNET_DEVICE_ID_LO"] = reg;
 
-                        reg = registers[string.Format("BACNET_DEVICE_ID_HI")];
+                        reg = registers["BACNET_DEVICE_ID_HI"];
                         reg.status = RegisterStatus.Blocked;
-                        registers[string.Format("BACNET_DEVICE_ID_HI")] = reg;
+                        registers["BACNET_DEVICE_ID_HI"] = reg;
                     };
                     tb.Leave += delegate (object s, EventArgs e)
                     {
                         // Both halves are always marked Changed together, even when neither value
                         // differs, so the ID is never written half-updated.
-                        Module.Reg reg = registers[string.Format("BACNET_DEVICE_ID_LO")];
+                        Module.Reg reg = registers["BACNET_DEVICE_ID_LO"];
                         reg.status = RegisterStatus.Changed;
-                        Module.Reg reg1 = registers[string.Format("BACNET_DEVICE_ID_HI")];
+                        Module.Reg reg1 = registers["BACNET_DEVICE_ID_HI"];
                         reg1.status = RegisterStatus.Changed;
                         UInt32 val = 0;
                         bool valid = UInt32.TryParse((s as TextBox).Text, out val);
@@ -1541,7 +1541,7 @@ namespace MixConfigurator.Modules
                             // 826000 otherwise. If the typed ID equals that sum, or the text does
                             // not parse, both halves are written as 65535 instead of the split
                             // value.
-                            if ((int)val == (isBacNetSlave && !isIpModule ? 826128 : 826000) + (UInt16)registers[string.Format("ADDR_DIP_BACNET")].value || !valid)
+                            if ((int)val == (isBacNetSlave && !isIpModule ? 826128 : 826000) + (UInt16)registers["ADDR_DIP_BACNET"].value || !valid)
                             {
                                 reg.value = (UInt16)65535;
                                 reg1.value = (UInt16)65535;
@@ -1559,15 +1559,15 @@ namespace MixConfigurator.Modules
                             reg.value = (UInt16)65535;
                             reg1.value = (UInt16)65535;
                         }
-                        registers[string.Format("BACNET_DEVICE_ID_LO")] = reg;
-                        registers[string.Format("BACNET_DEVICE_ID_HI")] = reg1;
+                        registers["BACNET_DEVICE_ID_LO"] = reg;
+                        registers["BACNET_DEVICE_ID_HI"] = reg1;
                     };
                     tlpCOMM.Controls.Add(tb, 1, x++);
 
                     label = new Label();
                     label.AutoSize = true;
                     label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                    label.Text = string.Format("Protocol Type");
+                    label.Text = "Protocol Type";
                     label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                     tlpCOMM.Controls.Add(label, 0, x);
                     tb = new TextBox();
@@ -1594,7 +1594,7 @@ namespace MixConfigurator.Modules
                     label = new Label();
                     label.AutoSize = true;
                     label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                    label.Text = string.Format("Network Information");
+                    label.Text = "Network Information";
                     label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                     tlpCOMM.SetColumnSpan(label, 2);
                     tlpCOMM.Controls.Add(label, 0, x++);
@@ -1602,7 +1602,7 @@ namespace MixConfigurator.Modules
                     label = new Label();
                     label.AutoSize = true;
                     label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                    label.Text = string.Format("Ip Address");
+                    label.Text = "Ip Address";
                     label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                     tlpCOMM.Controls.Add(label, 0, x);
                     TextBox tb = new BackColorChangingTextBox();
@@ -1702,7 +1702,7 @@ namespace MixConfigurator.Modules
                 label = new Label();
                 label.AutoSize = true;
                 label.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-                label.Text = string.Format("BACnet Information");
+                label.Text = "BACnet Information";
                 label.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
                 tlpCOMM.SetColumnSpan(label, 2);
                 tlpCOMM.Controls.Add(label, 0, x++);

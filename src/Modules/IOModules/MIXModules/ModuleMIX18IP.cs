@@ -696,7 +696,7 @@ namespace MixConfigurator.Modules.IOModules.MIXModules
                 Control.ControlCollection controllCollection = getControls().Controls;
 
                 // Update versioning
-                int versionReg = (((UInt16)registers[string.Format("MODULE_TYPE_VERSION")].value) & 0xFF00) >> 8;
+                int versionReg = (((UInt16)registers["MODULE_TYPE_VERSION"].value) & 0xFF00) >> 8;
                 version = new Version(string.Format("{0}.{1}", versionReg / 10, versionReg % 10));
                 // Firmware below 4.0 does not get the Modbus-error option or editable UCI and ACI
                 // fields.
@@ -763,7 +763,7 @@ namespace MixConfigurator.Modules.IOModules.MIXModules
                 Control.ControlCollection controllCollection = getControls().Controls;
 
                 // Update versioning
-                int versionReg = (((UInt16)registers[string.Format("MODULE_TYPE_VERSION")].value) & 0xFF00) >> 8;
+                int versionReg = (((UInt16)registers["MODULE_TYPE_VERSION"].value) & 0xFF00) >> 8;
                 version = new Version(string.Format("{0}.{1}", versionReg / 10, versionReg % 10));
                 sendModbusErrors.Enabled = version >= new Version("4.0") ? true : false;
                 for (byte i = 1; i <= noOfUI; ++i)
@@ -832,9 +832,9 @@ namespace MixConfigurator.Modules.IOModules.MIXModules
                         }
                         (controllCollection.Find("deviceModbusAddress", true)[0] as TextBox).Text = registers["MODBUS_DEVICE_ADDRESS"].value.ToString();
 
-                        if (registers[string.Format("CFG_PROTOCOL_TYPE")].value != null)
+                        if (registers["CFG_PROTOCOL_TYPE"].value != null)
                         {
-                            UInt16 protocolType = (UInt16)registers[string.Format("CFG_PROTOCOL_TYPE")].value;
+                            UInt16 protocolType = (UInt16)registers["CFG_PROTOCOL_TYPE"].value;
                             // Reset before decoding, so a device that switches away from BACnet
                             // slave stops adding the offset of 126 to the default id.
                             isBacNetSlave = false; 
@@ -853,24 +853,24 @@ namespace MixConfigurator.Modules.IOModules.MIXModules
                                     break;
                                 default: type = "Unknown"; break;
                             }
-                            (controllCollection.Find(string.Format("ProtocolType"), true)[0] as TextBox).Text = type;
+                            (controllCollection.Find("ProtocolType", true)[0] as TextBox).Text = type;
                         }
                         // Skipped while the id field is being edited, because its Enter handler
                         // blocks both halves.
-                        if (registers[string.Format("BACNET_DEVICE_ID_LO")].status == RegisterStatus.Unblocked && registers[string.Format("BACNET_DEVICE_ID_HI")].status == RegisterStatus.Unblocked)
+                        if (registers["BACNET_DEVICE_ID_LO"].status == RegisterStatus.Unblocked && registers["BACNET_DEVICE_ID_HI"].status == RegisterStatus.Unblocked)
                         {
                             // Joins HI:LO. Example: HI 1 and LO 4464 give 70000; both halves at
                             // 0xFFFF give uint.MaxValue.
-                            UInt32 deviceId = (((UInt32)(UInt16)registers[string.Format("BACNET_DEVICE_ID_HI")].value << 16) + ((UInt16)registers[string.Format("BACNET_DEVICE_ID_LO")].value));
+                            UInt32 deviceId = (((UInt32)(UInt16)registers["BACNET_DEVICE_ID_HI"].value << 16) + ((UInt16)registers["BACNET_DEVICE_ID_LO"].value));
                             // The all-ones pattern written by the id field means "default". The
                             // default shown is recomputed from the DIP address and the slave flag
                             // decoded just above.
                             if (deviceId == uint.MaxValue)
                             {
-                                (controllCollection.Find(string.Format("BacnetId"), true)[0] as TextBox).Text = (826000 + (isBacNetSlave ? 126 : 0) + (UInt16)registers[string.Format("ADDR_DIP_BACNET")].value).ToString();
+                                (controllCollection.Find("BacnetId", true)[0] as TextBox).Text = (826000 + (isBacNetSlave ? 126 : 0) + (UInt16)registers["ADDR_DIP_BACNET"].value).ToString();
                             }
                             else
-                                (controllCollection.Find(string.Format("BacnetId"), true)[0] as TextBox).Text = deviceId.ToString();
+                                (controllCollection.Find("BacnetId", true)[0] as TextBox).Text = deviceId.ToString();
                         }
                         break;
                     default:
