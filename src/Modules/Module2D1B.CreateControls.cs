@@ -498,40 +498,40 @@ namespace MixConfigurator.Modules {
 				tlbl.TextAlign = ContentAlignment.MiddleCenter;
 				tlp131.Controls.Add(tlbl, 0, layoutOffset + (1 + i));
 
-				TextBox t13 = new BackColorChangingTextBox();
-				t13.AutoSize = true;
-				t13.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-				t13.Name = string.Format("DALI_1_BALLAST_{0}_STATUS", i);
-				t13.Text = "0";
-				t13.ReadOnly = true;
-				tlp131.Controls.Add(t13, 1, layoutOffset + (1 + i));
+				TextBox tbBallastStatus = new BackColorChangingTextBox();
+				tbBallastStatus.AutoSize = true;
+				tbBallastStatus.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+				tbBallastStatus.Name = string.Format("DALI_1_BALLAST_{0}_STATUS", i);
+				tbBallastStatus.Text = "0";
+				tbBallastStatus.ReadOnly = true;
+				tlp131.Controls.Add(tbBallastStatus, 1, layoutOffset + (1 + i));
 
-				TextBox t14 = new BackColorChangingTextBox();
-				t14.AutoSize = true;
-				t14.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-				t14.Name = string.Format("DALI_1_BALLAST_{0}_SETPOINT", i);
-				t14.Text = "0";
-				t14.Enter += textBoxEnter;
-				t14.Leave += textBoxLeave;
-				tlp131.Controls.Add(t14, 2, layoutOffset + (1 + i));
+				TextBox tbBallastSetpoint = new BackColorChangingTextBox();
+				tbBallastSetpoint.AutoSize = true;
+				tbBallastSetpoint.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+				tbBallastSetpoint.Name = string.Format("DALI_1_BALLAST_{0}_SETPOINT", i);
+				tbBallastSetpoint.Text = "0";
+				tbBallastSetpoint.Enter += textBoxEnter;
+				tbBallastSetpoint.Leave += textBoxLeave;
+				tlp131.Controls.Add(tbBallastSetpoint, 2, layoutOffset + (1 + i));
 
-				TextBox t15 = new BackColorChangingTextBox();
-				t15.AutoSize = true;
-				t15.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-				t15.Name = string.Format("DALI_1_BALLAST_{0}_MINIMUM", i);
-				t15.Text = "0";
-				t15.Enter += textBoxEnter;
-				t15.Leave += textBoxLeave;
-				tlp131.Controls.Add(t15, 3, layoutOffset + (1 + i));
+				TextBox tbBallastMinimum = new BackColorChangingTextBox();
+				tbBallastMinimum.AutoSize = true;
+				tbBallastMinimum.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+				tbBallastMinimum.Name = string.Format("DALI_1_BALLAST_{0}_MINIMUM", i);
+				tbBallastMinimum.Text = "0";
+				tbBallastMinimum.Enter += textBoxEnter;
+				tbBallastMinimum.Leave += textBoxLeave;
+				tlp131.Controls.Add(tbBallastMinimum, 3, layoutOffset + (1 + i));
 
-				TextBox t16 = new BackColorChangingTextBox();
-				t16.AutoSize = true;
-				t16.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-				t16.Name = string.Format("DALI_1_BALLAST_{0}_MAXIMUM", i);
-				t16.Text = "0";
-				t16.Enter += textBoxEnter;
-				t16.Leave += textBoxLeave;
-				tlp131.Controls.Add(t16, 4, layoutOffset + (1 + i));
+				TextBox tbBallastMaximum = new BackColorChangingTextBox();
+				tbBallastMaximum.AutoSize = true;
+				tbBallastMaximum.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+				tbBallastMaximum.Name = string.Format("DALI_1_BALLAST_{0}_MAXIMUM", i);
+				tbBallastMaximum.Text = "0";
+				tbBallastMaximum.Enter += textBoxEnter;
+				tbBallastMaximum.Leave += textBoxLeave;
+				tlp131.Controls.Add(tbBallastMaximum, 4, layoutOffset + (1 + i));
 
 				ComboBox cb1 = new ComboBox();
 				cb1.AutoSize = true;
@@ -1214,40 +1214,40 @@ namespace MixConfigurator.Modules {
 				tlbl.TextAlign = ContentAlignment.MiddleCenter;
 				tlp21.Controls.Add(tlbl, 0, layoutOffset + (1 + i));
 
-				TextBox t13 = new BackColorChangingTextBox();
-				t13.AutoSize = true;
-				t13.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-				t13.Name = string.Format("DALI_2_BALLAST_{0}_STATUS", i);
-				t13.Text = "0";
-				t13.ReadOnly = true;
-				tlp21.Controls.Add(t13, 1, layoutOffset + (1 + i));
+				TextBox tbBallastStatus = new BackColorChangingTextBox();
+				tbBallastStatus.AutoSize = true;
+				tbBallastStatus.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+				tbBallastStatus.Name = string.Format("DALI_2_BALLAST_{0}_STATUS", i);
+				tbBallastStatus.Text = "0";
+				tbBallastStatus.ReadOnly = true;
+				tlp21.Controls.Add(tbBallastStatus, 1, layoutOffset + (1 + i));
 
-				TextBox t14 = new BackColorChangingTextBox();
-				t14.AutoSize = true;
-				t14.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-				t14.Name = string.Format("DALI_2_BALLAST_{0}_SETPOINT", i);
-				t14.Text = "0";
-				t14.Enter += textBoxEnter;
-				t14.Leave += textBoxLeave;
-				tlp21.Controls.Add(t14, 2, layoutOffset + (1 + i));
+				TextBox tbBallastSetpoint = new BackColorChangingTextBox();
+				tbBallastSetpoint.AutoSize = true;
+				tbBallastSetpoint.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+				tbBallastSetpoint.Name = string.Format("DALI_2_BALLAST_{0}_SETPOINT", i);
+				tbBallastSetpoint.Text = "0";
+				tbBallastSetpoint.Enter += textBoxEnter;
+				tbBallastSetpoint.Leave += textBoxLeave;
+				tlp21.Controls.Add(tbBallastSetpoint, 2, layoutOffset + (1 + i));
 
-				TextBox t15 = new BackColorChangingTextBox();
-				t15.AutoSize = true;
-				t15.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-				t15.Name = string.Format("DALI_2_BALLAST_{0}_MINIMUM", i);
-				t15.Text = "0";
-				t15.Enter += textBoxEnter;
-				t15.Leave += textBoxLeave;
-				tlp21.Controls.Add(t15, 3, layoutOffset + (1 + i));
+				TextBox tbBallastMinimum = new BackColorChangingTextBox();
+				tbBallastMinimum.AutoSize = true;
+				tbBallastMinimum.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+				tbBallastMinimum.Name = string.Format("DALI_2_BALLAST_{0}_MINIMUM", i);
+				tbBallastMinimum.Text = "0";
+				tbBallastMinimum.Enter += textBoxEnter;
+				tbBallastMinimum.Leave += textBoxLeave;
+				tlp21.Controls.Add(tbBallastMinimum, 3, layoutOffset + (1 + i));
 
-				TextBox t16 = new BackColorChangingTextBox();
-				t16.AutoSize = true;
-				t16.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-				t16.Name = string.Format("DALI_2_BALLAST_{0}_MAXIMUM", i);
-				t16.Text = "0";
-				t16.Enter += textBoxEnter;
-				t16.Leave += textBoxLeave;
-				tlp21.Controls.Add(t16, 4, layoutOffset + (1 + i));
+				TextBox tbBallastMaximum = new BackColorChangingTextBox();
+				tbBallastMaximum.AutoSize = true;
+				tbBallastMaximum.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+				tbBallastMaximum.Name = string.Format("DALI_2_BALLAST_{0}_MAXIMUM", i);
+				tbBallastMaximum.Text = "0";
+				tbBallastMaximum.Enter += textBoxEnter;
+				tbBallastMaximum.Leave += textBoxLeave;
+				tlp21.Controls.Add(tbBallastMaximum, 4, layoutOffset + (1 + i));
 
 				ComboBox cb1 = new ComboBox();
 				cb1.AutoSize = true;
@@ -1553,14 +1553,14 @@ namespace MixConfigurator.Modules {
 				tlbl.TextAlign = ContentAlignment.MiddleCenter;
 				tlp31.Controls.Add(tlbl, 0, baseOffset);
 
-				TextBox t33 = new BackColorChangingTextBox();
-				t33.AutoSize = true;
-				t33.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-				t33.Name = "BLIND_UP_TIME";
-				t33.Text = "1";
-				t33.Enter += new System.EventHandler(textBoxEnter);
-				t33.Leave += new System.EventHandler(textBoxLeave);
-				tlp31.Controls.Add(t33, 1, baseOffset++);
+				TextBox tbBlindUpTime = new BackColorChangingTextBox();
+				tbBlindUpTime.AutoSize = true;
+				tbBlindUpTime.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+				tbBlindUpTime.Name = "BLIND_UP_TIME";
+				tbBlindUpTime.Text = "1";
+				tbBlindUpTime.Enter += new System.EventHandler(textBoxEnter);
+				tbBlindUpTime.Leave += new System.EventHandler(textBoxLeave);
+				tlp31.Controls.Add(tbBlindUpTime, 1, baseOffset++);
 
 				tlbl = new Label();
 				tlbl.AutoSize = true;
@@ -1569,14 +1569,14 @@ namespace MixConfigurator.Modules {
 				tlbl.TextAlign = ContentAlignment.MiddleCenter;
 				tlp31.Controls.Add(tlbl, 0, baseOffset);
 
-				TextBox t34 = new BackColorChangingTextBox();
-				t34.AutoSize = true;
-				t34.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-				t34.Name = "BLIND_DOWN_TIME";
-				t34.Text = "1";
-				t34.Enter += new System.EventHandler(textBoxEnter);
-				t34.Leave += new System.EventHandler(textBoxLeave);
-				tlp31.Controls.Add(t34, 1, baseOffset++);
+				TextBox tbBlindDownTime = new BackColorChangingTextBox();
+				tbBlindDownTime.AutoSize = true;
+				tbBlindDownTime.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+				tbBlindDownTime.Name = "BLIND_DOWN_TIME";
+				tbBlindDownTime.Text = "1";
+				tbBlindDownTime.Enter += new System.EventHandler(textBoxEnter);
+				tbBlindDownTime.Leave += new System.EventHandler(textBoxLeave);
+				tlp31.Controls.Add(tbBlindDownTime, 1, baseOffset++);
 
 				tlbl = new Label();
 				tlbl.AutoSize = true;
@@ -1837,24 +1837,24 @@ namespace MixConfigurator.Modules {
 				});
 				tlp33.Controls.Add(cb1, 3, baseOffset + i + 1);
 
-				TextBox t33 = new BackColorChangingTextBox();
-				t33.AutoSize = true;
-				t33.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
-				t33.Name = string.Format("SI{0}_CONTROL_MODE", i);
-				t33.Text = "1";
-				t33.ReadOnly = true;
-				tlp33.Controls.Add(t33, 4, baseOffset + i + 1);
+				TextBox tbControlMode = new BackColorChangingTextBox();
+				tbControlMode.AutoSize = true;
+				tbControlMode.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+				tbControlMode.Name = string.Format("SI{0}_CONTROL_MODE", i);
+				tbControlMode.Text = "1";
+				tbControlMode.ReadOnly = true;
+				tlp33.Controls.Add(tbControlMode, 4, baseOffset + i + 1);
 
-				TextBox t34 = new BackColorChangingTextBox();
-				t34.AutoSize = true;
-				t34.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+				TextBox tbPirOffDelay = new BackColorChangingTextBox();
+				tbPirOffDelay.AutoSize = true;
+				tbPirOffDelay.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
 				// PIR delay boxes are named from 0 while the row labels start at S1. For example,
 				// label S1 goes with PIR0_OFF_DELAY.
-				t34.Name = string.Format("PIR{0}_OFF_DELAY", i);
-				t34.Text = "Unknown";
-				t34.Enter += new System.EventHandler(textBoxEnter);
-				t34.Leave += new System.EventHandler(textBoxLeave);
-				tlp33.Controls.Add(t34, 5, baseOffset + i + 1);
+				tbPirOffDelay.Name = string.Format("PIR{0}_OFF_DELAY", i);
+				tbPirOffDelay.Text = "Unknown";
+				tbPirOffDelay.Enter += new System.EventHandler(textBoxEnter);
+				tbPirOffDelay.Leave += new System.EventHandler(textBoxLeave);
+				tlp33.Controls.Add(tbPirOffDelay, 5, baseOffset + i + 1);
 
 				SFAR.LED.LED l35 = new SFAR.LED.LED();
 				l35.Name = string.Format("PIR{0}_STATUS", i);

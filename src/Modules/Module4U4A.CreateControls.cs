@@ -1098,10 +1098,10 @@ namespace MixConfigurator.Modules
                         Reg reg = registers["USER_BAUDRATE"];
                         reg.status = RegisterStatus.Changed;
 
-                        long tVal_ = 0;
+                        long parsedValue = 0;
                         // Text that is not a whole number is replaced with "0", and the register
                         // then receives the text string rather than a number.
-                        if (!long.TryParse(temp.Text, out tVal_))
+                        if (!long.TryParse(temp.Text, out parsedValue))
                         {
                             temp.Text = "0";
                         }
@@ -1165,10 +1165,10 @@ namespace MixConfigurator.Modules
                         Reg reg = registers["STOP_BITS"];
                         reg.status = RegisterStatus.Changed;
 
-                        uint tVal_ = 0;
+                        uint parsedValue = 0;
                         // The combo box text is parsed to choose the branch. If it is not a
                         // number, the text becomes "0" and nothing is stored.
-                        if (!uint.TryParse(temp.Text, out tVal_))
+                        if (!uint.TryParse(temp.Text, out parsedValue))
                         {
                             temp.Text = "0";
                         }
@@ -1179,7 +1179,7 @@ namespace MixConfigurator.Modules
                             // 256 to the same value, e.g. index 1 gives 258. For any other parsed
                             // value the register keeps its earlier value but is still marked
                             // Changed.
-                            switch (tVal_)
+                            switch (parsedValue)
                             {
                                 case 1:
                                 case 2:
@@ -1242,8 +1242,8 @@ namespace MixConfigurator.Modules
                         Reg reg = registers["DATA_BITS"];
                         reg.status = RegisterStatus.Changed;
 
-                        byte tVal_ = 0;
-                        if (!byte.TryParse(temp.Text, out tVal_))
+                        byte parsedValue = 0;
+                        if (!byte.TryParse(temp.Text, out parsedValue))
                         {
                             temp.Text = "0";
                         }
@@ -1396,9 +1396,9 @@ namespace MixConfigurator.Modules
                     Reg reg = registers["RESPONSE_DELAY"];
                     reg.status = RegisterStatus.Changed;
 
-                    ushort tVal_ = 0;
-                    ushort.TryParse((sender as TextBox).Text, out tVal_);
-                    reg.value = tVal_;
+                    ushort parsedValue = 0;
+                    ushort.TryParse((sender as TextBox).Text, out parsedValue);
+                    reg.value = parsedValue;
 
                     registers["RESPONSE_DELAY"] = reg;
                 };
@@ -1484,15 +1484,15 @@ namespace MixConfigurator.Modules
                         Reg reg2 = registers["BACNET_DEVICE_ID_HI"];
                         reg2.status = RegisterStatus.Changed;
 
-                        uint tVal_ = 0;
+                        uint parsedValue = 0;
                         // If the text does not parse, or it equals the base number plus the value
                         // of ADDR_DIP_BACNET, both halves are set to 0xFFFF. The base is 826128
                         // for a non-IP BACnet slave and 826000 otherwise; for example, base 826000
                         // with DIP 5 and input 826005 writes 0xFFFF twice.
-                        bool convert = uint.TryParse((sender as TextBox).Text, out tVal_);
+                        bool convert = uint.TryParse((sender as TextBox).Text, out parsedValue);
                         try
                         {
-                            if (tVal_ == (isBacNetSlave && !isIpModule ? 826128 : 826000) + (ushort)registers["ADDR_DIP_BACNET"].value
+                            if (parsedValue == (isBacNetSlave && !isIpModule ? 826128 : 826000) + (ushort)registers["ADDR_DIP_BACNET"].value
                                 || !convert)
                             {
                                 reg.value = (ushort)(0xFFFF);
@@ -1502,8 +1502,8 @@ namespace MixConfigurator.Modules
                             {
                                 // Any other value is split into halves; for example, 100000
                                 // (0x186A0) gives LO 0x86A0 and HI 0x0001.
-                                reg.value = (ushort)(tVal_ & 0xFFFF);
-                                reg2.value = (ushort)((tVal_ >> 16) & 0xFFFF);
+                                reg.value = (ushort)(parsedValue & 0xFFFF);
+                                reg2.value = (ushort)((parsedValue >> 16) & 0xFFFF);
                             }
                         }
                         catch

@@ -137,18 +137,18 @@ namespace MixConfigurator.Modules
                 label.Text = "Ip Address";
                 label.TextAlign = ContentAlignment.MiddleCenter;
                 tlpNETCONFIG.Controls.Add(label, 0, i);
-                TextBox textbox1 = new Widgets.Components.BackColorChangingTextBox();
-                textbox1.AutoSize = true;
-                textbox1.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                textbox1.ReadOnly = false;
-                textbox1.Name = "IP";
+                TextBox tbNetworkIp = new Widgets.Components.BackColorChangingTextBox();
+                tbNetworkIp.AutoSize = true;
+                tbNetworkIp.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
+                tbNetworkIp.ReadOnly = false;
+                tbNetworkIp.Name = "IP";
                 // This is only a placeholder. The IP box shows the device value once the first
                 // update has read the IP special register.
-                textbox1.Text = "192.168.1.123";
-                textbox1.MaxLength = 15;
-                textbox1.Enter += textBoxEnter;
-                textbox1.Leave += textBoxLeave;
-                tlpNETCONFIG.Controls.Add(textbox1, 1, i++);
+                tbNetworkIp.Text = "192.168.1.123";
+                tbNetworkIp.MaxLength = 15;
+                tbNetworkIp.Enter += textBoxEnter;
+                tbNetworkIp.Leave += textBoxLeave;
+                tlpNETCONFIG.Controls.Add(tbNetworkIp, 1, i++);
 
                 label = new Label();
                 label.AutoSize = true;
@@ -156,15 +156,15 @@ namespace MixConfigurator.Modules
                 label.Text = "Mask";
                 label.TextAlign = ContentAlignment.MiddleCenter;
                 tlpNETCONFIG.Controls.Add(label, 0, i);
-                TextBox textbox2 = new Widgets.Components.BackColorChangingTextBox();
-                textbox2.AutoSize = true;
-                textbox2.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                textbox2.Name = "SN";
-                textbox2.Text = "255.255.255.0";
-                textbox2.MaxLength = 15;
-                textbox2.Enter += textBoxEnter;
-                textbox2.Leave += textBoxLeave;
-                tlpNETCONFIG.Controls.Add(textbox2, 1, i++);
+                TextBox tbNetworkSubnetMask = new Widgets.Components.BackColorChangingTextBox();
+                tbNetworkSubnetMask.AutoSize = true;
+                tbNetworkSubnetMask.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
+                tbNetworkSubnetMask.Name = "SN";
+                tbNetworkSubnetMask.Text = "255.255.255.0";
+                tbNetworkSubnetMask.MaxLength = 15;
+                tbNetworkSubnetMask.Enter += textBoxEnter;
+                tbNetworkSubnetMask.Leave += textBoxLeave;
+                tlpNETCONFIG.Controls.Add(tbNetworkSubnetMask, 1, i++);
 
                 label = new Label();
                 label.AutoSize = true;
@@ -172,15 +172,15 @@ namespace MixConfigurator.Modules
                 label.Text = "Gateway";
                 label.TextAlign = ContentAlignment.MiddleCenter;
                 tlpNETCONFIG.Controls.Add(label, 0, i);
-                TextBox textbox3 = new Widgets.Components.BackColorChangingTextBox();
-                textbox3.AutoSize = true;
-                textbox3.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                textbox3.Name = "GW";
-                textbox3.Text = "192.168.1.1";
-                textbox3.MaxLength = 15;
-                textbox3.Enter += textBoxEnter;
-                textbox3.Leave += textBoxLeave;
-                tlpNETCONFIG.Controls.Add(textbox3, 1, i++);
+                TextBox tbNetworkGateway = new Widgets.Components.BackColorChangingTextBox();
+                tbNetworkGateway.AutoSize = true;
+                tbNetworkGateway.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
+                tbNetworkGateway.Name = "GW";
+                tbNetworkGateway.Text = "192.168.1.1";
+                tbNetworkGateway.MaxLength = 15;
+                tbNetworkGateway.Enter += textBoxEnter;
+                tbNetworkGateway.Leave += textBoxLeave;
+                tlpNETCONFIG.Controls.Add(tbNetworkGateway, 1, i++);
 
                 label = new Label();
                 label.AutoSize = true;
@@ -191,13 +191,13 @@ namespace MixConfigurator.Modules
                 // This is a plain read-only TextBox with no Enter or Leave handlers, so the MAC
                 // can never be marked Changed from this screen. readControls still copies its text
                 // into the MAC register.
-                TextBox textbox4 = new TextBox();
-                textbox4.AutoSize = true;
-                textbox4.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                textbox4.Name = "MAC";
-                textbox4.Text = "00:1E:C0:AF:8E:D1";
-                textbox4.ReadOnly = true;
-                tlpNETCONFIG.Controls.Add(textbox4, 1, i++);
+                TextBox tbNetworkMacAddress = new TextBox();
+                tbNetworkMacAddress.AutoSize = true;
+                tbNetworkMacAddress.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
+                tbNetworkMacAddress.Name = "MAC";
+                tbNetworkMacAddress.Text = "00:1E:C0:AF:8E:D1";
+                tbNetworkMacAddress.ReadOnly = true;
+                tlpNETCONFIG.Controls.Add(tbNetworkMacAddress, 1, i++);
 
                 label = new Label();
                 label.AutoSize = true;
@@ -205,15 +205,15 @@ namespace MixConfigurator.Modules
                 label.Text = "Http Port";
                 label.TextAlign = ContentAlignment.MiddleCenter;
                 tlpNETCONFIG.Controls.Add(label, 0, i);
-                TextBox textbox5 = new Widgets.Components.BackColorChangingTextBox();
-                textbox5.AutoSize = true;
-                textbox5.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                textbox5.Name = "HP";
-                textbox5.Text = "80";
-                textbox5.MaxLength = 5;
-                textbox5.Enter += textBoxEnter;
-                textbox5.Leave += textBoxLeave;
-                tlpNETCONFIG.Controls.Add(textbox5, 1, i++);
+                TextBox tbNetworkPort = new Widgets.Components.BackColorChangingTextBox();
+                tbNetworkPort.AutoSize = true;
+                tbNetworkPort.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
+                tbNetworkPort.Name = "HP";
+                tbNetworkPort.Text = "80";
+                tbNetworkPort.MaxLength = 5;
+                tbNetworkPort.Enter += textBoxEnter;
+                tbNetworkPort.Leave += textBoxLeave;
+                tlpNETCONFIG.Controls.Add(tbNetworkPort, 1, i++);
 
                 label = new Label();
                 label.AutoSize = true;
@@ -257,15 +257,15 @@ namespace MixConfigurator.Modules
                 label.Text = "Modbus TCP Port";
                 label.TextAlign = ContentAlignment.MiddleCenter;
                 tlpNETCONFIG.Controls.Add(label, 0, i);
-                TextBox textbox6 = new Widgets.Components.BackColorChangingTextBox();
-                textbox6.AutoSize = true;
-                textbox6.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                textbox6.Name = "MP";
-                textbox6.Text = "502";
-                textbox6.MaxLength = 5;
-                textbox6.Enter += textBoxEnter;
-                textbox6.Leave += textBoxLeave;
-                tlpNETCONFIG.Controls.Add(textbox6, 1, i++);
+                TextBox tbModbusTcpPort = new Widgets.Components.BackColorChangingTextBox();
+                tbModbusTcpPort.AutoSize = true;
+                tbModbusTcpPort.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
+                tbModbusTcpPort.Name = "MP";
+                tbModbusTcpPort.Text = "502";
+                tbModbusTcpPort.MaxLength = 5;
+                tbModbusTcpPort.Enter += textBoxEnter;
+                tbModbusTcpPort.Leave += textBoxLeave;
+                tlpNETCONFIG.Controls.Add(tbModbusTcpPort, 1, i++);
 
                 label = new Label();
                 label.AutoSize = true;
@@ -275,14 +275,14 @@ namespace MixConfigurator.Modules
                 tlpNETCONFIG.Controls.Add(label, 0, i);
                 // Its Name is deliberately not a special-register key. The key loops skip it, and
                 // it is filled from the MODBUS_DEVICE_ADDRESS register instead.
-                TextBox textbox7 = new TextBox();
-                textbox7.AutoSize = true;
-                textbox7.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                textbox7.Name = "deviceModbusAddress";
-                textbox7.Text = "1";
-                textbox7.MaxLength = 3;
-                textbox7.ReadOnly = true;
-                tlpNETCONFIG.Controls.Add(textbox7, 1, i++);
+                TextBox tbModbusAddress = new TextBox();
+                tbModbusAddress.AutoSize = true;
+                tbModbusAddress.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
+                tbModbusAddress.Name = "deviceModbusAddress";
+                tbModbusAddress.Text = "1";
+                tbModbusAddress.MaxLength = 3;
+                tbModbusAddress.ReadOnly = true;
+                tlpNETCONFIG.Controls.Add(tbModbusAddress, 1, i++);
 
                 label = new Label();
                 label.AutoSize = true;
@@ -290,15 +290,15 @@ namespace MixConfigurator.Modules
                 label.Text = "Modbus TCP Timeout [s]";
                 label.TextAlign = ContentAlignment.MiddleCenter;
                 tlpNETCONFIG.Controls.Add(label, 0, i);
-                TextBox textbox8 = new Widgets.Components.BackColorChangingTextBox();
-                textbox8.AutoSize = true;
-                textbox8.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                textbox8.Name = "CT";
-                textbox8.Text = "1000";
-                textbox8.MaxLength = 10;
-                textbox8.Enter += textBoxEnter;
-                textbox8.Leave += textBoxLeave;
-                tlpNETCONFIG.Controls.Add(textbox8, 1, i++);
+                TextBox tbModbusTcpTimeout = new Widgets.Components.BackColorChangingTextBox();
+                tbModbusTcpTimeout.AutoSize = true;
+                tbModbusTcpTimeout.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
+                tbModbusTcpTimeout.Name = "CT";
+                tbModbusTcpTimeout.Text = "1000";
+                tbModbusTcpTimeout.MaxLength = 10;
+                tbModbusTcpTimeout.Enter += textBoxEnter;
+                tbModbusTcpTimeout.Leave += textBoxLeave;
+                tlpNETCONFIG.Controls.Add(tbModbusTcpTimeout, 1, i++);
 
                 label = new Label();
                 label.AutoSize = true;
@@ -306,15 +306,15 @@ namespace MixConfigurator.Modules
                 label.Text = "RS485 Timeout [ms]";
                 label.TextAlign = ContentAlignment.MiddleCenter;
                 tlpNETCONFIG.Controls.Add(label, 0, i);
-                TextBox textbox9 = new Widgets.Components.BackColorChangingTextBox();
-                textbox9.AutoSize = true;
-                textbox9.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                textbox9.Name = "RT";
-                textbox9.Text = "1000";
-                textbox9.MaxLength = 10;
-                textbox9.Enter += textBoxEnter;
-                textbox9.Leave += textBoxLeave;
-                tlpNETCONFIG.Controls.Add(textbox9, 1, i++);
+                TextBox tbRs485Timeout = new Widgets.Components.BackColorChangingTextBox();
+                tbRs485Timeout.AutoSize = true;
+                tbRs485Timeout.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
+                tbRs485Timeout.Name = "RT";
+                tbRs485Timeout.Text = "1000";
+                tbRs485Timeout.MaxLength = 10;
+                tbRs485Timeout.Enter += textBoxEnter;
+                tbRs485Timeout.Leave += textBoxLeave;
+                tlpNETCONFIG.Controls.Add(tbRs485Timeout, 1, i++);
 
                 label = new Label();
                 label.AutoSize = true;
@@ -375,16 +375,16 @@ namespace MixConfigurator.Modules
                 label.Text = "BACnet Id";
                 label.TextAlign = ContentAlignment.MiddleCenter;
                 tlpNETCONFIG.Controls.Add(label, 0, i);
-                TextBox textbox12 = new Widgets.Components.BackColorChangingTextBox();
-                textbox12.AutoSize = true;
-                textbox12.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                textbox12.Name = "BacnetId";
-                textbox12.ReadOnly = false;
-                textbox12.Text = "0";
+                TextBox tbBacnetId = new Widgets.Components.BackColorChangingTextBox();
+                tbBacnetId.AutoSize = true;
+                tbBacnetId.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
+                tbBacnetId.Name = "BacnetId";
+                tbBacnetId.ReadOnly = false;
+                tbBacnetId.Text = "0";
                 // While the box has focus, both halves of the 32-bit ID are Blocked. Page 3
                 // refreshes the box only when both halves are Unblocked, so polling cannot
                 // overwrite what the user is typing.
-                textbox12.Enter += (s, e) =>
+                tbBacnetId.Enter += (s, e) =>
                 {
                     Reg loReg = registers["BACNET_DEVICE_ID_LO"];
                     loReg.status = RegisterStatus.Blocked;
@@ -394,7 +394,7 @@ namespace MixConfigurator.Modules
                     registers["BACNET_DEVICE_ID_HI"] = hiReg;
                 };
                 // Leaving the box always marks both halves Changed, even if the text is unchanged.
-                textbox12.Leave += (s, e) =>
+                tbBacnetId.Leave += (s, e) =>
                 {
                     Reg loReg = registers["BACNET_DEVICE_ID_LO"];
                     loReg.status = RegisterStatus.Changed;
@@ -430,7 +430,7 @@ namespace MixConfigurator.Modules
                     registers["BACNET_DEVICE_ID_LO"] = loReg;
                     registers["BACNET_DEVICE_ID_HI"] = hiReg;
                 };
-                tlpNETCONFIG.Controls.Add(textbox12, 1, i++);
+                tlpNETCONFIG.Controls.Add(tbBacnetId, 1, i++);
 
                 label = new Label();
                 label.AutoSize = true;
@@ -438,16 +438,16 @@ namespace MixConfigurator.Modules
                 label.Text = "BACnet UDP Port";
                 label.TextAlign = ContentAlignment.MiddleCenter;
                 tlpNETCONFIG.Controls.Add(label, 0, i);
-                TextBox textbox13 = new Widgets.Components.BackColorChangingTextBox();
-                textbox13.AutoSize = true;
-                textbox13.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
-                textbox13.Name = "BP";
-                textbox13.ReadOnly = false;
-                textbox13.Text = "47808";
-                textbox13.MaxLength = 10;
-                textbox13.Enter += textBoxEnter;
-                textbox13.Leave += textBoxLeave;
-                tlpNETCONFIG.Controls.Add(textbox13, 1, i++);
+                TextBox tbBacnetPort = new Widgets.Components.BackColorChangingTextBox();
+                tbBacnetPort.AutoSize = true;
+                tbBacnetPort.Anchor = (AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right);
+                tbBacnetPort.Name = "BP";
+                tbBacnetPort.ReadOnly = false;
+                tbBacnetPort.Text = "47808";
+                tbBacnetPort.MaxLength = 10;
+                tbBacnetPort.Enter += textBoxEnter;
+                tbBacnetPort.Leave += textBoxLeave;
+                tlpNETCONFIG.Controls.Add(tbBacnetPort, 1, i++);
 
                 Button button = new Button();
                 button.AutoSize = true;

@@ -72,8 +72,8 @@ namespace MixConfigurator.Modules
                         // Firmware version is in the high byte of MODULE_TYPE_VERSION, stored as
                         // major*10+minor. For example, 0x2300 gives 0x23 = 35, shown as "3.5". The
                         // direct (ushort) cast means the value must be boxed as a ushort.
-                        Int32 temporary1 = ((ushort)registers["MODULE_TYPE_VERSION"].value & 0xFF00) >> 8;
-                        (Controls.Find("FirmwareVersion", true)[0] as Label).Text = string.Format("{0}.{1}", (Int32)temporary1 / 10, temporary1 % 10);
+                        Int32 versionTimesTen = ((ushort)registers["MODULE_TYPE_VERSION"].value & 0xFF00) >> 8;
+                        (Controls.Find("FirmwareVersion", true)[0] as Label).Text = string.Format("{0}.{1}", versionTimesTen / 10, versionTimesTen % 10);
 
                         // LIVE_TIME counts seconds, and the unboxing cast needs a boxed UInt32.
                         // For example, 90061 s is shown as "1.01:01:01".
