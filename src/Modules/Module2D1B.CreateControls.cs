@@ -2535,7 +2535,7 @@ namespace MixConfigurator.Modules {
 							// The worker is started with argument 1. Messages keep being
 							// processed until the worker has finished, and only then does the
 							// reload follow.
-							readWriteWorker.RunWorkerAsync((int)(1));
+							readWriteWorker.RunWorkerAsync(1);
 							while (readWriteWorker.IsBusy) {
 								Application.DoEvents();
 							}

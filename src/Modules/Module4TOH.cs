@@ -1521,7 +1521,7 @@ namespace MixConfigurator.Modules
                     // Ask if user want to write data to device
                     if(MessageBox.Show("Online mode is not turned on - it is needed to force write data to the device before performing reload action. Do you want to write data to the device and then reload settings?", "Online Mode", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes) {
                         if(!readWriteWorker.IsBusy) {
-                            readWriteWorker.RunWorkerAsync((int)1);
+                            readWriteWorker.RunWorkerAsync(1);
                             while(readWriteWorker.IsBusy) {
                                 Application.DoEvents();
                                 Thread.Sleep(10);
