@@ -19,9 +19,13 @@ runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.conso
 export MONO_IOMAP=all
 export LD_PRELOAD=$PWD/stubs/serial/ptyioctl.so
 out=$(mktemp)
-# A home of its own: Mono keeps the file dialogs' last folder and the user settings there.
-status=0
-HOME=$(mktemp -d) xvfb-run -a -n $((100 + RANDOM % 800)) mono "$runner" tests/MixConfigurator.Tests/bin/Debug/net48/MixConfigurator.Tests.dll -parallel none | tee "$out" || status=$?
+# A run whose display could not be opened is tried once more.
+for attempt in 1 2; do
+  status=0
+  # A home of its own: Mono keeps the file dialogs' last folder and the user settings there.
+  HOME=$(mktemp -d) xvfb-run -a -n $((100 + RANDOM % 800)) mono "$runner" tests/MixConfigurator.Tests/bin/Debug/net48/MixConfigurator.Tests.dll -parallel none 2>&1 | tee "$out" || status=$?
+  grep -q "Could not open display" "$out" || break
+done
 total=$(sed -n 's/.*Total: \([0-9]*\), Errors: \([0-9]*\), Failed: \([0-9]*\), Skipped: \([0-9]*\).*/\1 \2 \3 \4/p' "$out" | tail -1)
 read -r t e f sk <<<"${total:-0 0 0 0}"
 echo "$((t - f - sk)) passed, $((f + e)) failed, $sk skipped"
