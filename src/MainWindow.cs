@@ -1659,9 +1659,10 @@ namespace MixConfigurator
 
         /// <summary>
         /// Runs on the bw_BACnetMSTP thread. It creates the MS/TP client, registers it in
-        /// m_devices, hooks its handlers and starts it.
+        /// m_devices, hooks its handlers and starts it. Returns false, with nothing started, when
+        /// the client is already registered or Start throws.
         /// </summary>
-        private void AddMSTPItems(MSTPParameters parameters)
+        private bool AddMSTPItems(MSTPParameters parameters)
         {
             string comPort = parameters.ComPort;
             uint baudRate = parameters.Baudrate;
@@ -1692,7 +1693,7 @@ namespace MixConfigurator
             }
             catch
             {
-                return;
+                return false;
             }
 
             try
@@ -1706,6 +1707,7 @@ namespace MixConfigurator
                 client.OnIam += new BacnetClient.IamHandler(handler_OnIAmMSTP);
 
                 client.Start();
+                return true;
             }
             catch (Exception ex)
             {
@@ -1713,6 +1715,7 @@ namespace MixConfigurator
                 // one.
                 m_devices.Remove(client);
                 MessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK);
+                return false;
             }
         }
 
@@ -1832,7 +1835,8 @@ namespace MixConfigurator
             MSTPParameters parameters = (MSTPParameters)e.Argument;
             try
             {
-                AddMSTPItems(parameters);
+                if (!AddMSTPItems(parameters))
+                    return;
                 Thread.Sleep(500);
 
                 // Modules added before the transmission started hold their own client; here they
@@ -2231,8 +2235,9 @@ namespace MixConfigurator
             BacnetValue[] bv = new BacnetValue[1];
             bv[0] = new BacnetValue(BacnetApplicationTags.BACNET_APPLICATION_TAG_OBJECT_ID, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, newId));
             BacnetClient client = isMSTP ? MSTPBacnetClient : IPBacnetClient;
-            // Writes the device object's Object_Identifier, addressed by the old ID.
-            if (client.WritePropertyRequest(oldAdd, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, oldId), BacnetPropertyIds.PROP_OBJECT_IDENTIFIER, bv, 0))
+            // Writes the device object's Object_Identifier, addressed by the old ID. Before the
+            // transmission is started there is no client, and the change fails.
+            if (client != null && client.WritePropertyRequest(oldAdd, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, oldId), BacnetPropertyIds.PROP_OBJECT_IDENTIFIER, bv, 0))
             {
                 // Remove old module so that new with proper BACnet ID can be added
                 if (fromMainMenu)

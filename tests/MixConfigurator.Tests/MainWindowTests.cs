@@ -305,9 +305,20 @@ namespace MixConfigurator.Tests
             using (var ui = new WindowUnderTest())
             {
                 server.Start();
-                settings.BacnetMstpComPort = pty.A;
+                string notAPort = TempFile(".port");
+                File.WriteAllText(notAPort, "");
+                settings.BacnetMstpComPort = notAPort;
                 try
                 {
+                    // A port that cannot be opened gives its error, and nothing is started.
+                    ui.Menu(ui.Node(MSTP), "Start BACnet MSTP Transmission");
+                    ui.Dialog<Form>(f => f.GetType().Name == "MessageBoxForm" && f.Text == "Error");
+                    ui.Message();
+                    ui.Menu(ui.Node(MSTP), "Discover BACnet MSTP Devices");
+                    Assert.StartsWith("In order to perform discover action", ui.Message(DialogResult.No));
+                    StopBacnet(ui, MSTP, "MSTP");
+
+                    settings.BacnetMstpComPort = pty.A;
                     Assert.Equal(new[] { "8U (1:1)", "4TO-H (2:2)" }, StartAndDiscoverBacnet(ui, MSTP, "MSTP"));
                     // An MS/TP module has no Modbus link for a command; its status says so.
                     ui.Menu(ui.Node(MSTP, 0), "Reset Module");
@@ -318,6 +329,7 @@ namespace MixConfigurator.Tests
                 finally
                 {
                     settings.BacnetMstpComPort = oldPort;
+                    File.Delete(notAPort);
                 }
             }
         }
@@ -411,6 +423,13 @@ namespace MixConfigurator.Tests
                 ui.Fill(bacnet, "ipTextBox", "300.1.1.1");
                 ui.Ok(bacnet);
                 Assert.Equal("Please choose proper IP Address.", ui.Message());
+                AddBacnet(ui, IP, "8U-IP", "5", ip: "127.0.0.2");
+                // Before the transmission is started, the ID cannot be changed.
+                ui.Menu(ui.Node(IP, 0), "Change BACnet ID");
+                var change = ui.Dialog<ChangeBacnetId>();
+                ui.Fill(change, "idTextBox", "6");
+                ui.Ok(change);
+                Assert.Equal("BACnet ID change failed.", ui.Message());
 
                 string oldIp = settings.BacnetIpAddress;
                 settings.BacnetIpAddress = "";
