@@ -2483,7 +2483,8 @@ namespace MixConfigurator
             IList<BacnetValue> values;
             try
             {
-                bc.ReadPropertyRequest(adr, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, devId), BacnetPropertyIds.PROP_MODEL_NAME, out values);
+                if (!bc.ReadPropertyRequest(adr, new BacnetObjectId(BacnetObjectTypes.OBJECT_DEVICE, devId), BacnetPropertyIds.PROP_MODEL_NAME, out values))
+                    throw new Exception("No answer to the model name read.");
             }
             catch (Exception e)
             {

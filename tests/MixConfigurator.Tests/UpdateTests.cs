@@ -148,6 +148,13 @@ namespace MixConfigurator.Tests
                     Unit unit = devices.Find(1);
                     lock (unit.Sync)
                         Assert.Equal(File.ReadAllBytes(softwareChecker.firmwarePath + "8U-IP_2.3.bin"), unit.Files["8U-IP_2.3.bin"]);
+
+                    // A module that does not answer after the upload gets a warning.
+                    StartUpgrade(ui, ui.Node(3, Array.IndexOf(ui.Devices(3), "8U-IP (1:127.0.0.2)")));
+                    ui.Dialog<Form>(f => f.GetType().Name == "MessageBoxForm");
+                    server.Dispose();
+                    Assert.Equal("Upgrade successful", ui.Message());
+                    Assert.StartsWith("Could not get device model name", ui.Message());
                 }
                 finally
                 {
