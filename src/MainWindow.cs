@@ -1121,6 +1121,18 @@ namespace MixConfigurator
 
                                                 break;
 
+                                            case "Child":
+                                                // A gateway child of an unidentified entry is a
+                                                // Child element nested in it, so it belongs to the
+                                                // entry read last, whose text holds "ip:port".
+                                                TreeNode unidentified = listOfModbusTcpDevices[listOfModbusTcpDevices.Count - 1];
+                                                String[] endpoint = unidentified.Text.Split(new char[] { ':', ' ' });
+                                                tcp.IpAddress = endpoint[0];
+                                                tcp.Port = Convert.ToInt32(endpoint[1]);
+                                                TcpModuleTag childTag = new TcpModuleTag(Convert.ToByte(reader.GetAttribute("ModbusAddress")), Convert.ToByte(reader.GetAttribute("Type")), tcp);
+                                                unidentified.Nodes.Add(new TreeNode(childTag.ToString()) { Tag = childTag });
+                                                break;
+
                                             case "BACnetMSTP":
                                                 byte BAType;
                                                 byte.TryParse(reader.GetAttribute("Type"), out BAType);

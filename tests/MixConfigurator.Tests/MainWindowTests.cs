@@ -366,10 +366,12 @@ namespace MixConfigurator.Tests
             using (var ui = new WindowUnderTest())
             {
                 server.Start();
-                File.WriteAllText(file, $"<Configuration><ModbusTCP Type=\"Unidentified\" IP=\"127.0.0.1\" Port=\"{server.Port}\" /></Configuration>");
+                // As saved, with a gateway child found earlier.
+                File.WriteAllText(file, $"<Configuration><ModbusTCP Type=\"Unidentified\" IP=\"127.0.0.1\" Port=\"{server.Port}\"><Child Type=\"84\" ModbusAddress=\"2\" /></ModbusTCP></Configuration>");
                 ui.Click("loadConfigurationButton");
                 ui.FileDialog(file);
                 ui.WaitUntil(() => ui.Tree.Nodes[TCP].Nodes.Count == 1);
+                Assert.Equal($"8U (127.0.0.1:{server.Port}, 2)", ui.Do(() => ui.Tree.Nodes[TCP].Nodes[0].Nodes.Cast<TreeNode>().Single().Text));
                 Assert.Equal(new[] { "Identify Device And Discover Gateway Devices", "Delete", "Configure Connection" }, ui.MenuItems(ui.Node(TCP, 0)));
 
                 ui.Menu(ui.Node(TCP, 0), "Identify Device And Discover Gateway Devices");
