@@ -1481,6 +1481,9 @@ namespace MixConfigurator
 
         void usbModule_OnSpecifiedDeviceRemoved(object sender, EventArgs e)
         {
+            // A module of a type that was not recognised added no node.
+            if (deviceTreeView.Nodes[(Int32)ProtocolNodes.USB].Nodes.Count == 0)
+                return;
             // We do not need to reinitialize USB module again since it was not changed
             Modules.Module module = (deviceTreeView.Nodes[(Int32)ProtocolNodes.USB].Nodes[0].Tag as ModuleTag).getModule();
             if (module != null)
